@@ -1,0 +1,42 @@
+using Cards.Effects;
+using Cards.Modifiers;
+using Creatures;
+using DG.Tweening;
+using GameEvents;
+using Interaction;
+using Interfaces;
+using Passives;
+using UnityEngine;
+using Managers;
+using Audio;
+using Enums;
+using Helpers;
+using Cards.DescriptionVariables;
+using Cards.Passive;
+using Events.CombatEvents;
+using Events;
+using Visual.ActionVisualControllers;
+using Player;
+using Creatures.Player;
+using Visual;
+using Creatures.Player.IglesiaDeLaEspada;
+
+namespace Cards.Passives
+{
+    //
+    // Base class of a passive card's effect.
+    //
+    public abstract class PassiveEffect : MonoBehaviour
+    {
+        //
+        // The description variable this effect drives, if any.
+        //
+        public virtual bool TryGetDescriptionVariable(bool useLiveValue, out CardDescriptionVariable descriptionVariable)
+        {
+            // By default an effect drives no variable: the out value is default and the result is
+            // false. Effects that override this return true with their own variable.
+            descriptionVariable = default;
+            return false;
+        }
+    }
+}

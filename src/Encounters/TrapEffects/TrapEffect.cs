@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Encounters.TrapEffects
+{
+    // One consequence a trapped chest runs when it is tripped. The trap passes itself in.
+    // Subclass to register a new effect in the Inspector.
+    public abstract class TrapEffect : MonoBehaviour
+    {
+        /// <summary>
+        /// The shown effect logs and returns when misconfigured instead of throwing.
+        /// </summary>
+        public abstract void Apply(EncounterControllerTrap trap);
+    }
+}

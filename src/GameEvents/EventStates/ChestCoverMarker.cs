@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameEvents.EventStates
+{
+    // Marker component for chest cover identification
+    public class ChestCoverMarker : MonoBehaviour
+    {
+    }
+}

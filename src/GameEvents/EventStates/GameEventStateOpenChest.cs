@@ -1,0 +1,52 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace GameEvents.EventStates
+{
+    /// <summary>
+    /// Event state that turns a chest's cover open, holds, then shrinks the whole chest away.
+    /// </summary>
+    public class GameEventStateOpenChest : GameEventState
+    {
+        [SerializeField] protected float _rotationTime;
+        [SerializeField] protected float _rotationAngle;
+        [SerializeField] protected Ease _rotationEase;
+        [SerializeField] protected float _pauseDuration;
+        [SerializeField] protected float _fadeOutDuration;
+
+        private float endTime;
+        
+        protected override void OnEnterLogic()
+        {
+            Sequence _sequence = DOTween.Sequence();
+            
+            // The cover is optional; a chest with no ChestCoverMarker child still pauses and
+            // shrinks.
+            var _chestCoverMarker = _parentGameObject.GetComponentInChildren<ChestCoverMarker>();
+            GameObject _chestCover = _chestCoverMarker?.gameObject;
+            
+            float _pauseValue = _pauseDuration;
+            
+            //rotate
+            if (_chestCover != null)
+            {
+                _sequence.Append(_chestCover.transform.DOLocalRotate(new Vector3(_rotationAngle, 0, 0), _rotationTime, RotateMode.Fast).SetEase(_rotationEase));
+            }
+            else
+            {
+                // Without a cover, the rotation time joins the pause, so the shrink starts at the
+                // same moment either way.
+                _pauseValue += _rotationTime;
+            }
+
+            _sequence.AppendInterval(_pauseValue);
+
+            //fadeOut
+            _sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
+        }
+
+        protected override void OnExitLogic()
+        {
+        }
+    }
+}

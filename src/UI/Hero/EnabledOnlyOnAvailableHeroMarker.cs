@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace UI.Hero
+{
+    /// <summary>
+    /// Has no members, so any effect comes from code that looks for this component.
+    /// </summary>
+    public class EnabledOnlyOnAvailableHeroMarker : MonoBehaviour
+    {
+    }
+}

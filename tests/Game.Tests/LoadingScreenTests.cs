@@ -1,0 +1,35 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests;
+
+public class LoadingScreenTests
+{
+    [Fact]
+    public void PercentClimbsToFullThenTheGameSceneOpens()
+    {
+        string commands = string.Concat(Enumerable.Repeat("show\nwait 0.1\n", 20));
+        string output = GamePlayer.Run(GamePlayer.NewDataDir(), commands);
+
+        int[] shown = Regex.Matches(output, @"Percent: (\d+)%").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+        Assert.NotEmpty(shown);
+        Assert.Equal(shown.OrderBy(p => p), shown);
+        Assert.Contains(100, shown);
+        Assert.Contains(shown, p => p < 100);
+        Assert.Contains("[scene] DungeonScene", output);
+        Assert.DoesNotContain("[error]", output);
+    }
+
+    [Fact]
+    public void UpdateCacheIsEmptiedAtStart()
+    {
+        string data = GamePlayer.NewDataDir();
+        string updates = Path.Combine(data, "cache", "Updates");
+        Directory.CreateDirectory(updates);
+        File.WriteAllText(Path.Combine(updates, "old_installer.exe"), "x");
+
+        GamePlayer.Run(data, "wait 0.1\n");
+
+        Assert.Empty(Directory.GetFiles(updates));
+    }
+}

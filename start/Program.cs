@@ -12,14 +12,14 @@ namespace Start
         public static int Main(string[] args)
         {
             RegisterScenes();
-            return Player.Run(args, Console.In, Console.Out);
+            return StandIn.Player.Run(args, Console.In, Console.Out);
         }
 
         /// <summary>The build's scene list: 0 the opening scene, 1 the game scene.</summary>
         public static void RegisterScenes()
         {
-            Player.RegisterScene(0, "OpeningScene", Scenes.OpeningScene.Build);
-            Player.RegisterScene(1, "DungeonScene", Scenes.DungeonScene.Build);
+            StandIn.Player.RegisterScene(0, "OpeningScene", Scenes.OpeningScene.Build);
+            StandIn.Player.RegisterScene(1, "DungeonScene", Scenes.DungeonScene.Build);
         }
     }
 }

@@ -132,6 +132,7 @@ namespace Campaigns
 
         static void LogReport(Scene scene, int removed, List<string> report)
         {
+            Debug.Log($"STATIC_EVENT_SWEEPER : {removed} dead subscriber(s) removed after unloading {scene.name}: {string.Join(", ", report)}");
         }
     }
 }

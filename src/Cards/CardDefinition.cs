@@ -177,12 +177,12 @@ namespace Cards
         /// </summary>
         protected virtual void OnValidate()
         {
-            if (_exhaust && _cardId == CardId.INVALID)
+            if (_exhaust && _cardId == CardId.NONE)
             {
                 Debug.LogWarning(name + ": Exhaust has no effect on a card without an id.", this);
             }
 
-            if (_tarot && _cardId == CardId.INVALID)
+            if (_tarot && _cardId == CardId.NONE)
             {
                 Debug.LogWarning(name + ": a tarot needs a card id, or nothing can create it.", this);
             }
@@ -199,7 +199,7 @@ namespace Cards
             }
 
             // Cards without an id and the EXAMPLE card are not expected to name a hero.
-            if (_cardId == CardId.INVALID || _cardId == CardId.EXAMPLE)
+            if (_cardId == CardId.NONE || _cardId == CardId.EXAMPLE)
             {
                 return;
             }

@@ -247,7 +247,7 @@ namespace Cards
         {
             // This must match the entries ComposeKeywordExplanations can produce, so that the
             // tooltip and its glossary agree.
-            return definition.CardType == CardTypeEnum.PASSIVE || definition.Tarot || definition.Exhaust || definition.CardTag != CardTagEnum.NONE;
+            return definition.CardType == CardTypeEnum.PASSIVE || definition.Tarot || definition.Exhaust || definition.CardTag != 0;
         }
 
         // The tooltip's keyword glossary (BEF-330/BEF-357): one explanation each

@@ -330,7 +330,7 @@ namespace DecksOfCards
         /// with its charges, and the <see cref="ITarotEnterHandEffect"/> components of its definition are fired.
         /// </para>
         /// </remarks>
-        public TarotCreationResult CreateTarotInHand(CardDefinition definition, int charges, bool fromDraw)
+        public TarotCreationResult CreateTarotInHand(CardDefinition definition, int charges, bool fromDraw = false)
         {
             // The merge happens before the hand-full check, so a single-copy tarot can be
             // recharged even when the hand is full. Negative charges are treated as 0.

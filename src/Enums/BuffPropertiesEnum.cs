@@ -6,9 +6,7 @@ namespace Enums
     [Flags]
     public enum BuffPropertiesEnum
     {
-        /// <summary>
-        /// There is no zero member, so an empty combination prints as 0.
-        /// </summary>
+        NONE = 0,
         NEGATIVE = 1,
         AFFECTS_NON_LIVINGS = 2,
         AFFLICTION = 4,

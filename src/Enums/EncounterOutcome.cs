@@ -12,5 +12,6 @@ namespace Enums
         WHILE_EXPLORING = 1,
         DEFEATED = 2,
         WINNER = 4,
+        WHILE_IN_EVENT = 8,
     }
 }

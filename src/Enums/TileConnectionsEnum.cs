@@ -6,6 +6,7 @@ namespace Enums
         /// <summary>
         /// Two bits per side in the order N, E, S, O; all eight bits set make 255.
         /// </summary>
+        NONE = 0,
         N1 = 1,
         N2 = 2,
         E1 = 4,

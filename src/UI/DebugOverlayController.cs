@@ -13,6 +13,19 @@ namespace UI
 
         public void UpdateDebugInfo(string label, string value)
         {
+            // Each label keeps the slot it got first; a label with no free slot left is not shown.
+            if (!_labelToIndex.TryGetValue(label, out int index))
+            {
+                index = FindFreeIndex();
+                if (index < 0)
+                {
+                    return;
+                }
+                _labelToIndex[label] = index;
+                _usedIndices.Add(index);
+            }
+
+            _debugTextArray[index].SetText(label + ": " + value);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using UI.Dialogs;
 using UnityEngine;
 using UnityEngine.Networking;
+using Debug = UnityEngine.Debug;
 
 namespace VersionCheck
 {

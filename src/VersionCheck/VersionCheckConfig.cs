@@ -74,13 +74,16 @@ namespace VersionCheck
         public bool VerboseLog => _verboseLog;
 
         /// <summary>
-        /// The version this build reports: <see cref="Application.version"/>.
+        /// The version this build reports: <see cref="Application.version"/>, or the debug running
+        /// version in the Editor and development builds when one is set.
         /// </summary>
         public string RunningVersionText()
         {
             // Both the manager and the updater read the running version here, so their two
             // comparisons always agree.
-            return Application.version;
+            return (Application.isEditor || Debug.isDebugBuild) && !string.IsNullOrWhiteSpace(_debugRunningVersion)
+                ? _debugRunningVersion
+                : Application.version;
         }
 
         /// <summary>

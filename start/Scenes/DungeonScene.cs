@@ -8,6 +8,11 @@ namespace Start.Scenes
     {
         public static void Build()
         {
+            FrontScene.Build();
+            RunScene.Build();
+            CombatScene.Build();
+            GuildScene.Build();
+            VersionCheckScene.Build();
         }
     }
 }

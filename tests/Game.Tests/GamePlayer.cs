@@ -15,7 +15,8 @@ public static class GamePlayer
         return dir;
     }
 
-    /// <summary>Starts the program on <paramref name="data"/>, types the commands, returns everything it printed.</summary>
+    /// <summary>Starts the program on <paramref name="data"/> (seeded, unless the options say otherwise), types the
+    /// commands, returns everything it printed.</summary>
     public static string Run(string data, string commands, params string[] options)
     {
         var info = new ProcessStartInfo("dotnet")
@@ -28,6 +29,8 @@ public static class GamePlayer
         info.ArgumentList.Add(StartDll);
         info.ArgumentList.Add("--data");
         info.ArgumentList.Add(data);
+        if (!options.Contains("--seed"))
+            options = options.Append("--seed").Append("1").ToArray();
         foreach (string option in options)
             info.ArgumentList.Add(option);
         using Process process = Process.Start(info)!;

@@ -15,7 +15,7 @@ namespace Buffs.BuffBehaviours
         private void OnBeforePlayerDealDamage(BeforePlayerDealDamageEvent eventData)
         {
             // Only uncancelled card damage gets the +1.
-            if (eventData.IsCancelled || eventData.Source != DamageEventSourceEnum.CARD)
+            if (eventData.IsCancelled || eventData.Source != DamageEventSourceEnum.CARDS)
             {
                 return;
             }

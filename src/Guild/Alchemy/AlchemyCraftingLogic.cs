@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Guild.Enums;
+using Enums;
 using Player;
 using Sound;
 using Managers;

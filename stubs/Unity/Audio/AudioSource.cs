@@ -1,5 +1,4 @@
-// Stand-in of Unity's audio (AudioSource, AudioClip, AudioListener, AudioMixer) for this game's console player:
-// nothing can be heard here, so each play, pause, stop and mixer change prints an `[audio] ...` line.
+// Stand-in of Unity's audio for this game's console player: nothing is heard, so plays, pauses, stops and mixer changes print `[audio] ...`.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -149,7 +148,6 @@ namespace UnityEngine
         }
 
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => m_Curves[type] = curve;
-        public AnimationCurve GetCustomCurve(AudioSourceCurveType type) => m_Curves.TryGetValue(type, out var c) ? c : null;
 
         /// <summary>Stand-in: the status `show` prints for a looping source with a clip, else null.</summary>
         internal string Status() =>

@@ -117,7 +117,5 @@ namespace DG.Tweening
             if (t == null || !t.active || t.completed) return;
             t.Goto(t.duration + t.delay + 1e6f);
         }
-
-        public static bool IsActive(this Tween t) => t != null && t.active;
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in of DOTween's tweens (Tween, Tweener, Sequence, DOTween, Ease) for this game's console player:
-// tweens advance once a frame at StandIn.FrameHooks.Tweens.
+// Stand-in of DOTween's tweens (Tween, Tweener, Sequence, DOTween, Ease) for this game's console player.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

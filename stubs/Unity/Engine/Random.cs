@@ -3,7 +3,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random s_Random = new System.Random();
+        private static System.Random s_Random = new System.Random();
+
+        /// <summary>Seeds the generator (the player's `--seed N` option calls it, so a run can be replayed).</summary>
+        public static void InitState(int seed) => s_Random = new System.Random(seed);
 
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
 

@@ -1,10 +1,7 @@
 // Stand-in of UnityEngine.EventSystems' event data and handler interfaces for this game's console player.
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
-    {
-        public GameObject selectedObject { get; set; }
-    }
+    public class BaseEventData { }
 
     public class PointerEventData : BaseEventData
     {
@@ -13,8 +10,8 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public GameObject pointerDrag { get; set; }
+        /// <summary>The object under the pointer (during a drag: the one it is over).</summary>
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public interface IEventSystemHandler { }

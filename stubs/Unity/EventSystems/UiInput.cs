@@ -1,5 +1,4 @@
-// Stand-in of Unity's EventSystem/input module for this game's console player: routes the player's
-// click, hover, drag, type and key commands to the pointer handlers, Buttons, input fields and input actions.
+// Stand-in of Unity's EventSystem and input module for this game's console player: routes its click/hover/drag/type/key commands.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,7 +24,7 @@ namespace StandIn
         {
             if (!CanvasGroup.Allows(go, true)) return;
             var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
-            data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Select(go);
             ExecuteHierarchy<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             ExecuteHierarchy<IPointerClickHandler>(go, h => h.OnPointerClick(data));
@@ -56,7 +55,7 @@ namespace StandIn
         {
             if (!CanvasGroup.Allows(go, true)) return;
             var data = Pointer(go, PointerEventData.InputButton.Left);
-            data.pointerPress = ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data)) ?? go;
+            GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data)) ?? go;
             data.pointerDrag = FirstHandler<IDragHandler>(go);
             if (data.pointerDrag != null)
             {
@@ -67,7 +66,7 @@ namespace StandIn
             data.position = target.transform.position;
             data.pointerEnter = target;
             if (data.pointerDrag != null) Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
-            Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+            Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
             if (CanvasGroup.Allows(target, true)) ExecuteHierarchy<IDropHandler>(target, h => h.OnDrop(data));
             if (data.pointerDrag != null) Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
         }
@@ -97,7 +96,7 @@ namespace StandIn
                 }
                 else if (Selected != null && Selected.activeInHierarchy)
                 {
-                    var data = new BaseEventData { selectedObject = Selected };
+                    var data = new BaseEventData();
                     Execute<ISubmitHandler>(Selected, h => h.OnSubmit(data));
                 }
             }
@@ -145,7 +144,10 @@ namespace StandIn
         {
             GameObject selectable = FirstHandler<Selectable>(go);
             if (Focused != null && (selectable == null || selectable != Focused.gameObject)) Focused = null;
-            if (selectable != null) Selected = selectable;
+            if (selectable == null) return;
+            Selected = selectable;
+            TMP_InputField field = selectable.GetComponent<TMP_InputField>();
+            if (field != null && field.IsInteractable()) Focused = field;
         }
 
         private static List<GameObject> Chain(GameObject go)

@@ -11,7 +11,6 @@ namespace UnityEngine.InputSystem
         public InputAction(string name = null) { this.name = name; }
 
         public string name { get; }
-        public InputActionPhase phase { get; private set; } = InputActionPhase.Waiting;
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -23,13 +22,11 @@ namespace UnityEngine.InputSystem
             Raise(ref started, InputActionPhase.Started);
             Raise(ref performed, InputActionPhase.Performed);
             Raise(ref canceled, InputActionPhase.Canceled);
-            phase = InputActionPhase.Waiting;
         }
 
         private void Raise(ref Action<CallbackContext> handlers, InputActionPhase p)
         {
             if (handlers == null) return;
-            phase = p;
             var context = new CallbackContext(this, p);
             foreach (Action<CallbackContext> handler in handlers.GetInvocationList())
             {

@@ -1,5 +1,4 @@
-// Stand-in of Unity's Localization package (Locale, LocalizationSettings) and its AsyncOperationHandle for this
-// game's console player: initialisation completes over a few frames; the string tables are the game's own.
+// Stand-in of Unity's Localization package (Locale, LocalizationSettings, AsyncOperationHandle) for this game's console player.
 using System;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
@@ -44,7 +43,6 @@ namespace UnityEngine.Localization
         [SerializeField] private LocaleIdentifier m_Identifier;
 
         public LocaleIdentifier Identifier { get => m_Identifier; set => m_Identifier = value; }
-        public string LocaleName => name;
 
         public static Locale CreateLocale(string code)
         {
@@ -66,18 +64,11 @@ namespace UnityEngine.Localization.Settings
         private static Locale s_Selected;
         private static int s_InitStartFrame = -1;
 
-        public static event Action<Locale> SelectedLocaleChanged;
-
-        /// <summary>The selected locale ("en" until something selects another); a change raises SelectedLocaleChanged.</summary>
+        /// <summary>The selected locale ("en" until something selects another).</summary>
         public static Locale SelectedLocale
         {
             get => s_Selected ?? (s_Selected = Locale.CreateLocale("en"));
-            set
-            {
-                if (ReferenceEquals(s_Selected, value)) return;
-                s_Selected = value;
-                SelectedLocaleChanged?.Invoke(value);
-            }
+            set => s_Selected = value;
         }
 
         /// <summary>Starts on first use and completes InitializationFrames frames later.</summary>

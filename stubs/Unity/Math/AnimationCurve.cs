@@ -26,6 +26,7 @@ namespace UnityEngine
     {
         [SerializeField] private Keyframe[] m_Keys;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
 
         public Keyframe[] keys

@@ -1,5 +1,4 @@
-// Stand-in of UnityEngine.Networking's UnityWebRequest for this game's console player: real HTTP through
-// System.Net.Http on a background task; while a request is in flight each frame lasts at least 1/60 s of real time.
+// Stand-in of UnityEngine.Networking's UnityWebRequest for this game's console player: real HTTP to this machine only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +13,6 @@ namespace UnityEngine.Networking
     public abstract class DownloadHandler : IDisposable
     {
         public virtual string text => null;
-        public virtual byte[] data => null;
 
         internal abstract void Receive(byte[] buffer, int count);
         internal virtual void Complete(bool aborted) { }
@@ -25,7 +23,6 @@ namespace UnityEngine.Networking
     {
         private readonly MemoryStream m_Stream = new MemoryStream();
 
-        public override byte[] data => m_Stream.ToArray();
         public override string text => Encoding.UTF8.GetString(m_Stream.ToArray());
 
         internal override void Receive(byte[] buffer, int count) => m_Stream.Write(buffer, 0, count);
@@ -64,8 +61,6 @@ namespace UnityEngine.Networking
 
     public sealed class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
-
         internal void Done()
         {
             progress = 1f;
@@ -79,7 +74,7 @@ namespace UnityEngine.Networking
 
         public const string kHttpVerbGET = "GET";
 
-        private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
+        private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = Timeout.InfiniteTimeSpan };
         private static readonly List<Task> s_InFlight = new List<Task>();
         private static bool s_Hooked;
 
@@ -88,7 +83,6 @@ namespace UnityEngine.Networking
         private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         private UnityWebRequestAsyncOperation m_Operation;
         private long m_Downloaded;
-        private long m_Length = -1;
         private volatile bool m_Aborted;
         private volatile bool m_Done;
 
@@ -110,7 +104,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isDone => m_Done;
         public ulong downloadedBytes => (ulong)Interlocked.Read(ref m_Downloaded);
-        public float downloadProgress => m_Done ? 1f : m_Length > 0 ? Mathf.Clamp01((float)downloadedBytes / m_Length) : 0f;
 
         public void SetRequestHeader(string name, string value) => m_RequestHeaders[name] = value;
 
@@ -125,7 +118,7 @@ namespace UnityEngine.Networking
             if (m_Operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its properties cannot be changed");
             if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
                 throw new ArgumentException("Cannot connect to destination host: " + url);
-            m_Operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            m_Operation = new UnityWebRequestAsyncOperation();
             Task task = Task.Run(Run);
             lock (s_InFlight)
             {
@@ -145,12 +138,9 @@ namespace UnityEngine.Networking
             try
             {
                 if (timeout > 0) m_Cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
-                var message = new HttpRequestMessage(new HttpMethod(method), url);
-                foreach (var h in m_RequestHeaders) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                using (HttpResponseMessage response = await s_Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, m_Cancel.Token))
+                using (HttpResponseMessage response = await Send(new Uri(url)))
                 {
                     responseCode = (long)response.StatusCode;
-                    m_Length = response.Content.Headers.ContentLength ?? -1;
                     m_ResponseHeaders = response.Headers.Concat(response.Content.Headers)
                         .ToDictionary(h => h.Key, h => string.Join(", ", h.Value), StringComparer.OrdinalIgnoreCase);
                     using (Stream body = await response.Content.ReadAsStreamAsync(m_Cancel.Token))
@@ -184,7 +174,7 @@ namespace UnityEngine.Networking
             {
                 aborted = true;
                 result = Result.ConnectionError;
-                error = "Cannot connect to destination host (" + e.Message + ")";
+                error = e.Message.StartsWith("Cannot resolve") ? e.Message : "Cannot connect to destination host (" + e.Message + ")";
             }
             catch (Exception e)
             {
@@ -196,6 +186,22 @@ namespace UnityEngine.Networking
             catch (Exception) { }
             m_Done = true;
             m_Operation.Done();
+        }
+
+        /// <summary>Follows up to 32 redirects, as Unity does; only this machine is reached (other hosts fail to resolve).</summary>
+        private async Task<HttpResponseMessage> Send(Uri uri)
+        {
+            for (int hop = 0; ; hop++)
+            {
+                if (!uri.IsLoopback) throw new HttpRequestException("Cannot resolve destination host " + uri.Host);
+                var message = new HttpRequestMessage(new HttpMethod(method), uri);
+                foreach (var h in m_RequestHeaders) message.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                HttpResponseMessage response = await s_Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, m_Cancel.Token);
+                int code = (int)response.StatusCode;
+                if (code < 300 || code >= 400 || response.Headers.Location == null || hop >= 32) return response;
+                uri = new Uri(uri, response.Headers.Location);
+                response.Dispose();
+            }
         }
 
         /// <summary>While requests are in flight, a frame waits for them up to 1/60 s of real time (a real frame's length).</summary>

@@ -51,6 +51,10 @@ namespace StandIn
                 }
             }
             IsEditor = GetOption("editor") != null;
+            if (int.TryParse(GetOption("seed"), out int seed))
+            {
+                UnityEngine.Random.InitState(seed);
+            }
             if (!string.IsNullOrEmpty(GetOption("data")))
             {
                 DataPath = Path.GetFullPath(GetOption("data"));

@@ -32,7 +32,6 @@ namespace TMPro
         public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public bool isFocused => StandIn.UiInput.Focused == this;
 
         /// <summary>0 means no limit. A lower limit cuts the current text.</summary>
         public int characterLimit

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using Cards.Shelves;
+using Enums;
+using UnityEngine;
+
+namespace Cards
+{
+    /// <summary>
+    /// Every card definition of the game and the library shelves they sit on, looked up by id,
+    /// hero or shelf. The list order is the database order every caller keeps.
+    /// </summary>
+    public class CardDatabase : MonoBehaviour
+    {
+        [SerializeField] private List<CardDefinition> _cards = new List<CardDefinition>();
+        [SerializeField] private List<LibraryShelfDefinition> _shelves = new List<LibraryShelfDefinition>();
+
+        private Dictionary<CardId, CardDefinition> _cardsById;
+
+        /// <summary>
+        /// Every card definition, in database order.
+        /// </summary>
+        public IReadOnlyList<CardDefinition> GetAll() => _cards;
+
+        public IReadOnlyList<LibraryShelfDefinition> GetShelves() => _shelves;
+
+        /// <summary>
+        /// The archetype (level 0) definition of a card, or null for an id the database does not hold.
+        /// </summary>
+        public CardDefinition GetPrefab(CardId cardId)
+        {
+            if (_cardsById == null)
+            {
+                _cardsById = new Dictionary<CardId, CardDefinition>();
+                foreach (CardDefinition card in _cards)
+                {
+                    // The first definition of an id wins; a duplicate is reported once.
+                    if (card == null || _cardsById.ContainsKey(card.CardId))
+                    {
+                        Debug.LogWarning($"CARD_DATABASE : {(card != null ? card.name : "<null>")} skipped (no card or duplicate id).");
+                        continue;
+                    }
+                    _cardsById.Add(card.CardId, card);
+                }
+            }
+
+            _cardsById.TryGetValue(cardId, out CardDefinition definition);
+            return definition;
+        }
+
+        public List<CardDefinition> GetCardsByHero(HeroId heroId)
+        {
+            return _cards.FindAll(card => card != null && card.HeroId == heroId);
+        }
+
+        /// <summary>
+        /// The cards a shelf lists, in database order.
+        /// </summary>
+        public List<CardDefinition> GetCardsByShelf(LibraryShelfId shelfId)
+        {
+            return _cards.FindAll(card => card != null && GetShelfOf(card.CardId) is LibraryShelfDefinition shelf && shelf.Id == shelfId);
+        }
+
+        /// <summary>
+        /// The first shelf listing the card, or null when the card is on no shelf.
+        /// </summary>
+        public LibraryShelfDefinition GetShelfOf(CardId cardId)
+        {
+            return _shelves.Find(shelf => shelf != null && shelf.Contains(cardId));
+        }
+    }
+}

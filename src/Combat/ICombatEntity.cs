@@ -1,0 +1,9 @@
+namespace Combat
+{
+    /// <summary>
+    /// Named by `using static` directives only; the combat contract is ICombatUnit.
+    /// </summary>
+    public interface ICombatEntity
+    {
+    }
+}

@@ -1,0 +1,53 @@
+using DungeonTiles;
+using Enums;
+using Helpers;
+
+namespace Dungeon.Connectivity
+{
+    /// <summary>
+    /// The board as it stands: the tiles on the grid and the open side slots of their rooms, in board directions.
+    /// </summary>
+    public class PlacedBoardView : IDungeonBoardView
+    {
+        private readonly DungeonGrid _grid;
+
+        public PlacedBoardView(DungeonGrid grid)
+        {
+            _grid = grid;
+        }
+
+        public DungeonTileController GetTileOf(DungeonTileRoom room)
+        {
+            DungeonTileController tile = room == null ? null : room.DungeonTileController;
+            return IsPlaced(tile) ? tile : null;
+        }
+
+        public DungeonTileController GetTile(GridPosition cell)
+        {
+            return _grid.IsValid(cell.x, cell.y) ? _grid[cell.x, cell.y] : null;
+        }
+
+        /// <summary>
+        /// The room's open side slots turned to the board's directions; none while an encounter of the room
+        /// blocks its passage.
+        /// </summary>
+        public TileConnectionsEnum GetOpenConnections(DungeonTileRoom room, DungeonTileController tile)
+        {
+            if (room == null || tile == null || room.BlocksExternalConnections())
+            {
+                return TileConnectionsEnum.NONE;
+            }
+            return ConnectionHelper.FromRelativeToAbsolute(room.SideSlots & tile.OpenConnections, tile.Position.Rotation);
+        }
+
+        public bool CellAcceptsTile(GridPosition cell)
+        {
+            return _grid.IsValid(cell.x, cell.y) && _grid[cell.x, cell.y] == null;
+        }
+
+        private bool IsPlaced(DungeonTileController tile)
+        {
+            return tile != null && _grid.PositionIsValid(tile.Position) && _grid[tile.Position] == tile;
+        }
+    }
+}

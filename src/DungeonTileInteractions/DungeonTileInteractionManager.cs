@@ -1,0 +1,119 @@
+using Cards;
+using DungeonTiles;
+using Enums;
+using Managers;
+using UnityEngine;
+
+namespace DungeonTileInteractions
+{
+    /// <summary>
+    /// Runs the tile interaction a dungeon spell card started: the player clicks a target on the board, which
+    /// completes it and consumes the card, or cancels it, which leaves the card in the hand.
+    /// </summary>
+    public class DungeonTileInteractionManager : MonoBehaviour
+    {
+        private Card _cardController;
+        private DungeonTileInteraction _interaction;
+        private GamePhaseEnum _previousPhase;
+
+        public Card CardController => _cardController;
+        public bool IsInteracting => _interaction != null;
+
+        public void SetCardController(Card cardController)
+        {
+            _cardController = cardController;
+        }
+
+        /// <summary>
+        /// Starts the interaction on the tile. A new interaction replaces a running one, whose card stays in the hand;
+        /// with no interaction the card is consumed at once.
+        /// </summary>
+        public void InteractWithDungeonTile(DungeonTileController dungeonTileController, DungeonTileInteraction dungeonTileInteraction)
+        {
+            Card card = _cardController;
+            if (IsInteracting)
+            {
+                CancelInteraction();
+                _cardController = card;
+            }
+            if (dungeonTileInteraction == null)
+            {
+                Complete();
+                return;
+            }
+
+            _interaction = dungeonTileInteraction;
+            Game.GameContext context = GlobalManager.GameContext;
+            if (context != null)
+            {
+                _previousPhase = context.GamePhase;
+                context.SetGamePhase(GamePhaseEnum.DUNGEON_TILE_INTERACTION);
+            }
+            _interaction.StartInteraction(dungeonTileController);
+            Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " started on " + dungeonTileController.name + ", click a target or cancel");
+        }
+
+        /// <summary>
+        /// A click on the board while the interaction runs: a valid target completes it.
+        /// </summary>
+        public bool TryActivate(GameObject target)
+        {
+            if (!IsInteracting)
+            {
+                return false;
+            }
+            if (!_interaction.IsInteractable(target))
+            {
+                Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + target.name + " is not a target of " + _interaction.GetType().Name);
+                return false;
+            }
+            _interaction.ActivateAction(target);
+            Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " done on " + target.name);
+            Complete();
+            return true;
+        }
+
+        public void CancelInteraction()
+        {
+            if (!IsInteracting)
+            {
+                return;
+            }
+            Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " cancelled, " + CardName() + " goes back to the hand");
+            Stop();
+            _cardController = null;
+        }
+
+        private void Complete()
+        {
+            Stop();
+            Card card = _cardController;
+            _cardController = null;
+            if (card != null)
+            {
+                card.ConsumeCardOnInteractionComplete();
+            }
+        }
+
+        private void Stop()
+        {
+            if (_interaction == null)
+            {
+                return;
+            }
+            DungeonTileInteraction interaction = _interaction;
+            _interaction = null;
+            interaction.StopInteraction();
+            Game.GameContext context = GlobalManager.GameContext;
+            if (context != null && context.GamePhase == GamePhaseEnum.DUNGEON_TILE_INTERACTION)
+            {
+                context.SetGamePhase(_previousPhase);
+            }
+        }
+
+        private string CardName()
+        {
+            return _cardController == null ? "no card" : _cardController.name;
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using Combat;
+using Enums;
+using GameEvents;
+using Managers;
+using UnityEngine;
+
+namespace Encounters
+{
+    /// <summary>
+    /// A creature that fights: met while exploring it opens the combat panel, and it ends
+    /// DEFEATED once its death has been sequenced.
+    /// </summary>
+    public class EncounterControllerCombat : EncounterControllerCreature
+    {
+        private bool _deathPending;
+
+        /// <summary>True from the hit that brought it to 0 HP until its death resolves.</summary>
+        public bool DeathPending => _deathPending;
+
+        public void SetDeathPending()
+        {
+            _deathPending = true;
+        }
+
+        protected override bool TriggerLogic(bool onExploration)
+        {
+            if (!IsAlive)
+            {
+                return false;
+            }
+            GlobalManager.CombatController.OpenCombat(this);
+            return true;
+        }
+
+        public override void InflictDamage(Damage damage, bool addToFifo = false)
+        {
+            GlobalManager.CombatController.InflictDamage(this, damage);
+        }
+
+        /// <summary>
+        /// Run by the ChainDeathSequencer: the defeat event plays, the creature stops blocking and
+        /// its encounter ends DEFEATED.
+        /// </summary>
+        public void ResolveDeath()
+        {
+            if (_terminated)
+            {
+                return;
+            }
+            Debug.Log($"COMBAT : {EncounterGameEntity.name} dies");
+            if (EncounterGameEntity.TryGetComponent(out GameEventReference gameEventReference)
+                && gameEventReference.GameEventPrefabOnDefeat != null)
+            {
+                GameEventManager.SpawnGameEvent(gameEventReference.GameEventPrefabOnDefeat,
+                    EncounterGameEntity.transform.parent, EncounterGameEntity.gameObject);
+            }
+            SetBlocksExploration(false);
+            SetBlocksPassage(false);
+            Terminate(EncounterOutcome.DEFEATED);
+            GlobalManager.CombatController.OnEncounterDefeated(this);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Events
+{
+    /// <summary>
+    /// A card was logged in the engagement, or the log was cleared.
+    /// </summary>
+    public struct EngagementCardLogChangedEvent
+    {
+        public int CardCount { get; }
+
+        public EngagementCardLogChangedEvent(int cardCount)
+        {
+            CardCount = cardCount;
+        }
+    }
+}

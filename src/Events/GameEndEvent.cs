@@ -1,0 +1,9 @@
+namespace Events
+{
+    /// <summary>
+    /// The run has ended.
+    /// </summary>
+    public struct GameEndEvent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Events
+{
+    /// <summary>The string table of the scene is loaded.</summary>
+    public struct LocalizationLoadedEvent
+    {
+    }
+}

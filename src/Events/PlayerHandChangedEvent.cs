@@ -1,0 +1,15 @@
+namespace Events
+{
+    /// <summary>
+    /// Raised when a card joins or leaves the player hand.
+    /// </summary>
+    public struct PlayerHandChangedEvent
+    {
+        public int CardCount;
+
+        public PlayerHandChangedEvent(int cardCount)
+        {
+            CardCount = cardCount;
+        }
+    }
+}

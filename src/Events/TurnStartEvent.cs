@@ -1,0 +1,15 @@
+namespace Events
+{
+    /// <summary>
+    /// Raised when a new turn starts, after GameContext.GameTurnNumber has moved on.
+    /// </summary>
+    public struct TurnStartEvent
+    {
+        public int TurnNumber;
+
+        public TurnStartEvent(int turnNumber)
+        {
+            TurnNumber = turnNumber;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Game.Save
+{
+    /// <summary>
+    /// A key and an amount: a resource type, or an entity id, as an int.
+    /// </summary>
+    [Serializable]
+    public class ResourceAmount
+    {
+        public int Key;
+        public int Amount;
+    }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using Enums;
+using Inventory;
+using Managers;
+using Player;
+using UnityEngine;
+
+namespace Guild
+{
+    /// <summary>
+    /// The guild's vault: a quantity per item, kept in the account (gold is the ITEM_GOLD_COIN
+    /// quantity), and the item definitions loaded from Resources/Items. A change of the vault
+    /// is saved at the end of the frame.
+    /// </summary>
+    public class GuildLogic : MonoBehaviour
+    {
+        private const string ItemResourcesFolder = "Items";
+
+        /// <summary>Account property set once the starting vault is granted.</summary>
+        private const string StartingVaultGrantedKey = "guild_starting_vault_granted";
+
+        [SerializeField] private GuildMissionBackpackInventoryController _missionBackpack;
+        [Tooltip("What a new guild's vault holds, granted once per campaign.")]
+        [SerializeField] private List<Guild.Alchemy.RecipeIngredient> _startingVault = new List<Guild.Alchemy.RecipeIngredient>();
+        [Tooltip("Slot grids showing the vault's content.")]
+        [SerializeField] private List<InventoryControllerLogic> _vaultViews = new List<InventoryControllerLogic>();
+
+        private readonly Dictionary<ItemId, ItemDefinition> _itemDefinitions = new Dictionary<ItemId, ItemDefinition>();
+        private bool _dirty;
+
+        /// <summary>
+        /// Raised after any change of the vault.
+        /// </summary>
+        public event Action OnVaultChanged;
+
+        public GuildMissionBackpackInventoryController MissionBackpack => _missionBackpack;
+
+        private static AccountData Account => GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
+
+        private void Awake()
+        {
+            foreach (ItemDefinition definition in Resources.LoadAll<ItemDefinition>(ItemResourcesFolder))
+            {
+                if (!_itemDefinitions.ContainsKey(definition.Id))
+                {
+                    _itemDefinitions.Add(definition.Id, definition);
+                }
+            }
+            AccountData.OnLoaded += OnAccountLoaded;
+        }
+
+        private void OnDestroy()
+        {
+            AccountData.OnLoaded -= OnAccountLoaded;
+        }
+
+        private void OnAccountLoaded()
+        {
+            AccountData accountData = Account;
+            if (accountData != null && accountData.GetProperty(StartingVaultGrantedKey) == 0)
+            {
+                accountData.SetProperty(StartingVaultGrantedKey, 1);
+                foreach (Guild.Alchemy.RecipeIngredient ingredient in _startingVault)
+                {
+                    if (ingredient.Item != null && AddItem(ingredient.Item.Id, ingredient.Quantity))
+                    {
+                        Debug.Log($"GUILD : the new guild's vault starts with {ingredient.Quantity} x {ingredient.Item.Id}.");
+                    }
+                }
+            }
+            // The hero the guild last picked is the one of the next run.
+            if (accountData != null && Enum.IsDefined(typeof(HeroId), accountData.SelectedHeroId) && accountData.SelectedHeroId != HeroId.COMMON)
+            {
+                GlobalManager.GameContext.SelectHeroId(accountData.SelectedHeroId);
+            }
+            RefreshVaultViews();
+        }
+
+        private void LateUpdate()
+        {
+            if (_dirty)
+            {
+                _dirty = false;
+                Account?.Save();
+            }
+        }
+
+        /// <returns>The item's definition, or null for an item with none.</returns>
+        public ItemDefinition GetItemDefinition(ItemId itemId)
+        {
+            _itemDefinitions.TryGetValue(itemId, out ItemDefinition definition);
+            return definition;
+        }
+
+        /// <returns>The item whose game entity has this id, or null when no item has it.</returns>
+        public ItemDefinition FindItemDefinition(GameEntityId gameEntityId)
+        {
+            foreach (ItemDefinition definition in _itemDefinitions.Values)
+            {
+                if (definition.GameEntityReference != null && definition.GameEntityReference.ID == gameEntityId)
+                {
+                    return definition;
+                }
+            }
+            return null;
+        }
+
+        public int GetItemQuantity(ItemId itemId)
+        {
+            AccountData accountData = Account;
+            return accountData != null && accountData.IsLoaded ? accountData.GetVaultQuantity(itemId) : 0;
+        }
+
+        /// <summary>
+        /// The amount of a guild resource: each is the quantity of its item.
+        /// </summary>
+        public int GetResourceAmount(GuildResourceTypeEnum resourceType)
+        {
+            switch (resourceType)
+            {
+                case GuildResourceTypeEnum.GOLD:
+                    return GetItemQuantity(ItemId.ITEM_GOLD_COIN);
+                case GuildResourceTypeEnum.CRYSTALS:
+                    return GetItemQuantity(ItemId.ITEM_RED_CRYSTALS);
+                case GuildResourceTypeEnum.GEMS:
+                    return GetItemQuantity(ItemId.ITEM_GEMS);
+                default:
+                    return 0;
+            }
+        }
+
+        /// <returns>False, and nothing added, without a loaded campaign or for no item or quantity.</returns>
+        public bool AddItem(ItemId itemId, int quantity)
+        {
+            AccountData accountData = Account;
+            if (accountData == null || !accountData.IsLoaded || itemId == ItemId.ITEM_NONE || quantity <= 0)
+            {
+                return false;
+            }
+            SetQuantity(accountData, itemId, accountData.GetVaultQuantity(itemId) + quantity);
+            return true;
+        }
+
+        /// <returns>False, and nothing spent, when the vault holds less than the quantity.</returns>
+        public bool SpendItem(ItemId itemId, int quantity)
+        {
+            AccountData accountData = Account;
+            if (accountData == null || !accountData.IsLoaded || quantity < 0 || accountData.GetVaultQuantity(itemId) < quantity)
+            {
+                return false;
+            }
+            SetQuantity(accountData, itemId, accountData.GetVaultQuantity(itemId) - quantity);
+            return true;
+        }
+
+        /// <summary>
+        /// Puts back what a failed payment had already spent.
+        /// </summary>
+        public void RefundItem(ItemId itemId, int quantity)
+        {
+            AddItem(itemId, quantity);
+        }
+
+        /// <summary>
+        /// Empties a container into the vault.
+        /// </summary>
+        /// <returns>The stacks banked.</returns>
+        public IReadOnlyList<ItemStack> MoveItemsToVault(ItemContainer container)
+        {
+            List<ItemStack> stacks = container != null ? container.TakeAll() : new List<ItemStack>();
+            foreach (ItemStack stack in stacks)
+            {
+                AddItem(stack.definition.Id, stack.quantity);
+                Debug.Log($"GUILD : {stack.quantity} x {stack.definition.Id} banked in the vault.");
+            }
+            return stacks;
+        }
+
+        /// <summary>
+        /// Recomputes the guild level: one level per 100 banked experience, never lowered.
+        /// </summary>
+        public void UpdateGuildLevelState()
+        {
+            AccountData accountData = Account;
+            if (accountData == null || !accountData.IsLoaded)
+            {
+                return;
+            }
+            int level = 1 + accountData.Xp / 100;
+            if (level > accountData.GuildLevel)
+            {
+                accountData.GuildLevel = level;
+                Debug.Log($"GUILD : the guild reaches level {level}.");
+            }
+        }
+
+        private void SetQuantity(AccountData accountData, ItemId itemId, int quantity)
+        {
+            accountData.SetVaultQuantity(itemId, quantity);
+            _dirty = true;
+            RefreshVaultViews();
+            OnVaultChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Shows every item the vault holds, in item id order, in each vault view.
+        /// </summary>
+        private void RefreshVaultViews()
+        {
+            if (_vaultViews.Count == 0)
+            {
+                return;
+            }
+            var held = new List<ItemDefinition>();
+            foreach (ItemId itemId in Enum.GetValues(typeof(ItemId)))
+            {
+                ItemDefinition definition = GetItemDefinition(itemId);
+                if (definition != null && GetItemQuantity(itemId) > 0)
+                {
+                    held.Add(definition);
+                }
+            }
+            var vault = new ItemContainer(held.Count);
+            foreach (ItemDefinition definition in held)
+            {
+                vault.GetSlot(held.IndexOf(definition)).Stack = new ItemStack(definition, GetItemQuantity(definition.Id));
+            }
+            foreach (InventoryControllerLogic view in _vaultViews)
+            {
+                if (view != null)
+                {
+                    view.SetContainer(vault);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace UI
+{
+    /// <summary>
+    /// The scene's full-screen fade to black: fades out, runs a step while the screen is black, then fades
+    /// back in.
+    /// </summary>
+    public class ScreenFade : MonoBehaviour
+    {
+        private static ScreenFade _instance;
+
+        [Tooltip("The full-screen black overlay; shown only while a fade runs.")]
+        [SerializeField] private CanvasGroup _overlay;
+
+        private bool _playing;
+
+        private void Awake()
+        {
+            _instance = this;
+            _overlay.alpha = 0f;
+            _overlay.gameObject.SetActive(false);
+        }
+
+        private void OnDestroy()
+        {
+            if (_instance == this)
+            {
+                _instance = null;
+            }
+        }
+
+        /// <summary>
+        /// Fades to black over <paramref name="fadeOutSeconds"/>, runs <paramref name="onBlack"/>, then fades
+        /// back in over <paramref name="fadeInSeconds"/> - unless the step returns false, which leaves the
+        /// screen black (the step is leaving the scene). Without a ScreenFade in the scene the step runs at
+        /// once. A request made while a fade runs is ignored.
+        /// </summary>
+        public static void Play(Func<bool> onBlack, bool unscaledTime, float fadeOutSeconds, float fadeInSeconds)
+        {
+            if (_instance == null)
+            {
+                onBlack?.Invoke();
+                return;
+            }
+
+            if (_instance._playing)
+            {
+                Debug.LogWarning("SCREEN FADE : a fade is already running - this one is ignored.", _instance);
+                return;
+            }
+
+            _instance.StartCoroutine(_instance.Fade(onBlack, unscaledTime, fadeOutSeconds, fadeInSeconds));
+        }
+
+        private IEnumerator Fade(Func<bool> onBlack, bool unscaledTime, float fadeOutSeconds, float fadeInSeconds)
+        {
+            _playing = true;
+            _overlay.gameObject.SetActive(true);
+            _overlay.transform.SetAsLastSibling();
+
+            yield return FadeTo(1f, fadeOutSeconds, unscaledTime);
+
+            bool fadeBackIn = onBlack == null || onBlack();
+
+            if (fadeBackIn)
+            {
+                yield return FadeTo(0f, fadeInSeconds, unscaledTime);
+                _overlay.gameObject.SetActive(false);
+            }
+
+            _playing = false;
+        }
+
+        private IEnumerator FadeTo(float target, float seconds, bool unscaledTime)
+        {
+            float start = _overlay.alpha;
+            float elapsed = 0f;
+
+            while (elapsed < seconds)
+            {
+                elapsed += unscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+                _overlay.alpha = Mathf.Lerp(start, target, elapsed / seconds);
+                yield return null;
+            }
+
+            _overlay.alpha = target;
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using Cards;
+using Managers;
+using UI.Hero;
+using UI.Positioning;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace UI.Tooltip
+{
+    /// <summary>
+    /// Opens the generic tooltip after the hover delay while the pointer rests on this object.
+    /// The text is the content source's, else the localized key's, else - on a card - the
+    /// card's keyword explanations.
+    /// </summary>
+    public class TooltipTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        [SerializeField] private string _textKey;
+        [SerializeField] private UIAdaptivePositioning _positioning;
+
+        private Coroutine _pending;
+        private TooltipController _shownOn;
+
+        public Func<string> ContentSource { get; set; }
+
+        public void OnPointerEnter(PointerEventData eventData)
+        {
+            StopPending();
+            _pending = StartCoroutine(ShowAfterDelay());
+        }
+
+        public void OnPointerExit(PointerEventData eventData)
+        {
+            Close();
+        }
+
+        private void OnDisable()
+        {
+            Close();
+        }
+
+        private IEnumerator ShowAfterDelay()
+        {
+            yield return new WaitForSecondsRealtime(TooltipManager.HoverDelay);
+            _pending = null;
+            TooltipController controller = TooltipManager.GetTooltipController(TooltipType.Generic);
+            if (controller != null)
+            {
+                _shownOn = controller;
+                controller.Show(this, Content(), _positioning != null ? _positioning : GetComponent<UIAdaptivePositioning>());
+            }
+        }
+
+        private string Content()
+        {
+            if (ContentSource != null)
+            {
+                return ContentSource();
+            }
+            if (!string.IsNullOrEmpty(_textKey))
+            {
+                return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_textKey);
+            }
+            if (TryGetComponent(out CardUI card) && card.ExplainsKeywords && card.Definition != null
+                && CardDescriptionComposer.HasKeywords(card.Definition))
+            {
+                return CardDescriptionComposer.ComposeKeywordExplanations(card.Definition);
+            }
+            return null;
+        }
+
+        private void Close()
+        {
+            StopPending();
+            if (_shownOn != null)
+            {
+                _shownOn.Hide(this);
+                _shownOn = null;
+            }
+        }
+
+        private void StopPending()
+        {
+            if (_pending != null)
+            {
+                StopCoroutine(_pending);
+                _pending = null;
+            }
+        }
+    }
+}

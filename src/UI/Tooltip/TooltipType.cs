@@ -1,0 +1,10 @@
+namespace UI.Tooltip
+{
+    /// <summary>
+    /// The kinds of tooltip panel a scene may hold, one controller each.
+    /// </summary>
+    public enum TooltipType
+    {
+        Generic
+    }
+}

@@ -1,0 +1,50 @@
+using Buffs.BuffBehaviours;
+using TMPro;
+using UnityEngine;
+
+namespace Visual
+{
+    /// <summary>
+    /// On a buff's target effect: shows the turns the buff has left.
+    /// </summary>
+    public class BuffVisualDuration : MonoBehaviour
+    {
+        [SerializeField] private TMP_Text _durationText;
+
+        private BuffBehaviour _buffBehaviour;
+
+        public void SetBehaviour(BuffBehaviour buffBehaviour)
+        {
+            Unsubscribe();
+            _buffBehaviour = buffBehaviour;
+            _buffBehaviour.TurnStartEvent += OnBuffTurnStart;
+            ShowRemainingTurns(_buffBehaviour.RemainingTurns);
+        }
+
+        private void OnBuffTurnStart(BuffTurnEvent eventData)
+        {
+            ShowRemainingTurns(eventData.RemainingTurns);
+        }
+
+        private void ShowRemainingTurns(int remainingTurns)
+        {
+            if (_durationText != null)
+            {
+                _durationText.SetText(_buffBehaviour.Duration > 0 ? remainingTurns.ToString() : string.Empty);
+            }
+        }
+
+        private void Unsubscribe()
+        {
+            if (_buffBehaviour != null)
+            {
+                _buffBehaviour.TurnStartEvent -= OnBuffTurnStart;
+            }
+        }
+
+        private void OnDestroy()
+        {
+            Unsubscribe();
+        }
+    }
+}

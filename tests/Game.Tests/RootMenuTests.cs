@@ -1,0 +1,34 @@
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>The root menu's Exit and its sounds (issue 3, jobs 7 and 9).</summary>
+public class RootMenuTests
+{
+    [Fact]
+    public void ExitAsksFirstThenQuitsAndFlushesTheProfile()
+    {
+        string data = GamePlayer.NewDataDir();
+        string output = GamePlayer.Play(data, "click RootMenu/Exit\nshow\nclick Cancel\nshow\n"
+            + "click RootMenu/Settings\nclick AnimationSpeed/Value\nclick fast\nclick Back\nclick RootMenu/Exit\nclick Confirm\nshow\n");
+
+        Assert.Contains("Question: Quit the game and return to the desktop?\nConfirm: Quit [button]\nCancel: Cancel [button]", output);
+        string[] shows = output.Split("Title: Campaigns");
+        Assert.Equal(3, shows.Length);
+        Assert.DoesNotContain("Question:", shows[2]);
+        Assert.Contains("Exit: Exit [button]", shows[2]);
+        Assert.Contains("\"Value\": \"fast\"", File.ReadAllText(Path.Combine(data, "profile.json")));
+    }
+
+    [Fact]
+    public void RootMenuPlaysTheMenuTrackAndButtonsTheirCues()
+    {
+        string output = GamePlayer.Play(GamePlayer.NewDataDir(), "show\nclick RootMenu/Settings\nclick Back\nclick NewCampaign\nwait 1\n");
+
+        Assert.Contains("[audio] play 'menu_theme' loop vol 0.00 group Music", output);
+        Assert.Contains("MusicPlayer: [music 'menu_theme' playing vol 1.00]", output);
+        string clicks = output.Substring(output.IndexOf("MusicPlayer:"));
+        Assert.StartsWith("[audio] 'ui_click' vol 1.00 pitch 1.00 group Ui", clicks.Substring(clicks.IndexOf('\n') + 1));
+        Assert.Contains("[audio] 'enter_campaign' vol 1.00 pitch 1.00 group Ui", clicks);
+    }
+}

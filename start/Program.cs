@@ -12,6 +12,7 @@ namespace Start
         public static int Main(string[] args)
         {
             RegisterScenes();
+            StandIn.Player.Version = Scenes.VersionCheckScene.Version;
             return StandIn.Player.Run(args, Console.In, Console.Out);
         }
 

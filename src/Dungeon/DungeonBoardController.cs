@@ -312,7 +312,7 @@ namespace Dungeon
 
         /// <summary>
         /// A free cell where one of the tile's open slots (under its current rotation) meets an open slot of a
-        /// reachable room.
+        /// reachable room that lets the way through.
         /// </summary>
         public bool CanPlaceTile(DungeonTileController tile, TilePosition cell)
         {
@@ -330,7 +330,7 @@ namespace Dungeon
                 {
                     across.Clear();
                     if (DungeonRoomLinks.CollectBeyondSide(view, position, slot, tile.Position.Rotation, across, out GridPosition _) == RoomSideFacingEnum.LINKED
-                        && across.Exists(other => other.Reachable))
+                        && across.Exists(other => other.Reachable && !other.BlocksExternalConnections()))
                     {
                         return true;
                     }
@@ -547,7 +547,10 @@ namespace Dungeon
                 _explorationBlocked = false;
                 bool endsTurn = _explorationEndsTurn;
                 _explorationEndsTurn = false;
-                Debug.Log("DUNGEON BOARD : exploration ended, " + exploredRooms + " room(s) explored");
+                if (endsTurn || exploredRooms > 0)
+                {
+                    Debug.Log("DUNGEON BOARD : exploration ended, " + exploredRooms + " room(s) explored");
+                }
                 if (endsTurn)
                 {
                     GameEventDispatcher.InvokeOnDungeonExplorationEnd(new DungeonExplorationEndEvent(exploredRooms));
@@ -586,7 +589,8 @@ namespace Dungeon
 
         /// <summary>
         /// Spreads reachability from the reachable rooms through open, linked slots and broken internal walls; a
-        /// room whose encounter blocks exploration is entered but not passed. Returns the reachable rooms in order.
+        /// room whose encounter blocks exploration (or passage) is entered but not passed. Returns the reachable rooms
+        /// in order.
         /// </summary>
         private List<DungeonTileRoom> RecomputeReachable()
         {
@@ -619,7 +623,9 @@ namespace Dungeon
                 {
                     across.AddRange(tile.GetLinkedRooms(room));
                 }
-                foreach (TileConnectionsEnum slot in Slots(view.GetOpenConnections(room, tile)))
+                // A room whose encounter blocks its passage is entered, but leads to no other tile.
+                TileConnectionsEnum open = room.BlocksExternalConnections() ? TileConnectionsEnum.NONE : view.GetOpenConnections(room, tile);
+                foreach (TileConnectionsEnum slot in Slots(open))
                 {
                     DungeonRoomLinks.CollectBeyondSide(view, new GridPosition(tile.Position.x, tile.Position.y), slot, tile.Position.Rotation, across, out GridPosition _);
                 }

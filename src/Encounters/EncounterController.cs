@@ -368,6 +368,7 @@ namespace Encounters
             {
                 _terminated = true;
                 _endRaised = true;
+                DisableInteraction();
                 if (HideEntityWhenRestoredTerminated && _encounterGameEntity != null)
                 {
                     _encounterGameEntity.gameObject.SetActive(false);

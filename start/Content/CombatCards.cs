@@ -66,7 +66,7 @@ namespace Start.Data
 
             Player(CardId.MINOR_HEALING, HeroId.ADVENTURER, 1, 0, typeof(PlayerSpellHealing), "_healAmount", 3);
             PlayerBuff<PlayerSpellHealingOverTime>(CardId.MINOR_HEALING_POTION, HeroId.ADVENTURER, 0, CombatContent.HealingOverTime, 3, 1);
-            Player(CardId.BAMBOO_SNACK, HeroId.ADVENTURER, 0, 0, typeof(PlayerSpellGainActionPointsOrHeal),
+            Player(CardId.BAMBOO_SNACK, HeroId.COMMON, 0, 0, typeof(PlayerSpellGainActionPointsOrHeal),
                 "_actionPointGain", 1, "_healAtFullActionPoints", 2, "_healGameEventPrefab", CombatContent.HealEvent);
             PlayerBuff<PlayerSpellBuff>(CardId.WILD_FORM, HeroId.DRUID, 2, CombatContent.WildForm, 3, 2);
             PlayerBuff<PlayerSpellBuff>(CardId.NATURE_SHIELD, HeroId.DRUID, 1, CombatContent.NatureShield, 3, 0);

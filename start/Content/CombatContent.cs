@@ -141,18 +141,18 @@ namespace Start.Data
             click.enabled = false;
             RunContentRegistry.Register(_combatEncounterPrefab.name, _combatEncounterPrefab);
 
-            Creature(GameEntityId.CREATURE_MONSTER_TEST, 1, 3, 1, 0, false);
-            Creature(GameEntityId.CREATURE_MONSTER_GOBLIN_1, 1, 6, 1, 0, false);
-            Creature(GameEntityId.CREATURE_MONSTER_ASSASSIN_2, 2, 8, 2, 0, false);
-            Creature(GameEntityId.CREATURE_MONSTER_STONE_GOLEM_3, 3, 12, 2, 2, false);
-            Creature(GameEntityId.CREATURE_MONSTER_LIZARDMAN_4, 4, 14, 3, 1, false);
-            Creature(GameEntityId.CREATURE_MONSTER_TOWER_GOLEM_5, 5, 20, 3, 3, true);
+            Creature(GameEntityId.CREATURE_MONSTER_TEST, "TrainingDummy", 1, 3, 1, 0, false);
+            Creature(GameEntityId.CREATURE_MONSTER_GOBLIN_1, "Goblin", 1, 6, 1, 0, false);
+            Creature(GameEntityId.CREATURE_MONSTER_ASSASSIN_2, "Assassin", 2, 8, 2, 0, false);
+            Creature(GameEntityId.CREATURE_MONSTER_STONE_GOLEM_3, "StoneGolem", 3, 12, 2, 2, false);
+            Creature(GameEntityId.CREATURE_MONSTER_LIZARDMAN_4, "Lizardman", 4, 14, 3, 1, false);
+            Creature(GameEntityId.CREATURE_MONSTER_TOWER_GOLEM_5, "TowerGolem", 5, 20, 3, 3, true);
         }
 
-        private static void Creature(GameEntityId id, int level, int hp, int attack, int armor, bool boss)
+        private static void Creature(GameEntityId id, string name, int level, int hp, int attack, int armor, bool boss)
         {
             string key = "entity_" + id.ToString().ToLowerInvariant();
-            GameObject prefab = StandIn.Content.MakePrefab(key.Substring("entity_".Length), typeof(GameEntityCreature),
+            GameObject prefab = StandIn.Content.MakePrefab(name, typeof(GameEntityCreature),
                 typeof(GameEventReference));
             GameEntityCreature creature = prefab.GetComponent<GameEntityCreature>();
             UnitStats stats = new UnitStats();

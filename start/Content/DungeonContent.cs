@@ -53,6 +53,7 @@ namespace Start.Data
         private static readonly Dictionary<GameEntityId, EncounterDefinition> _definitions = new Dictionary<GameEntityId, EncounterDefinition>();
         private static readonly List<CardDefinition> _deck = new List<CardDefinition>();
 
+        private static GameObject _cardIconPrefab;
         private static GameObject _pickableController, _trapController, _doorController, _interactController, _sproutController, _exitController;
         private static GameObject _pickupEvent, _chestEvent, _doorEvent, _trapEvent, _failEvent, _fountainEvent, _harvestEvent, _exitEvent, _spellEvent;
 
@@ -60,9 +61,23 @@ namespace Start.Data
         /// <summary>What a spawner without a pack of its own draws from (GameSetupData's default).</summary>
         public static EncounterDefinitionPack DefaultPack { get; private set; }
         /// <summary>The encounter icon drawn on tile cards.</summary>
-        public static GameObject CardIconPrefab { get; private set; }
+        public static GameObject CardIconPrefab
+        {
+            get
+            {
+                Build();
+                return _cardIconPrefab;
+            }
+        }
         /// <summary>The refusal popup carrier (a short shake with a number spawner).</summary>
-        public static GameObject FailEvent => _failEvent;
+        public static GameObject FailEvent
+        {
+            get
+            {
+                Build();
+                return _failEvent;
+            }
+        }
 
         public static DungeonSource Source(GameModeEnum gameMode)
         {
@@ -85,8 +100,8 @@ namespace Start.Data
             _built = true;
             CombatContent.Build();
 
-            CardIconPrefab = StandIn.Content.MakePrefab("CardIcon", typeof(CardEncounterIconController));
-            StandIn.Content.Set(CardIconPrefab.GetComponent<CardEncounterIconController>(), "_valueText", Text(CardIconPrefab, "Value", ""));
+            _cardIconPrefab = StandIn.Content.MakePrefab("CardIcon", typeof(CardEncounterIconController));
+            StandIn.Content.Set(_cardIconPrefab.GetComponent<CardEncounterIconController>(), "_valueText", Text(_cardIconPrefab, "Value", ""));
 
             BuildEvents();
             BuildControllers();
@@ -200,7 +215,7 @@ namespace Start.Data
             _doorController = Controller<EncounterControllerDoor>("Door", false, true, typeof(DungeonTileSideConnection), typeof(TriggerRequirementSpendResource));
             StandIn.Content.Set(_doorController.GetComponent<TriggerRequirementSpendResource>(), "_popUpMessageKey", "popup_door_missing_key");
             _interactController = Controller<EncounterControllerInteract>("Interact", false, false);
-            _sproutController = Controller<EncounterControllerSprout>("Sprout", false, true);
+            _sproutController = Controller<EncounterControllerSprout>("Sprout", true, true);
             _exitController = Controller<EncounterController>("Exit", true, true);
         }
 
@@ -279,7 +294,7 @@ namespace Start.Data
             GameObject prefab = StandIn.Content.MakePrefab(name, typeof(T), typeof(GameEventReference));
             T entity = prefab.GetComponent<T>();
             string key = "entity_" + id.ToString().ToLowerInvariant();
-            SetAll(entity, ("_ID", id), ("_name", key), ("_description", key + "_desc"), ("_cardIconPrefab", CardIconPrefab),
+            SetAll(entity, ("_ID", id), ("_name", key), ("_description", key + "_desc"), ("_cardIconPrefab", _cardIconPrefab),
                 ("_cardIconIllustration", new Texture2D(1, 1) { name = "icon_" + key }), ("_showTooltip", true));
             GameEventReference reference = prefab.GetComponent<GameEventReference>();
             StandIn.Content.Set(reference, "_gameEventPrefabOnEnter", enterEvent);
@@ -410,7 +425,19 @@ namespace Start.Data
             return pack;
         }
 
-        // CREATUREPACK
+        /// <summary>
+        /// A pack of one encounter: what a fixed spawner (a creature of the combat content) always spawns.
+        /// </summary>
+        private static EncounterDefinitionPack CreaturePack(GameEntityId id)
+        {
+            GameObject prefab = StandIn.Content.MakePrefab("Def_" + Pascal(id.ToString()), typeof(EncounterDefinition));
+            EncounterDefinition definition = prefab.GetComponent<EncounterDefinition>();
+            SetAll(definition, ("_encounterControllerPrefab", CombatContent.CombatEncounterPrefab), ("_gameEntityPrefab", CombatContent.Creature(id)), ("_amount", 1));
+            GameObject packPrefab = StandIn.Content.MakePrefab("Pack_" + prefab.name, typeof(EncounterDefinitionPack));
+            EncounterDefinitionPack pack = packPrefab.GetComponent<EncounterDefinitionPack>();
+            StandIn.Content.Set(pack, "_encounterDefinitions", new[] { definition });
+            return pack;
+        }
 
         // ------------------------------------------------------------------ tileset
 
@@ -477,7 +504,14 @@ namespace Start.Data
             TileCard(Tile("Corner", Room("Corner", S | E, traps, false)));
             RoomSpec randomLoot = Room("Crossing", N | E | S | W, loot, true);
             randomLoot.RandomSpawner = true;
-            TileCard(Tile("Crossing", randomLoot));
+            GameObject crossing = Tile("Crossing", randomLoot);
+            // Level-scaled presence: the loot shows 60% of the time at level 1 (+20% a level), the bones 50% (+25% a level).
+            GameObject lootSpawner = crossing.transform.Find("Crossing/Spawner").gameObject;
+            SetAll(lootSpawner.AddComponent<Chance>(), ("_chance", 60), ("_chancePerLevel", 20f));
+            GameObject bones = RunCards.Child(crossing.transform.Find("Crossing").gameObject, "Bones", typeof(ChancePresence));
+            SetAll(bones.GetComponent<ChancePresence>(), ("_chance", 50), ("_chancePerLevel", 25f));
+            Text(bones, "Decor", "bones");
+            TileCard(crossing);
             TileCard(Tile("Treasury", Room("Treasury", S | W, chests, false)));
             TileCard(Tile("Spring", Room("Spring", S | N, life, true)));
             TileCard(Tile("Shrine", Room("Shrine", S | E | W, spirit, false)));
@@ -486,7 +520,7 @@ namespace Start.Data
             TileCard(gate);
             TileCard(Tile("Halls", Room("West", W | TileConnectionsEnum.S2, gold, true, Quadrant.NW, Quadrant.SW),
                 Room("East", E | TileConnectionsEnum.S1, traps, true, Quadrant.NE, Quadrant.SE)));
-            // LAIR: TileCard(Tile("Lair", Room("Lair", S | N, CreaturePack(GameEntityId.CREATURE_MONSTER_GOBLIN_1), false)));
+            TileCard(Tile("Lair", Room("Lair", S | N, CreaturePack(GameEntityId.CREATURE_MONSTER_GOBLIN_1), false)));
         }
 
         private static GameObject _startTile;
@@ -635,6 +669,7 @@ namespace Start.Data
             List<Type> effects = new List<Type> { typeof(DungeonSpellTileInteraction), typeof(TInteraction) };
             effects.AddRange(extra);
             DungeonSpellCardDefinition card = RunCards.Make<DungeonSpellCardDefinition>(id, HeroId.COMMON, 1, effects.ToArray());
+            StandIn.Content.Set(card, "_consumeOnPlay", false);
             StandIn.Content.Set(card.GetComponent<DungeonSpellTileInteraction>(), "_dungeonTileInteraction", card.GetComponent<TInteraction>());
             StandIn.Content.Set(card.GetComponent<TInteraction>(), "_gameEventPrefab", _spellEvent);
             _deck.Add(card);

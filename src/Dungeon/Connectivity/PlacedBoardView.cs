@@ -28,12 +28,11 @@ namespace Dungeon.Connectivity
         }
 
         /// <summary>
-        /// The room's open side slots turned to the board's directions; none while an encounter of the room
-        /// blocks its passage.
+        /// The room's open side slots turned to the board's directions.
         /// </summary>
         public TileConnectionsEnum GetOpenConnections(DungeonTileRoom room, DungeonTileController tile)
         {
-            if (room == null || tile == null || room.BlocksExternalConnections())
+            if (room == null || tile == null)
             {
                 return TileConnectionsEnum.NONE;
             }

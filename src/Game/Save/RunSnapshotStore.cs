@@ -63,7 +63,7 @@ namespace Game.Save
         public static void Delete(string dungeonTag)
         {
             string path = RelativePath(dungeonTag);
-            if (path == null)
+            if (path == null || !FileManager.Exists(path))
             {
                 return;
             }

@@ -241,6 +241,7 @@ namespace StandIn
                 Debug.LogException(e);
             }
             Stage("LateUpdate");
+            HoldWhileWorkersRun();
             ProcessDestroys();
             Player.ProcessPendingLoad();
         }
@@ -287,5 +288,24 @@ namespace StandIn
                 return null;
             }
         }
-    }
+    
+        /// <summary>
+        /// Frames run without sleeping; while the game's own background work (Task.Run) is busy, a frame lasts up to
+        /// the real 1/60 s it stands for, so that work ends after as many frames as it would in a player.
+        /// </summary>
+        private static void HoldWhileWorkersRun()
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+            while (watch.ElapsedMilliseconds < 17)
+            {
+                System.Threading.ThreadPool.GetAvailableThreads(out int available, out _);
+                if (max - available <= 0)
+                {
+                    return;
+                }
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+}
 }

@@ -31,6 +31,8 @@ namespace Dungeon
         private readonly HashSet<DungeonTileController> _exploredTiles = new HashSet<DungeonTileController>();
         private DungeonDefinition _dungeonDefinition;
         private bool _initialized;
+        /// <summary>Counts the boards built, so an exploration stops when its board is shut down under it.</summary>
+        private int _generation;
         private bool _exploring;
         private bool _explorationBlocked;
         private bool _explorationEndsTurn;
@@ -216,6 +218,7 @@ namespace Dungeon
             _dungeonGrid = null;
             _dungeonDefinition = null;
             _initialized = false;
+            _generation++;
             _exploring = false;
             _explorationBlocked = false;
             _explorationEndsTurn = false;
@@ -517,6 +520,7 @@ namespace Dungeon
             }
             _exploring = true;
             _explorationEndsTurn |= endsCardTurn;
+            int generation = _generation;
             int exploredRooms = 0;
             try
             {
@@ -529,9 +533,9 @@ namespace Dungeon
                     }
                     foreach (DungeonTileRoom room in reached)
                     {
-                        ExploreRoom(room);
+                        ExploreRoom(room, generation);
                         exploredRooms++;
-                        if (!_initialized)
+                        if (generation != _generation)
                         {
                             return;
                         }
@@ -558,11 +562,14 @@ namespace Dungeon
             }
             finally
             {
-                _exploring = false;
+                if (generation == _generation)
+                {
+                    _exploring = false;
+                }
             }
         }
 
-        private void ExploreRoom(DungeonTileRoom room)
+        private void ExploreRoom(DungeonTileRoom room, int generation)
         {
             room.SetExplored(true);
             DungeonTileController tile = room.DungeonTileController;
@@ -579,7 +586,7 @@ namespace Dungeon
                 if (encounter != null && encounter.Deployed && encounter.AutoTriggerOnExplore && encounter.IsTriggerable())
                 {
                     encounter.TriggerOnExploration();
-                    if (!_initialized || encounter.BlocksExploration())
+                    if (generation != _generation || encounter.BlocksExploration())
                     {
                         return;
                     }

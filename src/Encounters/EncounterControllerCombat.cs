@@ -39,7 +39,7 @@ namespace Encounters
 
         /// <summary>
         /// Run by the ChainDeathSequencer: the defeat event plays, the creature stops blocking and
-        /// its encounter ends DEFEATED.
+        /// taking clicks, and its encounter ends DEFEATED.
         /// </summary>
         public void ResolveDeath()
         {
@@ -56,6 +56,7 @@ namespace Encounters
             }
             SetBlocksExploration(false);
             SetBlocksPassage(false);
+            DisableInteraction();
             Terminate(EncounterOutcome.DEFEATED);
             GlobalManager.CombatController.OnEncounterDefeated(this);
         }

@@ -17,12 +17,7 @@ namespace Guild
     {
         private const string ItemResourcesFolder = "Items";
 
-        /// <summary>Account property set once the starting vault is granted.</summary>
-        private const string StartingVaultGrantedKey = "guild_starting_vault_granted";
-
         [SerializeField] private GuildMissionBackpackInventoryController _missionBackpack;
-        [Tooltip("What a new guild's vault holds, granted once per campaign.")]
-        [SerializeField] private List<Guild.Alchemy.RecipeIngredient> _startingVault = new List<Guild.Alchemy.RecipeIngredient>();
         [Tooltip("Slot grids showing the vault's content.")]
         [SerializeField] private List<InventoryControllerLogic> _vaultViews = new List<InventoryControllerLogic>();
 
@@ -58,17 +53,6 @@ namespace Guild
         private void OnAccountLoaded()
         {
             AccountData accountData = Account;
-            if (accountData != null && accountData.GetProperty(StartingVaultGrantedKey) == 0)
-            {
-                accountData.SetProperty(StartingVaultGrantedKey, 1);
-                foreach (Guild.Alchemy.RecipeIngredient ingredient in _startingVault)
-                {
-                    if (ingredient.Item != null && AddItem(ingredient.Item.Id, ingredient.Quantity))
-                    {
-                        Debug.Log($"GUILD : the new guild's vault starts with {ingredient.Quantity} x {ingredient.Item.Id}.");
-                    }
-                }
-            }
             // The hero the guild last picked is the one of the next run.
             if (accountData != null && Enum.IsDefined(typeof(HeroId), accountData.SelectedHeroId) && accountData.SelectedHeroId != HeroId.COMMON)
             {

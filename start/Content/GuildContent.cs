@@ -202,7 +202,7 @@ namespace Start.Data
 
         /// <summary>
         /// A shelf card authored without levels gets two: each adds 1 to the first number its effect declares
-        /// (damage, heal...), with the line "card_upgrade_line".
+        /// (damage, heal...); the first brings that number's label as the card's line.
         /// </summary>
         private static void AddUpgradeLevels(CardDefinition card)
         {
@@ -220,7 +220,7 @@ namespace Start.Data
                         levels.Add(CardUpgradeLevel.Create(new[]
                         {
                             new CardParameterModification(parameter.Owner, parameter.Name, CardParameterOperation.ADD, 1),
-                        }, null, "card_upgrade_line"));
+                        }, null, level == 1 ? parameter.LabelKey : null));
                     }
                     StandIn.Content.Set(card, "_upgradeLevels", levels);
                     return;
@@ -298,12 +298,6 @@ namespace Start.Data
             }
             StandIn.Content.Set(hero, "_startingDeck", deck);
             StandIn.Content.RegisterResource("Heroes/" + id, hero);
-        }
-
-        /// <summary>What a new guild's vault holds: enough for a first research and a few purchases.</summary>
-        public static List<RecipeIngredient> StartingVault()
-        {
-            return new List<RecipeIngredient> { Ingredient(ItemId.ITEM_GOLD_COIN, 100), Ingredient(ItemId.ITEM_TOME_PAGES, 10) };
         }
 
         // ------------------------------------------------------------------ market

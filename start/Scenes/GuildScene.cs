@@ -52,7 +52,6 @@ namespace Start.Scenes
             StandIn.Content.Set(database, "_shelves", GuildContent.Shelves());
             GuildLogic guildLogic = guild.GetComponent<GuildLogic>();
             StandIn.Content.Set(guildLogic, "_missionBackpack", guild.GetComponent<GuildMissionBackpackInventoryController>());
-            StandIn.Content.Set(guildLogic, "_startingVault", GuildContent.StartingVault());
             StandIn.Content.Set(guild.GetComponent<AlchemyCraftingLogic>(), "_craftSuccessCue", new Sound.SoundCue { Clip = Art.Clip("craft_success") });
             StandIn.Content.Set(guild.GetComponent<TutorialManager>(), "_stepIds",
                 new List<string> { "tutorial_hub", "tutorial_deck", "tutorial_library", "tutorial_first_run" });

@@ -91,7 +91,7 @@ namespace Combat
             }
             Debug.Log($"COMBAT : retreating from {_currentEncounter.EncounterGameEntity.name}");
             CloseCombat();
-            GlobalManager.GameManager.ProcedWithExploration();
+            ResumeExploration();
         }
 
         /// <summary>
@@ -104,7 +104,18 @@ namespace Combat
                 return;
             }
             CloseCombat();
-            GlobalManager.GameManager.ProcedWithExploration();
+            ResumeExploration();
+        }
+
+        /// <summary>
+        /// The exploration the creature held goes on; nothing when no exploration is held.
+        /// </summary>
+        private static void ResumeExploration()
+        {
+            if (GlobalManager.DungeonBoardController != null && GlobalManager.DungeonBoardController.IsExplorationBlocked)
+            {
+                GlobalManager.GameManager.ProcedWithExploration();
+            }
         }
 
         private void CloseCombat()

@@ -134,6 +134,9 @@ namespace Dungeon
             {
                 return;
             }
+            // An exploration running under the shift (the exit was reached) stops there.
+            _generation++;
+            _exploring = false;
             int shift = Mathf.Max(1, _dungeonGrid.Height / 2);
             for (int y = 0; y < _dungeonGrid.Height; y++)
             {

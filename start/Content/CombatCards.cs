@@ -56,7 +56,7 @@ namespace Start.Data
             StandIn.Content.Set(Damage(CardId.EARLY_STRIKE, HeroId.ADVENTURER, 0, CardTagEnum.COMBO, DamageTypeEnum.PHYSICAL, 1,
                 typeof(CombatSpellDrawCard)).GetComponent<CombatSpellDrawCard>(), "_cardTagToDraw", CardTagEnum.COMBO);
             ApplyBuff(CardId.AGONY, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.Agony, 4, 1);
-            CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.DRUID, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL);
+            CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.WITCH, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL);
             CombatOf<CombatSpellSwapHp>(CardId.YOUR_LIFE_IS_MINE, HeroId.WITCH, 3, 0);
             CombatSpellCardDefinition tormentum = Damage(CardId.TORMENTUM, HeroId.WITCH, 0, CardTagEnum.AFFLICTION, DamageTypeEnum.SOUL, 1,
                 typeof(TarotEnterHandDamageAfflicted));

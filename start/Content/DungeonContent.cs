@@ -530,6 +530,8 @@ namespace Start.Data
         private static void TileCard(GameObject tile)
         {
             DungeonTileCardDefinition card = RunCards.MakeTileCard("TileCard_" + tile.name.Substring("Tile_".Length), tile);
+            // Two of each tile to one of each spell, so the dungeon hand seldom fills with spells alone.
+            _deck.Add(card);
             _deck.Add(card);
         }
 

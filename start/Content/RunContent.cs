@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
+using Cards;
+using Dungeon;
 using Enums;
 using Game;
 using Game.Objective;
@@ -8,36 +11,73 @@ namespace Start.Data
 {
     /// <summary>
     /// The dungeons the hub offers, one per game mode: The Crypt (one floor), The Sunken Tower (floors) and The Abyss
-    /// (endless, the board shifts). Each is won by reaching its exit once. Built once.
+    /// (endless, the board shifts). Each is won by reaching its exit once. The Crypt deals a short deck of its own (one
+    /// of each card below); the tower's floors are three rows high and deal their four cards at once; the abyss is four
+    /// rows high and deals crossings and lairs. Built once.
     /// </summary>
     public static class RunContent
     {
         private static List<GameSetupData> _setups;
 
+        private static readonly string[] CryptDeck =
+        {
+            "TileCard_Corridor", "TileCard_Spring", "TileCard_Crossing", "TileCard_Corner", "TileCard_Gate", "TileCard_Halls",
+            "SUMMON_DOOR", "TRAP_IN_A_BOTTLE",
+        };
+
         public static IReadOnlyList<GameSetupData> Setups => _setups ?? (_setups = new List<GameSetupData>
         {
-            Setup("crypt", GameModeEnum.SINGLE, 1, GameEntityId.EXIT_DOOR),
-            Setup("tower", GameModeEnum.FLOORS, 2, GameEntityId.EXIT_STAIRS_UP),
-            Setup("abyss", GameModeEnum.INFINITE, 3, GameEntityId.EXIT_DOOR),
+            Setup("crypt", CryptSource(), 1, 3, GameEntityId.EXIT_DOOR),
+            Setup("tower", Source(GameModeEnum.FLOORS, 3, 1, "TileCard_Corridor", "TileCard_Spring", "TileCard_Lair", "TOUCHY_CACTUS"), 2, 4,
+                GameEntityId.EXIT_STAIRS_UP),
+            Setup("abyss", Source(GameModeEnum.INFINITE, 4, 2, "TileCard_Crossing", "TileCard_Lair"), 3, 3, GameEntityId.EXIT_DOOR),
         });
 
-        private static GameSetupData Setup(string tag, GameModeEnum mode, int tier, GameEntityId exit)
+        /// <summary>
+        /// The mode's dungeon on a board <paramref name="sizeY"/> rows high with the exit on the top row, dealing
+        /// <paramref name="copies"/> of each named card.
+        /// </summary>
+        private static DungeonSource Source(GameModeEnum mode, int sizeY, int copies, params string[] cards)
+        {
+            DungeonSource source = Object.Instantiate(DungeonContent.Source(mode));
+            source.name = "Dungeon_" + mode;
+            List<CardDefinition> deck = new List<CardDefinition>();
+            foreach (string card in cards)
+            {
+                deck.AddRange(Enumerable.Repeat(DungeonContent.Source(mode).DungeonDeck.First(definition => definition.name == card), copies));
+            }
+            StandIn.Content.Set(source, "_sizeY", sizeY);
+            StandIn.Content.Set(source, "_exitY", sizeY - 1);
+            StandIn.Content.Set(source, "_dungeonDeck", deck);
+            return source;
+        }
+
+        private static GameSetupData Setup(string tag, DungeonSource source, int tier, int handSize, GameEntityId exit)
         {
             GameSetupData setup = ScriptableObject.CreateInstance<GameSetupData>();
             setup.name = "Dungeon_" + tag;
             StandIn.Content.Set(setup, "_dungeonTag", tag);
             StandIn.Content.Set(setup, "_dungeonNameLabel", "dungeon_" + tag + "_name");
             StandIn.Content.Set(setup, "_dungeonDescriptionLabel", "dungeon_" + tag + "_desc");
-            StandIn.Content.Set(setup, "_dungeonSource", DungeonContent.Source(mode));
+            StandIn.Content.Set(setup, "_dungeonSource", source);
             StandIn.Content.Set(setup, "_tier", tier);
             StandIn.Content.Set(setup, "_defaultEncounterDefinition", DungeonContent.DefaultPack);
-            StandIn.Content.Set(setup, "_dungeonHandSize", 3);
+            StandIn.Content.Set(setup, "_dungeonHandSize", handSize);
 
             GameObjectiveEncounter objective = StandIn.Content.MakePrefab("ReachTheExit", typeof(GameObjectiveEncounter))
                 .GetComponent<GameObjectiveEncounter>();
             StandIn.Content.Set(objective, "_entityId", exit);
             StandIn.Content.Set(setup, "_objectives", new List<GameObjective> { objective });
             return setup;
+        }
+
+        private static DungeonSource CryptSource()
+        {
+            DungeonSource source = Object.Instantiate(DungeonContent.Source(GameModeEnum.SINGLE));
+            source.name = "Dungeon_crypt";
+            List<CardDefinition> deck = CryptDeck.Select(name => source.DungeonDeck.First(card => card.name == name)).ToList();
+            StandIn.Content.Set(source, "_dungeonDeck", deck);
+            return source;
         }
     }
 }

@@ -1,5 +1,8 @@
+using Buffs;
+using Buffs.BuffBehaviours;
 using Combat;
 using Enums;
+using Game.Save;
 using GameEvents;
 using Managers;
 using UnityEngine;
@@ -35,6 +38,39 @@ namespace Encounters
         public override void InflictDamage(Damage damage, bool addToFifo = false)
         {
             GlobalManager.CombatController.InflictDamage(this, damage);
+        }
+
+        /// <summary>
+        /// The creature's HP and its buffs go with the encounter in the run save.
+        /// </summary>
+        protected override void CaptureExtra(EncounterSnapshot snapshot)
+        {
+            snapshot.UnitHP = GameEntityCreature != null ? GameEntityCreature.UnitHP : 0;
+            if (TryGetComponent(out BuffManager buffManager))
+            {
+                snapshot.Buffs = buffManager.CaptureSnapshot();
+            }
+        }
+
+        protected override void ApplyExtra(EncounterSnapshot snapshot)
+        {
+            if (snapshot.Terminated)
+            {
+                return;
+            }
+            GameEntityCreature.SetUnitHP(snapshot.UnitHP);
+            if (!TryGetComponent(out BuffManager buffManager) || GlobalManager.RunContentRegistry == null)
+            {
+                return;
+            }
+            foreach (BuffSnapshot buff in snapshot.Buffs)
+            {
+                if (GlobalManager.RunContentRegistry.TryGet(buff.BuffPrefabKey, out GameObject prefab)
+                    && prefab.TryGetComponent(out BuffBehaviour buffPrefab))
+                {
+                    buffManager.RestoreBuff(buffPrefab, buff);
+                }
+            }
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace Interaction
 
             if (!board.CanPlaceTile(tile, cell))
             {
-                Debug.Log($"CARD PLAY : {tileCard.name} cannot be placed at {cell}");
+                Debug.Log($"CARD PLAY : {tileCard.name} cannot be placed at {new TilePosition(cell.x, cell.y, tile.Position.Rotation)}");
                 return false;
             }
 

@@ -12,7 +12,7 @@ namespace Start.Data
     /// <summary>
     /// The dungeons the hub offers, one per game mode: The Crypt (one floor), The Sunken Tower (floors) and The Abyss
     /// (endless, the board shifts). Each is won by reaching its exit once. The Crypt deals a short deck of its own (one
-    /// of each card below); the tower's floors are three rows high and deal their four cards at once; the abyss is four
+    /// of each card below); the tower's floors are three rows high and deal their six cards at once; the abyss is four
     /// rows high and deals crossings and lairs. Built once.
     /// </summary>
     public static class RunContent
@@ -28,7 +28,8 @@ namespace Start.Data
         public static IReadOnlyList<GameSetupData> Setups => _setups ?? (_setups = new List<GameSetupData>
         {
             Setup("crypt", CryptSource(), 1, 3, GameEntityId.EXIT_DOOR),
-            Setup("tower", Source(GameModeEnum.FLOORS, 3, 1, "TileCard_Corridor", "TileCard_Spring", "TileCard_Lair", "TOUCHY_CACTUS"), 2, 4,
+            Setup("tower", Source(GameModeEnum.FLOORS, 3, 1, "TileCard_Corridor", "TileCard_Shrine", "TileCard_Lair", "TileCard_Halls",
+                "TOUCHY_CACTUS", "TRAP_IN_A_BOTTLE"), 2, 6,
                 GameEntityId.EXIT_STAIRS_UP),
             Setup("abyss", Source(GameModeEnum.INFINITE, 4, 2, "TileCard_Crossing", "TileCard_Lair"), 3, 3, GameEntityId.EXIT_DOOR),
         });

@@ -7,13 +7,14 @@ using UI;
 using UI.Buffs;
 using UnityEngine;
 using UnityEngine.UI;
+using Visual;
 using Visual.DamageNumbers;
 
 namespace Start.Scenes
 {
     /// <summary>
     /// The combat's part of DungeonScene: the combat managers, the floating-number spawners, and on the run screen the
-    /// combat panel (the creature's info, Engage and Retreat) and the player's buff panel. Runs after RunScene (it
+    /// combat panel (the creature's info, Engage and Retreat), the player's buff panel and the hand's raise line. Runs after RunScene (it
     /// builds on the run screen) and before GuildScene (it registers the player's cards).
     /// </summary>
     public static class CombatScene
@@ -39,6 +40,8 @@ namespace Start.Scenes
             }
 
             Transform player = globalManager.GetComponent<GameContext>().PlayerInstance.transform;
+            // Where the passive activation sequence raises the cards it stages.
+            player.parent.Find("Hand").gameObject.AddComponent<CardRaiseLine>();
             StandIn.Content.Set(combatController, "_combatPanel", BuildCombatPanel(player.parent, combatController));
 
             GameObject buffPanel = FrontContent.Node(player, "Buffs", typeof(BuffPanelController));

@@ -125,7 +125,7 @@ namespace StandIn
             {
                 parts.Add(button.IsInteractable() ? "[button]" : "[button] [off]");
             }
-            else if (go.GetComponents<IPointerClickHandler>().Length + go.GetComponents<IPointerDownHandler>().Length + go.GetComponents<IDragHandler>().Length > 0)
+            else if (Handlers<IPointerClickHandler>(go).Count + Handlers<IPointerDownHandler>(go).Count + Handlers<IDragHandler>(go).Count > 0)
             {
                 parts.Add("[button]");
             }

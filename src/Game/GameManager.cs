@@ -133,7 +133,6 @@ namespace Game
             context.DungeonLevel = snapshot.DungeonLevel;
             context.CompletedFloorCount = snapshot.CompletedFloorCount;
             context.DungeonShiftCount = snapshot.DungeonShiftCount;
-            context.EncounterSpawnLedger.ApplySnapshot(snapshot.SpawnLedger, snapshot.GameTurnNumber);
             RestoreMetrics(snapshot);
 
             PlayerInstance player = context.PlayerInstance;
@@ -150,7 +149,10 @@ namespace Game
             GlobalManager.PlayerDeckManager.ClearTarots();
             GlobalManager.PlayerDeckManager.RestoreFromSnapshot(snapshot.Deck);
             RestoreDungeonCards(snapshot);
+            // After the tiles, whose rebuilt encounters count as spawns, so the saved counts stand.
+            context.EncounterSpawnLedger.ApplySnapshot(snapshot.SpawnLedger, snapshot.GameTurnNumber);
             RestoreBuffs(player.GetComponent<BuffManager>(), snapshot.PlayerBuffs);
+            RestoreBag(snapshot);
             RestoreObjectives(snapshot.ObjectiveCounts);
             EncounterControllerSprout.RefreshAllVisuals();
             EncounterControllerInteract.RefreshAllRecharges();
@@ -495,9 +497,14 @@ namespace Game
                 return;
             }
 
-            if (RunSnapshotStore.Write(Context.CurrentDungeonTag, CaptureSnapshot()))
+            RunSnapshot snapshot = CaptureSnapshot();
+            if (RunSnapshotStore.Write(Context.CurrentDungeonTag, snapshot))
             {
                 CloseRun();
+            }
+            else
+            {
+                RestoreBag(snapshot);
             }
         }
 
@@ -512,6 +519,12 @@ namespace Game
             if (GlobalManager.GameObjectiveSystem != null)
             {
                 GlobalManager.GameObjectiveSystem.Clear();
+            }
+
+            // A saved run's buffs are in its snapshot; the player keeps none in the hub.
+            if (context.PlayerInstance.TryGetComponent(out BuffManager playerBuffs))
+            {
+                playerBuffs.ClearAllBuffs();
             }
 
             SetRunOnScreen(false);
@@ -569,6 +582,17 @@ namespace Game
                 snapshot.PlayerBuffs = playerBuffs.CaptureSnapshot();
             }
 
+            // The bag is emptied into the snapshot: the guild's items, then the rest.
+            foreach ((Inventory.ItemDefinition item, int quantity) in player.InventoryController.TakeGuildItems())
+            {
+                snapshot.GuildItems.Add(new ResourceAmount { Key = (int)item.Id, Amount = quantity });
+            }
+
+            foreach (Inventory.ItemStack stack in player.InventoryController.ItemContainer.TakeAll())
+            {
+                snapshot.BagItems.Add(new ResourceAmount { Key = (int)stack.definition.Id, Amount = stack.quantity });
+            }
+
             foreach (GameObject cardObject in _dungeonCardLayout.Cards)
             {
                 if (cardObject == null || !_dealtDeckIndex.TryGetValue(cardObject, out int deckIndex))
@@ -621,6 +645,20 @@ namespace Game
 
             _dungeonDeckOrder.Clear();
             _dungeonDeckOrder.AddRange(snapshot.DungeonDeckOrder);
+        }
+
+        private static void RestoreBag(RunSnapshot snapshot)
+        {
+            Inventory.InventoryController bag = Context.PlayerInstance.InventoryController;
+            foreach (ResourceAmount item in snapshot.GuildItems)
+            {
+                bag.AddGuildItem(GlobalManager.GuildLogic.GetItemDefinition((ItemId)item.Key), item.Amount);
+            }
+
+            foreach (ResourceAmount item in snapshot.BagItems)
+            {
+                bag.AddItem(GlobalManager.GuildLogic.GetItemDefinition((ItemId)item.Key), item.Amount);
+            }
         }
 
         private static void RestoreBuffs(BuffManager buffManager, List<BuffSnapshot> buffs)

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using Buffs;
 using Buffs.BuffBehaviours;
 using Cards;
 using Cards.Passives;
 using Cards.Tarots;
+using Cards.Upgrades;
 using CombatSpells;
 using DungeonSpells;
 using DungeonTileInteractions;
@@ -43,7 +45,9 @@ namespace Start.Data
             ApplyBuff(CardId.ENTANGLE, HeroId.DRUID, 1, CardTagEnum.SPROUT, CombatContent.Entangle, 2, 0);
             CombatOf<CombatSpellDamagePerTaggedCard>(CardId.STAFF_COMBO, HeroId.DRUID, 1, CardTagEnum.COMBO,
                 "_countedTag", CardTagEnum.COMBO, "_damagePerCard", 2);
-            ApplyBuff(CardId.DEATH_PROMISE, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.DeathPromise, 0, 0);
+            // Its hit is the buff's own; an upgrade makes it cheaper instead of growing its lasting turns (0 = until the hit).
+            CardDefinition deathPromise = ApplyBuff(CardId.DEATH_PROMISE, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.DeathPromise, 0, 0);
+            Levels(deathPromise, deathPromise, "ap_cost", -1, 1);
             CombatSpellLastWord lastWord = CombatOf<CombatSpellLastWord>(CardId.LAST_WORD, HeroId.WITCH, 1, 0,
                 "_damageType", DamageTypeEnum.SOUL, "_bonusDamage", 1);
             // It looks for itself in the hand while it is cast, so it leaves the hand after its effect.
@@ -56,7 +60,8 @@ namespace Start.Data
             StandIn.Content.Set(Damage(CardId.EARLY_STRIKE, HeroId.ADVENTURER, 0, CardTagEnum.COMBO, DamageTypeEnum.PHYSICAL, 1,
                 typeof(CombatSpellDrawCard)).GetComponent<CombatSpellDrawCard>(), "_cardTagToDraw", CardTagEnum.COMBO);
             ApplyBuff(CardId.AGONY, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.Agony, 4, 1);
-            CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.WITCH, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL);
+            CombatSpellDevour devour = CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.WITCH, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL);
+            StandIn.Content.Set(devour.GetComponent<CardDefinition>(), "_liveDescriptionSuffix", "card_whiskered_devourer_live");
             CombatOf<CombatSpellSwapHp>(CardId.YOUR_LIFE_IS_MINE, HeroId.WITCH, 3, 0);
             CombatSpellCardDefinition tormentum = Damage(CardId.TORMENTUM, HeroId.WITCH, 0, CardTagEnum.AFFLICTION, DamageTypeEnum.SOUL, 1,
                 typeof(TarotEnterHandDamageAfflicted));
@@ -82,7 +87,9 @@ namespace Start.Data
             Player(CardId.CLINGY_VINES, HeroId.DRUID, 0, CardTagEnum.SPROUT, typeof(PlayerSpellExtendBuff),
                 "_buffPrefab", CombatContent.Entangle, "_extraTurns", 2);
             Player(CardId.MEDITATION, HeroId.DRUID, 0, 0, typeof(PlayerSpellSkipTurn), "_actionPointsRecovered", 1);
-            PlayerBuff<PlayerSpellBuff>(CardId.SOUL_COLLECTOR, HeroId.WITCH, 1, CombatContent.SoulCollector, 0, 2);
+            // Upgrades add a creature to collect rather than lasting turns (0 = until it has collected them all).
+            CardDefinition soulCollector = PlayerBuff<PlayerSpellBuff>(CardId.SOUL_COLLECTOR, HeroId.WITCH, 1, CombatContent.SoulCollector, 0, 2);
+            Levels(soulCollector, soulCollector.GetComponent<BuffSetupData>(), "buff_amount", 1, 2);
             Tarot(Player(CardId.ANIMULA, HeroId.WITCH, 0, 0, typeof(PlayerSpellGainResource),
                 "_resourceType", ResourceTypeEnum.ACTION_POINTS, "_amountGained", 1), 0);
 
@@ -136,11 +143,12 @@ namespace Start.Data
             return definition;
         }
 
-        private static void ApplyBuff(CardId id, HeroId hero, int apCost, CardTagEnum tag, BuffBehaviour buff, int duration, int amount)
+        private static CardDefinition ApplyBuff(CardId id, HeroId hero, int apCost, CardTagEnum tag, BuffBehaviour buff, int duration, int amount)
         {
             CombatSpellCardDefinition definition = Combat(id, hero, apCost, tag, typeof(CombatSpellApplyBuff));
             Set(definition.GetComponent<CombatSpellApplyBuff>(), "_buffBehaviour", buff,
                 "_buffSetupData", CombatContent.Setup(definition.gameObject, duration, amount));
+            return definition;
         }
 
         private static PlayerSpellCardDefinition Player(CardId id, HeroId hero, int apCost, CardTagEnum tag, Type spell, params object[] fields)
@@ -154,10 +162,23 @@ namespace Start.Data
             return definition;
         }
 
-        private static void PlayerBuff<T>(CardId id, HeroId hero, int apCost, BuffBehaviour buff, int duration, int amount) where T : PlayerSpellBuff
+        private static CardDefinition PlayerBuff<T>(CardId id, HeroId hero, int apCost, BuffBehaviour buff, int duration, int amount) where T : PlayerSpellBuff
         {
             PlayerSpellCardDefinition definition = Player(id, hero, apCost, 0, typeof(T));
             Set(definition.GetComponent<T>(), "_buffToApply", buff, "_buffSetupData", CombatContent.Setup(definition.gameObject, duration, amount));
+            return definition;
+        }
+
+        /// <summary>Upgrade levels that each add <paramref name="step"/> to one parameter of the card.</summary>
+        private static void Levels(CardDefinition definition, Component target, string parameter, int step, int count)
+        {
+            List<CardUpgradeLevel> levels = new List<CardUpgradeLevel>();
+            for (int level = 1; level <= count; level++)
+            {
+                levels.Add(CardUpgradeLevel.Create(new[] { new CardParameterModification(target, parameter, CardParameterOperation.ADD, step) },
+                    null, null));
+            }
+            StandIn.Content.Set(definition, "_upgradeLevels", levels);
         }
 
         /// <summary>A card that picks a creature or trap on the board around a tile, through the board's interaction T.</summary>
@@ -166,6 +187,8 @@ namespace Start.Data
             DungeonSpellCardDefinition definition = RunCards.Make<DungeonSpellCardDefinition>(id, hero, apCost,
                 typeof(DungeonSpellTileInteraction), typeof(T));
             StandIn.Content.Set(definition, "_cardTag", tag);
+            // Paid once the pick on the board is done, so a cancelled pick costs nothing.
+            StandIn.Content.Set(definition, "_consumeOnPlay", false);
             T interaction = definition.GetComponent<T>();
             StandIn.Content.Set(definition.GetComponent<DungeonSpellTileInteraction>(), "_dungeonTileInteraction", interaction);
             StandIn.Content.Set(interaction, "_gameEventPrefab", CombatContent.HitEvent);

@@ -217,8 +217,9 @@ namespace Start.Data
 
         private static GameObject BuildActivationSequence()
         {
-            GameObject root = StandIn.Content.MakePrefab("GameEvent_PassiveActivation", typeof(PassiveActivationSequence),
-                typeof(GameEventController), typeof(LifeTime));
+            // The controller first: the sequence requires one and would add a second.
+            GameObject root = StandIn.Content.MakePrefab("GameEvent_PassiveActivation", typeof(GameEventController), typeof(LifeTime),
+                typeof(PassiveActivationSequence));
             PassiveActivationStateQueue queue = State<PassiveActivationStateQueue>(root, "Queue", 30f);
             PassiveActivationStateRaise raisePassive = State<PassiveActivationStateRaise>(root, "RaisePassive", 0.4f);
             StandIn.Content.Set(raisePassive, "_cards", PassiveActivationTarget.PASSIVE_CARD);

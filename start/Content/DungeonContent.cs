@@ -404,6 +404,7 @@ namespace Start.Data
             StandIn.Content.Set(_definitions[GameEntityId.CHEST_MEDIUM], "_minLevel", 2);
             StandIn.Content.Set(_definitions[GameEntityId.CHEST_LARGE], "_minLevel", 3);
             StandIn.Content.Set(_definitions[GameEntityId.GOLDEN_KEY], "_maxPerFloor", 1);
+            StandIn.Content.Set(_definitions[GameEntityId.IRON_KEY], "_maxPerFloor", 2);
             DefaultPack = Pack("Default", GameEntityId.GOLD_COIN, GameEntityId.RED_CRYSTALS, GameEntityId.TOME_PAGES, GameEntityId.IRON_KEY);
         }
 

@@ -10,10 +10,10 @@ using UnityEngine;
 namespace Start.Data
 {
     /// <summary>
-    /// The dungeons the hub offers, one per game mode: The Crypt (one floor), The Sunken Tower (floors) and The Abyss
-    /// (endless, the board shifts). Each is won by reaching its exit once. The Crypt deals a short deck of its own (one
-    /// of each card below); the tower's floors are three rows high and deal their six cards at once; the abyss is four
-    /// rows high and deals crossings and lairs. Built once.
+    /// The dungeons the hub offers: The Crypt (one floor), The Sunken Tower (floors), The Abyss (endless, the board
+    /// shifts) and The Catacombs (one floor). Each is won by reaching its exit once. The Crypt deals a short deck of its
+    /// own (one of each card below); the tower's floors are three rows high and deal their six cards at once; the abyss
+    /// is four rows high and deals crossings and lairs; the Catacombs deal the whole dungeon deck. Built once.
     /// </summary>
     public static class RunContent
     {
@@ -32,6 +32,7 @@ namespace Start.Data
                 "TOUCHY_CACTUS", "TRAP_IN_A_BOTTLE"), 2, 6,
                 GameEntityId.EXIT_STAIRS_UP),
             Setup("abyss", Source(GameModeEnum.INFINITE, 4, 2, "TileCard_Crossing", "TileCard_Lair"), 3, 3, GameEntityId.EXIT_DOOR),
+            Setup("catacombs", DungeonContent.Source(GameModeEnum.SINGLE), 1, 3, GameEntityId.EXIT_DOOR),
         });
 
         /// <summary>

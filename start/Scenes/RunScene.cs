@@ -9,7 +9,6 @@ using Inventory;
 using Player;
 using Sound;
 using Start.Data;
-using Start.Data;
 using TMPro;
 using UI;
 using UnityEngine;

@@ -10,6 +10,13 @@ namespace Buffs.BuffBehaviours
             HealTurn();
         }
 
+        /// <summary>
+        /// A restored buff already healed when it was applied.
+        /// </summary>
+        public override void OnRestore()
+        {
+        }
+
         public override void OnTurnStart()
         {
             HealTurn();

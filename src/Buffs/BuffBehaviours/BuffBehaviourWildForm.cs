@@ -11,6 +11,14 @@ namespace Buffs.BuffBehaviours
             _buffTarget.Heal(_primaryAmount);
         }
 
+        /// <summary>
+        /// A restored buff takes up its damage bonus again without healing a second time.
+        /// </summary>
+        public override void OnRestore()
+        {
+            GameEventDispatcher.OnBeforePlayerDealDamage += OnBeforePlayerDealDamage;
+        }
+
 
         private void OnBeforePlayerDealDamage(BeforePlayerDealDamageEvent eventData)
         {

@@ -3,7 +3,7 @@ using System;
 namespace Game.Save
 {
     /// <summary>
-    /// A key and an amount: a resource type, or an entity id, as an int.
+    /// A key and an amount: a resource type, an entity id or an item id, as an int.
     /// </summary>
     [Serializable]
     public class ResourceAmount

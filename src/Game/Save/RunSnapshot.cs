@@ -22,6 +22,9 @@ namespace Game.Save
         public int UnitHP;
         public int ActionPoints;
         public List<ResourceAmount> Resources = new List<ResourceAmount>();
+        /// <summary>The run bag by item id, the items the guild sent with the run apart.</summary>
+        public List<ResourceAmount> BagItems = new List<ResourceAmount>();
+        public List<ResourceAmount> GuildItems = new List<ResourceAmount>();
         public List<BuffSnapshot> PlayerBuffs = new List<BuffSnapshot>();
 
         public int TotalTilePlaced;

@@ -1,0 +1,281 @@
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using Enums;
+using Xunit;
+
+namespace Game.Tests;
+
+/// <summary>The end of a run, its save and resume, floors and depth (issue 8, jobs 1-5), and the rules under them:
+/// experience transfer, per-dungeon records, guild items returning, snapshot round trip. The Sunken Tower (floors,
+/// tier 2) is three rows high: a Corridor at (2,1) reaches its stairs, and each floor deals Corridor, Shrine, Lair,
+/// Halls, Touchy Cactus and Trap in a Bottle at once. The Abyss (endless, tier 3) deals Crossings and Lairs: Crossings
+/// at (2,1) and (2,2) reach its exit.</summary>
+public class RunEndTests
+{
+    private const string Dungeons = "click Dungeons\nwait 1\n";
+    private const string Tower = "click Dungeon_tower\nwait 1\n";
+    private const string Abyss = "click Dungeon_abyss\nwait 1\n";
+    private const string ClimbTower = "drag TileCard_Corridor Cell_2_1\nwait 1\n";
+    private const string AbyssExit = "drag TileCard_Crossing Cell_2_1\nwait 1\ndrag TileCard_Crossing Cell_2_2\nwait 1\n";
+    private const string SaveRun = "click Menu\nclick Save\nwait 1\n";
+    private const string LeaveRun = "click Menu\nclick Leave\nwait 1\n";
+
+    /// <summary>Turn 1: Halls turned south at (1,0) (its gold room explored, its trap room not); turn 2: the potion's
+    /// buff, the trap bottled into a Sagitta tarot, a cactus planted.</summary>
+    private const string HallsTrapAndCactus = "hover TileCard_Halls\nkey rotate\nkey rotate\ndrag TileCard_Halls Cell_1_0\nwait 1\n"
+        + "drag MINOR_HEALING_POTION Player\ndrag TRAP_IN_A_BOTTLE Tile_1_0\nclick EncounterTrapSmallSpikes\nwait 1\n"
+        + "drag TOUCHY_CACTUS Tile_1_0\nclick Selector\nwait 1\n";
+
+    /// <summary>A new guild opens the Dungeons page, then the commands run.</summary>
+    private static string New(string data, string commands) =>
+        GamePlayer.Play(data, string.Format(CampaignTests.NameGuild, "Wolves") + Dungeons + commands);
+
+    /// <summary>Loads the saved guild "Wolves" whose account also holds these JSON fields, opens the Dungeons page.</summary>
+    private static string Saved(string data, string fields, string commands)
+    {
+        CampaignTests.Seed(data, "Wolves");
+        string account = CampaignTests.Account(data, CampaignTests.Id(1));
+        File.WriteAllText(account, File.ReadAllText(account).TrimEnd('}') + "," + fields + "}");
+        return GamePlayer.Play(data, "click Slot1/Load\nwait 2\n" + Dungeons + commands);
+    }
+
+    /// <summary>Continues the last campaign on the Dungeons page.</summary>
+    private static string Continue(string data, string commands) => GamePlayer.Play(data, "click Continue\nwait 1\n" + Dungeons + commands);
+
+    private static string CampaignFolder(string data) => Directory.GetDirectories(Path.Combine(data, "campaigns")).Single();
+
+    private static string Snapshot(string data, string dungeon) => Path.Combine(CampaignFolder(data), $"runSnapshot{dungeon}.json");
+
+    private static void EditSnapshot(string data, string dungeon, Action<JsonNode> edit)
+    {
+        JsonNode json = JsonNode.Parse(File.ReadAllText(Snapshot(data, dungeon)));
+        edit(json);
+        File.WriteAllText(Snapshot(data, dungeon), json.ToJsonString());
+    }
+
+    /// <summary>Snapshot item entries: item, amount, ...</summary>
+    private static JsonArray Items(params object[] items) =>
+        new(items.Chunk(2).Select(item => (JsonNode)new JsonObject { ["Key"] = (int)(ItemId)item[0], ["Amount"] = (int)item[1] }).ToArray());
+
+    private static JsonElement Account(string data) =>
+        JsonDocument.Parse(File.ReadAllText(Path.Combine(CampaignFolder(data), "accountData.json"))).RootElement;
+
+    private static int Total(string data, string name) => Account(data).GetProperty(name).GetInt32();
+
+    /// <summary>A key/value entry of an account list (Properties, Vault); 0 when absent.</summary>
+    private static int Entry(string data, string list, string key) => Account(data).GetProperty(list).EnumerateArray()
+        .Where(e => e.GetProperty("Key").ToString() == key).Select(e => e.GetProperty("Value").GetInt32()).SingleOrDefault();
+
+    /// <summary>Each `show` of the output: its lines, in order.</summary>
+    private static List<string[]> Screens(string output)
+    {
+        var screens = new List<string[]>();
+        var lines = new List<string>();
+        foreach (string line in output.Split('\n'))
+        {
+            if (line.Length > 0 && !line.StartsWith('['))
+                lines.Add(line);
+            if (line.StartsWith("MusicPlayer:"))
+            {
+                screens.Add(lines.ToArray());
+                lines.Clear();
+            }
+        }
+        return screens;
+    }
+
+    private static string After(string output, string from) => output.Substring(output.IndexOf(from));
+
+    [Fact]
+    public void LeaveEndsTheRunAsARetreatBanksTheTotalsAndTheLootThenTheHubShows()
+    {
+        string data = GamePlayer.NewDataDir();
+        New(data, Tower + "drag TileCard_Shrine Cell_3_0\nwait 1\n" + SaveRun);
+        // Two tome pages picked up before the save are in the run bag.
+        EditSnapshot(data, "tower", json => json["BagItems"] = Items(ItemId.ITEM_TOME_PAGES, 2));
+        string output = Continue(data, Tower + "click Menu\nshow\nclick Leave\nwait 1\nshow\n");
+
+        Assert.Contains("Save: Save and exit [button]\nLeave: Abandon the run [button]\nResume: Resume [button]", output);
+        Assert.Contains("[log] GAME MANAGER : Run outcome RETREAT", output);
+        Assert.Contains("[log] GAME_END : PX 0 x 100% = 0 to the guild (Prestige 1 at run start, dungeon tier 2).", output);
+        Assert.Contains("[log] GUILD : 2 x ITEM_TOME_PAGES banked in the vault.", output);
+        Assert.Contains("[log] TELEMETRY : run ended: 1 loot stack(s) banked, 0 gear stack(s) found", output);
+        Assert.Contains("[log] CardManager : Destroying", output);
+        string hub = Screens(output).Last().First();
+        Assert.Equal("Title: Dungeons", hub);
+        Assert.Equal(1, Total(data, "TotalGamesPlayed"));
+        Assert.Equal(1, Total(data, "TotalGamesRetreated"));
+        Assert.Equal(1, Total(data, "TotalPlacedTiles"));
+        Assert.Equal(2, Total(data, "TotalExploredTiles"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_tower"));
+        Assert.Equal(2, Entry(data, "Vault", "ITEM_TOME_PAGES"));
+    }
+
+    [Fact]
+    public void DeathBanksADefeatAndASecuredObjectiveThenLeaveAVictoryEachWithItsTrackAndNoBuffOutlivesTheRun()
+    {
+        string data = GamePlayer.NewDataDir();
+        New(data, Tower + SaveRun);
+        EditSnapshot(data, "tower", json => json["UnitHP"] = 1);
+        string output = Continue(data, Tower + "drag TileCard_Lair Cell_2_1\nwait 1\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\n"
+            + Tower + "drag MINOR_HEALING_POTION Player\n" + ClimbTower + "click Menu\nshow\nclick Leave\nwait 1\n" + Abyss + "show\n");
+
+        string defeat = After(output, "player takes 1 PHYSICAL damage from COMBAT (HP 1 -> 0)");
+        Assert.Contains("[log] GAME MANAGER : Run outcome DEFEAT", defeat);
+        Assert.Contains("[audio] play 'defeat_theme'", defeat);
+        string victory = After(output, "[log] GAME OBJECTIVE : ReachTheExit 1/1");
+        Assert.Contains("Leave: Leave with the spoils [button]", victory);
+        Assert.Contains("[log] GAME MANAGER : Run outcome VICTORY", victory);
+        Assert.Contains("[log] EXPERIENCE MANAGER : Completion bonus of 10 PX", victory);
+        Assert.Contains("[audio] play 'victory_theme'", victory);
+        Assert.Contains("BuffWidget_healing_over_time", victory);
+        Assert.DoesNotContain("BuffWidget", After(output, "New run in abyss"));
+        Assert.Equal(2, Total(data, "TotalGamesPlayed"));
+        Assert.Equal(1, Total(data, "TotalGamesLost"));
+        Assert.Equal(0, Total(data, "TotalGamesRetreated"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_tower_victory"));
+        Assert.Equal(10, Total(data, "Xp"));
+    }
+
+    [Fact]
+    public void SaveIsOffInCombatAndOnInTheCardTurnWhereItWritesTheSnapshotAndTheHubMarksTheDungeon()
+    {
+        string data = GamePlayer.NewDataDir();
+        string output = New(data, Tower + "drag TileCard_Lair Cell_2_1\nwait 1\nclick Menu\nshow\nclick Resume\nclick Retreat\nwait 1\n"
+            + "click Menu\nshow\nclick Save\nwait 1\nshow\n");
+
+        List<string[]> screens = Screens(output);
+        Assert.Contains("Save: Save and exit [button] [off]\nCannotSave: The run cannot be saved now\nLeave:", string.Join("\n", screens[^3]));
+        Assert.Contains("Save: Save and exit [button]\nLeave: Abandon the run [button]", string.Join("\n", screens[^2]));
+        string id = Path.GetFileName(CampaignFolder(data));
+        Assert.Contains($"[log] RUN SNAPSHOT : Saved campaigns/{id}/runSnapshottower.json", output);
+        Assert.True(File.Exists(Snapshot(data, "tower")));
+        string hub = string.Join("\n", screens[^1]);
+        Assert.Contains("Dungeon_tower/Tier/TierValue: II\nSavedRun: Saved run\nDungeon_abyss:", hub);
+        Assert.Single(hub.Split("SavedRun:").Skip(1));
+    }
+
+    [Fact]
+    public void ResumeShowsTheRunAsSavedAndTheMarkerGoesWhenItEnds()
+    {
+        string data = GamePlayer.NewDataDir();
+        string output = New(data, Tower + HallsTrapAndCactus + "drag TileCard_Shrine Cell_3_0\nwait 1\n"
+            + "drag MINOR_HEALING Player\nclick EncounterFountainOfSpirit\nwait 1\nshow\n" + SaveRun + "show\n" + Tower + "show\n" + LeaveRun + "show\n");
+
+        List<string[]> screens = Screens(output);
+        // A disarmed trap is not rebuilt on resume: that line aside, the run screen is the same.
+        string[] Run(string[] screen) => screen.Where(line => !line.StartsWith("EncounterTrapSmallSpikes")).Order().ToArray();
+        string[] before = screens[^4], resumed = screens[^2];
+        Assert.Equal(Run(before), Run(resumed));
+        string screen = string.Join("\n", resumed);
+        Assert.Contains("Growth: Stage 1/3", screen);
+        Assert.Contains("Recharge: 2", screen);
+        Assert.Contains("deal 2 ranged damage, 1 per charge.\nCharges: 2/3", screen);
+        Assert.Single(screen.Split("BuffWidget_healing_over_time(Clone): ").Skip(1));
+        Assert.Contains("Resources: GOLD 2", screen);
+        Assert.Contains("[log] GAME MANAGER : Resuming the run in tower at turn 3", output);
+        Assert.Contains("[log] DUNGEON BOARD : Board restored with 4 tile(s)", output);
+        Assert.Contains("SavedRun: Saved run", string.Join("\n", screens[^3]));
+        Assert.DoesNotContain("SavedRun:", string.Join("\n", screens[^1]));
+        Assert.False(File.Exists(Snapshot(data, "tower")));
+    }
+
+    [Fact]
+    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurn()
+    {
+        string data = GamePlayer.NewDataDir();
+        string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n");
+
+        string floor = After(output, "[log] GAME MANAGER : Exit reached");
+        Assert.Contains("[log] GAME MANAGER : Floor 2", floor);
+        Assert.Contains("[log] PLAYER DECK MANAGER : floor ended, tarot SAGITTA in hand destroyed.", floor);
+        Assert.Contains("[log] DUNGEON BUILDER : Built Dungeon_FLOORS (FLOORS, 5x3)", floor);
+        Assert.Contains("[log] PLAYER DECK MANAGER : Initializing deck with card set source RunDeck", floor);
+        List<string[]> screens = Screens(output);
+        string nextFloor = string.Join("\n", screens[^3]);
+        Assert.DoesNotContain("SAGITTA", nextFloor);
+        Assert.DoesNotContain("Tile_1_0", nextFloor);
+        Assert.Contains("STAFF_SWIPE: [button]", nextFloor);
+        Assert.Contains("TileCard_Corridor: [button]", nextFloor);
+
+        Assert.Contains("DepthValue: 0", string.Join("\n", screens[^2]));
+        string shift = After(output, "[log] GAME MANAGER : New run in abyss");
+        Assert.Contains("[log] GAME MANAGER : The board shifts, depth 1\n[log] DUNGEON BOARD : Tile_ExitDoor placed at (2,3,N)", shift);
+        Assert.Contains("[log] DUNGEON BOARD : board shifted by 2 row(s)", shift);
+        Assert.Contains("[log] GAME MANAGER : Turn 3 starts", shift);
+        Assert.Contains("DepthValue: 1", string.Join("\n", screens[^1]));
+    }
+
+    [Fact]
+    public void ExperienceReachesTheGuildAtThePercentOfItsRunStartLevelAboveTheDungeonTier()
+    {
+        string runs = Tower + ClimbTower + LeaveRun + Abyss + AbyssExit + LeaveRun;
+        string data = GamePlayer.NewDataDir();
+        // Level 3, 5 experience short of level 4: the tower's bonus levels the guild up, the abyss run starts at 4.
+        string output = Saved(data, "\"GuildLevel\":3,\"Xp\":295", runs);
+        Assert.Contains("[log] GAME_END : PX 10 x 75% = 7 to the guild (Prestige 3 at run start, dungeon tier 2).", output);
+        Assert.Contains("[log] GUILD : the guild reaches level 4.", output);
+        Assert.Contains("[log] GAME_END : PX 10 x 75% = 7 to the guild (Prestige 4 at run start, dungeon tier 3).", output);
+        Assert.Equal(309, Total(data, "Xp"));
+
+        string veteran = Saved(GamePlayer.NewDataDir(), "\"GuildLevel\":5", runs);
+        Assert.Contains("[log] GAME_END : PX 10 x 25% = 2 to the guild (Prestige 5 at run start, dungeon tier 2).", veteran);
+        Assert.Contains("[log] GAME_END : PX 10 x 50% = 5 to the guild (Prestige 5 at run start, dungeon tier 3).", veteran);
+    }
+
+    [Fact]
+    public void EachDungeonCountsItsRunsAndVictoriesAndKeepsItsHighestFloorAndDepth()
+    {
+        string data = GamePlayer.NewDataDir();
+        string output = Saved(data, "\"Properties\":[{\"Key\":\"dungeon_abyss_max_deep\",\"Value\":3}]",
+            Tower + ClimbTower + ClimbTower + LeaveRun + Tower + LeaveRun + Abyss + AbyssExit + LeaveRun);
+
+        Assert.Contains("[log] GAME MANAGER : Floor 3", output);
+        Assert.Equal(2, Entry(data, "Properties", "dungeon_tower"));
+        Assert.Equal(2, Entry(data, "Properties", "dungeon_tower_max_level"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_tower_victory"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_abyss"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_abyss_max_level"));
+        Assert.Equal(3, Entry(data, "Properties", "dungeon_abyss_max_deep"));
+        Assert.Equal(1, Entry(data, "Properties", "dungeon_abyss_victory"));
+        Assert.Equal(1, Total(data, "TotalGamesRetreated"));
+    }
+
+    [Fact]
+    public void GuildItemsGoBackToTheMissionBackpackWhatDoesNotFitToTheVaultAndTheRestIsUsedUp()
+    {
+        string data = GamePlayer.NewDataDir();
+        New(data, Tower + SaveRun + Abyss + SaveRun);
+        // The run bag and the mission backpack have 12 slots of 999: the tower's lifestones fill the backpack.
+        EditSnapshot(data, "tower", json => json["GuildItems"] = Items(ItemId.ITEM_LIFESTONE, 11988));
+        EditSnapshot(data, "abyss", json => json["GuildItems"] = Items(ItemId.ITEM_LIFESTONE, 5, ItemId.ITEM_TOME_PAGES, 3));
+        string output = Continue(data, Tower + LeaveRun + Abyss + LeaveRun);
+
+        Assert.Contains("[log] GUILD : 11988 x ITEM_LIFESTONE back in the mission backpack.", output);
+        Assert.Contains("[log] GUILD : 0 x ITEM_LIFESTONE back in the mission backpack.", output);
+        Assert.Contains("[log] GAME_END : 5 x ITEM_LIFESTONE do not fit in the mission backpack and go to the vault.", output);
+        Assert.Contains("[log] GAME_END : 3 x ITEM_TOME_PAGES sent from the Guild are used up with the run.", output);
+        Assert.Equal(5, Entry(data, "Vault", "ITEM_LIFESTONE"));
+        Assert.Equal(0, Entry(data, "Vault", "ITEM_TOME_PAGES"));
+    }
+
+    [Fact]
+    public void SavingAResumedRunWritesTheSameSnapshotKeepsThePreviousAsBakAndTheEndDeletesBoth()
+    {
+        string data = GamePlayer.NewDataDir();
+        New(data, Abyss + "drag TileCard_Lair Cell_2_1\nwait 1\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\nclick Retreat\nwait 1\n"
+            + SaveRun + Abyss + SaveRun);
+
+        string file = Snapshot(data, "abyss");
+        Assert.Equal(File.ReadAllText(file + ".bak"), File.ReadAllText(file));
+        Assert.Contains("\"UnitHP\": 29", File.ReadAllText(file));
+        Assert.False(File.Exists(file + ".tmp"));
+
+        string output = Continue(data, Abyss + "click EncounterGoblin\nwait 1\nshow\n" + LeaveRun);
+        Assert.Contains("Creature/HP: HP 4", output);
+        Assert.Contains("HP: HP 29/30", output);
+        Assert.Contains($"[log] RUN SNAPSHOT : Deleted campaigns/{Path.GetFileName(CampaignFolder(data))}/runSnapshotabyss.json", output);
+        Assert.False(File.Exists(file));
+        Assert.False(File.Exists(file + ".bak"));
+    }
+}

@@ -119,7 +119,8 @@ namespace StandIn
                 World.CallMessage(b, "OnApplicationQuit");
             }
             Application.RaiseQuitting();
-            foreach (Transform root in World.Roots.ToList())
+            // Newest roots first: what a scene made at play time goes before the scene's own managers.
+            foreach (Transform root in Enumerable.Reverse(World.Roots.ToList()))
             {
                 World.DestroyNow(root.gameObject);
             }
@@ -233,7 +234,7 @@ namespace StandIn
         private static void Load(SceneEntry entry)
         {
             Scene old = ActiveScene;
-            foreach (Transform root in World.Roots.ToList())
+            foreach (Transform root in Enumerable.Reverse(World.Roots.ToList()))
             {
                 GameObject go = root.gameObject;
                 if (!go.m_DontDestroyOnLoad && (go.hideFlags & HideFlags.DontSave) != HideFlags.DontSave)

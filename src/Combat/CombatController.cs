@@ -95,7 +95,7 @@ namespace Combat
         }
 
         /// <summary>
-        /// Called once a creature has died: its fight is over and exploration goes on.
+        /// Called once a creature has died (or gone with its floor): its fight is over and exploration goes on.
         /// </summary>
         public void OnEncounterDefeated(EncounterControllerCombat encounterControllerCombat)
         {
@@ -138,6 +138,8 @@ namespace Combat
             _currentEncounter = encounterControllerCombat;
             _combatIsOngoing = true;
             Debug.Log($"COMBAT : engaging {encounterControllerCombat.EncounterGameEntity.name}");
+            // The log is live from now on: card texts counting it show its (empty) count.
+            GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent(0));
         }
 
         private void EndEngagement()

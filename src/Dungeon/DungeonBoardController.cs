@@ -88,6 +88,7 @@ namespace Dungeon
                     continue;
                 }
                 FinishTile(tile, prefab);
+                tile.ApplyAbsentPresences(tileSnapshot.AbsentPresences);
                 Place(tile, new GridPosition(tileSnapshot.X, tileSnapshot.Y), (TileRotationEnum)tileSnapshot.Rotation, true);
                 restored.Add(tile);
             }
@@ -670,7 +671,7 @@ namespace Dungeon
             if (interactionManager != null && interactionManager.IsInteracting)
             {
                 bool activated = interactionManager.TryActivate(clicked);
-                if (activated)
+                if (activated && !_explorationBlocked)
                 {
                     RunExploration(false);
                 }
@@ -691,7 +692,11 @@ namespace Dungeon
             {
                 return false;
             }
-            RunExploration(false);
+            // A held exploration goes on when its creature's combat ends (ContinueExploration), not on a click.
+            if (!_explorationBlocked)
+            {
+                RunExploration(false);
+            }
             return true;
         }
 
@@ -705,9 +710,13 @@ namespace Dungeon
                 GridSizeX = _dungeonGrid == null ? 0 : _dungeonGrid.Width,
                 GridSizeY = _dungeonGrid == null ? 0 : _dungeonGrid.Height,
             };
-            foreach (DungeonTileController tile in GetPlacedTiles())
+            // In placement order (the order of the tiles root), so a restored board lists its tiles as before.
+            for (int i = 0; _tilesRoot != null && i < _tilesRoot.childCount; i++)
             {
-                snapshot.Tiles.Add(tile.CaptureSnapshot());
+                if (_tilesRoot.GetChild(i).TryGetComponent(out DungeonTileController tile) && IsPlaced(tile))
+                {
+                    snapshot.Tiles.Add(tile.CaptureSnapshot());
+                }
             }
             return snapshot;
         }

@@ -1,6 +1,8 @@
 using Cards;
 using DungeonTiles;
+using Encounters;
 using Enums;
+using Helpers;
 using Managers;
 using UnityEngine;
 
@@ -14,6 +16,7 @@ namespace DungeonTileInteractions
     {
         private Card _cardController;
         private DungeonTileInteraction _interaction;
+        private DungeonTileController _tile;
         private GamePhaseEnum _previousPhase;
 
         public Card CardController => _cardController;
@@ -43,6 +46,7 @@ namespace DungeonTileInteractions
             }
 
             _interaction = dungeonTileInteraction;
+            _tile = dungeonTileController;
             Game.GameContext context = GlobalManager.GameContext;
             if (context != null)
             {
@@ -62,7 +66,9 @@ namespace DungeonTileInteractions
             {
                 return false;
             }
-            if (!_interaction.IsInteractable(target))
+            // An encounter is picked on the 3x3 block around the cast tile, the block the interactions open to clicks.
+            if (!_interaction.IsInteractable(target) || (target.TryGetComponent(out EncounterController encounter)
+                && !DungeonTileHelper.Get3x3TileBlock(_tile).Exists(tile => tile.GetEncounterControllers().Contains(encounter))))
             {
                 Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + target.name + " is not a target of " + _interaction.GetType().Name);
                 return false;
@@ -92,6 +98,11 @@ namespace DungeonTileInteractions
             if (card != null)
             {
                 card.ConsumeCardOnInteractionComplete();
+                // A board spell from the player's hand (a tarot) leaves the table here; the dungeon deal despawns its own.
+                if (card.TryGetComponent(out CardController controller) && controller.DeckOfCardsId == DeckOfCardsId.PLAYER_DECK)
+                {
+                    GlobalManager.CardManager.DespawnCard(card.gameObject);
+                }
             }
         }
 

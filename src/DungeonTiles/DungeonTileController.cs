@@ -292,8 +292,41 @@ namespace DungeonTiles
                 snapshot.Doors.Add(door.CaptureSnapshot());
             }
             snapshot.BrokenWalls.AddRange(_brokenInternalWalls);
+            foreach (ChancePresence presence in _sourcePrefab == null ? new ChancePresence[0] : _sourcePrefab.GetComponentsInChildren<ChancePresence>(true))
+            {
+                string path = PathUnder(_sourcePrefab.transform, presence.transform);
+                if (transform.Find(path) == null)
+                {
+                    snapshot.AbsentPresences.Add(path);
+                }
+            }
             snapshot.OpenConnections = (int)_openConnections;
             return snapshot;
+        }
+
+        /// <summary>
+        /// A restored tile keeps its presence rolls as saved: what a roll removed stays removed, the rest is not rolled again.
+        /// </summary>
+        public void ApplyAbsentPresences(List<string> absentPresences)
+        {
+            foreach (ChancePresence presence in GetComponentsInChildren<ChancePresence>(true))
+            {
+                presence.enabled = false;
+                if (absentPresences.Contains(PathUnder(transform, presence.transform)))
+                {
+                    Destroy(presence.gameObject);
+                }
+            }
+        }
+
+        private static string PathUnder(Transform root, Transform child)
+        {
+            string path = child.name;
+            for (Transform current = child.parent; current != null && current != root; current = current.parent)
+            {
+                path = current.name + "/" + path;
+            }
+            return path;
         }
 
         /// <summary>

@@ -35,6 +35,16 @@ namespace Encounters
             return true;
         }
 
+        /// <summary>A creature that goes with its floor closes the combat panel it was shown in.</summary>
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            if (GlobalManager.CombatController != null && ReferenceEquals(GlobalManager.CombatController.CurrentEncounter, this))
+            {
+                GlobalManager.CombatController.OnEncounterDefeated(this);
+            }
+        }
+
         public override void InflictDamage(Damage damage, bool addToFifo = false)
         {
             GlobalManager.CombatController.InflictDamage(this, damage);

@@ -3,10 +3,10 @@ namespace Enums
     [System.Flags]
     public enum TileConnectionsEnum : byte
     {
+        NONE = 0,
         /// <summary>
         /// Two bits per side in the order N, E, S, O; all eight bits set make 255.
         /// </summary>
-        NONE = 0,
         N1 = 1,
         N2 = 2,
         E1 = 4,

@@ -244,7 +244,12 @@ namespace Game
                 return;
             }
 
-            Context.SetGamePhase(GamePhaseEnum.DUNGEON_TILE_PLACEMENT);
+            // Only a held exploration goes back to the placement's phase; in the card turn (a creature met by a click
+            // lets the hero by) the rooms it opened are explored and the card turn goes on.
+            if (GlobalManager.DungeonBoardController.IsExplorationBlocked)
+            {
+                Context.SetGamePhase(GamePhaseEnum.DUNGEON_TILE_PLACEMENT);
+            }
             GlobalManager.DungeonBoardController.ContinueExploration();
         }
 

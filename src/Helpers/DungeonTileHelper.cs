@@ -88,6 +88,10 @@ namespace Helpers
             {
                 foreach (EncounterController encounter in blockTile.GetEncounterControllers())
                 {
+                    if (encounter.Terminated)
+                    {
+                        continue;
+                    }
                     if (!_temporaryEnabled.ContainsKey(encounter))
                     {
                         _temporaryEnabled[encounter] = encounter.InteractionEnabled;
@@ -101,7 +105,8 @@ namespace Helpers
         {
             foreach (KeyValuePair<EncounterController, bool> pair in _temporaryEnabled)
             {
-                if (pair.Key != null && !pair.Value)
+                // An encounter the interaction ended (a disarmed trap) takes no click any more either.
+                if (pair.Key != null && (!pair.Value || pair.Key.Terminated))
                 {
                     pair.Key.DisableInteraction();
                 }

@@ -36,10 +36,20 @@ namespace Start.Data
             CombatOf<CombatSpellLifeDrain>(CardId.LIFE_DRAIN, HeroId.WITCH, 2, 0, "_damageType", DamageTypeEnum.SOUL,
                 "_damage", 2, "_healAmount", 2, "_apGainAtFullHp", 1);
             Damage(CardId.SHADOW_BOLT, HeroId.WITCH, 2, 0, DamageTypeEnum.MAGIC, 3);
-            ApplyBuff(CardId.FEAR, HeroId.WITCH, 1, 0, CombatContent.Fear, 2, 0);
+            CardDefinition fear = ApplyBuff(CardId.FEAR, HeroId.WITCH, 1, 0, CombatContent.Fear, 2, 0);
+            // One more turn, then its second level weakens the frightened creature's hits back (Fear's WEAKEN_ATTACK).
+            StandIn.Content.Set(fear, "_upgradeLevels", new List<CardUpgradeLevel>
+            {
+                CardUpgradeLevel.Create(new[] { new CardParameterModification(fear.GetComponent<BuffSetupData>(), "duration",
+                    CardParameterOperation.ADD, 1) }, null, "ui_card_parameter_duration"),
+                CardUpgradeLevel.Create(null, new[] { new CardFeatureActivation(fear.GetComponent<CombatSpellApplyBuff>(),
+                    CardFeature.WEAKEN_ATTACK) }, "card_fear_weaken"),
+            });
             CombatOf<CombatSpellDamageConsumeLife>(CardId.SOUL_TAP, HeroId.WITCH, 0, CardTagEnum.SACRIFICE,
                 "_damageType", DamageTypeEnum.SOUL, "_damagePerHp", 1, "_bonusDamage", 1);
-            ApplyBuff(CardId.MIRROR_AFFLICTION, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.MirrorAffliction, 3, 0);
+            // One creature at a time mirrors the hero's hits: a second Mirror takes it off the first.
+            StandIn.Content.Set(ApplyBuff(CardId.MIRROR_AFFLICTION, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.MirrorAffliction, 3, 0)
+                .GetComponent<BuffSetupData>(), "_dungeonUniqueTag", "mirror");
             Damage(CardId.FIREBOLT, HeroId.WITCH, 2, 0, DamageTypeEnum.FIRE, 3);
             Damage(CardId.STAFF_SWIPE, HeroId.ADVENTURER, 1, CardTagEnum.COMBO, DamageTypeEnum.PHYSICAL, 2);
             ApplyBuff(CardId.ENTANGLE, HeroId.DRUID, 1, CardTagEnum.SPROUT, CombatContent.Entangle, 2, 0);
@@ -59,8 +69,11 @@ namespace Start.Data
                 .GetComponent<CombatSpellAddCostDiscount>(), "_tag", CardTagEnum.COMBO, "_discount", 1);
             StandIn.Content.Set(Damage(CardId.EARLY_STRIKE, HeroId.ADVENTURER, 0, CardTagEnum.COMBO, DamageTypeEnum.PHYSICAL, 1,
                 typeof(CombatSpellDrawCard)).GetComponent<CombatSpellDrawCard>(), "_cardTagToDraw", CardTagEnum.COMBO);
-            ApplyBuff(CardId.AGONY, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.Agony, 4, 1);
-            CombatSpellDevour devour = CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.WITCH, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL);
+            // Agony cast again on a creature replaces the one it has.
+            StandIn.Content.Set(ApplyBuff(CardId.AGONY, HeroId.WITCH, 1, CardTagEnum.AFFLICTION, CombatContent.Agony, 4, 1)
+                .GetComponent<BuffSetupData>(), "_targetUniqueTag", "agony");
+            CombatSpellDevour devour = CombatOf<CombatSpellDevour>(CardId.WHISKERED_DEVOURER, HeroId.WITCH, 1, 0, "_damageType", DamageTypeEnum.PHYSICAL,
+                "_damagePerDiscard", 2);
             StandIn.Content.Set(devour.GetComponent<CardDefinition>(), "_liveDescriptionSuffix", "card_whiskered_devourer_live");
             CombatOf<CombatSpellSwapHp>(CardId.YOUR_LIFE_IS_MINE, HeroId.WITCH, 3, 0);
             CombatSpellCardDefinition tormentum = Damage(CardId.TORMENTUM, HeroId.WITCH, 0, CardTagEnum.AFFLICTION, DamageTypeEnum.SOUL, 1,

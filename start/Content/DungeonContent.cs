@@ -249,11 +249,12 @@ namespace Start.Data
             Item(GameEntityId.GOLD_COIN, ResourceTypeEnum.GOLD, 2);
             Item(GameEntityId.UNREGISTERED_COIN, ResourceTypeEnum.UNREGISTERED_COINS, 1);
             Item(GameEntityId.SWORD_RUSTY, ResourceTypeEnum.WEAPONS, 1);
-            Item(GameEntityId.RED_CRYSTALS, ResourceTypeEnum.RED_CRYSTALS, 1);
-            Item(GameEntityId.RED_CRYSTAL_DUST, ResourceTypeEnum.RED_CRYSTAL_DUST, 1);
-            Item(GameEntityId.GEMS, ResourceTypeEnum.GEMS, 1);
-            Item(GameEntityId.AZURE_CRYSTALS, ResourceTypeEnum.AZURE_CRYSTALS, 1);
-            Item(GameEntityId.TOME_PAGES, ResourceTypeEnum.TOME_PAGES, 2);
+            // The guild's goods go to the run bag (and the vault at the end); gold and keys are run resources.
+            Item(GameEntityId.RED_CRYSTALS, ResourceTypeEnum.RED_CRYSTALS, 1, PickableTypeEnum.INVENTORY);
+            Item(GameEntityId.RED_CRYSTAL_DUST, ResourceTypeEnum.RED_CRYSTAL_DUST, 1, PickableTypeEnum.INVENTORY);
+            Item(GameEntityId.GEMS, ResourceTypeEnum.GEMS, 1, PickableTypeEnum.INVENTORY);
+            Item(GameEntityId.AZURE_CRYSTALS, ResourceTypeEnum.AZURE_CRYSTALS, 1, PickableTypeEnum.INVENTORY);
+            Item(GameEntityId.TOME_PAGES, ResourceTypeEnum.TOME_PAGES, 2, PickableTypeEnum.INVENTORY);
             foreach (GameEntityId id in new[] { GameEntityId.ANIMAGIC_CORE, GameEntityId.GEM_POWDER, GameEntityId.AZURE_CRYSTAL_DUST,
                 GameEntityId.COLOSSUS_CORE, GameEntityId.WAYGATE_STONE, GameEntityId.IRON_PASSE_PARTOUT, GameEntityId.SILVER_PASSE_PARTOUT,
                 GameEntityId.GOLDEN_PASSE_PARTOUT, GameEntityId.PRESTIGE_XP, GameEntityId.LIFESTONE, GameEntityId.ACTION_PENDANT })

@@ -18,6 +18,7 @@ namespace Game.Save
         public List<EncounterSnapshot> Encounters = new List<EncounterSnapshot>();
         public List<EncounterSnapshot> Doors = new List<EncounterSnapshot>();
         public List<string> BrokenWalls = new List<string>();
+        public List<string> AbsentPresences = new List<string>();
         public int OpenConnections = -1;
     }
 }

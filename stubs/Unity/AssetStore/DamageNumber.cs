@@ -5,28 +5,15 @@ namespace DamageNumbersPro
 {
     public class DamageNumber : MonoBehaviour
     {
-        public bool permanent;
         public float lifetime = 2f;
-        public float number;
-        public string leftText = "";
-        public Transform followedTarget;
-        private float _spawnedAt;
+        private float m_SpawnedAt;
 
-        /// <summary>A copy of this prefab at position showing text (following target when given).</summary>
+        /// <summary>A copy of this prefab at position (its text and the target it follows are not drawn here).</summary>
         public DamageNumber Spawn(Vector3 newPosition, string newText, Transform followedTransform = null)
         {
             DamageNumber spawned = Instantiate(this);
             spawned.transform.position = newPosition;
-            spawned.leftText = newText;
-            spawned.followedTarget = followedTransform;
-            spawned._spawnedAt = Time.time;
-            return spawned;
-        }
-
-        public DamageNumber Spawn(Vector3 newPosition, float newNumber, Transform followedTransform = null)
-        {
-            DamageNumber spawned = Spawn(newPosition, "", followedTransform);
-            spawned.number = newNumber;
+            spawned.m_SpawnedAt = Time.time;
             return spawned;
         }
 
@@ -35,7 +22,7 @@ namespace DamageNumbersPro
 
         private void Update()
         {
-            if (!permanent && Time.time - _spawnedAt >= lifetime) Destroy(gameObject);
+            if (Time.time - m_SpawnedAt >= lifetime) Destroy(gameObject);
         }
     }
 }

@@ -5,8 +5,8 @@ namespace HighlightPlus
 {
     public class HighlightEffect : MonoBehaviour
     {
-        [SerializeField] private bool _highlighted;
+        [SerializeField] private bool m_Highlighted;
 
-        public bool highlighted { get => _highlighted; set => _highlighted = value; }
+        public bool highlighted { get => m_Highlighted; set => m_Highlighted = value; }
     }
 }

@@ -4,21 +4,15 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AudioSourceCurveType { CustomRolloff, SpatialBlend, ReverbZoneMix, Spread }
+    public enum AudioRolloffMode { Logarithmic = 0, Custom = 2 }
+    public enum AudioSourceCurveType { CustomRolloff }
 
     public sealed class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+        public float length { get; private set; }
 
         /// <summary>Stand-in helper for content: a silent clip of that name lasting that many seconds.</summary>
-        public static AudioClip Create(string name, float seconds) => Create(name, (int)(seconds * 44100f), 1, 44100, false);
+        public static AudioClip Create(string name, float seconds) => new AudioClip { name = name, length = seconds };
     }
 
     public sealed class AudioListener : Behaviour
@@ -62,7 +56,6 @@ namespace UnityEngine
         [SerializeField] private float m_MinDistance = 1f;
         [SerializeField] private float m_MaxDistance = 500f;
         [SerializeField] private AudioRolloffMode m_RolloffMode;
-        private readonly Dictionary<AudioSourceCurveType, AnimationCurve> m_Curves = new Dictionary<AudioSourceCurveType, AnimationCurve>();
         private bool m_Playing;
         private bool m_Paused;
         private float m_TimeBase;
@@ -92,11 +85,6 @@ namespace UnityEngine
                 float t = Elapsed, len = m_Clip != null ? m_Clip.length : 0f;
                 if (len <= 0f) return 0f;
                 return m_Loop ? Mathf.Repeat(t, len) : Mathf.Min(t, len);
-            }
-            set
-            {
-                m_TimeBase = value;
-                m_StartedAt = Time.unscaledTime;
             }
         }
 
@@ -137,8 +125,6 @@ namespace UnityEngine
             AudioLog.Print("unpause " + Describe(m_Clip) + " at " + AudioLog.F(time, "0.0") + "s");
         }
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             string at = m_SpatialBlend > 0f
@@ -147,7 +133,8 @@ namespace UnityEngine
             AudioLog.Print(Describe(clip) + " vol " + AudioLog.F(m_Volume * volumeScale) + " pitch " + AudioLog.F(m_Pitch) + Group() + at);
         }
 
-        public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => m_Curves[type] = curve;
+        /// <summary>State only: no rolloff is computed here.</summary>
+        public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) { }
 
         /// <summary>Stand-in: the status `show` prints for a looping source with a clip, else null.</summary>
         internal string Status() =>
@@ -188,8 +175,6 @@ namespace UnityEngine.Audio
             AudioLog.Print("mixer " + name + " = " + AudioLog.F(value, "0.0"));
             return true;
         }
-
-        public bool GetFloat(string name, out float value) => m_Exposed.TryGetValue(name, out value);
     }
 
     public class AudioMixerGroup : Object

@@ -1,6 +1,5 @@
 // Stand-in of DOTween's extension methods (shortcuts, settings, control) for this game's console player.
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace DG.Tweening
 {
@@ -14,25 +13,6 @@ namespace DG.Tweening
             {
                 float from = target.alpha;
                 return p => target.alpha = from + (endValue - from) * p;
-            });
-
-        public static Tweener DOFade(this Graphic target, float endValue, float duration) =>
-            Make(target, duration, () =>
-            {
-                float from = target.color.a;
-                return p =>
-                {
-                    Color c = target.color;
-                    c.a = from + (endValue - from) * p;
-                    target.color = c;
-                };
-            });
-
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            Make(target, duration, () =>
-            {
-                Vector3 from = target.position;
-                return p => target.position = Vector3.LerpUnclamped(from, endValue, p);
             });
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
@@ -53,9 +33,6 @@ namespace DG.Tweening
                 Vector3 from = target.localScale;
                 return p => target.localScale = Vector3.LerpUnclamped(from, endValue, p);
             });
-
-        public static Tweener DOScale(this Transform target, float endValue, float duration) =>
-            target.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
             Make(target, duration, () =>
@@ -90,14 +67,11 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetLink<T>(this T t, GameObject gameObject) where T : Tween { t.link = gameObject; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 
         public static Sequence Append(this Sequence s, Tween t) { s.Add(s.duration, t); return s; }
         public static Sequence Join(this Sequence s, Tween t) { s.Add(s.m_LastStart, t); return s; }
-        public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s.Add(atPosition, t); return s; }
         public static Sequence AppendInterval(this Sequence s, float interval) { s.m_LastStart = s.duration; s.duration += interval; return s; }
     }
 
@@ -107,15 +81,9 @@ namespace DG.Tweening
         public static void Kill(this Tween t, bool complete = false)
         {
             if (t == null || !t.active) return;
-            if (complete) t.Complete();
+            if (complete && !t.completed) t.Goto(t.duration + 1e6f);
             t.active = false;
             if (t is Sequence s) s.m_Children.ForEach(c => c.Value.active = false);
-        }
-
-        public static void Complete(this Tween t)
-        {
-            if (t == null || !t.active || t.completed) return;
-            t.Goto(t.duration + t.delay + 1e6f);
         }
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-
         public static string ToJson(object obj, bool prettyPrint)
         {
             if (obj == null)
@@ -27,30 +25,23 @@ namespace UnityEngine
             return Encoding.UTF8.GetString(stream.ToArray());
         }
 
-        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
             if (string.IsNullOrEmpty(json))
             {
-                return null;
+                return default;
             }
-            object target = Serialized.New(type);
-            FromJsonOverwrite(json, target);
-            return target;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
+            object target = Serialized.New(typeof(T));
             try
             {
                 using JsonDocument document = JsonDocument.Parse(json);
-                ReadObject(document.RootElement, objectToOverwrite);
+                ReadObject(document.RootElement, target);
             }
             catch (JsonException e)
             {
                 throw new ArgumentException("JSON parse error: " + e.Message, e);
             }
+            return (T)target;
         }
 
         private static void WriteObject(Utf8JsonWriter writer, object obj)

@@ -19,23 +19,23 @@ namespace UnityEngine
             return StandIn.Scheduler.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) => StandIn.Scheduler.Stop(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => StandIn.Scheduler.Stop(this, null, routine);
-        public void StopAllCoroutines() => StandIn.Scheduler.Stop(this, null, null);
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+            {
+                StandIn.Scheduler.Stop(this, routine);
+            }
+        }
 
         public void Invoke(string methodName, float time) => StandIn.Scheduler.Invoke(this, methodName, time);
-        public void CancelInvoke() => StandIn.Scheduler.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => StandIn.Scheduler.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => StandIn.Scheduler.IsInvoking(this, methodName);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(System.Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var instance = (ScriptableObject)System.Activator.CreateInstance(type, true);
+            var instance = (T)System.Activator.CreateInstance(typeof(T), true);
             StandIn.World.CallMessage(instance, "Awake");
             StandIn.World.CallMessage(instance, "OnEnable");
             return instance;
@@ -49,42 +49,16 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    /// <summary>Real time and game time move together here, so it waits as WaitForSeconds does.</summary>
+    public sealed class WaitForSecondsRealtime : WaitForSeconds
     {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private float m_WaitUntil = -1f;
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0f)
-                {
-                    m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-                }
-                bool wait = Time.realtimeSinceStartup < m_WaitUntil - 1e-4f;
-                if (!wait)
-                {
-                    m_WaitUntil = -1f;
-                }
-                return wait;
-            }
-        }
+        public WaitForSecondsRealtime(float time) : base(time) { }
     }
 
     public class AsyncOperation : YieldInstruction
@@ -92,6 +66,5 @@ namespace UnityEngine
         public bool isDone { get; protected internal set; }
         public float progress { get; protected internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 }

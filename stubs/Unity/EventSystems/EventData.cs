@@ -5,11 +5,9 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
 
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
-        public GameObject pointerDrag { get; set; }
         /// <summary>The object under the pointer (during a drag: the one it is over).</summary>
         public GameObject pointerEnter { get; set; }
     }

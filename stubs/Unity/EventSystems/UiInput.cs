@@ -56,19 +56,15 @@ namespace StandIn
             if (!CanvasGroup.Allows(go, true)) return;
             var data = Pointer(go, PointerEventData.InputButton.Left);
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data)) ?? go;
-            data.pointerDrag = FirstHandler<IDragHandler>(go);
-            if (data.pointerDrag != null)
-            {
-                Execute<IBeginDragHandler>(data.pointerDrag, h => h.OnBeginDrag(data));
-                Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
-            }
+            GameObject dragged = FirstHandler<IDragHandler>(go);
+            Execute<IBeginDragHandler>(dragged, h => h.OnBeginDrag(data));
+            Execute<IDragHandler>(dragged, h => h.OnDrag(data));
             Enter(target);
-            data.position = target.transform.position;
             data.pointerEnter = target;
-            if (data.pointerDrag != null) Execute<IDragHandler>(data.pointerDrag, h => h.OnDrag(data));
+            Execute<IDragHandler>(dragged, h => h.OnDrag(data));
             Execute<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
             if (CanvasGroup.Allows(target, true)) ExecuteHierarchy<IDropHandler>(target, h => h.OnDrop(data));
-            if (data.pointerDrag != null) Execute<IEndDragHandler>(data.pointerDrag, h => h.OnEndDrag(data));
+            Execute<IEndDragHandler>(dragged, h => h.OnEndDrag(data));
         }
 
         /// <summary>Sets the input field's text on go (or under it) as typing does, and gives it focus.</summary>
@@ -138,7 +134,7 @@ namespace StandIn
         }
 
         private static PointerEventData Pointer(GameObject go, PointerEventData.InputButton button) =>
-            new PointerEventData { button = button, position = go.transform.position, pointerEnter = go };
+            new PointerEventData { button = button, pointerEnter = go };
 
         private static void Select(GameObject go)
         {
@@ -160,12 +156,10 @@ namespace StandIn
         private static List<T> Handlers<T>(GameObject go) =>
             go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
 
-        private static bool Execute<T>(GameObject go, Action<T> call)
+        private static void Execute<T>(GameObject go, Action<T> call)
         {
-            if (go == null) return false;
-            List<T> handlers = Handlers<T>(go);
-            foreach (T h in handlers) call(h);
-            return handlers.Count > 0;
+            if (go == null) return;
+            foreach (T h in Handlers<T>(go)) call(h);
         }
 
         private static GameObject FirstHandler<T>(GameObject go)

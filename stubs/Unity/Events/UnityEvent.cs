@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>A call wired as the inspector does: target object, method name, optional fixed argument.</summary>
     [Serializable]
@@ -18,18 +17,10 @@ namespace UnityEngine.Events
         public string methodName;
         public bool hasArgument;
         public Object objectArgument;
-        public string stringArgument;
-        public int intArgument;
-        public float floatArgument;
         public bool boolArgument;
-        public string argumentKind;
+        public bool isBoolArgument;
 
-        internal object Argument =>
-            argumentKind == "object" ? objectArgument :
-            argumentKind == "string" ? stringArgument :
-            argumentKind == "int" ? intArgument :
-            argumentKind == "float" ? floatArgument :
-            argumentKind == "bool" ? (object)boolArgument : null;
+        internal object Argument => isBoolArgument ? boolArgument : (object)objectArgument;
 
         internal void Invoke(object[] eventArgs)
         {
@@ -62,24 +53,20 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string method) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = method });
 
-        /// <summary>Stand-in helper (not Unity API): wires target.method(argument) with a fixed int/float/string/bool/Object argument.</summary>
+        /// <summary>Stand-in helper (not Unity API): wires target.method(argument) with a fixed bool or Object argument.</summary>
         public void AddPersistentListener(Object target, string method, object argument)
         {
-            var call = new PersistentCall { target = target, methodName = method, hasArgument = true };
-            switch (argument)
+            var call = new PersistentCall { target = target, methodName = method, hasArgument = true, isBoolArgument = argument is bool };
+            if (argument is bool b)
             {
-                case Object o: call.objectArgument = o; call.argumentKind = "object"; break;
-                case string s: call.stringArgument = s; call.argumentKind = "string"; break;
-                case int i: call.intArgument = i; call.argumentKind = "int"; break;
-                case float f: call.floatArgument = f; call.argumentKind = "float"; break;
-                case bool b: call.boolArgument = b; call.argumentKind = "bool"; break;
-                case null: call.argumentKind = "object"; break;
-                default: throw new ArgumentException("unsupported persistent argument type " + argument.GetType().Name);
+                call.boolArgument = b;
+            }
+            else
+            {
+                call.objectArgument = (Object)argument;
             }
             m_PersistentCalls.Add(call);
         }
-
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
         protected void InvokePersistent(object[] eventArgs)
         {
@@ -96,7 +83,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction> m_Calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
         public void RemoveAllListeners() => m_Calls.Clear();
 
         public void Invoke()
@@ -115,8 +101,6 @@ namespace UnityEngine.Events
         [NonSerialized] private List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
-        public void RemoveAllListeners() => m_Calls.Clear();
 
         public void Invoke(T0 arg0)
         {

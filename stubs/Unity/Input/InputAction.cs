@@ -4,36 +4,21 @@ using System.Collections.Generic;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
-
     public class InputAction
     {
-        public InputAction(string name = null) { this.name = name; }
-
-        public string name { get; }
-
         public event Action<CallbackContext> started;
-        public event Action<CallbackContext> performed;
-        public event Action<CallbackContext> canceled;
 
-        /// <summary>Stand-in: one press of the action's key (started, performed, canceled), as the `key` command gives it.</summary>
+        /// <summary>Stand-in: the press of the action's key that the `key` command gives.</summary>
         internal void Press()
         {
-            Raise(ref started, InputActionPhase.Started);
-            Raise(ref performed, InputActionPhase.Performed);
-            Raise(ref canceled, InputActionPhase.Canceled);
-        }
-
-        private void Raise(ref Action<CallbackContext> handlers, InputActionPhase p)
-        {
-            if (handlers == null) return;
-            var context = new CallbackContext(this, p);
-            foreach (Action<CallbackContext> handler in handlers.GetInvocationList())
+            if (started == null) return;
+            var context = new CallbackContext(true);
+            foreach (Action<CallbackContext> handler in started.GetInvocationList())
             {
                 // A handler of a destroyed object is dropped, as it would go with its scene's PlayerInput.
                 if (handler.Target is Object o && o == null)
                 {
-                    handlers -= handler;
+                    started -= handler;
                     continue;
                 }
                 handler(context);
@@ -42,18 +27,9 @@ namespace UnityEngine.InputSystem
 
         public struct CallbackContext
         {
-            /// <summary>Stand-in constructor (Unity makes these inside the Input System).</summary>
-            public CallbackContext(InputAction action, InputActionPhase phase)
-            {
-                this.action = action;
-                this.phase = phase;
-            }
+            internal CallbackContext(bool started) { this.started = started; }
 
-            public InputAction action { get; }
-            public InputActionPhase phase { get; }
-            public bool started => phase == InputActionPhase.Started;
-            public bool performed => phase == InputActionPhase.Performed;
-            public bool canceled => phase == InputActionPhase.Canceled;
+            public bool started { get; }
         }
     }
 }
@@ -71,7 +47,7 @@ namespace StandIn
         {
             if (!s_Actions.TryGetValue(name, out var action))
             {
-                action = new UnityEngine.InputSystem.InputAction(name);
+                action = new UnityEngine.InputSystem.InputAction();
                 s_Actions[name] = action;
             }
             return action;

@@ -3,55 +3,25 @@ using System;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
+    public enum AsyncOperationStatus { None, Succeeded }
 
     public struct AsyncOperationHandle<TObject>
     {
         private readonly Func<float> m_Progress;
-        private readonly TObject m_Result;
 
-        internal AsyncOperationHandle(Func<float> progress, TObject result)
-        {
-            m_Progress = progress;
-            m_Result = result;
-        }
+        internal AsyncOperationHandle(Func<float> progress) { m_Progress = progress; }
 
         public bool IsValid() => m_Progress != null;
         public float PercentComplete => m_Progress != null ? Mathf.Clamp01(m_Progress()) : 0f;
         public bool IsDone => IsValid() && PercentComplete >= 1f;
         public AsyncOperationStatus Status => IsDone ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.None;
         public Exception OperationException => null;
-        public TObject Result => IsDone ? m_Result : default;
     }
 }
 
 namespace UnityEngine.Localization
 {
-    [Serializable]
-    public struct LocaleIdentifier
-    {
-        [SerializeField] private string m_Code;
-
-        public LocaleIdentifier(string code) { m_Code = code; }
-
-        public string Code => m_Code;
-        public override string ToString() => m_Code;
-    }
-
-    public class Locale : ScriptableObject
-    {
-        [SerializeField] private LocaleIdentifier m_Identifier;
-
-        public LocaleIdentifier Identifier { get => m_Identifier; set => m_Identifier = value; }
-
-        public static Locale CreateLocale(string code)
-        {
-            var locale = CreateInstance<Locale>();
-            locale.m_Identifier = new LocaleIdentifier(code);
-            locale.name = code;
-            return locale;
-        }
-    }
+    public class Locale : ScriptableObject { }
 }
 
 namespace UnityEngine.Localization.Settings
@@ -64,12 +34,8 @@ namespace UnityEngine.Localization.Settings
         private static Locale s_Selected;
         private static int s_InitStartFrame = -1;
 
-        /// <summary>The selected locale ("en" until something selects another).</summary>
-        public static Locale SelectedLocale
-        {
-            get => s_Selected ?? (s_Selected = Locale.CreateLocale("en"));
-            set => s_Selected = value;
-        }
+        /// <summary>The selected locale: one "en" locale, as nothing selects another here.</summary>
+        public static Locale SelectedLocale => s_Selected ?? (s_Selected = new Locale { name = "en" });
 
         /// <summary>Starts on first use and completes InitializationFrames frames later.</summary>
         public static AsyncOperationHandle<LocalizationSettings> InitializationOperation
@@ -77,8 +43,7 @@ namespace UnityEngine.Localization.Settings
             get
             {
                 if (s_InitStartFrame < 0 || Time.frameCount < s_InitStartFrame) s_InitStartFrame = Time.frameCount;
-                return new AsyncOperationHandle<LocalizationSettings>(
-                    () => (Time.frameCount - s_InitStartFrame) / (float)InitializationFrames, null);
+                return new AsyncOperationHandle<LocalizationSettings>(() => (Time.frameCount - s_InitStartFrame) / (float)InitializationFrames);
             }
         }
     }

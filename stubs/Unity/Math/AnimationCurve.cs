@@ -8,17 +8,8 @@ namespace UnityEngine
     {
         public float time;
         public float value;
-        public float inTangent;
-        public float outTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
-        }
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     [Serializable]
@@ -29,20 +20,13 @@ namespace UnityEngine
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
 
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Keys.Clone();
-            set => m_Keys = value ?? new Keyframe[0];
-        }
-
         public int length => m_Keys.Length;
         public Keyframe this[int index] => m_Keys[index];
 
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 
-
-        /// <summary>Hermite interpolation between the keys around time; clamped outside them.</summary>
+        /// <summary>Hermite interpolation (flat tangents, as EaseInOut's) between the keys around time; clamped outside them.</summary>
         public float Evaluate(float time)
         {
             if (m_Keys.Length == 0) return 0f;
@@ -53,9 +37,8 @@ namespace UnityEngine
                 if (time > b.time) continue;
                 float dt = b.time - a.time;
                 if (dt <= 0f) return b.value;
-                float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-                return (2f * t3 - 3f * t2 + 1f) * a.value + (t3 - 2f * t2 + t) * dt * a.outTangent
-                    + (-2f * t3 + 3f * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+                float t = (time - a.time) / dt;
+                return a.value + (b.value - a.value) * t * t * (3f - 2f * t);
             }
             return m_Keys[m_Keys.Length - 1].value;
         }

@@ -75,8 +75,7 @@ namespace UnityEngine.Networking
         public const string kHttpVerbGET = "GET";
 
         private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = Timeout.InfiniteTimeSpan };
-        private static readonly List<Task> s_InFlight = new List<Task>();
-        private static bool s_Hooked;
+        private static int s_InFlight;
 
         private readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>();
         private Dictionary<string, string> m_ResponseHeaders;
@@ -94,14 +93,13 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
 
-        public string url { get; set; }
-        public string method { get; set; }
+        public string url { get; }
+        public string method { get; }
         /// <summary>Seconds; 0 means no timeout.</summary>
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
         public long responseCode { get; private set; }
-        public string error { get; private set; }
         public bool isDone => m_Done;
         public ulong downloadedBytes => (ulong)Interlocked.Read(ref m_Downloaded);
 
@@ -115,20 +113,9 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            if (m_Operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its properties cannot be changed");
-            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
-                throw new ArgumentException("Cannot connect to destination host: " + url);
             m_Operation = new UnityWebRequestAsyncOperation();
-            Task task = Task.Run(Run);
-            lock (s_InFlight)
-            {
-                s_InFlight.Add(task);
-                if (!s_Hooked)
-                {
-                    s_Hooked = true;
-                    StandIn.FrameHooks.Tweens += HoldFrame;
-                }
-            }
+            Interlocked.Increment(ref s_InFlight);
+            Task.Run(Run);
             return m_Operation;
         }
 
@@ -153,39 +140,20 @@ namespace UnityEngine.Networking
                             Interlocked.Add(ref m_Downloaded, n);
                         }
                     }
-                    if ((int)response.StatusCode >= 400)
-                    {
-                        result = Result.ProtocolError;
-                        error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
-                    }
-                    else
-                    {
-                        result = Result.Success;
-                    }
+                    result = (int)response.StatusCode >= 400 ? Result.ProtocolError : Result.Success;
                 }
-            }
-            catch (OperationCanceledException)
-            {
-                aborted = true;
-                result = Result.ConnectionError;
-                error = m_Aborted ? "Request aborted" : "Request timeout";
-            }
-            catch (HttpRequestException e)
-            {
-                aborted = true;
-                result = Result.ConnectionError;
-                error = e.Message.StartsWith("Cannot resolve") ? e.Message : "Cannot connect to destination host (" + e.Message + ")";
             }
             catch (Exception e)
             {
+                // Refused, unreachable, timed out or aborted: a connection error, as in Unity.
                 aborted = true;
-                result = m_Aborted ? Result.ConnectionError : Result.DataProcessingError;
-                error = m_Aborted ? "Request aborted" : e.Message;
+                result = e is OperationCanceledException || e is HttpRequestException || m_Aborted ? Result.ConnectionError : Result.DataProcessingError;
             }
             try { downloadHandler?.Complete(aborted); }
             catch (Exception) { }
             m_Done = true;
             m_Operation.Done();
+            Interlocked.Decrement(ref s_InFlight);
         }
 
         /// <summary>Follows up to 32 redirects, as Unity does; only this machine is reached (other hosts fail to resolve).</summary>
@@ -204,17 +172,8 @@ namespace UnityEngine.Networking
             }
         }
 
-        /// <summary>While requests are in flight, a frame waits for them up to 1/60 s of real time (a real frame's length).</summary>
-        private static void HoldFrame()
-        {
-            Task[] tasks;
-            lock (s_InFlight)
-            {
-                s_InFlight.RemoveAll(t => t.IsCompleted);
-                tasks = s_InFlight.ToArray();
-            }
-            if (tasks.Length > 0) Task.WaitAll(tasks, 17);
-        }
+        /// <summary>True while a request is in flight (a frame then lasts up to its real 1/60 s: StandIn.World).</summary>
+        internal static bool Busy => Volatile.Read(ref s_InFlight) > 0;
 
         public void Abort()
         {

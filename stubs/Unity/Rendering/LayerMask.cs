@@ -15,7 +15,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(layerName)) return -1;
             int index = s_Names.IndexOf(layerName);
             if (index >= 0) return index;
-            if (s_Names.Count >= 32) return -1;
             s_Names.Add(layerName);
             return s_Names.Count - 1;
         }

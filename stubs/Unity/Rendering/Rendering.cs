@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -21,26 +21,16 @@ namespace UnityEngine
             }
             return id;
         }
-
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
-    public class Material : Object
-    {
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source) { shader = source.shader; name = source.name; }
-    }
+    public class Material : Object { }
 
     public sealed class MaterialPropertyBlock
     {
         internal readonly Dictionary<int, object> m_Values = new Dictionary<int, object>();
 
         public void SetColor(int nameID, Color value) => m_Values[nameID] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value) => m_Values[nameID] = value;
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
+        public void SetTexture(string name, Texture value) => m_Values[Shader.PropertyToID(name)] = value;
     }
 
     public class Renderer : Component
@@ -71,10 +61,7 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public sealed class Mesh : Object
-    {
-        public Mesh() { name = ""; }
-    }
+    public sealed class Mesh : Object { }
 
     public sealed class MeshFilter : Component
     {
@@ -115,11 +102,7 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), name = texture != null ? texture.name : "" };
+        /// <summary>A sprite named after its texture (only the name is shown here).</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture != null ? texture.name : "" };
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in of Unity's Instantiate for this game's console player: clones a hierarchy and re-points references inside it.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -12,7 +12,7 @@ namespace StandIn
 {
     public static class Player
     {
-        private sealed class SceneEntry
+        internal sealed class SceneEntry
         {
             public int Index;
             public string Name;
@@ -24,8 +24,7 @@ namespace StandIn
         private static SceneEntry s_PendingScene;
         private static AsyncOperation s_PendingOperation;
 
-        public static TextWriter Output { get; private set; } = Console.Out;
-        public static IReadOnlyDictionary<string, string> Options => s_Options;
+        internal static TextWriter Output { get; private set; } = Console.Out;
         public static string Version { get; set; } = "1.0.0";
 
         internal static bool IsEditor;
@@ -34,7 +33,7 @@ namespace StandIn
         internal static Scene ActiveScene;
 
         // The value after --name, "" for a flag without a value, null when the option was not given.
-        public static string GetOption(string name) => s_Options.TryGetValue(name.TrimStart('-'), out string value) ? value : null;
+        public static string GetOption(string name) => s_Options.TryGetValue(name, out string value) ? value : null;
 
         public static void RegisterScene(int buildIndex, string name, Action build) =>
             s_Scenes.Add(new SceneEntry { Index = buildIndex, Name = name, Build = build });
@@ -64,9 +63,8 @@ namespace StandIn
 
             World.Deferring = false;
             List<MethodInfo> boot = BootMethods();
-            RunBoot(boot, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
-            var first = (SceneEntry)FindScene(null, 0);
+            RunBoot(boot, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.BeforeSceneLoad);
+            SceneEntry first = FindScene(null, 0);
             if (first == null)
             {
                 Debug.LogError("no scene with build index 0");
@@ -75,7 +73,6 @@ namespace StandIn
             {
                 Load(first);
             }
-            RunBoot(boot, RuntimeInitializeLoadType.AfterSceneLoad);
 
             string line;
             while (!QuitRequested && (line = input.ReadLine()) != null)
@@ -126,45 +123,18 @@ namespace StandIn
             }
         }
 
-        // The game's assemblies: those of the scene builders and the entry assembly, and what they reference, that use the stand-in.
+        // The game's code: the scene builders' assemblies and those they reference that use the stand-in.
         private static List<MethodInfo> BootMethods()
         {
             string standIn = typeof(Player).Assembly.GetName().Name;
-            var seen = new HashSet<string>();
-            var queue = new Queue<Assembly>(s_Scenes.Select(s => s.Build.Method.DeclaringType?.Assembly).Append(Assembly.GetEntryAssembly()).Where(a => a != null));
-            var methods = new List<MethodInfo>();
-            while (queue.Count > 0)
-            {
-                Assembly assembly = queue.Dequeue();
-                AssemblyName[] references = assembly.GetReferencedAssemblies();
-                if (!seen.Add(assembly.FullName) || (assembly != typeof(Player).Assembly && references.All(r => r.Name != standIn)))
-                {
-                    continue;
-                }
-                foreach (AssemblyName reference in references)
-                {
-                    try
-                    {
-                        queue.Enqueue(Assembly.Load(reference));
-                    }
-                    catch (Exception)
-                    {
-                        // A reference that cannot be loaded holds no game code.
-                    }
-                }
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types.Where(t => t != null).ToArray();
-                }
-                methods.AddRange(types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) && m.GetParameters().Length == 0));
-            }
-            return methods;
+            List<Assembly> builders = s_Scenes.Select(s => s.Build.Method.DeclaringType.Assembly).Distinct().ToList();
+            return builders.Concat(builders.SelectMany(a => a.GetReferencedAssemblies()).Where(r => r.Name != standIn).Select(Assembly.Load)
+                    .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == standIn)))
+                .Distinct()
+                .SelectMany(a => a.GetTypes())
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)))
+                .ToList();
         }
 
         private static void RunBoot(List<MethodInfo> methods, params RuntimeInitializeLoadType[] kinds)
@@ -185,17 +155,15 @@ namespace StandIn
             }
         }
 
-        internal static object FindScene(string name, int index) =>
+        internal static SceneEntry FindScene(string name, int index) =>
             s_Scenes.FirstOrDefault(s => name != null ? s.Name == name || ("Assets/Scenes/" + s.Name + ".unity") == name : s.Index == index);
 
-        internal static bool RequestLoad(string name, int index, AsyncOperation operation)
+        internal static bool RequestLoad(string name, AsyncOperation operation)
         {
-            var entry = (SceneEntry)FindScene(name, index);
+            SceneEntry entry = FindScene(name, -1);
             if (entry == null)
             {
-                Debug.LogError(name != null
-                    ? "Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded."
-                    : "Scene with build index " + index + " couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
                 return false;
             }
             s_PendingScene = entry;

@@ -12,7 +12,6 @@ namespace StandIn
         private sealed class Routine
         {
             public MonoBehaviour Owner;
-            public IEnumerator Root;
             public readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
             public Coroutine Handle;
             public object Wait;
@@ -33,16 +32,17 @@ namespace StandIn
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var r = new Routine { Owner = owner, Root = routine, Handle = new Coroutine() };
+            var r = new Routine { Owner = owner, Handle = new Coroutine() };
             r.Stack.Push(routine);
             s_Routines.Add(r);
             Advance(r);
             return r.Handle;
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine handle, IEnumerator routine)
+        /// <summary>Stops the owner's coroutine of that handle, or all of them when handle is null.</summary>
+        internal static void Stop(MonoBehaviour owner, Coroutine handle)
         {
-            foreach (Routine r in s_Routines.Where(r => ReferenceEquals(r.Owner, owner) && (handle == null || r.Handle == handle) && (routine == null || r.Root == routine)).ToList())
+            foreach (Routine r in s_Routines.Where(r => ReferenceEquals(r.Owner, owner) && (handle == null || r.Handle == handle)).ToList())
             {
                 Finish(r);
             }
@@ -129,7 +129,6 @@ namespace StandIn
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) => s_Timers.RemoveAll(t => t.Owner == (object)owner && (method == null || t.Method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => s_Timers.Any(t => t.Owner == (object)owner && t.Method == method);
 
         internal static void StepInvokes()
         {

@@ -24,7 +24,7 @@ namespace StandIn
                     chain.Insert(0, t);
                 }
                 fields = chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    .Where(f => !f.IsInitOnly && !f.IsNotSerialized
+                    .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)))
                         && (IsSerializable(f.FieldType) || f.IsDefined(typeof(SerializeReference))))
                     .ToArray();

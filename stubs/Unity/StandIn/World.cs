@@ -98,12 +98,17 @@ namespace StandIn
         {
             foreach (MonoBehaviour b in objects.SelectMany(g => g.m_Components.OfType<MonoBehaviour>()).ToList())
             {
-                Scheduler.Stop(b, null, null);
-                if (b.m_EnableCalled)
-                {
-                    b.m_EnableCalled = false;
-                    CallMessage(b, "OnDisable");
-                }
+                Scheduler.Stop(b, null);
+                Disable(b);
+            }
+        }
+
+        private static void Disable(MonoBehaviour b)
+        {
+            if (b.m_EnableCalled)
+            {
+                b.m_EnableCalled = false;
+                CallMessage(b, "OnDisable");
             }
         }
 
@@ -117,10 +122,9 @@ namespace StandIn
             {
                 Activate(b.gameObject);
             }
-            else if (b.m_EnableCalled)
+            else
             {
-                b.m_EnableCalled = false;
-                CallMessage(b, "OnDisable");
+                Disable(b);
             }
         }
 
@@ -183,12 +187,8 @@ namespace StandIn
             {
                 if (component is MonoBehaviour b)
                 {
-                    Scheduler.Stop(b, null, null);
-                    if (b.m_EnableCalled)
-                    {
-                        b.m_EnableCalled = false;
-                        CallMessage(b, "OnDisable");
-                    }
+                    Scheduler.Stop(b, null);
+                    Disable(b);
                     if (b.m_Awoken)
                     {
                         CallMessage(b, "OnDestroy");
@@ -234,7 +234,7 @@ namespace StandIn
             Scheduler.StepInvokes();
             try
             {
-                FrameHooks.RaiseTweens();
+                DG.Tweening.TweenManager.Tick();
             }
             catch (Exception e)
             {
@@ -288,10 +288,10 @@ namespace StandIn
                 return null;
             }
         }
-    
+
         /// <summary>
-        /// Frames run without sleeping; while the game's own background work (Task.Run) is busy, a frame lasts up to
-        /// the real 1/60 s it stands for, so that work ends after as many frames as it would in a player.
+        /// Frames run without sleeping; while background work (the game's Task.Run, a web request) is busy, a frame lasts
+        /// up to the real 1/60 s it stands for, so that work ends after as many frames as it would in a player.
         /// </summary>
         private static void HoldWhileWorkersRun()
         {
@@ -300,12 +300,12 @@ namespace StandIn
             while (watch.ElapsedMilliseconds < 17)
             {
                 System.Threading.ThreadPool.GetAvailableThreads(out int available, out _);
-                if (max - available <= 0)
+                if (max - available <= 0 && !UnityEngine.Networking.UnityWebRequest.Busy)
                 {
                     return;
                 }
                 System.Threading.Thread.Sleep(1);
             }
         }
-}
+    }
 }

@@ -25,13 +25,11 @@ namespace TMPro
 
         [SerializeField] private string m_Text = "";
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private TMP_Text m_TextComponent;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
 
-        public TMP_Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
+        public OnChangeEvent onValueChanged => m_OnValueChanged;
+        public SubmitEvent onSubmit => m_OnSubmit;
 
         /// <summary>0 means no limit. A lower limit cuts the current text.</summary>
         public int characterLimit
@@ -54,7 +52,6 @@ namespace TMPro
                 if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
                 if (v == m_Text) return;
                 m_Text = v;
-                if (m_TextComponent != null) m_TextComponent.text = v;
                 m_OnValueChanged.Invoke(v);
             }
         }

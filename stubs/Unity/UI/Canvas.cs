@@ -24,12 +24,10 @@ namespace UnityEngine
         [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private bool m_BlocksRaycasts = true;
-        [SerializeField] private bool m_IgnoreParentGroups;
 
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public bool blocksRaycasts { get => m_BlocksRaycasts; set => m_BlocksRaycasts = value; }
-        public bool ignoreParentGroups { get => m_IgnoreParentGroups; set => m_IgnoreParentGroups = value; }
 
         /// <summary>Stand-in helper: false when an enabled group on go or above it turns interaction (or raycasts) off.</summary>
         internal static bool Allows(GameObject go, bool raycasts)
@@ -40,7 +38,6 @@ namespace UnityEngine
                 {
                     if (!g.enabled) continue;
                     if (!(raycasts ? g.blocksRaycasts : g.interactable)) return false;
-                    if (g.ignoreParentGroups) return true;
                 }
             }
             return true;

@@ -89,7 +89,7 @@ namespace Start.Data
             HealEvent = EventPrefab("Healing", 0.3f);
             GameObject healNumbers = RunCards.Child(HealEvent, "Numbers", typeof(DamageNumberSpawner));
             StandIn.Content.Set(healNumbers.GetComponent<DamageNumberSpawner>(), "_damageNumberPrefab", Number);
-            DeathEvent = EventPrefab("Death", 0.3f);
+            DeathEvent = BuildDeathEvent();
             ActivationSequence = BuildActivationSequence();
 
             GameObject durationEffect = EventPrefab("BuffDuration", 3600f, typeof(BuffVisualDuration));
@@ -213,6 +213,23 @@ namespace Start.Data
             T state = child.GetComponent<T>();
             StandIn.Content.Set(state, "_duration", seconds);
             return state;
+        }
+
+        /// <summary>A creature's death: it waits for the deaths chained with it, then the creature sinks; clicks wait meanwhile.</summary>
+        private static GameObject BuildDeathEvent()
+        {
+            GameObject root = StandIn.Content.MakePrefab("GameEvent_Death", typeof(GameEventController), typeof(LifeTime));
+            GameEventController controller = root.GetComponent<GameEventController>();
+            StandIn.Content.Set(controller, "_inhibitsInteraction", true);
+            GameEventStateWaitForDeaths wait = State<GameEventStateWaitForDeaths>(root, "WaitForDeaths", 0f);
+            StandIn.Content.Set(wait, "_minimumSeconds", 0.3f);
+            GameEventState sink = State<GameEventState>(root, "Sink", 0.3f);
+            GameEventActionSink sinkAction = sink.gameObject.AddComponent<GameEventActionSink>();
+            StandIn.Content.Set(sinkAction, "_speed", 1f);
+            StandIn.Content.Set(sinkAction, "_duration", 0.3f);
+            StandIn.Content.Set(wait, "_nextState", sink);
+            StandIn.Content.Set(controller, "_startingState", wait);
+            return root;
         }
 
         private static GameObject BuildActivationSequence()

@@ -21,15 +21,18 @@ public class LoadingScreenTests
     }
 
     [Fact]
-    public void UpdateCacheIsEmptiedAtStart()
+    public void UpdateCacheIsEmptiedAtStartAndDeadSubscribersAreSweptAfterAnUnload()
     {
         string data = GamePlayer.NewDataDir();
         string updates = Path.Combine(data, "cache", "Updates");
         Directory.CreateDirectory(updates);
         File.WriteAllText(Path.Combine(updates, "old_installer.exe"), "x");
 
-        GamePlayer.Run(data, "wait 0.1\n");
+        // A second campaign reloads the game scene: its destroyed objects leave the static events.
+        string output = GamePlayer.Play(data, string.Format(CampaignTests.NameGuild, "A")
+            + "click LeaveCampaign\nwait 1\nclick NewCampaign\nwait 2\n");
 
         Assert.Empty(Directory.GetFiles(updates));
+        Assert.Matches(@"\[log\] STATIC_EVENT_SWEEPER : \d+ dead subscriber\(s\) removed after unloading DungeonScene: .*GameEventDispatcher\.On", output);
     }
 }

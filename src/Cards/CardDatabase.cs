@@ -14,42 +14,16 @@ namespace Cards
         [SerializeField] private List<CardDefinition> _cards = new List<CardDefinition>();
         [SerializeField] private List<LibraryShelfDefinition> _shelves = new List<LibraryShelfDefinition>();
 
-        private Dictionary<CardId, CardDefinition> _cardsById;
-
-        /// <summary>
-        /// Every card definition, in database order.
-        /// </summary>
-        public IReadOnlyList<CardDefinition> GetAll() => _cards;
-
         public IReadOnlyList<LibraryShelfDefinition> GetShelves() => _shelves;
 
         /// <summary>
         /// The archetype (level 0) definition of a card, or null for an id the database does not hold.
         /// </summary>
-        public CardDefinition GetPrefab(CardId cardId)
-        {
-            if (_cardsById == null)
-            {
-                _cardsById = new Dictionary<CardId, CardDefinition>();
-                foreach (CardDefinition card in _cards)
-                {
-                    // The first definition of an id wins; a duplicate is reported once.
-                    if (card == null || _cardsById.ContainsKey(card.CardId))
-                    {
-                        Debug.LogWarning($"CARD_DATABASE : {(card != null ? card.name : "<null>")} skipped (no card or duplicate id).");
-                        continue;
-                    }
-                    _cardsById.Add(card.CardId, card);
-                }
-            }
-
-            _cardsById.TryGetValue(cardId, out CardDefinition definition);
-            return definition;
-        }
+        public CardDefinition GetPrefab(CardId cardId) => _cards.Find(card => card.CardId == cardId);
 
         public List<CardDefinition> GetCardsByHero(HeroId heroId)
         {
-            return _cards.FindAll(card => card != null && card.HeroId == heroId);
+            return _cards.FindAll(card => card.HeroId == heroId);
         }
 
         /// <summary>
@@ -57,7 +31,7 @@ namespace Cards
         /// </summary>
         public List<CardDefinition> GetCardsByShelf(LibraryShelfId shelfId)
         {
-            return _cards.FindAll(card => card != null && GetShelfOf(card.CardId) is LibraryShelfDefinition shelf && shelf.Id == shelfId);
+            return _cards.FindAll(card => GetShelfOf(card.CardId) is LibraryShelfDefinition shelf && shelf.Id == shelfId);
         }
 
         /// <summary>
@@ -65,7 +39,7 @@ namespace Cards
         /// </summary>
         public LibraryShelfDefinition GetShelfOf(CardId cardId)
         {
-            return _shelves.Find(shelf => shelf != null && shelf.Contains(cardId));
+            return _shelves.Find(shelf => shelf.Contains(cardId));
         }
     }
 }

@@ -31,7 +31,6 @@ namespace Cards
         /// </summary>
         public static event Action OnDeckChanged;
 
-        public static HeroId DeckHeroId => _deckHeroId;
         public static IReadOnlyList<CardId> CurrentDeck => _deck;
 
         /// <summary>
@@ -39,10 +38,8 @@ namespace Cards
         /// </summary>
         public static List<CardId> GetHeroDeck(HeroId heroId)
         {
-            AccountData accountData = GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
-            List<CardId> saved = accountData != null ? accountData.GetHeroDeck(heroId) : null;
-            HeroDefinition hero = HeroManager.GetHeroDefinition(heroId);
-            var deck = new List<CardId>(saved ?? (hero != null ? hero.StartingDeck : (IEnumerable<CardId>)Array.Empty<CardId>()));
+            List<CardId> deck = GlobalManager.GameContext.AccountData.GetHeroDeck(heroId)
+                ?? new List<CardId>(HeroManager.GetHeroDefinition(heroId).StartingDeck);
             deck.RemoveAll(cardId => !CardCollection.IsUnlocked(cardId));
             return deck;
         }
@@ -77,10 +74,6 @@ namespace Cards
 
             // The resolved definition, since an upgrade may raise max_per_deck.
             CardDefinition definition = CardCollection.GetResolved(cardId);
-            if (definition == null || !CardCollection.IsUnlocked(cardId))
-            {
-                return;
-            }
             int count = Count(cardId);
             if (count >= definition.MaxPerDeck)
             {

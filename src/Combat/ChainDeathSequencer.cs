@@ -19,10 +19,6 @@ namespace Combat
 
         public void Enqueue(EncounterControllerCombat encounterControllerCombat)
         {
-            if (_pendingDeaths.Count == 0)
-            {
-                _nextDeathTime = Mathf.Max(_nextDeathTime, Time.time);
-            }
             _pendingDeaths.Enqueue(encounterControllerCombat);
         }
 

@@ -27,7 +27,6 @@ namespace Combat
         private readonly Dictionary<CardTagEnum, int> _costDiscounts = new Dictionary<CardTagEnum, int>();
 
         public bool CombatIsOngoing => _combatIsOngoing;
-        public EncounterControllerCombat CurrentEncounter => _currentEncounter;
 
         private void Awake()
         {
@@ -60,11 +59,8 @@ namespace Combat
         {
             _currentEncounter = encounterControllerCombat;
             Debug.Log($"COMBAT : {encounterControllerCombat.EncounterGameEntity.name} blocks the way");
-            if (_combatPanel != null)
-            {
-                _combatPanel.SetEncounterController(encounterControllerCombat);
-                _combatPanel.EnablePanel();
-            }
+            _combatPanel.SetEncounterController(encounterControllerCombat);
+            _combatPanel.EnablePanel();
         }
 
         /// <summary>
@@ -72,10 +68,6 @@ namespace Combat
         /// </summary>
         public void Engage()
         {
-            if (_currentEncounter == null || !_currentEncounter.IsAlive)
-            {
-                return;
-            }
             StartEngagement(_currentEncounter);
         }
 
@@ -85,17 +77,13 @@ namespace Combat
         /// </summary>
         public void Retreat()
         {
-            if (_currentEncounter == null)
-            {
-                return;
-            }
             Debug.Log($"COMBAT : retreating from {_currentEncounter.EncounterGameEntity.name}");
             CloseCombat();
             ResumeExploration();
         }
 
         /// <summary>
-        /// Called once a creature has died (or gone with its floor): its fight is over and exploration goes on.
+        /// Called once a creature has died: its fight is over and exploration goes on.
         /// </summary>
         public void OnEncounterDefeated(EncounterControllerCombat encounterControllerCombat)
         {
@@ -112,7 +100,7 @@ namespace Combat
         /// </summary>
         private static void ResumeExploration()
         {
-            if (GlobalManager.DungeonBoardController != null && GlobalManager.DungeonBoardController.IsExplorationBlocked)
+            if (GlobalManager.DungeonBoardController.IsExplorationBlocked)
             {
                 GlobalManager.GameManager.ProcedWithExploration();
             }
@@ -122,10 +110,7 @@ namespace Combat
         {
             EndEngagement();
             _currentEncounter = null;
-            if (_combatPanel != null)
-            {
-                _combatPanel.DisablePanel();
-            }
+            _combatPanel.DisablePanel();
         }
 
         private void StartEngagement(EncounterControllerCombat encounterControllerCombat)
@@ -139,7 +124,7 @@ namespace Combat
             _combatIsOngoing = true;
             Debug.Log($"COMBAT : engaging {encounterControllerCombat.EncounterGameEntity.name}");
             // The log is live from now on: card texts counting it show its (empty) count.
-            GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent(0));
+            GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent());
         }
 
         private void EndEngagement()
@@ -151,8 +136,8 @@ namespace Combat
             _combatIsOngoing = false;
             _engagementCardLog.Clear();
             _costDiscounts.Clear();
-            GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent(0));
-            GameEventDispatcher.InvokeOnEngagementCostDiscountChanged(new EngagementCostDiscountChangedEvent(0, 0));
+            GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent());
+            GameEventDispatcher.InvokeOnEngagementCostDiscountChanged(new EngagementCostDiscountChangedEvent());
         }
 
         /// <summary>
@@ -168,7 +153,7 @@ namespace Combat
             _costDiscounts.TryGetValue(cardTag, out int current);
             _costDiscounts[cardTag] = current + discount;
             Debug.Log($"COMBAT : {cardTag} cards cost {current + discount} less this engagement");
-            GameEventDispatcher.InvokeOnEngagementCostDiscountChanged(new EngagementCostDiscountChangedEvent(cardTag, current + discount));
+            GameEventDispatcher.InvokeOnEngagementCostDiscountChanged(new EngagementCostDiscountChangedEvent());
         }
 
         /// <summary>
@@ -235,7 +220,7 @@ namespace Combat
             if (_combatIsOngoing)
             {
                 _engagementCardLog.Add(card.CardTag);
-                GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent(_engagementCardLog.Count));
+                GameEventDispatcher.InvokeOnEngagementCardLogChanged(new EngagementCardLogChangedEvent());
             }
             if (card.TryTakePendingReturn(out CardCopyCounters counters))
             {
@@ -287,10 +272,7 @@ namespace Combat
             GameEntityCreature creature = encounterControllerCombat.GameEntityCreature;
             Damage hit = new Damage(DamageTypeEnum.PHYSICAL, (int)creature.UnitStats.GetValue(StatID.ATTACK),
                 DamageEventSourceEnum.COMBAT, creature.gameObject);
-            if (encounterControllerCombat.TryGetComponent(out BuffManager buffManager))
-            {
-                buffManager.ProcessCounterAttackDamage(hit);
-            }
+            encounterControllerCombat.GetComponent<BuffManager>().ProcessCounterAttackDamage(hit);
             Debug.Log($"COMBAT : {creature.name} hits back for {hit.Amount}");
             if (hit.Amount > 0)
             {

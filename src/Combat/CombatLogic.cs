@@ -31,7 +31,6 @@ namespace Combat
                 damage.Amount -= PreventLethalDamage(damage.Amount, currentHp);
             }
 
-            damage.Overkill = Mathf.Max(0, damage.Amount - currentHp);
             player.SetUnitHP(currentHp - damage.Amount);
             Debug.Log($"COMBAT LOGIC : player takes {damage.Amount} {damage.Type} damage from {damage.Source} (HP {currentHp} -> {player.UnitHP})");
             GameEventDispatcher.InvokeOnDamageDealt(new DamageDealtEvent(player.gameObject, true, damage));
@@ -49,11 +48,6 @@ namespace Combat
         /// </summary>
         private static int PreventLethalDamage(int hpDamage, int currentHp)
         {
-            if (GlobalManager.PlayerDeckManager == null)
-            {
-                return 0;
-            }
-
             foreach (Card card in GlobalManager.PlayerDeckManager.GetHandCardList())
             {
                 if (card is PassiveCard passiveCard && passiveCard.PassiveEffect is ILethalDamagePrevention prevention)

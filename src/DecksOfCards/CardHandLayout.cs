@@ -23,11 +23,6 @@ namespace DecksOfCards
 
         public void AddCard(GameObject cardObject)
         {
-            if (cardObject == null)
-            {
-                return;
-            }
-
             cardObject.transform.SetParent(transform, false);
             if (cardObject.TryGetComponent(out Card card) && card.Definition != null)
             {
@@ -113,7 +108,7 @@ namespace DecksOfCards
 
             if (_raisesHandChanged)
             {
-                GameEventDispatcher.InvokeOnPlayerHandChanged(new PlayerHandChangedEvent(_cards.Count));
+                GameEventDispatcher.InvokeOnPlayerHandChanged(new PlayerHandChangedEvent());
             }
         }
     }

@@ -36,11 +36,6 @@ namespace DecksOfCards
         public void PrepareLoopSource(CardIdSet cardIdSet)
         {
             _loopSource.Clear();
-            if (cardIdSet == null)
-            {
-                return;
-            }
-
             foreach (CardId cardId in cardIdSet.CardIdList)
             {
                 CardDefinition definition = Resolve(cardId);
@@ -115,11 +110,6 @@ namespace DecksOfCards
         public void RestoreFromCardIds(List<CardId> cardIds)
         {
             _pile.Clear();
-            if (cardIds == null)
-            {
-                return;
-            }
-
             foreach (CardId cardId in cardIds)
             {
                 CardDefinition definition = Resolve(cardId);

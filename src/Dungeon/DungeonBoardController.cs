@@ -54,7 +54,7 @@ namespace Dungeon
             foreach (DungeonTilePositioning positioning in dungeonDefinition.TilePositionings)
             {
                 DungeonTileController tile = PlacePositioning(positioning);
-                if (tile != null && start)
+                if (start)
                 {
                     foreach (DungeonTileRoom room in tile.GetRoomArray())
                     {
@@ -71,22 +71,16 @@ namespace Dungeon
 
         public void InitializeFromSnapshot(BoardSnapshot boardSnapshot)
         {
-            Game.GameSetupData setup = GlobalManager.GameManager == null ? null : GlobalManager.GameManager.CurrentGameSetupData;
-            Prepare(boardSnapshot.GridSizeX, boardSnapshot.GridSizeY, setup == null || setup.DungeonSource == null ? null : setup.DungeonSource.Tileset);
+            // The source's definition gives the tileset, and the exit tile an infinite dungeon places again on a shift.
+            DungeonDefinition dungeonDefinition = GlobalManager.DungeonBuilder.Build(GlobalManager.GameManager.CurrentGameSetupData.DungeonSource);
+            Prepare(boardSnapshot.GridSizeX, boardSnapshot.GridSizeY, dungeonDefinition.Tileset);
+            _dungeonDefinition = dungeonDefinition;
 
             List<DungeonTileController> restored = new List<DungeonTileController>();
             foreach (TileSnapshot tileSnapshot in boardSnapshot.Tiles)
             {
-                if (GlobalManager.RunContentRegistry == null || !GlobalManager.RunContentRegistry.TryGet(tileSnapshot.TilePrefabKey, out GameObject prefab))
-                {
-                    Debug.LogError("DUNGEON BOARD : unknown tile prefab " + tileSnapshot.TilePrefabKey);
-                    continue;
-                }
+                GlobalManager.RunContentRegistry.TryGet(tileSnapshot.TilePrefabKey, out GameObject prefab);
                 DungeonTileController tile = _dungeonTileBuilder.BuildDungeonTileForRestore(prefab, _tilesRoot, tileSnapshot);
-                if (tile == null)
-                {
-                    continue;
-                }
                 FinishTile(tile, prefab);
                 tile.ApplyAbsentPresences(tileSnapshot.AbsentPresences);
                 Place(tile, new GridPosition(tileSnapshot.X, tileSnapshot.Y), (TileRotationEnum)tileSnapshot.Rotation, true);
@@ -116,10 +110,6 @@ namespace Dungeon
                 return null;
             }
             DungeonTileController tile = SpawnDungeonTile(positioning.TilePrefab);
-            if (tile == null)
-            {
-                return null;
-            }
             TileRotationEnum rotation = (TileRotationEnum)(((Mathf.FloorToInt(positioning.Rotation.eulerAngles.y / 90f + 0.5f) % 4) + 4) % 4);
             Place(tile, cell, rotation, true);
             return tile;
@@ -131,10 +121,6 @@ namespace Dungeon
         /// </summary>
         public void ShiftBoard()
         {
-            if (!_initialized)
-            {
-                return;
-            }
             // An exploration running under the shift (the exit was reached) stops there.
             _generation++;
             _exploring = false;
@@ -161,10 +147,7 @@ namespace Dungeon
                     tile.name = "Tile_" + x + "_" + (y - shift);
                 }
             }
-            if (_dungeonDefinition != null && _dungeonDefinition.TilePositionings.Count > 1)
-            {
-                PlacePositioning(_dungeonDefinition.TilePositionings[1]);
-            }
+            PlacePositioning(_dungeonDefinition.TilePositionings[1]);
             RefreshCells();
             Debug.Log("DUNGEON BOARD : board shifted by " + shift + " row(s)");
         }
@@ -172,10 +155,7 @@ namespace Dungeon
         private void Prepare(int sizeX, int sizeY, DungeonTileset tileset)
         {
             ShutDown();
-            if (tileset != null)
-            {
-                _dungeonTileBuilder.SetTileset(tileset);
-            }
+            _dungeonTileBuilder.SetTileset(tileset);
             _dungeonGrid = new DungeonGrid(sizeX, sizeY);
             _cellsRoot = NewChild("Cells");
             _tilesRoot = NewChild("Tiles");
@@ -205,10 +185,7 @@ namespace Dungeon
 
         public void ShutDown()
         {
-            if (GlobalManager.DungeonTileInteractionManager != null && GlobalManager.DungeonTileInteractionManager.IsInteracting)
-            {
-                GlobalManager.DungeonTileInteractionManager.CancelInteraction();
-            }
+            GlobalManager.DungeonTileInteractionManager.CancelInteraction();
             foreach (Transform root in new[] { _cellsRoot, _tilesRoot, _cardTilesRoot })
             {
                 if (root != null)
@@ -234,10 +211,6 @@ namespace Dungeon
         public DungeonTileController SpawnDungeonTile(GameObject dungeonTilePrefab)
         {
             DungeonTileController tile = _dungeonTileBuilder.BuildDungeonTile(dungeonTilePrefab, _cardTilesRoot);
-            if (tile == null)
-            {
-                return null;
-            }
             FinishTile(tile, dungeonTilePrefab);
             tile.gameObject.SetActive(false);
             return tile;
@@ -323,7 +296,7 @@ namespace Dungeon
         /// </summary>
         public bool CanPlaceTile(DungeonTileController tile, TilePosition cell)
         {
-            if (!_initialized || tile == null || IsPlaced(tile) || !_dungeonGrid.PositionIsValid(cell) || _dungeonGrid[cell] != null)
+            if (!_initialized || IsPlaced(tile) || !_dungeonGrid.PositionIsValid(cell) || _dungeonGrid[cell] != null)
             {
                 return false;
             }
@@ -351,7 +324,7 @@ namespace Dungeon
         /// </summary>
         public void PreviewTile(DungeonTileController tile, TilePosition cell)
         {
-            if (tile == null || IsPlaced(tile) || _dungeonGrid == null || !_dungeonGrid.PositionIsValid(cell))
+            if (IsPlaced(tile) || !_dungeonGrid.PositionIsValid(cell))
             {
                 return;
             }
@@ -362,7 +335,7 @@ namespace Dungeon
             tile.gameObject.SetActive(true);
             if (moved)
             {
-                GameEventDispatcher.InvokeOnDungeonTileMoved(new DungeonTileMovedEvent(tile));
+                GameEventDispatcher.InvokeOnDungeonTileMoved(new DungeonTileMovedEvent());
             }
         }
 
@@ -371,7 +344,7 @@ namespace Dungeon
         /// </summary>
         public void RotatePreview(DungeonTileController tile)
         {
-            if (tile == null || IsPlaced(tile))
+            if (IsPlaced(tile))
             {
                 return;
             }
@@ -379,7 +352,7 @@ namespace Dungeon
             tile.SetPosition(new TilePosition(tile.Position.x, tile.Position.y, rotation));
             tile.transform.localRotation = RotationOf(rotation);
             Debug.Log("DUNGEON BOARD : " + tile.name + " turned to " + rotation);
-            GameEventDispatcher.InvokeOnDungeonTileRotation(new DungeonTileRotationEvent(tile));
+            GameEventDispatcher.InvokeOnDungeonTileRotation(new DungeonTileRotationEvent());
         }
 
         /// <summary>
@@ -387,7 +360,7 @@ namespace Dungeon
         /// </summary>
         public void CancelPreview(DungeonTileController tile)
         {
-            if (tile == null || IsPlaced(tile))
+            if (IsPlaced(tile))
             {
                 return;
             }
@@ -396,16 +369,13 @@ namespace Dungeon
             tile.gameObject.SetActive(false);
         }
 
-        public bool TryPlaceTile(DungeonTileController tile, TilePosition cell)
+        /// <summary>
+        /// Places a tile where CanPlaceTile allows it and explores what it opens.
+        /// </summary>
+        public void PlaceTile(DungeonTileController tile, TilePosition cell)
         {
-            if (!CanPlaceTile(tile, cell))
-            {
-                Debug.Log("DUNGEON BOARD : " + (tile == null ? "no tile" : tile.name) + " refused at (" + cell.x + "," + cell.y + ")");
-                return false;
-            }
             Place(tile, new GridPosition(cell.x, cell.y), tile.Position.Rotation, false);
             RunExploration(true);
-            return true;
         }
 
         private void Place(DungeonTileController tile, GridPosition cell, TileRotationEnum rotation, bool onBuild)
@@ -422,7 +392,7 @@ namespace Dungeon
             tile.Deploy();
             RefreshCells();
             Debug.Log("DUNGEON BOARD : " + (tile.SourcePrefab != null ? tile.SourcePrefab.name : tile.name) + " placed at " + tile.Position);
-            GameEventDispatcher.InvokeOnDungeonTilePlaced(new DungeonTilePlacedEvent(tile, onBuild));
+            GameEventDispatcher.InvokeOnDungeonTilePlaced(new DungeonTilePlacedEvent(onBuild));
         }
 
         /// <summary>
@@ -460,10 +430,6 @@ namespace Dungeon
         /// </summary>
         private void RefreshCells()
         {
-            if (_cells == null || _dungeonGrid == null)
-            {
-                return;
-            }
             for (int y = 0; y < _dungeonGrid.Height; y++)
             {
                 for (int x = 0; x < _dungeonGrid.Width; x++)
@@ -561,7 +527,7 @@ namespace Dungeon
                 }
                 if (endsTurn)
                 {
-                    GameEventDispatcher.InvokeOnDungeonExplorationEnd(new DungeonExplorationEndEvent(exploredRooms));
+                    GameEventDispatcher.InvokeOnDungeonExplorationEnd(new DungeonExplorationEndEvent());
                 }
             }
             finally
@@ -577,7 +543,7 @@ namespace Dungeon
         {
             room.SetExplored(true);
             DungeonTileController tile = room.DungeonTileController;
-            if (_exploredTiles.Add(tile) && GlobalManager.GameContext != null && GlobalManager.GameContext.GameMetricsCollector != null)
+            if (_exploredTiles.Add(tile))
             {
                 GlobalManager.GameContext.GameMetricsCollector.GameMetrics.AddExploredTiles(1);
             }
@@ -660,44 +626,33 @@ namespace Dungeon
         /// A click on a board object: the target of the running tile interaction, else an encounter's player
         /// trigger (encounters of rooms not reached yet refuse, doors answer for themselves).
         /// </summary>
-        public bool HandleClick(GameObject clicked)
+        public void HandleClick(GameObject clicked)
         {
-            if (clicked == null || (GlobalManager.GameEventManager != null && !GlobalManager.GameEventManager.InteractionIsAllowed()))
-            {
-                return false;
-            }
-
             DungeonTileInteractionManager interactionManager = GlobalManager.DungeonTileInteractionManager;
-            if (interactionManager != null && interactionManager.IsInteracting)
+            bool done;
+            if (interactionManager.IsInteracting)
             {
-                bool activated = interactionManager.TryActivate(clicked);
-                if (activated && !_explorationBlocked)
+                done = interactionManager.TryActivate(clicked);
+            }
+            else
+            {
+                EncounterController encounter = clicked.GetComponentInParent<EncounterController>();
+                if (encounter == null)
                 {
-                    RunExploration(false);
+                    return;
                 }
-                return activated;
-            }
-
-            EncounterController encounter = clicked.GetComponentInParent<EncounterController>();
-            if (encounter == null)
-            {
-                return false;
-            }
-            if (!(encounter is EncounterControllerDoor) && encounter.ParentDungeonTileRoom != null && !encounter.ParentDungeonTileRoom.Reachable)
-            {
-                Debug.Log("DUNGEON BOARD : " + encounter.name + " is not reachable yet");
-                return false;
-            }
-            if (!encounter.TriggerByPlayer())
-            {
-                return false;
+                if (!(encounter is EncounterControllerDoor) && !encounter.ParentDungeonTileRoom.Reachable)
+                {
+                    Debug.Log("DUNGEON BOARD : " + encounter.name + " is not reachable yet");
+                    return;
+                }
+                done = encounter.TriggerByPlayer();
             }
             // A held exploration goes on when its creature's combat ends (ContinueExploration), not on a click.
-            if (!_explorationBlocked)
+            if (done && !_explorationBlocked)
             {
                 RunExploration(false);
             }
-            return true;
         }
 
         //=============================================================
@@ -707,11 +662,11 @@ namespace Dungeon
         {
             BoardSnapshot snapshot = new BoardSnapshot
             {
-                GridSizeX = _dungeonGrid == null ? 0 : _dungeonGrid.Width,
-                GridSizeY = _dungeonGrid == null ? 0 : _dungeonGrid.Height,
+                GridSizeX = _dungeonGrid.Width,
+                GridSizeY = _dungeonGrid.Height,
             };
             // In placement order (the order of the tiles root), so a restored board lists its tiles as before.
-            for (int i = 0; _tilesRoot != null && i < _tilesRoot.childCount; i++)
+            for (int i = 0; i < _tilesRoot.childCount; i++)
             {
                 if (_tilesRoot.GetChild(i).TryGetComponent(out DungeonTileController tile) && IsPlaced(tile))
                 {

@@ -20,15 +20,12 @@ namespace Dungeon
                 Position = new Vector3(dungeonSource.StartX, 0, dungeonSource.StartY),
                 Rotation = Quaternion.identity,
             });
-            if (dungeonSource.ExitTilePrefab != null)
+            definition.AddTilePositioning(new DungeonTilePositioning
             {
-                definition.AddTilePositioning(new DungeonTilePositioning
-                {
-                    TilePrefab = dungeonSource.ExitTilePrefab,
-                    Position = new Vector3(dungeonSource.ExitX, 0, dungeonSource.ExitY),
-                    Rotation = Quaternion.identity,
-                });
-            }
+                TilePrefab = dungeonSource.ExitTilePrefab,
+                Position = new Vector3(dungeonSource.ExitX, 0, dungeonSource.ExitY),
+                Rotation = Quaternion.identity,
+            });
             Debug.Log("DUNGEON BUILDER : Built " + dungeonSource.name + " (" + dungeonSource.GameMode + ", " + dungeonSource.SizeX + "x" + dungeonSource.SizeY + ")");
             return definition;
         }

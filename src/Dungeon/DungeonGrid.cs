@@ -12,7 +12,7 @@ namespace Dungeon
 
         public DungeonGrid(int width, int height)
         {
-            _tiles = new DungeonTileController[Mathf.Max(1, width), Mathf.Max(1, height)];
+            _tiles = new DungeonTileController[width, height];
         }
 
         public int Width => _tiles.GetLength(0);
@@ -54,10 +54,7 @@ namespace Dungeon
             DungeonTileController tile = _tiles[previousX, previousY];
             _tiles[previousX, previousY] = null;
             _tiles[newX, NewY] = tile;
-            if (tile != null)
-            {
-                tile.SetPosition(new TilePosition(newX, NewY, tile.Position.Rotation));
-            }
+            tile.SetPosition(new TilePosition(newX, NewY, tile.Position.Rotation));
         }
     }
 }

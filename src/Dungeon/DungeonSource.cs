@@ -20,7 +20,7 @@ namespace Dungeon
         [SerializeField] private GameObject _startTilePrefab;
         [SerializeField] private int _startX = 2;
         [SerializeField] private int _startY;
-        [Tooltip("Optional: a tile holding the exit, placed at build like the start tile.")]
+        [Tooltip("The tile holding the exit, placed at build like the start tile.")]
         [SerializeField] private GameObject _exitTilePrefab;
         [SerializeField] private int _exitX = 2;
         [SerializeField] private int _exitY = 4;

@@ -47,12 +47,8 @@ namespace DungeonTileInteractions
 
             _interaction = dungeonTileInteraction;
             _tile = dungeonTileController;
-            Game.GameContext context = GlobalManager.GameContext;
-            if (context != null)
-            {
-                _previousPhase = context.GamePhase;
-                context.SetGamePhase(GamePhaseEnum.DUNGEON_TILE_INTERACTION);
-            }
+            _previousPhase = GlobalManager.GameContext.GamePhase;
+            GlobalManager.GameContext.SetGamePhase(GamePhaseEnum.DUNGEON_TILE_INTERACTION);
             _interaction.StartInteraction(dungeonTileController);
             Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " started on " + dungeonTileController.name + ", click a target or cancel");
         }
@@ -85,7 +81,7 @@ namespace DungeonTileInteractions
             {
                 return;
             }
-            Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " cancelled, " + CardName() + " goes back to the hand");
+            Debug.Log("DUNGEON TILE INTERACTION MANAGER : " + _interaction.GetType().Name + " cancelled, " + _cardController.name + " goes back to the hand");
             Stop();
             _cardController = null;
         }
@@ -115,16 +111,10 @@ namespace DungeonTileInteractions
             DungeonTileInteraction interaction = _interaction;
             _interaction = null;
             interaction.StopInteraction();
-            Game.GameContext context = GlobalManager.GameContext;
-            if (context != null && context.GamePhase == GamePhaseEnum.DUNGEON_TILE_INTERACTION)
+            if (GlobalManager.GameContext.GamePhase == GamePhaseEnum.DUNGEON_TILE_INTERACTION)
             {
-                context.SetGamePhase(_previousPhase);
+                GlobalManager.GameContext.SetGamePhase(_previousPhase);
             }
-        }
-
-        private string CardName()
-        {
-            return _cardController == null ? "no card" : _cardController.name;
         }
     }
 }

@@ -31,14 +31,12 @@ namespace DungeonTiles
         private readonly List<EncounterControllerDoor> _preSpawnedDoors = new List<EncounterControllerDoor>();
         private readonly List<string> _brokenInternalWalls = new List<string>();
         private readonly List<KeyValuePair<EncounterController, EncounterSnapshot>> _pendingSnapshots = new List<KeyValuePair<EncounterController, EncounterSnapshot>>();
-        private bool _deployed;
         private GameObject _sourcePrefab;
 
         public TilePosition Position => _position;
         /// <summary>The prefab the tile was built from.</summary>
         public GameObject SourcePrefab => _sourcePrefab;
         public bool IsExternalWall => _isExternalWall;
-        public bool Deployed => _deployed;
 
         /// <summary>The side slots (relative to the tile) open right now.</summary>
         public TileConnectionsEnum OpenConnections => _openConnections;
@@ -101,7 +99,7 @@ namespace DungeonTiles
             int level = GlobalManager.GameContext.DungeonLevel;
             foreach (EncounterSpawner spawner in _doorSpawners)
             {
-                if (spawner == null || !Chance.Success(spawner.transform))
+                if (!Chance.Success(spawner.transform))
                 {
                     continue;
                 }
@@ -115,11 +113,7 @@ namespace DungeonTiles
 
         private void SetUpPreSpawnedDoor(EncounterController controller)
         {
-            if (!(controller is EncounterControllerDoor door))
-            {
-                Debug.LogError("DUNGEON TILE CONTROLLER : " + controller.name + " spawned by a door spawner is no door");
-                return;
-            }
+            EncounterControllerDoor door = (EncounterControllerDoor)controller;
             door.SetPreSpawned(true);
             TileConnectionsEnum side = door.GetConnectionSide();
             DungeonTileHelper.CloseRelativeSideConnection(this, side);
@@ -134,17 +128,13 @@ namespace DungeonTiles
         /// </summary>
         public void Deploy()
         {
-            _deployed = true;
             foreach (EncounterController encounter in GetEncounterControllers())
             {
                 encounter.Deploy();
             }
-            foreach (EncounterControllerDoor door in _doors)
+            foreach (EncounterControllerDoor door in GetDoors())
             {
-                if (door != null)
-                {
-                    door.Deploy();
-                }
+                door.Deploy();
             }
         }
 
@@ -169,7 +159,7 @@ namespace DungeonTiles
             return _preSpawnedDoors.Where(door => door != null);
         }
 
-        public IEnumerable<EncounterControllerDoor> GetDoors()
+        private IEnumerable<EncounterControllerDoor> GetDoors()
         {
             return _doors.Where(door => door != null);
         }
@@ -177,7 +167,7 @@ namespace DungeonTiles
         /// <summary>
         /// The room owning a side slot (relative); the first room when none does.
         /// </summary>
-        public DungeonTileRoom GetRoomBySide(TileConnectionsEnum side)
+        private DungeonTileRoom GetRoomBySide(TileConnectionsEnum side)
         {
             DungeonTileRoom[] rooms = GetRoomArray();
             foreach (DungeonTileRoom room in rooms)
@@ -262,18 +252,14 @@ namespace DungeonTiles
         //=============================================================
         public TileSnapshot CaptureSnapshot()
         {
-            string prefabKey = null;
-            if (_sourcePrefab != null && (GlobalManager.RunContentRegistry == null || !GlobalManager.RunContentRegistry.TryGetKey(_sourcePrefab, out prefabKey)))
-            {
-                prefabKey = _sourcePrefab.name;
-            }
+            GlobalManager.RunContentRegistry.TryGetKey(_sourcePrefab, out string prefabKey);
             TileSnapshot snapshot = new TileSnapshot
             {
                 TilePrefabKey = prefabKey,
                 X = _position.x,
                 Y = _position.y,
                 Rotation = (int)_position.Rotation,
-                Placed = GlobalManager.DungeonBoardController != null && GlobalManager.DungeonBoardController.IsPlaced(this),
+                Placed = GlobalManager.DungeonBoardController.IsPlaced(this),
             };
             DungeonTileRoom[] rooms = GetRoomArray();
             for (int i = 0; i < rooms.Length; i++)
@@ -292,7 +278,7 @@ namespace DungeonTiles
                 snapshot.Doors.Add(door.CaptureSnapshot());
             }
             snapshot.BrokenWalls.AddRange(_brokenInternalWalls);
-            foreach (ChancePresence presence in _sourcePrefab == null ? new ChancePresence[0] : _sourcePrefab.GetComponentsInChildren<ChancePresence>(true))
+            foreach (ChancePresence presence in _sourcePrefab.GetComponentsInChildren<ChancePresence>(true))
             {
                 string path = PathUnder(_sourcePrefab.transform, presence.transform);
                 if (transform.Find(path) == null)
@@ -319,7 +305,10 @@ namespace DungeonTiles
             }
         }
 
-        private static string PathUnder(Transform root, Transform child)
+        /// <summary>
+        /// The path of a child below the root, as Transform.Find takes it.
+        /// </summary>
+        public static string PathUnder(Transform root, Transform child)
         {
             string path = child.name;
             for (Transform current = child.parent; current != null && current != root; current = current.parent)
@@ -354,40 +343,22 @@ namespace DungeonTiles
 
         public void SpawnEncountersFromSnapshot(TileSnapshot snapshot)
         {
-            if (snapshot == null)
-            {
-                return;
-            }
             foreach (EncounterSnapshot encounterSnapshot in snapshot.Encounters)
             {
                 EncounterController encounter = SpawnFromSnapshot(encounterSnapshot, true);
-                if (encounter != null)
-                {
-                    _pendingSnapshots.Add(new KeyValuePair<EncounterController, EncounterSnapshot>(encounter, encounterSnapshot));
-                }
+                _pendingSnapshots.Add(new KeyValuePair<EncounterController, EncounterSnapshot>(encounter, encounterSnapshot));
             }
         }
 
         public void SpawnDoorsFromSnapshot(TileSnapshot snapshot)
         {
-            if (snapshot == null)
-            {
-                return;
-            }
             foreach (EncounterSnapshot doorSnapshot in snapshot.Doors)
             {
                 EncounterController controller = SpawnFromSnapshot(doorSnapshot, false);
-                if (controller == null)
-                {
-                    continue;
-                }
                 SetUpPreSpawnedDoor(controller);
                 _pendingSnapshots.Add(new KeyValuePair<EncounterController, EncounterSnapshot>(controller, doorSnapshot));
             }
-            if (snapshot.OpenConnections >= 0)
-            {
-                _openConnections = (TileConnectionsEnum)snapshot.OpenConnections;
-            }
+            _openConnections = (TileConnectionsEnum)snapshot.OpenConnections;
             foreach (string wallName in snapshot.BrokenWalls)
             {
                 BreakInternalWall(wallName);
@@ -395,11 +366,8 @@ namespace DungeonTiles
             DungeonTileRoom[] rooms = GetRoomArray();
             foreach (int index in snapshot.RoomsExplored)
             {
-                if (index >= 0 && index < rooms.Length)
-                {
-                    rooms[index].SetReachable(true);
-                    rooms[index].SetExplored(true);
-                }
+                rooms[index].SetReachable(true);
+                rooms[index].SetExplored(true);
             }
         }
 
@@ -421,18 +389,9 @@ namespace DungeonTiles
 
         private EncounterController SpawnFromSnapshot(EncounterSnapshot snapshot, bool joinRoom)
         {
-            Game.Save.RunContentRegistry registry = GlobalManager.RunContentRegistry;
-            if (registry == null || !registry.TryGet(snapshot.ControllerPrefabKey, out GameObject controllerPrefab)
-                || !registry.TryGet(snapshot.EntityPrefabKey, out GameObject entityPrefab))
-            {
-                Debug.LogError("DUNGEON TILE CONTROLLER : unknown encounter prefab " + snapshot.ControllerPrefabKey + " / " + snapshot.EntityPrefabKey);
-                return null;
-            }
-            Transform spawner = string.IsNullOrEmpty(snapshot.SpawnerPath) ? transform : transform.Find(snapshot.SpawnerPath);
-            if (spawner == null)
-            {
-                spawner = transform;
-            }
+            GlobalManager.RunContentRegistry.TryGet(snapshot.ControllerPrefabKey, out GameObject controllerPrefab);
+            GlobalManager.RunContentRegistry.TryGet(snapshot.EntityPrefabKey, out GameObject entityPrefab);
+            Transform spawner = transform.Find(snapshot.SpawnerPath);
             DungeonTileRoom room = spawner.GetComponentInParent<DungeonTileRoom>(true);
             EncounterDefinition definition = EncounterDefinition.CreateTransient(name + " (Restored Encounter)",
                 controllerPrefab, entityPrefab, spawner.gameObject, snapshot.Amount);

@@ -22,7 +22,7 @@ namespace DungeonTiles
         private bool _explored;
 
         public DungeonTileController DungeonTileController => _dungeonTileController;
-        public GameObject RenderObject => _renderObject != null ? _renderObject : gameObject;
+        public GameObject RenderObject => _renderObject;
         public List<EncounterController> EncounterControllerList => _encounterControllerList;
         public bool Reachable => _reachable;
         public bool Explored => _explored;
@@ -79,15 +79,7 @@ namespace DungeonTiles
         /// </summary>
         public EncounterController SpawnEncounter(EncounterDefinition encounterDefinition)
         {
-            if (encounterDefinition.EncounterSpawnerObject == null)
-            {
-                encounterDefinition.SetEncounterSpawnerObject(gameObject);
-            }
             EncounterController encounterController = EncounterSpawner.SpawnEncounter(encounterDefinition);
-            if (encounterController == null)
-            {
-                return null;
-            }
             _encounterControllerList.Add(encounterController);
             encounterController.SetParentDungeonTileRoom(this);
             return encounterController;

@@ -48,8 +48,6 @@ namespace Encounters
         public static IEnumerable<EncounterController> GlobalEncounterList => _globalEncounterList.ToArray();
 
         public GameEntity EncounterGameEntity => _encounterGameEntity;
-        public EncounterDefinition EncounterDefinition => _encounterDefinition;
-        public int Amount => _amount;
         public bool Terminated => _terminated;
         public bool Deployed => _deployed;
         public bool InteractionEnabled => _interactionEnabled;
@@ -64,8 +62,7 @@ namespace Encounters
         {
             get
             {
-                DungeonTileController tile = GetComponentInParent<DungeonTileController>(true);
-                Vector3 local = tile == null ? transform.localPosition : tile.transform.InverseTransformPoint(transform.position);
+                Vector3 local = GetComponentInParent<DungeonTileController>(true).transform.InverseTransformPoint(transform.position);
                 return new Vector2(local.x, local.z);
             }
         }
@@ -109,16 +106,12 @@ namespace Encounters
             name = "Encounter" + entityObject.name;
 
             Game.GameContext context = GlobalManager.GameContext;
-            if (context != null && context.EncounterSpawnLedger != null && _encounterGameEntity != null)
-            {
-                context.EncounterSpawnLedger.Record(_encounterGameEntity.ID, context.GameTurnNumber);
-            }
+            context.EncounterSpawnLedger.Record(_encounterGameEntity.ID, context.GameTurnNumber);
         }
 
         protected virtual GameObject SpawnEventPrefabOnTrigger()
         {
-            if (_encounterGameEntity == null || !_encounterGameEntity.TryGetComponent(out GameEventReference reference)
-                || reference.GameEventPrefabOnTrigger == null)
+            if (!_encounterGameEntity.TryGetComponent(out GameEventReference reference) || reference.GameEventPrefabOnTrigger == null)
             {
                 return null;
             }
@@ -128,11 +121,8 @@ namespace Encounters
         protected virtual bool TriggerRequirementsAreMet(bool onExploration)
         {
             // Each requirement is asked once: a spending requirement charges when it passes.
-            IEnumerable<TriggerRequirements.TriggerRequirement> requirements = GetComponents<TriggerRequirements.TriggerRequirement>();
-            if (_encounterGameEntity != null)
-            {
-                requirements = requirements.Concat(_encounterGameEntity.GetComponents<TriggerRequirements.TriggerRequirement>());
-            }
+            IEnumerable<TriggerRequirements.TriggerRequirement> requirements = GetComponents<TriggerRequirements.TriggerRequirement>()
+                .Concat(_encounterGameEntity.GetComponents<TriggerRequirements.TriggerRequirement>());
             foreach (TriggerRequirements.TriggerRequirement requirement in requirements)
             {
                 if (!requirement.IsMet(this, onExploration))
@@ -182,9 +172,9 @@ namespace Encounters
             }
 
             _triggeredCount++;
-            CountInteraction();
+            GlobalManager.GameContext.GameMetricsCollector.GameMetrics.AddInteractedEntity(_encounterGameEntity.ID);
 
-            bool exhausted = _encounterGameEntity == null || _triggeredCount >= _encounterGameEntity.TriggerCount;
+            bool exhausted = _triggeredCount >= _encounterGameEntity.TriggerCount;
             if (_terminated || _terminateOnTrigger || exhausted)
             {
                 Terminate(onExploration ? EncounterOutcome.WHILE_EXPLORING : EncounterOutcome.WHILE_IN_EVENT);
@@ -193,26 +183,17 @@ namespace Encounters
             return true;
         }
 
-        private void CountInteraction()
-        {
-            Game.GameContext context = GlobalManager.GameContext;
-            if (_encounterGameEntity != null && context != null && context.GameMetricsCollector != null)
-            {
-                context.GameMetricsCollector.GameMetrics.AddInteractedEntity(_encounterGameEntity.ID);
-            }
-        }
-
         /// <summary>
         /// Rolls the next encounter of the same spot when the terminated encounter carries a SuccessiveEncounter.
         /// </summary>
         private void SpawnSuccessiveEncounter()
         {
             SuccessiveEncounter successive = GetComponent<SuccessiveEncounter>();
-            if (successive == null && _encounterGameEntity != null)
+            if (successive == null)
             {
                 successive = _encounterGameEntity.GetComponent<SuccessiveEncounter>();
             }
-            if (successive == null || _parentDungeonTileRoom == null || transform.parent == null)
+            if (successive == null)
             {
                 return;
             }
@@ -220,7 +201,7 @@ namespace Encounters
             EncounterDefinition definition = EncounterDefinition.CreateTransient(name + " (Successive)",
                 successive.EncounterControllerPrefab, successive.GameEntityPrefab, transform.parent.gameObject, _amount);
             EncounterController next = _parentDungeonTileRoom.SpawnEncounter(definition);
-            if (next != null && _deployed)
+            if (_deployed)
             {
                 next.Deploy();
             }
@@ -228,7 +209,7 @@ namespace Encounters
 
         public bool IsTriggerable()
         {
-            return !_terminated && (_encounterGameEntity == null || _triggeredCount < _encounterGameEntity.TriggerCount);
+            return !_terminated && _triggeredCount < _encounterGameEntity.TriggerCount;
         }
 
         public virtual bool AcceptsPlayerTrigger()
@@ -246,7 +227,7 @@ namespace Encounters
             _endRaised = true;
             DisableInteraction();
 
-            if (_disableOnTerminate && _encounterGameEntity != null)
+            if (_disableOnTerminate)
             {
                 _encounterGameEntity.gameObject.SetActive(false);
             }
@@ -309,7 +290,7 @@ namespace Encounters
         public void Deploy()
         {
             _deployed = true;
-            if (_encounterGameEntity != null && !_terminated)
+            if (!_terminated)
             {
                 _encounterGameEntity.gameObject.SetActive(true);
             }
@@ -349,9 +330,9 @@ namespace Encounters
         {
             Game.Save.EncounterSnapshot snapshot = new Game.Save.EncounterSnapshot
             {
-                ControllerPrefabKey = _encounterDefinition == null ? null : KeyOf(_encounterDefinition.EncounterControllerPrefab),
-                EntityPrefabKey = _encounterDefinition == null ? null : KeyOf(_encounterDefinition.GameEntityPrefab),
-                SpawnerPath = SpawnerPath(),
+                ControllerPrefabKey = KeyOf(_encounterDefinition.EncounterControllerPrefab),
+                EntityPrefabKey = KeyOf(_encounterDefinition.GameEntityPrefab),
+                SpawnerPath = DungeonTileController.PathUnder(GetComponentInParent<DungeonTileController>(true).transform, transform.parent),
                 Amount = _amount,
                 TriggersUsed = _triggeredCount,
                 Terminated = _terminated,
@@ -369,7 +350,7 @@ namespace Encounters
                 _terminated = true;
                 _endRaised = true;
                 DisableInteraction();
-                if (HideEntityWhenRestoredTerminated && _encounterGameEntity != null)
+                if (HideEntityWhenRestoredTerminated)
                 {
                     _encounterGameEntity.gameObject.SetActive(false);
                 }
@@ -387,27 +368,8 @@ namespace Encounters
 
         private static string KeyOf(GameObject prefab)
         {
-            if (prefab == null)
-            {
-                return null;
-            }
-            return GlobalManager.RunContentRegistry != null && GlobalManager.RunContentRegistry.TryGetKey(prefab, out string key) ? key : prefab.name;
-        }
-
-        /// <summary>
-        /// The path of the spawner object below its tile, so a restore finds the same spot.
-        /// </summary>
-        private string SpawnerPath()
-        {
-            DungeonTileController tile = GetComponentInParent<DungeonTileController>(true);
-            Transform spawner = transform.parent;
-            string path = "";
-            while (spawner != null && tile != null && spawner != tile.transform)
-            {
-                path = path.Length == 0 ? spawner.name : spawner.name + "/" + path;
-                spawner = spawner.parent;
-            }
-            return path;
+            GlobalManager.RunContentRegistry.TryGetKey(prefab, out string key);
+            return key;
         }
     }
 }

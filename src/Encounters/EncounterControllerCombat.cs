@@ -39,7 +39,7 @@ namespace Encounters
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            if (GlobalManager.CombatController != null && ReferenceEquals(GlobalManager.CombatController.CurrentEncounter, this))
+            if (GlobalManager.CombatController != null)
             {
                 GlobalManager.CombatController.OnEncounterDefeated(this);
             }
@@ -55,11 +55,8 @@ namespace Encounters
         /// </summary>
         protected override void CaptureExtra(EncounterSnapshot snapshot)
         {
-            snapshot.UnitHP = GameEntityCreature != null ? GameEntityCreature.UnitHP : 0;
-            if (TryGetComponent(out BuffManager buffManager))
-            {
-                snapshot.Buffs = buffManager.CaptureSnapshot();
-            }
+            snapshot.UnitHP = GameEntityCreature.UnitHP;
+            snapshot.Buffs = GetComponent<BuffManager>().CaptureSnapshot();
         }
 
         protected override void ApplyExtra(EncounterSnapshot snapshot)
@@ -69,10 +66,7 @@ namespace Encounters
                 return;
             }
             GameEntityCreature.SetUnitHP(snapshot.UnitHP);
-            if (!TryGetComponent(out BuffManager buffManager) || GlobalManager.RunContentRegistry == null)
-            {
-                return;
-            }
+            BuffManager buffManager = GetComponent<BuffManager>();
             foreach (BuffSnapshot buff in snapshot.Buffs)
             {
                 if (GlobalManager.RunContentRegistry.TryGet(buff.BuffPrefabKey, out GameObject prefab)

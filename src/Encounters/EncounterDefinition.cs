@@ -52,15 +52,10 @@ namespace Encounters
                 return false;
             }
 
-            Game.GameContext context = GlobalManager.GameContext;
-            GameEntity entity = _gameEntityPrefab == null ? null : _gameEntityPrefab.GetComponent<GameEntity>();
-            if (context == null || context.EncounterSpawnLedger == null || entity == null)
-            {
-                return true;
-            }
-            GameEntityId id = entity.ID;
-            return (_maxPerFloor <= 0 || context.EncounterSpawnLedger.GetFloorCount(id) < _maxPerFloor)
-                && (_maxPerRun <= 0 || context.EncounterSpawnLedger.GetRunCount(id) < _maxPerRun);
+            EncounterSpawnLedger ledger = GlobalManager.GameContext.EncounterSpawnLedger;
+            GameEntityId id = _gameEntityPrefab.GetComponent<GameEntity>().ID;
+            return (_maxPerFloor <= 0 || ledger.GetFloorCount(id) < _maxPerFloor)
+                && (_maxPerRun <= 0 || ledger.GetRunCount(id) < _maxPerRun);
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace Encounters
             List<EncounterDefinition> definitions = new List<EncounterDefinition>();
             foreach (EncounterDefinition definition in _encounterDefinitions)
             {
-                if (definition != null && definition.IsInLevelRange(dungeonLevel))
+                if (definition.IsInLevelRange(dungeonLevel))
                 {
                     definitions.Add(definition);
                 }

@@ -5,13 +5,5 @@ namespace Events
     /// </summary>
     public struct ActionPointChangeEvent
     {
-        public int ActionPoints;
-        public int MaxActionPoints;
-
-        public ActionPointChangeEvent(int actionPoints, int maxActionPoints)
-        {
-            ActionPoints = actionPoints;
-            MaxActionPoints = maxActionPoints;
-        }
     }
 }

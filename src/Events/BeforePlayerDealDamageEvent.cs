@@ -8,13 +8,12 @@ namespace Events
     public struct BeforePlayerDealDamageEvent
     {
         public Damage Damage { get; }
-        public bool IsCancelled { get; }
+        public bool IsCancelled => false;
         public DamageEventSourceEnum Source => Damage.Source;
 
         public BeforePlayerDealDamageEvent(Damage damage)
         {
             Damage = damage;
-            IsCancelled = false;
         }
     }
 }

@@ -5,12 +5,5 @@ namespace Events
     /// </summary>
     public struct DungeonExplorationEndEvent
     {
-        /// <summary>Rooms explored by this exploration.</summary>
-        public int ExploredRoomCount { get; }
-
-        public DungeonExplorationEndEvent(int exploredRoomCount)
-        {
-            ExploredRoomCount = exploredRoomCount;
-        }
     }
 }

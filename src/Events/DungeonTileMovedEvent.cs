@@ -1,5 +1,3 @@
-using DungeonTiles;
-
 namespace Events
 {
     /// <summary>
@@ -7,11 +5,5 @@ namespace Events
     /// </summary>
     public struct DungeonTileMovedEvent
     {
-        public DungeonTileController DungeonTileController { get; }
-
-        public DungeonTileMovedEvent(DungeonTileController dungeonTileController)
-        {
-            DungeonTileController = dungeonTileController;
-        }
     }
 }

@@ -1,5 +1,3 @@
-using DungeonTiles;
-
 namespace Events
 {
     /// <summary>
@@ -7,14 +5,11 @@ namespace Events
     /// </summary>
     public struct DungeonTilePlacedEvent
     {
-        public DungeonTileController DungeonTileController { get; }
-
         /// <summary>True while the board is being built (initial tiles), which plays no sound.</summary>
         public bool OnBuild { get; }
 
-        public DungeonTilePlacedEvent(DungeonTileController dungeonTileController, bool onBuild)
+        public DungeonTilePlacedEvent(bool onBuild)
         {
-            DungeonTileController = dungeonTileController;
             OnBuild = onBuild;
         }
     }

@@ -1,5 +1,3 @@
-using DungeonTiles;
-
 namespace Events
 {
     /// <summary>
@@ -7,11 +5,5 @@ namespace Events
     /// </summary>
     public struct DungeonTileRotationEvent
     {
-        public DungeonTileController DungeonTileController { get; }
-
-        public DungeonTileRotationEvent(DungeonTileController dungeonTileController)
-        {
-            DungeonTileController = dungeonTileController;
-        }
     }
 }

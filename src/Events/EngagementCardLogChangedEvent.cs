@@ -5,11 +5,5 @@ namespace Events
     /// </summary>
     public struct EngagementCardLogChangedEvent
     {
-        public int CardCount { get; }
-
-        public EngagementCardLogChangedEvent(int cardCount)
-        {
-            CardCount = cardCount;
-        }
     }
 }

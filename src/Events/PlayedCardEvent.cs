@@ -16,9 +16,7 @@ namespace Events
         public PlayedCardEvent(GameObject playedCardObject)
         {
             PlayedCardObject = playedCardObject;
-            DeckOfCardsId = playedCardObject != null && playedCardObject.TryGetComponent(out CardController cardController)
-                ? cardController.DeckOfCardsId
-                : DeckOfCardsId.NONE;
+            DeckOfCardsId = playedCardObject.GetComponent<CardController>().DeckOfCardsId;
         }
     }
 }

@@ -5,11 +5,5 @@ namespace Events
     /// </summary>
     public struct PlayerHandChangedEvent
     {
-        public int CardCount;
-
-        public PlayerHandChangedEvent(int cardCount)
-        {
-            CardCount = cardCount;
-        }
     }
 }

@@ -5,11 +5,5 @@ namespace Events
     /// </summary>
     public struct TurnStartEvent
     {
-        public int TurnNumber;
-
-        public TurnStartEvent(int turnNumber)
-        {
-            TurnNumber = turnNumber;
-        }
     }
 }

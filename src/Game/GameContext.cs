@@ -37,6 +37,7 @@ namespace Game
         // ---------------------------------------------------------------- run part
 
         [SerializeField] private PlayerInstance _playerInstance;
+        private Experience.RunExperienceTransfer _lastRunExperienceTransfer;
 
         /// <summary>The hero of the run; the run screen's player object.</summary>
         public PlayerInstance PlayerInstance => _playerInstance;
@@ -57,15 +58,14 @@ namespace Game
         public GamePhaseEnum VisualCompliantGamePhaseEnum => GamePhase;
         public GameMetricsCollector GameMetricsCollector { get; } = new GameMetricsCollector();
         public EncounterSpawnLedger EncounterSpawnLedger { get; } = new EncounterSpawnLedger();
-        public Experience.RunExperienceTransfer LastRunExperienceTransfer { get; private set; }
 
         /// <summary>Whether a card or object is being dragged.</summary>
         public bool IsDraggingOngoing()
         {
-            return GlobalManager.DragController != null && GlobalManager.DragController.DraggingObject != null;
+            return GlobalManager.DragController.IsDragging;
         }
 
-        public GameObject DraggingEntityObject => GlobalManager.DragController != null ? GlobalManager.DragController.DraggingObject : null;
+        public GameObject DraggingEntityObject => GlobalManager.DragController.DraggingObject;
 
         /// <summary>The hero the deck page and the next run use.</summary>
         public void SelectHeroId(HeroId heroId)
@@ -84,7 +84,7 @@ namespace Game
 
         public void SetLastRunExperienceTransfer(Experience.RunExperienceTransfer transfer)
         {
-            LastRunExperienceTransfer = transfer;
+            _lastRunExperienceTransfer = transfer;
         }
 
         /// <summary>Resets the run counters for a new run of this dungeon.</summary>

@@ -43,7 +43,6 @@ namespace Game
 
         public GameSetupData CurrentGameSetupData => _currentGameSetupData;
         public bool RunIsOnScreen => _runIsOnScreen;
-        public CardHandLayout DungeonCardLayout => _dungeonCardLayout;
 
         private static GameContext Context => GlobalManager.GameContext;
 
@@ -88,9 +87,7 @@ namespace Game
             {
                 StartNextTurn();
             }
-            else if (Context.GamePhase == GamePhaseEnum.DUNGEON_TILE_PLACEMENT
-                     && GlobalManager.DungeonBoardController != null
-                     && GlobalManager.DungeonBoardController.IsExplorationBlocked)
+            else if (Context.GamePhase == GamePhaseEnum.DUNGEON_TILE_PLACEMENT && GlobalManager.DungeonBoardController.IsExplorationBlocked)
             {
                 Context.SetGamePhase(GamePhaseEnum.BLOCKED_EXPLORATION);
             }
@@ -167,26 +164,15 @@ namespace Game
             _floorEndPending = false;
             _endPending = false;
             context.ResetRun(gameSetupData.DungeonTag, gameSetupData.DungeonSource.GameMode, context.AccountData.GuildLevel);
-            if (GlobalManager.GameObjectiveSystem != null)
-            {
-                GlobalManager.GameObjectiveSystem.Setup(gameSetupData.Objectives);
-            }
-
+            GlobalManager.GameObjectiveSystem.Setup(gameSetupData.Objectives);
             SetRunOnScreen(true);
         }
 
         private void SetRunOnScreen(bool onScreen)
         {
             _runIsOnScreen = onScreen;
-            if (_hubRoot != null)
-            {
-                _hubRoot.SetActive(!onScreen);
-            }
-
-            if (_runRoot != null)
-            {
-                _runRoot.SetActive(onScreen);
-            }
+            _hubRoot.SetActive(!onScreen);
+            _runRoot.SetActive(onScreen);
         }
 
         // ------------------------------------------------------------ turns
@@ -195,7 +181,7 @@ namespace Game
         /// A new turn: the counter moves on, action points and the hand are refilled, the dungeon
         /// cards are dealt, TurnStartEvent is raised and every-round sprouts act.
         /// </summary>
-        public void StartNextTurn()
+        private void StartNextTurn()
         {
             GameContext context = Context;
             _nextTurnPending = false;
@@ -209,7 +195,7 @@ namespace Game
 
             DealDungeonCards();
             Debug.Log($"GAME MANAGER : Turn {context.GameTurnNumber} starts");
-            GameEventDispatcher.InvokeOnTurnStart(new TurnStartEvent(context.GameTurnNumber));
+            GameEventDispatcher.InvokeOnTurnStart(new TurnStartEvent());
             EncounterControllerSprout.ActAllAtRoundStart();
         }
 
@@ -226,7 +212,7 @@ namespace Game
         /// <summary>
         /// Ends the player's card turn; the next turn starts with the next frame.
         /// </summary>
-        public void EndCardTurn()
+        private void EndCardTurn()
         {
             if (_runIsOnScreen && Context.GameIsInitialized)
             {
@@ -239,7 +225,7 @@ namespace Game
         /// </summary>
         public void ProcedWithExploration()
         {
-            if (!_runIsOnScreen || GlobalManager.DungeonBoardController == null)
+            if (!_runIsOnScreen)
             {
                 return;
             }
@@ -292,13 +278,12 @@ namespace Game
 
         private void OnEncounterEnd(EncounterEndEvent eventData)
         {
-            EncounterController encounterController = eventData.EncounterController;
-            if (!_runIsOnScreen || encounterController == null || encounterController.EncounterGameEntity == null)
+            if (!_runIsOnScreen)
             {
                 return;
             }
 
-            GameEntityId entityId = encounterController.EncounterGameEntity.ID;
+            GameEntityId entityId = eventData.EncounterController.EncounterGameEntity.ID;
             if (entityId == GameEntityId.EXIT_DOOR || entityId == GameEntityId.EXIT_STAIRS_UP)
             {
                 Debug.Log("GAME MANAGER : Exit reached");
@@ -312,7 +297,7 @@ namespace Game
         {
             _dungeonDeckOrder.Clear();
             IReadOnlyList<CardDefinition> deck = _currentGameSetupData.DungeonDeck;
-            for (int i = 0; deck != null && i < deck.Count; i++)
+            for (int i = 0; i < deck.Count; i++)
             {
                 _dungeonDeckOrder.Insert(Random.Range(0, _dungeonDeckOrder.Count + 1), i);
             }
@@ -324,12 +309,6 @@ namespace Game
         /// </summary>
         private void DealDungeonCards()
         {
-            IReadOnlyList<CardDefinition> deck = _currentGameSetupData.DungeonDeck;
-            if (deck == null || deck.Count == 0)
-            {
-                return;
-            }
-
             while (_dungeonCardLayout.CardCount < _currentGameSetupData.DungeonHandSize)
             {
                 if (_dungeonDeckOrder.Count == 0)
@@ -337,29 +316,16 @@ namespace Game
                     ShuffleDungeonDeck();
                 }
 
-                int index = _dungeonDeckOrder[0];
+                SpawnDungeonCard(_dungeonDeckOrder[0]);
                 _dungeonDeckOrder.RemoveAt(0);
-                if (SpawnDungeonCard(index) == null)
-                {
-                    return;
-                }
             }
         }
 
         private GameObject SpawnDungeonCard(int deckIndex)
         {
-            IReadOnlyList<CardDefinition> deck = _currentGameSetupData.DungeonDeck;
-            if (deckIndex < 0 || deckIndex >= deck.Count)
-            {
-                return null;
-            }
-
-            GameObject cardObject = GlobalManager.CardManager.SpawnCard(deck[deckIndex], _dungeonCardLayout.transform, DeckOfCardsId.DUNGEON_DECK);
-            if (cardObject != null)
-            {
-                _dealtDeckIndex[cardObject] = deckIndex;
-                _dungeonCardLayout.AddCard(cardObject);
-            }
+            GameObject cardObject = GlobalManager.CardManager.SpawnCard(_currentGameSetupData.DungeonDeck[deckIndex], _dungeonCardLayout.transform, DeckOfCardsId.DUNGEON_DECK);
+            _dealtDeckIndex[cardObject] = deckIndex;
+            _dungeonCardLayout.AddCard(cardObject);
             return cardObject;
         }
 
@@ -415,7 +381,7 @@ namespace Game
         /// Builds the next floor: tarots in the hand are lost, the deck starts again from the run
         /// deck (tarots waiting in it are kept), and a fresh board and deal come with a new turn.
         /// </summary>
-        public void NextFloor()
+        private void NextFloor()
         {
             GameContext context = Context;
             context.CompletedFloorCount++;
@@ -440,8 +406,7 @@ namespace Game
         /// </summary>
         public void ResolveEndOutcome(GameEndOutcome outcome)
         {
-            if (outcome == GameEndOutcome.RETREAT && GlobalManager.GameObjectiveSystem != null
-                && GlobalManager.GameObjectiveSystem.SuccessSecured())
+            if (outcome == GameEndOutcome.RETREAT && GlobalManager.GameObjectiveSystem.SuccessSecured())
             {
                 outcome = GameEndOutcome.VICTORY;
             }
@@ -466,11 +431,11 @@ namespace Game
             GameEndLogic.ManageGameEnd();
             context.AccountData.Save();
             GameEventDispatcher.InvokeOnGameEnd(new GameEndEvent());
-            if (context.EndOutcome == GameEndOutcome.VICTORY && _victoryTrack != null)
+            if (context.EndOutcome == GameEndOutcome.VICTORY)
             {
                 MusicPlayer.Play(_victoryTrack, this);
             }
-            else if (context.EndOutcome == GameEndOutcome.DEFEAT && _defeatTrack != null)
+            else if (context.EndOutcome == GameEndOutcome.DEFEAT)
             {
                 MusicPlayer.Play(_defeatTrack, this);
             }
@@ -480,7 +445,7 @@ namespace Game
         }
 
         /// <summary>
-        /// Saves the run, out of combat in the card turn only.
+        /// Whether the run can be saved now: in the card turn, with no drag and no combat going on.
         /// </summary>
         public bool CanPauseRun()
         {
@@ -488,7 +453,7 @@ namespace Game
             return _runIsOnScreen && context.GameIsInitialized
                    && context.GamePhase == GamePhaseEnum.DUNGEON_CARD_TURN
                    && !context.IsDraggingOngoing()
-                   && (GlobalManager.CombatController == null || !GlobalManager.CombatController.CombatIsOngoing);
+                   && !GlobalManager.CombatController.CombatIsOngoing;
         }
 
         /// <summary>
@@ -496,12 +461,6 @@ namespace Game
         /// </summary>
         public void PauseAndExitRun()
         {
-            if (!CanPauseRun())
-            {
-                Debug.LogWarning("GAME MANAGER : The run cannot be saved now");
-                return;
-            }
-
             RunSnapshot snapshot = CaptureSnapshot();
             if (RunSnapshotStore.Write(Context.CurrentDungeonTag, snapshot))
             {
@@ -521,16 +480,9 @@ namespace Game
             ClearDungeonCards();
             GlobalManager.CardManager.DestroyAllCards();
             _dungeonBoardManager.ShutDown();
-            if (GlobalManager.GameObjectiveSystem != null)
-            {
-                GlobalManager.GameObjectiveSystem.Clear();
-            }
-
+            GlobalManager.GameObjectiveSystem.Clear();
             // A saved run's buffs are in its snapshot; the player keeps none in the hub.
-            if (context.PlayerInstance.TryGetComponent(out BuffManager playerBuffs))
-            {
-                playerBuffs.ClearAllBuffs();
-            }
+            context.PlayerInstance.GetComponent<BuffManager>().ClearAllBuffs();
 
             SetRunOnScreen(false);
         }
@@ -569,6 +521,7 @@ namespace Game
                     PlayerDeckSource = new List<CardId>(player.CardSet.CardIdList),
                 },
                 DungeonDeckOrder = new List<int>(_dungeonDeckOrder),
+                PlayerBuffs = player.GetComponent<BuffManager>().CaptureSnapshot(),
             };
 
             foreach (KeyValuePair<ResourceTypeEnum, int> resource in player.GetResources())
@@ -579,12 +532,6 @@ namespace Game
             foreach (KeyValuePair<GameEntityId, int> entity in metrics.InteractedEntitiesByEntityId)
             {
                 snapshot.InteractedEntities.Add(new ResourceAmount { Key = (int)entity.Key, Amount = entity.Value });
-            }
-
-            BuffManager playerBuffs = player.GetComponent<BuffManager>();
-            if (playerBuffs != null)
-            {
-                snapshot.PlayerBuffs = playerBuffs.CaptureSnapshot();
             }
 
             // The bag is emptied into the snapshot: the guild's items, then the rest.
@@ -600,12 +547,7 @@ namespace Game
 
             foreach (GameObject cardObject in _dungeonCardLayout.Cards)
             {
-                if (cardObject == null || !_dealtDeckIndex.TryGetValue(cardObject, out int deckIndex))
-                {
-                    continue;
-                }
-
-                DungeonCardSnapshot cardSnapshot = new DungeonCardSnapshot { DeckIndex = deckIndex };
+                DungeonCardSnapshot cardSnapshot = new DungeonCardSnapshot { DeckIndex = _dealtDeckIndex[cardObject] };
                 if (cardObject.TryGetComponent(out DungeonTileCard tileCard) && tileCard.DungeonTileController != null)
                 {
                     cardSnapshot.HasTile = true;
@@ -614,12 +556,9 @@ namespace Game
                 snapshot.DungeonHand.Add(cardSnapshot);
             }
 
-            if (GlobalManager.GameObjectiveSystem != null)
+            foreach (Objective.GameObjective objective in GlobalManager.GameObjectiveSystem.GetObjectiveList())
             {
-                foreach (Objective.GameObjective objective in GlobalManager.GameObjectiveSystem.GetObjectiveList())
-                {
-                    snapshot.ObjectiveCounts.Add(objective.Progress);
-                }
+                snapshot.ObjectiveCounts.Add(objective.Progress);
             }
 
             return snapshot;
@@ -642,7 +581,7 @@ namespace Game
             foreach (DungeonCardSnapshot cardSnapshot in snapshot.DungeonHand)
             {
                 GameObject cardObject = SpawnDungeonCard(cardSnapshot.DeckIndex);
-                if (cardObject != null && cardSnapshot.HasTile && cardObject.TryGetComponent(out DungeonTileCard tileCard))
+                if (cardSnapshot.HasTile && cardObject.TryGetComponent(out DungeonTileCard tileCard))
                 {
                     tileCard.RestoreEncountersFromSnapshot(cardSnapshot.Tile);
                 }
@@ -668,11 +607,6 @@ namespace Game
 
         private static void RestoreBuffs(BuffManager buffManager, List<BuffSnapshot> buffs)
         {
-            if (buffManager == null || buffs == null || GlobalManager.RunContentRegistry == null)
-            {
-                return;
-            }
-
             foreach (BuffSnapshot buff in buffs)
             {
                 if (GlobalManager.RunContentRegistry.TryGet(buff.BuffPrefabKey, out GameObject prefab)
@@ -689,11 +623,6 @@ namespace Game
 
         private static void RestoreObjectives(List<int> objectiveCounts)
         {
-            if (GlobalManager.GameObjectiveSystem == null || objectiveCounts == null)
-            {
-                return;
-            }
-
             List<Objective.GameObjective> objectives = GlobalManager.GameObjectiveSystem.GetObjectiveList();
             for (int i = 0; i < objectives.Count && i < objectiveCounts.Count; i++)
             {

@@ -28,7 +28,7 @@ namespace Game
         public int Tier => _tier;
         public Encounters.EncounterDefinitionPack DefaultEncounterDefinition => _defaultEncounterDefinition;
         /// <summary>The tile and dungeon spell cards of the dungeon, dealt in a shuffled loop.</summary>
-        public IReadOnlyList<CardDefinition> DungeonDeck => _dungeonSource != null ? _dungeonSource.DungeonDeck : null;
+        public IReadOnlyList<CardDefinition> DungeonDeck => _dungeonSource.DungeonDeck;
         public int DungeonHandSize => _dungeonHandSize;
         public List<Objective.GameObjective> Objectives => _objectives;
     }

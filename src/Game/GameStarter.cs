@@ -12,17 +12,12 @@ namespace Game
     {
         [SerializeField] private GameSetupData _gameSetupData;
 
-        public GameSetupData GameSetupData => _gameSetupData;
-
         /// <summary>
         /// Shows this dungeon on the dungeon card beside the starter.
         /// </summary>
         private void Start()
         {
-            if (_gameSetupData != null && TryGetComponent(out UI.DungeonInfoController dungeonInfo))
-            {
-                dungeonInfo.SetupByGameData(_gameSetupData);
-            }
+            GetComponent<UI.DungeonInfoController>().SetupByGameData(_gameSetupData);
         }
 
         /// <summary>
@@ -30,7 +25,7 @@ namespace Game
         /// </summary>
         public bool HasResumableRun()
         {
-            return _gameSetupData != null && RunSnapshotStore.Exists(_gameSetupData.DungeonTag);
+            return RunSnapshotStore.Exists(_gameSetupData.DungeonTag);
         }
 
         /// <summary>
@@ -38,20 +33,13 @@ namespace Game
         /// </summary>
         public void StartGame()
         {
-            GameManager gameManager = GlobalManager.GameManager;
-            if (gameManager == null || _gameSetupData == null)
+            if (RunSnapshotStore.TryRead(_gameSetupData.DungeonTag, out RunSnapshot snapshot))
             {
-                Debug.LogError("GAME STARTER : Missing GameManager or GameSetupData on " + name);
+                GlobalManager.GameManager.ResumeRun(_gameSetupData, snapshot);
                 return;
             }
 
-            if (HasResumableRun() && RunSnapshotStore.TryRead(_gameSetupData.DungeonTag, out RunSnapshot snapshot))
-            {
-                gameManager.ResumeRun(_gameSetupData, snapshot);
-                return;
-            }
-
-            gameManager.StartRun(_gameSetupData);
+            GlobalManager.GameManager.StartRun(_gameSetupData);
         }
     }
 }

@@ -24,23 +24,15 @@ namespace Guild
         private readonly Dictionary<ItemId, ItemDefinition> _itemDefinitions = new Dictionary<ItemId, ItemDefinition>();
         private bool _dirty;
 
-        /// <summary>
-        /// Raised after any change of the vault.
-        /// </summary>
-        public event Action OnVaultChanged;
-
         public GuildMissionBackpackInventoryController MissionBackpack => _missionBackpack;
 
-        private static AccountData Account => GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
+        private static AccountData Account => GlobalManager.GameContext.AccountData;
 
         private void Awake()
         {
             foreach (ItemDefinition definition in Resources.LoadAll<ItemDefinition>(ItemResourcesFolder))
             {
-                if (!_itemDefinitions.ContainsKey(definition.Id))
-                {
-                    _itemDefinitions.Add(definition.Id, definition);
-                }
+                _itemDefinitions.TryAdd(definition.Id, definition);
             }
             AccountData.OnLoaded += OnAccountLoaded;
         }
@@ -52,11 +44,10 @@ namespace Guild
 
         private void OnAccountLoaded()
         {
-            AccountData accountData = Account;
-            // The hero the guild last picked is the one of the next run.
-            if (accountData != null && Enum.IsDefined(typeof(HeroId), accountData.SelectedHeroId) && accountData.SelectedHeroId != HeroId.COMMON)
+            // The hero the guild last picked (none yet: 0) is the one of the next run.
+            if (Enum.IsDefined(typeof(HeroId), Account.SelectedHeroId))
             {
-                GlobalManager.GameContext.SelectHeroId(accountData.SelectedHeroId);
+                GlobalManager.GameContext.SelectHeroId(Account.SelectedHeroId);
             }
             RefreshVaultViews();
         }
@@ -66,7 +57,7 @@ namespace Guild
             if (_dirty)
             {
                 _dirty = false;
-                Account?.Save();
+                Account.Save();
             }
         }
 
@@ -92,49 +83,36 @@ namespace Guild
 
         public int GetItemQuantity(ItemId itemId)
         {
-            AccountData accountData = Account;
-            return accountData != null && accountData.IsLoaded ? accountData.GetVaultQuantity(itemId) : 0;
+            return Account.GetVaultQuantity(itemId);
         }
 
         /// <summary>
-        /// The amount of a guild resource: each is the quantity of its item.
+        /// The amount of a guild resource: gold is the quantity of gold coins.
         /// </summary>
         public int GetResourceAmount(GuildResourceTypeEnum resourceType)
         {
-            switch (resourceType)
-            {
-                case GuildResourceTypeEnum.GOLD:
-                    return GetItemQuantity(ItemId.ITEM_GOLD_COIN);
-                case GuildResourceTypeEnum.CRYSTALS:
-                    return GetItemQuantity(ItemId.ITEM_RED_CRYSTALS);
-                case GuildResourceTypeEnum.GEMS:
-                    return GetItemQuantity(ItemId.ITEM_GEMS);
-                default:
-                    return 0;
-            }
+            return resourceType == GuildResourceTypeEnum.GOLD ? GetItemQuantity(ItemId.ITEM_GOLD_COIN) : 0;
         }
 
-        /// <returns>False, and nothing added, without a loaded campaign or for no item or quantity.</returns>
+        /// <returns>False, and nothing added, without a loaded campaign.</returns>
         public bool AddItem(ItemId itemId, int quantity)
         {
-            AccountData accountData = Account;
-            if (accountData == null || !accountData.IsLoaded || itemId == ItemId.ITEM_NONE || quantity <= 0)
+            if (!Account.IsLoaded)
             {
                 return false;
             }
-            SetQuantity(accountData, itemId, accountData.GetVaultQuantity(itemId) + quantity);
+            SetQuantity(itemId, GetItemQuantity(itemId) + quantity);
             return true;
         }
 
         /// <returns>False, and nothing spent, when the vault holds less than the quantity.</returns>
         public bool SpendItem(ItemId itemId, int quantity)
         {
-            AccountData accountData = Account;
-            if (accountData == null || !accountData.IsLoaded || quantity < 0 || accountData.GetVaultQuantity(itemId) < quantity)
+            if (GetItemQuantity(itemId) < quantity)
             {
                 return false;
             }
-            SetQuantity(accountData, itemId, accountData.GetVaultQuantity(itemId) - quantity);
+            SetQuantity(itemId, GetItemQuantity(itemId) - quantity);
             return true;
         }
 
@@ -152,7 +130,7 @@ namespace Guild
         /// <returns>The stacks banked.</returns>
         public IReadOnlyList<ItemStack> MoveItemsToVault(ItemContainer container)
         {
-            List<ItemStack> stacks = container != null ? container.TakeAll() : new List<ItemStack>();
+            List<ItemStack> stacks = container.TakeAll();
             foreach (ItemStack stack in stacks)
             {
                 AddItem(stack.definition.Id, stack.quantity);
@@ -167,10 +145,6 @@ namespace Guild
         public void UpdateGuildLevelState()
         {
             AccountData accountData = Account;
-            if (accountData == null || !accountData.IsLoaded)
-            {
-                return;
-            }
             int level = 1 + accountData.Xp / 100;
             if (level > accountData.GuildLevel)
             {
@@ -179,12 +153,11 @@ namespace Guild
             }
         }
 
-        private void SetQuantity(AccountData accountData, ItemId itemId, int quantity)
+        private void SetQuantity(ItemId itemId, int quantity)
         {
-            accountData.SetVaultQuantity(itemId, quantity);
+            Account.SetVaultQuantity(itemId, quantity);
             _dirty = true;
             RefreshVaultViews();
-            OnVaultChanged?.Invoke();
         }
 
         /// <summary>
@@ -192,10 +165,6 @@ namespace Guild
         /// </summary>
         private void RefreshVaultViews()
         {
-            if (_vaultViews.Count == 0)
-            {
-                return;
-            }
             var held = new List<ItemDefinition>();
             foreach (ItemId itemId in Enum.GetValues(typeof(ItemId)))
             {
@@ -212,10 +181,7 @@ namespace Guild
             }
             foreach (InventoryControllerLogic view in _vaultViews)
             {
-                if (view != null)
-                {
-                    view.SetContainer(vault);
-                }
+                view.SetContainer(vault);
             }
         }
     }

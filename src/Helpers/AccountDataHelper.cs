@@ -31,11 +31,10 @@ namespace Helpers
             return "dungeon_" + dungeonTag + "_victory";
         }
 
-        /// <summary>Whether the open campaign has the quest completed; false with no campaign.</summary>
+        /// <summary>Whether the open campaign has the quest completed.</summary>
         public static bool IsQuestCompleted(Quests.Quest quest)
         {
-            Game.GameContext context = GlobalManager.GameContext;
-            return context != null && quest != null && context.AccountData.IsQuestCompleted(quest.Id);
+            return GlobalManager.GameContext.AccountData.IsQuestCompleted(quest.Id);
         }
     }
 }

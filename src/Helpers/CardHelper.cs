@@ -19,10 +19,6 @@ namespace Helpers
             int highestCost = int.MinValue;
             foreach (Card card in cards)
             {
-                if (card == null)
-                {
-                    continue;
-                }
                 if (card.PointCost > highestCost)
                 {
                     highestCost = card.PointCost;

@@ -59,7 +59,7 @@ namespace Helpers
         private static DamageNumber Spawn(DamageNumberSpawner spawner, string text, Transform at, bool follow)
         {
             Debug.Log($"DAMAGE NUMBER : {text}");
-            return spawner != null ? spawner.SpawnNumber(text, at, follow) : null;
+            return spawner.SpawnNumber(text, at, follow);
         }
     }
 }

@@ -15,23 +15,19 @@ namespace Helpers
         public static List<EncounterControllerCombat> GetAllCombatEncountersHavingBuffType(BuffPropertiesEnum buffProperties)
         {
             return GetLiveCombatEncounters().FindAll(encounter =>
-                encounter.TryGetComponent(out BuffManager buffManager) && buffManager.HasLiveBuffWithProperties(buffProperties));
+                encounter.GetComponent<BuffManager>().HasLiveBuffWithProperties(buffProperties));
         }
 
         /// <summary>Creatures standing in a room the player can reach.</summary>
         public static List<EncounterControllerCombat> GetAllReachableCombatEncounters()
         {
-            return GetLiveCombatEncounters().FindAll(encounter =>
-                encounter.ParentDungeonTileRoom != null && encounter.ParentDungeonTileRoom.Reachable);
+            return GetLiveCombatEncounters().FindAll(encounter => encounter.ParentDungeonTileRoom.Reachable);
         }
 
         /// <summary>Removes every buff with any of the given properties from the creature.</summary>
         public static void RemoveBuffType(EncounterControllerCombat encounterControllerCombat, BuffPropertiesEnum buffProperties)
         {
-            if (!encounterControllerCombat.TryGetComponent(out BuffManager buffManager))
-            {
-                return;
-            }
+            BuffManager buffManager = encounterControllerCombat.GetComponent<BuffManager>();
             foreach (BuffBehaviour buffBehaviour in buffManager.GetBuffsWithProperties(buffProperties))
             {
                 buffManager.RemoveBuff(buffBehaviour);

@@ -38,18 +38,12 @@ namespace Helpers
 
         public static void CloseRelativeSideConnection(DungeonTileController tile, TileConnectionsEnum side)
         {
-            if (tile != null)
-            {
-                tile.CloseSide(side);
-            }
+            tile.CloseSide(side);
         }
 
         public static void OpenSideConnection(DungeonTileController tile, TileConnectionsEnum side)
         {
-            if (tile != null)
-            {
-                tile.OpenSide(side);
-            }
+            tile.OpenSide(side);
         }
 
         /// <summary>
@@ -58,12 +52,8 @@ namespace Helpers
         public static List<DungeonTileController> Get3x3TileBlock(DungeonTileController tile)
         {
             List<DungeonTileController> block = new List<DungeonTileController>();
-            if (tile == null)
-            {
-                return block;
-            }
             DungeonBoardController board = GlobalManager.DungeonBoardController;
-            if (board == null || !board.IsPlaced(tile))
+            if (!board.IsPlaced(tile))
             {
                 block.Add(tile);
                 return block;
@@ -134,7 +124,7 @@ namespace Helpers
         /// </summary>
         public static bool IsLiveTrap(EncounterControllerTrap trap)
         {
-            return trap != null && trap.IsTriggerable();
+            return trap.IsTriggerable();
         }
 
         /// <summary>
@@ -142,10 +132,6 @@ namespace Helpers
         /// </summary>
         public static void EnableOpenConnectionPlaceholders(DungeonTileController tile, bool enabled)
         {
-            if (tile == null)
-            {
-                return;
-            }
             foreach (DungeonTileSideConnection connection in tile.GetComponentsInChildren<DungeonTileSideConnection>(true))
             {
                 if (!GameEntityHelper.IsTileElementType(connection.gameObject, TileElementEnum.OPEN_CONNECTION)
@@ -163,7 +149,7 @@ namespace Helpers
         public static bool TryGetRelativeSideConnectionFromGameObject(GameObject gameObject, out TileConnectionsEnum side)
         {
             side = TileConnectionsEnum.NONE;
-            if (gameObject == null || !gameObject.TryGetComponent(out DungeonTileSideConnection connection))
+            if (!gameObject.TryGetComponent(out DungeonTileSideConnection connection))
             {
                 return false;
             }
@@ -180,10 +166,9 @@ namespace Helpers
         /// </summary>
         public static void HighlightGlobalSelectableSideWalls(bool highlight)
         {
-            foreach (DungeonTileController tile in PlacedTiles())
+            foreach (DungeonTileController tile in GlobalManager.DungeonBoardController.GetPlacedTiles())
             {
-                SideConnectionProcessMask mask = tile.GetComponent<SideConnectionProcessMask>();
-                TileConnectionsEnum definitive = mask == null ? TileConnectionsEnum.NONE : mask.RelativeDefinitiveWalls;
+                TileConnectionsEnum definitive = tile.GetComponent<SideConnectionProcessMask>().RelativeDefinitiveWalls;
                 foreach (DungeonTileSideConnection connection in tile.GetComponentsInChildren<DungeonTileSideConnection>(false))
                 {
                     if (!GameEntityHelper.IsTileElementType(connection.gameObject, TileElementEnum.WALL_ONE_SQUARE)
@@ -201,7 +186,7 @@ namespace Helpers
         /// </summary>
         public static void HighlightGlobalSelectableInternalConnectionWalls(bool highlight)
         {
-            foreach (DungeonTileController tile in PlacedTiles())
+            foreach (DungeonTileController tile in GlobalManager.DungeonBoardController.GetPlacedTiles())
             {
                 foreach (DungeonTileInternalConnection connection in tile.GetComponentsInChildren<DungeonTileInternalConnection>(false))
                 {
@@ -226,19 +211,6 @@ namespace Helpers
             else if (!enabled && interactionController != null)
             {
                 Object.Destroy(interactionController);
-            }
-        }
-
-        private static IEnumerable<DungeonTileController> PlacedTiles()
-        {
-            DungeonBoardController board = GlobalManager.DungeonBoardController;
-            if (board == null)
-            {
-                yield break;
-            }
-            foreach (DungeonTileController tile in board.GetPlacedTiles())
-            {
-                yield return tile;
             }
         }
 

@@ -13,7 +13,7 @@ namespace Helpers
     {
         public static bool IsTileElementType(GameObject gameObject, TileElementEnum type)
         {
-            return gameObject != null && gameObject.TryGetComponent(out DungeonTileElementType elementType) && elementType.Type == type;
+            return gameObject.TryGetComponent(out DungeonTileElementType elementType) && elementType.Type == type;
         }
 
         /// <summary>

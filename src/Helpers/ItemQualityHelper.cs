@@ -8,7 +8,7 @@ namespace Helpers
     /// </summary>
     public static class ItemQualityHelper
     {
-        public static string GetColorHex(ItemQualityEnum quality)
+        private static string GetColorHex(ItemQualityEnum quality)
         {
             switch (quality)
             {
@@ -22,14 +22,10 @@ namespace Helpers
         }
 
         /// <summary>
-        /// The name wrapped in the colour of the item's quality; as given for no item.
+        /// The name wrapped in the colour of the item's quality.
         /// </summary>
         public static string ColorName(string itemName, ItemDefinition definition)
         {
-            if (definition == null)
-            {
-                return itemName;
-            }
             return $"<color={GetColorHex(definition.Quality)}>{itemName}</color>";
         }
     }

@@ -16,7 +16,6 @@ namespace Helpers
 
         public static void SetLayerRecursively(GameObject gameObject, int layer)
         {
-            gameObject.layer = layer;
             foreach (Transform child in gameObject.GetComponentsInChildren<Transform>(true))
             {
                 child.gameObject.layer = layer;

@@ -5,9 +5,9 @@ namespace Helpers
     /// </summary>
     public static class SystemConsoleState
     {
-        public static bool IsOpen { get; set; }
+        public static bool IsOpen { get; }
 
         /// <summary>While true, the writes made at shutdown (profile flush) are skipped.</summary>
-        public static bool SuppressShutdownWrites { get; set; }
+        public static bool SuppressShutdownWrites { get; }
     }
 }

@@ -21,16 +21,12 @@ namespace Heroes
 
         public static IReadOnlyDictionary<HeroId, HeroDefinition> GetHeroDefinitions()
         {
-            if (_definitions == null || _definitions.Count == 0)
+            if (_definitions == null)
             {
                 _definitions = new Dictionary<HeroId, HeroDefinition>();
                 foreach (HeroDefinition definition in Resources.LoadAll<HeroDefinition>(HeroResourcesFolder))
                 {
-                    // The first asset of an id wins.
-                    if (!_definitions.ContainsKey(definition.HeroId))
-                    {
-                        _definitions.Add(definition.HeroId, definition);
-                    }
+                    _definitions.TryAdd(definition.HeroId, definition);
                 }
             }
             return _definitions;

@@ -15,8 +15,7 @@ namespace Heroes
         /// <returns>The value set for the stat, or 0 when the hero sets none.</returns>
         public int GetStatValue(StatID statId)
         {
-            StatValue found = Values.Find(stat => stat.Stat == statId);
-            return found.Stat == statId ? found.Value : 0;
+            return Values.Find(stat => stat.Stat == statId).Value;
         }
 
         [Serializable]

@@ -1,5 +1,4 @@
 using Cards;
-using Combat;
 using DungeonTiles;
 using Dungeon;
 using Encounters;
@@ -26,22 +25,14 @@ namespace Interaction
         /// <summary>
         /// Picks the card up when its pickup action allows it.
         /// </summary>
-        public bool BeginDrag(GameObject cardObject)
+        public void BeginDrag(GameObject cardObject)
         {
-            if (IsDragging || !cardObject.TryGetComponent(out Card card))
+            if (!IsDragging && cardObject.GetComponent<Card>() != null
+                && cardObject.GetComponent<Interaction.Actions.ActionPickupCard>().CanPickup())
             {
-                return false;
+                _draggingObject = cardObject;
+                _hoveredCard = cardObject;
             }
-
-            Interaction.Actions.ActionPickupCard pickup = cardObject.GetComponent<Interaction.Actions.ActionPickupCard>();
-            if (pickup == null || !pickup.CanPickup())
-            {
-                return false;
-            }
-
-            _draggingObject = cardObject;
-            _hoveredCard = cardObject;
-            return true;
         }
 
         /// <summary>
@@ -60,7 +51,7 @@ namespace Interaction
             }
 
             DungeonBoardController board = GlobalManager.DungeonBoardController;
-            if (board != null && _draggingObject.TryGetComponent(out DungeonTileCard tileCard)
+            if (_draggingObject.TryGetComponent(out DungeonTileCard tileCard)
                 && tileCard.DungeonTileController != null && board.TryGetCell(target, out TilePosition cell))
             {
                 board.PreviewTile(tileCard.DungeonTileController, cell);
@@ -73,19 +64,13 @@ namespace Interaction
         public void EndDrag(GameObject target)
         {
             GameObject cardObject = _draggingObject;
-            if (cardObject == null)
-            {
-                return;
-            }
-
             // The card stays the dragged object while it is played: player spells read it.
-            bool played = target != null && cardObject.TryGetComponent(out Card card) && Play(card, target);
+            bool played = target != null && Play(cardObject.GetComponent<Card>(), target);
             _draggingObject = null;
             if (!played)
             {
                 Debug.Log($"CARD PLAY : {cardObject.name} goes back to the hand");
-                if (cardObject.TryGetComponent(out DungeonTileCard tileCard) && tileCard.DungeonTileController != null
-                    && GlobalManager.DungeonBoardController != null)
+                if (cardObject.TryGetComponent(out DungeonTileCard tileCard) && tileCard.DungeonTileController != null)
                 {
                     GlobalManager.DungeonBoardController.CancelPreview(tileCard.DungeonTileController);
                 }
@@ -101,11 +86,9 @@ namespace Interaction
                 case DungeonSpellCard spellCard:
                     return PlayDungeonSpell(spellCard, target);
                 case CombatSpellCard combatSpellCard:
-                    return GlobalManager.CombatController != null
-                        && GlobalManager.CombatController.TryPlayCard(combatSpellCard, target.GetComponentInParent<EncounterControllerCombat>());
+                    return GlobalManager.CombatController.TryPlayCard(combatSpellCard, target.GetComponentInParent<EncounterControllerCombat>());
                 case PlayerSpellCard playerSpellCard:
-                    return GlobalManager.CombatController != null
-                        && GlobalManager.CombatController.TryPlayCard(playerSpellCard, null);
+                    return GlobalManager.CombatController.TryPlayCard(playerSpellCard, null);
                 default:
                     return false;
             }
@@ -115,7 +98,7 @@ namespace Interaction
         {
             DungeonBoardController board = GlobalManager.DungeonBoardController;
             DungeonTileController tile = tileCard.DungeonTileController;
-            if (board == null || tile == null || !board.TryGetCell(target, out TilePosition cell))
+            if (tile == null || !board.TryGetCell(target, out TilePosition cell))
             {
                 Debug.Log($"CARD PLAY : {tileCard.name} must be dropped on a board cell, not on {target.name}");
                 return false;
@@ -129,13 +112,13 @@ namespace Interaction
 
             // The card is paid and leaves the deal before the placement explores the board.
             tileCard.ConsumeCardOnPlay();
-            return board.TryPlaceTile(tile, cell);
+            board.PlaceTile(tile, cell);
+            return true;
         }
 
         private static bool PlayDungeonSpell(DungeonSpellCard spellCard, GameObject target)
         {
-            DungeonBoardController board = GlobalManager.DungeonBoardController;
-            if (board == null || !board.TryGetTile(target, out DungeonTileController tile))
+            if (!GlobalManager.DungeonBoardController.TryGetTile(target, out DungeonTileController tile))
             {
                 Debug.Log($"CARD PLAY : {spellCard.name} must be dropped on a placed tile, not on {target.name}");
                 return false;
@@ -157,11 +140,7 @@ namespace Interaction
         /// </summary>
         public void OnCancel(InputAction.CallbackContext context)
         {
-            DungeonTileInteractions.DungeonTileInteractionManager manager = GlobalManager.DungeonTileInteractionManager;
-            if (manager != null && manager.IsInteracting)
-            {
-                manager.CancelInteraction();
-            }
+            GlobalManager.DungeonTileInteractionManager.CancelInteraction();
         }
 
         /// <summary>
@@ -170,8 +149,7 @@ namespace Interaction
         public void OnRotate(InputAction.CallbackContext context)
         {
             GameObject cardObject = _draggingObject != null ? _draggingObject : _hoveredCard;
-            if (cardObject != null && cardObject.TryGetComponent(out DungeonTileCard tileCard)
-                && tileCard.DungeonTileController != null && GlobalManager.DungeonBoardController != null)
+            if (cardObject != null && cardObject.TryGetComponent(out DungeonTileCard tileCard) && tileCard.DungeonTileController != null)
             {
                 GlobalManager.DungeonBoardController.RotatePreview(tileCard.DungeonTileController);
             }

@@ -1,4 +1,3 @@
-using System;
 using Enums;
 using Managers;
 using UnityEngine;
@@ -12,8 +11,7 @@ namespace Interaction
     /// happens while the controller is disabled, its category is not allowed, the interaction lock
     /// is held or a game event inhibits interaction.
     /// </summary>
-    public class InteractionController : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler,
-        IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class InteractionController : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [SerializeField] private InteractionCategoryEnum _category;
 
@@ -21,11 +19,6 @@ namespace Interaction
 
         /// <summary>The categories that may be interacted with, e.g. narrowed by a tutorial step.</summary>
         public static InteractionCategoryEnum AllowedCategories = InteractionCategoryEnum.ALL;
-
-        public event Action<InteractionController> Clicked;
-        public event Action<InteractionController> RightClicked;
-
-        public InteractionCategoryEnum Category => _category;
 
         public void SetCategory(InteractionCategoryEnum category)
         {
@@ -37,23 +30,8 @@ namespace Interaction
             _proxyTarget = proxyTarget;
         }
 
-        public bool CanInteract
-        {
-            get
-            {
-                if (!isActiveAndEnabled || (_category != InteractionCategoryEnum.NONE && (AllowedCategories & _category) == 0))
-                {
-                    return false;
-                }
-
-                if (GlobalManager.GameContext != null && !GlobalManager.GameContext.InteractionEnabled)
-                {
-                    return false;
-                }
-
-                return GlobalManager.GameEventManager == null || GlobalManager.GameEventManager.InteractionIsAllowed();
-            }
-        }
+        private bool CanInteract => isActiveAndEnabled && (_category == InteractionCategoryEnum.NONE || (AllowedCategories & _category) != 0)
+            && GlobalManager.GameContext.InteractionEnabled && GlobalManager.GameEventManager.InteractionIsAllowed();
 
         public void OnPointerClick(PointerEventData eventData)
         {
@@ -69,14 +47,7 @@ namespace Interaction
                 return;
             }
 
-            if (eventData.button == PointerEventData.InputButton.Right)
-            {
-                RightClicked?.Invoke(this);
-                return;
-            }
-
-            Clicked?.Invoke(this);
-            if (_category == InteractionCategoryEnum.ENCOUNTER && GlobalManager.DungeonBoardController != null)
+            if (_category == InteractionCategoryEnum.ENCOUNTER && eventData.button == PointerEventData.InputButton.Left)
             {
                 GlobalManager.DungeonBoardController.HandleClick(gameObject);
             }
@@ -90,19 +61,7 @@ namespace Interaction
                 return;
             }
 
-            DragController dragController = GlobalManager.DragController;
-            if (dragController != null)
-            {
-                dragController.Hover(gameObject);
-            }
-        }
-
-        public void OnPointerExit(PointerEventData eventData)
-        {
-            if (_proxyTarget != null)
-            {
-                _proxyTarget.OnPointerExit(eventData);
-            }
+            GlobalManager.DragController.Hover(gameObject);
         }
 
         public void OnBeginDrag(PointerEventData eventData)
@@ -119,10 +78,7 @@ namespace Interaction
                 return;
             }
 
-            if (GlobalManager.DragController != null)
-            {
-                GlobalManager.DragController.BeginDrag(gameObject);
-            }
+            GlobalManager.DragController.BeginDrag(gameObject);
         }
 
         public void OnDrag(PointerEventData eventData)
@@ -134,7 +90,7 @@ namespace Interaction
             }
 
             DragController dragController = GlobalManager.DragController;
-            if (dragController != null && dragController.DraggingObject == gameObject && eventData.pointerEnter != null)
+            if (dragController.DraggingObject == gameObject && eventData.pointerEnter != null)
             {
                 dragController.Hover(eventData.pointerEnter);
             }
@@ -149,7 +105,7 @@ namespace Interaction
             }
 
             DragController dragController = GlobalManager.DragController;
-            if (dragController != null && dragController.DraggingObject == gameObject)
+            if (dragController.DraggingObject == gameObject)
             {
                 dragController.EndDrag(eventData.pointerEnter);
             }

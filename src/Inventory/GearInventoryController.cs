@@ -14,9 +14,7 @@ namespace Inventory
         /// <returns>What was banked.</returns>
         public IReadOnlyList<ItemStack> BankRunGear()
         {
-            return GlobalManager.GuildLogic != null
-                ? GlobalManager.GuildLogic.MoveItemsToVault(ItemContainer)
-                : new List<ItemStack>();
+            return GlobalManager.GuildLogic.MoveItemsToVault(ItemContainer);
         }
     }
 }

@@ -107,9 +107,7 @@ namespace Inventory
             }
 
             ItemDefinition definition = slot.Stack.definition;
-            string itemName = definition.GameEntityReference != null
-                ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(definition.GameEntityReference.Name)
-                : definition.name;
+            string itemName = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(definition.GameEntityReference.Name);
             string text = $"{itemName} x{slot.Stack.quantity}";
             if (_priceProvider is IInventorySlotPriceProvider prices && prices.TryGetUnitPrice(definition, out int unitPrice))
             {

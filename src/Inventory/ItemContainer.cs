@@ -6,49 +6,39 @@ namespace Inventory
     /// <summary>
     /// A fixed number of item slots. Adding fills stacks of the same item first, then empty slots.
     /// </summary>
-    [Serializable]
     public class ItemContainer
     {
-        public List<ItemSlot> Slots = new List<ItemSlot>();
+        private readonly List<ItemSlot> _slots = new List<ItemSlot>();
 
         /// <summary>
         /// Raised after any change of content.
         /// </summary>
         public event Action Changed;
 
-        public ItemContainer()
-        {
-        }
-
         public ItemContainer(int slotCount)
         {
             for (int i = 0; i < slotCount; i++)
             {
-                Slots.Add(new ItemSlot());
+                _slots.Add(new ItemSlot());
             }
         }
 
-        public int SlotCount => Slots.Count;
+        public int SlotCount => _slots.Count;
 
-        public ItemSlot GetSlot(int index) => Slots[index];
+        public ItemSlot GetSlot(int index) => _slots[index];
 
         /// <returns>The quantity that did not fit.</returns>
         public int AddItem(ItemDefinition definition, int quantity)
         {
-            if (definition == null || quantity <= 0)
-            {
-                return quantity;
-            }
-
             int left = quantity;
-            foreach (ItemSlot slot in Slots)
+            foreach (ItemSlot slot in _slots)
             {
                 if (!slot.IsEmpty && slot.Stack.definition == definition)
                 {
                     left = Fill(slot, definition, left);
                 }
             }
-            foreach (ItemSlot slot in Slots)
+            foreach (ItemSlot slot in _slots)
             {
                 if (left > 0 && slot.IsEmpty)
                 {
@@ -70,8 +60,8 @@ namespace Inventory
         /// <returns>The quantity taken.</returns>
         public int RemoveFromSlot(int index, int quantity)
         {
-            ItemSlot slot = Slots[index];
-            int taken = Math.Min(Math.Max(quantity, 0), slot.IsEmpty ? 0 : slot.Stack.quantity);
+            ItemSlot slot = _slots[index];
+            int taken = Math.Min(quantity, slot.Stack.quantity);
             if (taken == 0)
             {
                 return 0;
@@ -91,7 +81,7 @@ namespace Inventory
         public List<ItemStack> TakeAll()
         {
             var stacks = new List<ItemStack>();
-            foreach (ItemSlot slot in Slots)
+            foreach (ItemSlot slot in _slots)
             {
                 if (!slot.IsEmpty)
                 {

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Inventory
 {
     /// <summary>
-    /// Authored data of one item: its id, quality and tags, and the game entity prefab that
+    /// Authored data of one item: its id and quality, and the game entity prefab that
     /// gives its name and icon.
     /// </summary>
     [CreateAssetMenu(menuName = "DcgAssets/Item")]
@@ -13,7 +13,6 @@ namespace Inventory
     {
         [SerializeField] private ItemId _id;
         [SerializeField] private ItemQualityEnum _quality;
-        [SerializeField] private ItemTagEnum _tags;
         [SerializeField] private GameEntity _gameEntityReference;
         [Tooltip("Experience the guild spends, never crafted.")]
         [SerializeField] private bool _isSpendableXp;
@@ -23,7 +22,6 @@ namespace Inventory
 
         public ItemId Id => _id;
         public ItemQualityEnum Quality => _quality;
-        public ItemTagEnum Tags => _tags;
         public GameEntity GameEntityReference => _gameEntityReference;
         public bool IsSpendableXp => _isSpendableXp;
         public bool ReturnsFromMission => _returnsFromMission;

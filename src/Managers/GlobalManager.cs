@@ -75,12 +75,6 @@ namespace Managers
 
         private void Awake()
         {
-            if (Instance != null && Instance != this)
-            {
-                Debug.LogError("GLOBAL MANAGER : more than one GlobalManager - this one is ignored.", this);
-                return;
-            }
-
             Instance = this;
         }
 

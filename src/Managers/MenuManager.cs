@@ -41,7 +41,7 @@ namespace Managers
 
         private readonly List<GameObject> _rows = new List<GameObject>();
 
-        private static int SlotCount => CampaignBootstrap.Instance != null ? CampaignBootstrap.Instance.SlotCount : CampaignConfig.DefaultSlotCount;
+        private static int SlotCount => CampaignBootstrap.Instance.SlotCount;
 
         private void OnEnable()
         {
@@ -67,11 +67,8 @@ namespace Managers
         /// <summary>Opens the last used campaign.</summary>
         public void Continue()
         {
-            CampaignIndexEntry entry = CampaignIndex.LastUsed;
-            if (entry != null)
-            {
-                EnterCampaign(() => CampaignSession.Open(entry.CampaignId));
-            }
+            string campaignId = CampaignIndex.LastUsed.CampaignId;
+            EnterCampaign(() => CampaignSession.Open(campaignId));
         }
 
         /// <summary>Creates a campaign in the lowest free slot and opens it.</summary>
@@ -87,7 +84,7 @@ namespace Managers
             _guildNameText.text = account.GuildName;
 
             // A new campaign (or one left unnamed) asks for its guild's name.
-            if (CampaignSummary.IsUnnamed(account.GuildName) && GlobalManager.TextInputDialogController != null)
+            if (CampaignSummary.IsUnnamed(account.GuildName))
             {
                 GlobalManager.TextInputDialogController.Open(new TextInputDialogRequest
                 {
@@ -145,7 +142,6 @@ namespace Managers
         private void FillRow(Transform row, int slot, CampaignIndexEntry entry, int slotCount)
         {
             bool filled = entry != null;
-            CampaignConfig config = CampaignBootstrap.Instance != null ? CampaignBootstrap.Instance.CampaignConfig : null;
 
             Child<TMP_Text>(row, "Name").text = filled ? entry.GuildName : Localize("ui_campaign_empty_slot");
 
@@ -155,7 +151,7 @@ namespace Managers
             playTime.gameObject.SetActive(filled);
 
             Image illustration = Child<Image>(row, "Illustration");
-            illustration.sprite = filled && config != null ? config.ActIllustration(entry.Act) : null;
+            illustration.sprite = filled ? CampaignBootstrap.Instance.CampaignConfig.ActIllustration(entry.Act) : null;
             illustration.gameObject.SetActive(illustration.sprite != null);
 
             string campaignId = filled ? entry.CampaignId : null;
@@ -181,11 +177,7 @@ namespace Managers
         /// <summary>Plays the enter cue and runs the opening step behind a fade to black.</summary>
         private void EnterCampaign(Func<bool> open)
         {
-            CampaignConfig config = CampaignBootstrap.Instance != null ? CampaignBootstrap.Instance.CampaignConfig : null;
-            if (config != null)
-            {
-                SoundPlayer.Play(config.EnterCampaignCue, this);
-            }
+            SoundPlayer.Play(CampaignBootstrap.Instance.CampaignConfig.EnterCampaignCue, this);
 
             ScreenFade.Play(() =>
             {
@@ -196,14 +188,7 @@ namespace Managers
 
         private static void Confirm(string questionKey, string confirmKey, Action onConfirm)
         {
-            ConfirmationDialogController dialog = GlobalManager.ConfirmationDialogController;
-            if (dialog == null)
-            {
-                onConfirm();
-                return;
-            }
-
-            dialog.Open(questionKey, onConfirm, confirmKey: confirmKey);
+            GlobalManager.ConfirmationDialogController.Open(questionKey, onConfirm, confirmKey);
         }
 
         private static Button SetButton(Transform row, string name, bool shown, UnityEngine.Events.UnityAction onClick)
@@ -223,11 +208,6 @@ namespace Managers
         private static string Localize(string key, string argumentName = null, object argumentValue = null)
         {
             LocalizationManager localization = GlobalManager.LocalizationManager;
-            if (localization == null)
-            {
-                return key;
-            }
-
             return argumentName == null ? localization.GetLocalizedStringOrDefault(key) : localization.GetLocalizedStringOrDefault(key, argumentName, argumentValue, 0);
         }
     }

@@ -43,10 +43,7 @@ namespace Market
 
         private void Start()
         {
-            if (_stockView != null)
-            {
-                _stockView.SetContainer(StockContainer);
-            }
+            _stockView.SetContainer(StockContainer);
         }
 
         public bool TryGetBuyPrice(ItemDefinition item, out int price)
@@ -57,22 +54,12 @@ namespace Market
         }
 
         /// <summary>
-        /// Buys a quantity of a stock slot: refused when the slot holds less, the item has no
-        /// price or the guild has not the gold.
+        /// Buys a quantity of a stock slot: refused when the guild has not the gold.
         /// </summary>
         public bool TryBuy(int slotIndex, int quantity)
         {
-            if (slotIndex < 0 || slotIndex >= StockContainer.SlotCount || quantity < 1)
-            {
-                return false;
-            }
-            ItemSlot slot = StockContainer.GetSlot(slotIndex);
-            if (slot.IsEmpty || slot.Stack.quantity < quantity || !TryGetBuyPrice(slot.Stack.definition, out int price))
-            {
-                return false;
-            }
-
-            ItemDefinition item = slot.Stack.definition;
+            ItemDefinition item = StockContainer.GetSlot(slotIndex).Stack.definition;
+            TryGetBuyPrice(item, out int price);
             int total = price * quantity;
             if (!GlobalManager.GuildLogic.SpendItem(ItemId.ITEM_GOLD_COIN, total))
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Campaigns;
+using Enums;
 using UnityEngine;
 using Utils;
 
@@ -86,7 +88,6 @@ namespace Player
             else
             {
                 _data = save;
-                _data.Properties = _data.Properties ?? new System.Collections.Generic.List<PropertyEntry>();
                 // The index decides the slot; the id is the folder's.
                 _data.CampaignId = campaignId;
                 _data.SlotIndex = slot;
@@ -136,23 +137,9 @@ namespace Player
         }
 
         /// <summary>The property's value; 0 when it was never set.</summary>
-        public int GetProperty(string key)
-        {
-            PropertyEntry entry = _data.Properties.Find(property => property.Key == key);
-            return entry != null ? entry.Value : 0;
-        }
+        public int GetProperty(string key) => GetEntry(_data.Properties, key);
 
-        public void SetProperty(string key, int value)
-        {
-            PropertyEntry entry = _data.Properties.Find(property => property.Key == key);
-            if (entry == null)
-            {
-                _data.Properties.Add(new PropertyEntry { Key = key, Value = value });
-                return;
-            }
-
-            entry.Value = value;
-        }
+        public void SetProperty(string key, int value) => SetEntry(_data.Properties, key, value);
 
         public void IncreaseProperty(string key, int amount)
         {
@@ -160,12 +147,6 @@ namespace Player
         }
 
         public int Xp => _data.Xp;
-        public int TotalGamesPlayed => _data.TotalGamesPlayed;
-        public int TotalGamesLost => _data.TotalGamesLost;
-        public int TotalGamesRetreated => _data.TotalGamesRetreated;
-        public int TotalPlacedTiles => _data.TotalPlacedTiles;
-        public int TotalGoldLooted => _data.TotalGoldLooted;
-        public int TotalExploredTiles => _data.TotalExploredTiles;
 
         public void AddTotalGamesPlayed(int amount) { _data.TotalGamesPlayed += amount; }
         public void AddTotalGamesLost(int amount) { _data.TotalGamesLost += amount; }
@@ -176,21 +157,12 @@ namespace Player
         public void AddXp(int amount) { _data.Xp += amount; }
 
         /// <summary>Adds a run's interactions to the totals per entity id.</summary>
-        public void AddInteractedEntities(System.Collections.Generic.Dictionary<Enums.GameEntityId, int> interactedEntities)
+        public void AddInteractedEntities(Dictionary<GameEntityId, int> interactedEntities)
         {
-            _data.InteractedEntities = _data.InteractedEntities ?? new System.Collections.Generic.List<PropertyEntry>();
-            foreach (System.Collections.Generic.KeyValuePair<Enums.GameEntityId, int> pair in interactedEntities)
+            foreach (KeyValuePair<GameEntityId, int> pair in interactedEntities)
             {
                 string key = pair.Key.ToString();
-                PropertyEntry entry = _data.InteractedEntities.Find(property => property.Key == key);
-                if (entry == null)
-                {
-                    _data.InteractedEntities.Add(new PropertyEntry { Key = key, Value = pair.Value });
-                }
-                else
-                {
-                    entry.Value += pair.Value;
-                }
+                SetEntry(_data.InteractedEntities, key, GetEntry(_data.InteractedEntities, key) + pair.Value);
             }
         }
 
@@ -207,15 +179,15 @@ namespace Player
 
         // ---------------------------------------------------------------- guild part
 
-        public Enums.HeroId SelectedHeroId
+        public HeroId SelectedHeroId
         {
             get { return _data.SelectedHeroId; }
             set { _data.SelectedHeroId = value; }
         }
 
-        public bool IsCardUnlocked(Enums.CardId cardId) => _data.UnlockedCards.Contains(cardId);
+        public bool IsCardUnlocked(CardId cardId) => _data.UnlockedCards.Contains(cardId);
 
-        public void UnlockCard(Enums.CardId cardId)
+        public void UnlockCard(CardId cardId)
         {
             if (!_data.UnlockedCards.Contains(cardId))
             {
@@ -223,14 +195,14 @@ namespace Player
             }
         }
 
-        public int GetCardLevel(Enums.CardId cardId) => GetEntry(_data.CardLevels, cardId.ToString());
+        public int GetCardLevel(CardId cardId) => GetEntry(_data.CardLevels, cardId.ToString());
 
-        public void SetCardLevel(Enums.CardId cardId, int level) => SetEntry(_data.CardLevels, cardId.ToString(), level);
+        public void SetCardLevel(CardId cardId, int level) => SetEntry(_data.CardLevels, cardId.ToString(), level);
 
-        public bool IsShelfUnlocked(Enums.LibraryShelfId shelfId) => _data.UnlockedShelves.Contains(shelfId);
+        public bool IsShelfUnlocked(LibraryShelfId shelfId) => _data.UnlockedShelves.Contains(shelfId);
 
         /// <returns>True when the shelf was not unlocked before.</returns>
-        public bool UnlockShelf(Enums.LibraryShelfId shelfId)
+        public bool UnlockShelf(LibraryShelfId shelfId)
         {
             if (_data.UnlockedShelves.Contains(shelfId))
             {
@@ -240,39 +212,39 @@ namespace Player
             return true;
         }
 
-        public bool HasUnlockedRecipes => _data.UnlockedRecipes != null && _data.UnlockedRecipes.Count > 0;
+        public bool HasUnlockedRecipes => _data.UnlockedRecipes.Count > 0;
 
-        public System.Collections.Generic.IReadOnlyList<Enums.RecipeId> UnlockedRecipeIds => _data.UnlockedRecipes;
+        public IReadOnlyList<RecipeId> UnlockedRecipeIds => _data.UnlockedRecipes;
 
-        public void SetUnlockedRecipeIds(System.Collections.Generic.List<Enums.RecipeId> recipeIds)
+        public void SetUnlockedRecipeIds(List<RecipeId> recipeIds)
         {
-            _data.UnlockedRecipes = new System.Collections.Generic.List<Enums.RecipeId>(recipeIds);
+            _data.UnlockedRecipes = new List<RecipeId>(recipeIds);
         }
 
-        public int GetVaultQuantity(Enums.ItemId itemId) => GetEntry(_data.Vault, itemId.ToString());
+        public int GetVaultQuantity(ItemId itemId) => GetEntry(_data.Vault, itemId.ToString());
 
-        public void SetVaultQuantity(Enums.ItemId itemId, int quantity) => SetEntry(_data.Vault, itemId.ToString(), quantity);
+        public void SetVaultQuantity(ItemId itemId, int quantity) => SetEntry(_data.Vault, itemId.ToString(), quantity);
 
         /// <returns>A copy of the hero's saved deck, or null when none was saved.</returns>
-        public System.Collections.Generic.List<Enums.CardId> GetHeroDeck(Enums.HeroId heroId)
+        public List<CardId> GetHeroDeck(HeroId heroId)
         {
             HeroDeckSave deck = _data.HeroDecks.Find(saved => saved.HeroId == heroId);
-            return deck != null ? new System.Collections.Generic.List<Enums.CardId>(deck.Cards) : null;
+            return deck != null ? new List<CardId>(deck.Cards) : null;
         }
 
-        public void SetHeroDeck(Enums.HeroId heroId, System.Collections.Generic.List<Enums.CardId> cards)
+        public void SetHeroDeck(HeroId heroId, List<CardId> cards)
         {
             _data.HeroDecks.RemoveAll(saved => saved.HeroId == heroId);
-            _data.HeroDecks.Add(new HeroDeckSave { HeroId = heroId, Cards = new System.Collections.Generic.List<Enums.CardId>(cards) });
+            _data.HeroDecks.Add(new HeroDeckSave { HeroId = heroId, Cards = new List<CardId>(cards) });
         }
 
-        private static int GetEntry(System.Collections.Generic.List<PropertyEntry> entries, string key)
+        private static int GetEntry(List<PropertyEntry> entries, string key)
         {
             PropertyEntry entry = entries.Find(property => property.Key == key);
             return entry != null ? entry.Value : 0;
         }
 
-        private static void SetEntry(System.Collections.Generic.List<PropertyEntry> entries, string key, int value)
+        private static void SetEntry(List<PropertyEntry> entries, string key, int value)
         {
             PropertyEntry entry = entries.Find(property => property.Key == key);
             if (entry == null)

@@ -14,14 +14,11 @@ namespace Player
 {
     /// <summary>
     /// The hero on a run: health, action points, resources, run deck and hand size. Set up from
-    /// the selected hero when a run starts. Optional texts show HP, AP and resources.
+    /// the selected hero when a run starts. Its texts show HP, AP and resources.
     /// </summary>
     public class PlayerInstance : MonoBehaviour, ICombatUnit
     {
         [SerializeField] private UnitStats _unitStats = new UnitStats();
-        [SerializeField] private int _defaultHp = 20;
-        [SerializeField] private int _defaultActionPoints = 3;
-        [SerializeField] private int _defaultCardHandSize = 5;
         [SerializeField] private Inventory.InventoryController _inventoryController;
         [SerializeField] private Inventory.GearInventoryController _gearInventoryController;
         [SerializeField] private TMP_Text _hpText;
@@ -46,7 +43,6 @@ namespace Player
         /// The hand starts full.
         /// </summary>
         public int StartingCardCount => _cardHandSize;
-        public int MaxActionPoints => _maxActionPoints;
         public Inventory.InventoryController InventoryController => _inventoryController;
         public Inventory.GearInventoryController GearInventoryController => _gearInventoryController;
 
@@ -74,9 +70,9 @@ namespace Player
         {
             _heroId = heroId;
             Heroes.HeroDefinition hero = Heroes.HeroManager.GetHeroDefinition(heroId);
-            int hp = hero != null ? hero.HeroStatsDefinition.GetStatValue(StatID.HP_BASE) : _defaultHp;
-            _maxActionPoints = hero != null ? hero.HeroStatsDefinition.GetStatValue(StatID.ACTION_POINT_MAX) : _defaultActionPoints;
-            _cardHandSize = hero != null && hero.HeroCardHandSize > 0 ? hero.HeroCardHandSize : _defaultCardHandSize;
+            int hp = hero.HeroStatsDefinition.GetStatValue(StatID.HP_BASE);
+            _maxActionPoints = hero.HeroStatsDefinition.GetStatValue(StatID.ACTION_POINT_MAX);
+            _cardHandSize = hero.HeroCardHandSize;
 
             _unitStats.SetStat(StatID.HP_BASE, hp);
             _unitStats.SetStat(StatID.HP_MAX, hp);
@@ -153,7 +149,7 @@ namespace Player
         {
             _actionPoints = actionPoints;
             RefreshTexts();
-            GameEventDispatcher.InvokeOnActionPointsChange(new ActionPointChangeEvent(_actionPoints, _maxActionPoints));
+            GameEventDispatcher.InvokeOnActionPointsChange(new ActionPointChangeEvent());
         }
 
         public int GetResource(ResourceTypeEnum type)
@@ -226,12 +222,7 @@ namespace Player
         /// </summary>
         public bool PickItem(GameObject itemObject)
         {
-            if (itemObject == null || !itemObject.TryGetComponent(out GameEntityItem item))
-            {
-                Debug.LogWarning("PLAYER : Nothing to pick up");
-                return false;
-            }
-
+            GameEntityItem item = itemObject.GetComponent<GameEntityItem>();
             if (item.IsResource())
             {
                 AddResource(item.ResourceTypeEnum, item.Amount);
@@ -239,12 +230,10 @@ namespace Player
                 return true;
             }
 
-            Inventory.ItemDefinition definition = Managers.GlobalManager.GuildLogic != null
-                ? Managers.GlobalManager.GuildLogic.FindItemDefinition(item.ID)
-                : null;
-            if (definition == null || _inventoryController == null)
+            Inventory.ItemDefinition definition = Managers.GlobalManager.GuildLogic.FindItemDefinition(item.ID);
+            if (definition == null)
             {
-                Debug.LogWarning($"PLAYER : No item definition or bag for {item.ID}");
+                Debug.LogWarning($"PLAYER : No item definition for {item.ID}");
                 return false;
             }
 
@@ -263,28 +252,17 @@ namespace Player
 
         private void RefreshTexts()
         {
-            if (_hpText != null)
+            _hpText.text = $"HP {UnitHP}/{(int)_unitStats.GetValue(StatID.HP_MAX)}";
+            _actionPointsText.text = $"AP {_actionPoints}/{_maxActionPoints}";
+            StringBuilder builder = new StringBuilder();
+            foreach (KeyValuePair<ResourceTypeEnum, int> pair in _resources)
             {
-                _hpText.text = $"HP {UnitHP}/{(int)_unitStats.GetValue(StatID.HP_MAX)}";
-            }
-
-            if (_actionPointsText != null)
-            {
-                _actionPointsText.text = $"AP {_actionPoints}/{_maxActionPoints}";
-            }
-
-            if (_resourcesText != null)
-            {
-                StringBuilder builder = new StringBuilder();
-                foreach (KeyValuePair<ResourceTypeEnum, int> pair in _resources)
+                if (pair.Value != 0)
                 {
-                    if (pair.Value != 0)
-                    {
-                        builder.Append(builder.Length > 0 ? ", " : string.Empty).Append(pair.Key).Append(' ').Append(pair.Value);
-                    }
+                    builder.Append(builder.Length > 0 ? ", " : string.Empty).Append(pair.Key).Append(' ').Append(pair.Value);
                 }
-                _resourcesText.text = builder.Length > 0 ? builder.ToString() : "-";
             }
+            _resourcesText.text = builder.Length > 0 ? builder.ToString() : "-";
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Player
     [Serializable]
     public class PlayerProfile
     {
-        public const string FileName = "profile.json";
+        private const string FileName = "profile.json";
 
         /// <summary>The profile read at boot; null before <see cref="LoadCurrent"/>.</summary>
         public static PlayerProfile Instance { get; private set; }
@@ -41,7 +41,7 @@ namespace Player
         {
             PlayerProfile profile = null;
 
-            if (FileManager.LoadFromFile(FileName, out string json) && !string.IsNullOrWhiteSpace(json))
+            if (FileManager.LoadFromFile(FileName, out string json))
             {
                 try
                 {
@@ -53,11 +53,7 @@ namespace Player
                 }
             }
 
-            profile = profile ?? new PlayerProfile();
-            profile.Settings = profile.Settings ?? new List<SettingEntry>();
-            profile.CompletedTutorialStepIds = profile.CompletedTutorialStepIds ?? new List<string>();
-            profile.AccountWideQuestIds = profile.AccountWideQuestIds ?? new List<string>();
-            return profile;
+            return profile ?? new PlayerProfile();
         }
 
         public void SetMigratedLegacyCampaignId(string campaignId)
@@ -76,7 +72,7 @@ namespace Player
             {
                 foreach (SettingEntry entry in settings)
                 {
-                    if (entry != null && !string.IsNullOrEmpty(entry.Key) && GetSetting(entry.Key) == null)
+                    if (GetSetting(entry.Key) == null)
                     {
                         Settings.Add(new SettingEntry { Key = entry.Key, Value = entry.Value });
                     }
@@ -151,7 +147,7 @@ namespace Player
 
             foreach (string value in values)
             {
-                if (!string.IsNullOrEmpty(value) && !target.Contains(value))
+                if (!target.Contains(value))
                 {
                     target.Add(value);
                 }

@@ -1,5 +1,4 @@
 using Managers;
-using Player;
 using UnityEngine;
 
 namespace Quests
@@ -22,14 +21,7 @@ namespace Quests
         /// <summary>Records the quest as completed in the loaded campaign, with or without its turn-in.</summary>
         public void SetAsCompleted(bool turnIn)
         {
-            AccountData account = GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
-            if (account == null || !account.IsLoaded)
-            {
-                Debug.LogWarning($"QUEST : {_id} cannot be completed - no campaign is loaded.", this);
-                return;
-            }
-
-            account.SetQuestCompleted(_id);
+            GlobalManager.GameContext.AccountData.SetQuestCompleted(_id);
             Debug.Log($"QUEST : {_id} completed{(turnIn ? " and turned in" : string.Empty)}.");
         }
     }

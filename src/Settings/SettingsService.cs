@@ -80,24 +80,18 @@ namespace Settings
             return bool.TryParse(Get(key), out bool value) && value;
         }
 
-        /// <summary>The values the settings page offers for the setting; empty for an unknown key.</summary>
+        /// <summary>The values the settings page offers for the setting.</summary>
         public static IReadOnlyList<SettingChoice> Choices(string key)
         {
-            return Registry.TryGetValue(key, out var setting) ? setting.Choices : Array.Empty<SettingChoice>();
+            return Registry[key].Choices;
         }
 
         /// <summary>Stores the value in the profile (written at the next profile save) and applies it.</summary>
         public static void Set(string key, string value)
         {
-            if (!Registry.TryGetValue(key, out var setting))
-            {
-                Debug.LogWarning($"SETTINGS : unknown setting '{key}'.");
-                return;
-            }
-
-            PlayerProfile.Instance?.SetSetting(key, value);
+            PlayerProfile.Instance.SetSetting(key, value);
             Debug.Log($"SETTINGS : {key} = {value}");
-            setting.Apply?.Invoke(value);
+            Registry[key].Apply?.Invoke(value);
         }
 
         private void Awake()

@@ -1,4 +1,5 @@
 using Encounters;
+using Managers;
 using Sound;
 using UnityEngine;
 
@@ -11,20 +12,33 @@ namespace Sprouts
     {
         [SerializeField] private SproutFiringMode _firingMode;
         [SerializeField] private SoundCue _triggerCue = new SoundCue();
+        [SerializeField, Min(0)] private int _amountPerStage = 1;
 
         public SproutFiringMode FiringMode => _firingMode;
         public SoundCue TriggerCue => _triggerCue;
 
+        /// <summary>Localisation key of the Describe line; "{amount}" stands for the stage's value.</summary>
+        protected abstract string DescriptionKey { get; }
+
         public abstract void Activate(int stage, EncounterControllerSprout sprout);
 
         /// <summary>
-        /// The number the sprout shows at a stage (damage, heal...); false when it shows none.
+        /// The number the sprout shows at a stage (damage, heal...): the amount per stage times the stage; false
+        /// before the first stage.
         /// </summary>
-        public abstract bool TryGetPreviewValue(int stage, out int value);
+        public bool TryGetPreviewValue(int stage, out int value)
+        {
+            value = Mathf.Max(0, stage) * _amountPerStage;
+            return stage > 0;
+        }
 
         /// <summary>
         /// One line telling what the effect does at a stage.
         /// </summary>
-        public abstract string Describe(int stage);
+        public string Describe(int stage)
+        {
+            TryGetPreviewValue(stage, out int value);
+            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(DescriptionKey).Replace("{amount}", value.ToString());
+        }
     }
 }

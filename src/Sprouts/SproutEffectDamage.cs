@@ -14,21 +14,19 @@ namespace Sprouts
     /// </summary>
     public class SproutEffectDamage : SproutEffect
     {
-        public const string DescriptionKey = "ui_sprout_effect_damage";
-
         [SerializeField] private DamageTypeEnum _damageType = DamageTypeEnum.PHYSICAL;
-        [SerializeField, Min(0)] private int _damagePerStage = 1;
+
+        protected override string DescriptionKey => "ui_sprout_effect_damage";
 
         public override void Activate(int stage, EncounterControllerSprout sprout)
         {
             TryGetPreviewValue(stage, out int damage);
-            DungeonTileRoom room = sprout.ParentDungeonTileRoom;
-            if (damage <= 0 || room == null || GlobalManager.CombatController == null)
+            if (damage <= 0)
             {
                 return;
             }
             Debug.Log("SPROUT EFFECT DAMAGE : " + sprout.name + " deals " + damage + " at stage " + stage);
-            foreach (DungeonTileController tile in DungeonTileHelper.Get3x3TileBlock(room.DungeonTileController))
+            foreach (DungeonTileController tile in DungeonTileHelper.Get3x3TileBlock(sprout.ParentDungeonTileRoom.DungeonTileController))
             {
                 foreach (EncounterController encounter in tile.GetEncounterControllers())
                 {
@@ -38,18 +36,6 @@ namespace Sprouts
                     }
                 }
             }
-        }
-
-        public override bool TryGetPreviewValue(int stage, out int value)
-        {
-            value = Mathf.Max(0, stage) * _damagePerStage;
-            return stage > 0;
-        }
-
-        public override string Describe(int stage)
-        {
-            TryGetPreviewValue(stage, out int value);
-            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(DescriptionKey).Replace("{amount}", value.ToString());
         }
     }
 }

@@ -1,6 +1,5 @@
 using Encounters;
 using Managers;
-using UnityEngine;
 
 namespace Sprouts
 {
@@ -9,36 +8,19 @@ namespace Sprouts
     /// </summary>
     public class SproutEffectHealPlayer : SproutEffect
     {
-        public const string DescriptionKey = "ui_sprout_effect_heal";
-
-        [SerializeField, Min(0)] private int _healPerStage = 1;
+        protected override string DescriptionKey => "ui_sprout_effect_heal";
 
         public override void Activate(int stage, EncounterControllerSprout sprout)
         {
             TryGetPreviewValue(stage, out int heal);
-            Player.PlayerInstance player = GlobalManager.GameContext.PlayerInstance;
-            if (heal <= 0 || player == null)
+            if (heal <= 0)
             {
                 return;
             }
+            Player.PlayerInstance player = GlobalManager.GameContext.PlayerInstance;
             int before = player.UnitHP;
             Combat.HealingLogic.HealUnit(player, heal);
-            if (sprout.EncounterGameEntity != null)
-            {
-                Helpers.DamageNumberHelper.SpawnHealingNumber3D(sprout.EncounterGameEntity.transform, player.UnitHP - before, true);
-            }
-        }
-
-        public override bool TryGetPreviewValue(int stage, out int value)
-        {
-            value = Mathf.Max(0, stage) * _healPerStage;
-            return stage > 0;
-        }
-
-        public override string Describe(int stage)
-        {
-            TryGetPreviewValue(stage, out int value);
-            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(DescriptionKey).Replace("{amount}", value.ToString());
+            Helpers.DamageNumberHelper.SpawnHealingNumber3D(sprout.EncounterGameEntity.transform, player.UnitHP - before, true);
         }
     }
 }

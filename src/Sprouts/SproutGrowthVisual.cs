@@ -19,22 +19,13 @@ namespace Sprouts
             int shown = Mathf.Clamp(stage, 0, _stageObjects.Length - 1);
             for (int i = 0; i < _stageObjects.Length; i++)
             {
-                if (_stageObjects[i] != null)
-                {
-                    _stageObjects[i].SetActive(!spent && i == shown);
-                }
+                _stageObjects[i].SetActive(!spent && i == shown);
             }
-            if (_spentObject != null)
-            {
-                _spentObject.SetActive(spent);
-            }
-            if (_stageText != null && GlobalManager.LocalizationManager != null)
-            {
-                _stageText.SetText(spent
-                    ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(EncounterControllerSprout.SpentTextKey)
-                    : GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(EncounterControllerSprout.StageTextKey)
-                        .Replace("{current}", stage.ToString()).Replace("{max}", maxStage.ToString()));
-            }
+            _spentObject.SetActive(spent);
+            _stageText.SetText(spent
+                ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(EncounterControllerSprout.SpentTextKey)
+                : GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(EncounterControllerSprout.StageTextKey)
+                    .Replace("{current}", stage.ToString()).Replace("{max}", maxStage.ToString()));
         }
 
         /// <summary>

@@ -14,13 +14,12 @@ namespace Sprouts
     {
         [SerializeField] private GameObject _selector;
         [SerializeField] private TMP_Text _selectorText;
-        [SerializeField] private Transform _ghostAnchor;
 
         private bool _selectable;
 
         public DungeonTileRoom Room => GetComponentInParent<DungeonTileRoom>(true);
         public bool Selectable => _selectable;
-        public Transform GhostAnchor => _ghostAnchor != null ? _ghostAnchor : transform;
+        public Transform GhostAnchor => transform;
 
         /// <summary>
         /// True once a sprout stands on the spot, withered or not.
@@ -32,18 +31,13 @@ namespace Sprouts
         /// </summary>
         public static bool TryGetFromSelector(GameObject selectorObject, out SproutSpot spot)
         {
-            spot = selectorObject == null ? null : selectorObject.GetComponentInParent<SproutSpot>(true);
-            return spot != null && spot._selector != null
-                && (selectorObject == spot._selector || selectorObject.transform.IsChildOf(spot._selector.transform));
+            spot = selectorObject.GetComponentInParent<SproutSpot>(true);
+            return spot != null && selectorObject.transform.IsChildOf(spot._selector.transform);
         }
 
         public void ShowSelector(bool shown, bool interactable)
         {
             _selectable = shown && interactable;
-            if (_selector == null)
-            {
-                return;
-            }
             _selector.SetActive(shown);
             DungeonTileHelper.SetClickTarget(_selector, _selectable);
             OnGhostChanged();
@@ -54,10 +48,6 @@ namespace Sprouts
         /// </summary>
         public void OnGhostChanged()
         {
-            if (_selectorText == null)
-            {
-                return;
-            }
             Transform anchor = GhostAnchor;
             string ghost = anchor.childCount > 0 ? anchor.GetChild(anchor.childCount - 1).name : "";
             _selectorText.SetText(ghost + (_selectable ? "" : " (blocked)"));

@@ -12,20 +12,13 @@ namespace Sprouts
 
         public void Show(int value)
         {
-            if (_valueText == null)
-            {
-                return;
-            }
             _valueText.gameObject.SetActive(true);
             _valueText.SetText(value.ToString());
         }
 
         public void Hide()
         {
-            if (_valueText != null)
-            {
-                _valueText.gameObject.SetActive(false);
-            }
+            _valueText.gameObject.SetActive(false);
         }
     }
 }

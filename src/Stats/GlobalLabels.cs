@@ -20,20 +20,13 @@ namespace Stats
         /// </summary>
         public static string GetTranslatedLabel(ResourceTypeEnum resourceType, int amount)
         {
-            if (GlobalManager.LocalizationManager == null)
-            {
-                return resourceType.ToString();
-            }
             GlobalManager.LocalizationManager.SetGlobalVariable("amount", amount);
             return Translate("resource_", resourceType.ToString());
         }
 
         private static string Translate(string prefix, string name)
         {
-            string key = prefix + name.ToLowerInvariant();
-            return GlobalManager.LocalizationManager != null
-                ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(key)
-                : key;
+            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(prefix + name.ToLowerInvariant());
         }
     }
 }

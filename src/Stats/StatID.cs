@@ -5,7 +5,6 @@ namespace Stats
     /// </summary>
     public enum StatID
     {
-        NONE = 0,
         HP_BASE = 1,
         HP_MAX = 2,
         HP_CURRENT = 3,

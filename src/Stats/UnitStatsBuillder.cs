@@ -6,16 +6,11 @@ namespace Stats
     public static class UnitStatsBuillder
     {
         /// <summary>
-        /// HP_MAX is HP_BASE times the level (HP_MAX itself when no base is set); HP and armor
-        /// start full.
+        /// HP_MAX is HP_BASE times the level; HP and armor start full.
         /// </summary>
         public static void BuildByLevel(UnitStats unitStats, int level)
         {
-            float baseHp = unitStats.GetValue(StatID.HP_BASE);
-            if (baseHp > 0)
-            {
-                unitStats.SetStat(StatID.HP_MAX, baseHp * UnityEngine.Mathf.Max(1, level));
-            }
+            unitStats.SetStat(StatID.HP_MAX, unitStats.GetValue(StatID.HP_BASE) * UnityEngine.Mathf.Max(1, level));
             unitStats.SetStat(StatID.HP_CURRENT, unitStats.GetValue(StatID.HP_MAX));
             unitStats.SetStat(StatID.ARMOR_CURRENT, unitStats.GetValue(StatID.ARMOR_MAX));
         }

@@ -1,3 +1,7 @@
+using System.Collections.Generic;
+using Cards.Shelves;
+using Enums;
+using Inventory;
 using UnityEngine;
 
 namespace Telemetry
@@ -33,32 +37,32 @@ namespace Telemetry
 
         /// <summary>Reports the run's banked loot and found gear.</summary>
         public static void ReportRunEnd(
-            System.Collections.Generic.IReadOnlyList<Inventory.ItemStack> bankedLoot,
-            System.Collections.Generic.IReadOnlyList<Inventory.ItemStack> foundGear)
+            IReadOnlyList<ItemStack> bankedLoot,
+            IReadOnlyList<ItemStack> foundGear)
         {
-            Record($"run ended: {bankedLoot?.Count ?? 0} loot stack(s) banked, {foundGear?.Count ?? 0} gear stack(s) found");
+            Record($"run ended: {bankedLoot.Count} loot stack(s) banked, {foundGear.Count} gear stack(s) found");
         }
 
-        public static void RecordCardResearch(Cards.Shelves.LibraryResearchType type, Enums.LibraryShelfId shelfId, Enums.HeroId heroId,
-            Enums.CardId cardId, System.Collections.Generic.List<(Enums.ItemId Id, int Quantity)> cost)
+        public static void RecordCardResearch(LibraryResearchType type, LibraryShelfId shelfId, HeroId heroId,
+            CardId cardId, List<(ItemId Id, int Quantity)> cost)
         {
             Record($"card research {type}: {cardId} from shelf {shelfId} for {heroId}, cost {Totals(cost)}");
         }
 
-        public static void RecordCardUpgrade(Enums.CardId cardId, Enums.HeroId heroId, int level,
-            System.Collections.Generic.List<(Enums.ItemId Id, int Quantity)> cost)
+        public static void RecordCardUpgrade(CardId cardId, HeroId heroId, int level,
+            List<(ItemId Id, int Quantity)> cost)
         {
             Record($"card upgrade: {cardId} of {heroId} to level {level}, cost {Totals(cost)}");
         }
 
-        public static void RecordCraft(Enums.RecipeId recipeId, int crafts, int outcomeQuantity, int spentXp)
+        public static void RecordCraft(RecipeId recipeId, int crafts, int outcomeQuantity, int spentXp)
         {
             Record($"craft: {crafts} x {recipeId} gave {outcomeQuantity}, {spentXp} xp spent");
         }
 
-        private static string Totals(System.Collections.Generic.List<(Enums.ItemId Id, int Quantity)> cost)
+        private static string Totals(List<(ItemId Id, int Quantity)> cost)
         {
-            return cost == null ? "none" : string.Join(", ", cost.ConvertAll(total => $"{total.Quantity} x {total.Id}"));
+            return string.Join(", ", cost.ConvertAll(total => $"{total.Quantity} x {total.Id}"));
         }
 
         private static void Record(string message)

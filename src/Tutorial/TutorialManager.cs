@@ -27,12 +27,6 @@ namespace Tutorial
             }
         }
 
-        public bool IsStepCompleted(string stepId)
-        {
-            PlayerProfile profile = PlayerProfile.Instance;
-            return profile != null && (profile.SkipAllTutorials || profile.CompletedTutorialStepIds.Contains(stepId));
-        }
-
         /// <summary>
         /// Records every step not yet completed as completed.
         /// </summary>
@@ -40,15 +34,10 @@ namespace Tutorial
         public int CompleteAllSteps()
         {
             PlayerProfile profile = PlayerProfile.Instance;
-            if (profile == null)
-            {
-                return 0;
-            }
-
             int count = 0;
             foreach (string stepId in _stepIds)
             {
-                if (!string.IsNullOrEmpty(stepId) && !profile.CompletedTutorialStepIds.Contains(stepId))
+                if (!profile.CompletedTutorialStepIds.Contains(stepId))
                 {
                     profile.CompletedTutorialStepIds.Add(stepId);
                     count++;

@@ -30,25 +30,10 @@ namespace UI
 
         private void Refresh()
         {
-            if (_entity == null)
-            {
-                return;
-            }
-            string entityName = GlobalManager.LocalizationManager != null
-                ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_entity.Name)
-                : _entity.Name;
-            SetText(_nameText, _entity.IsBoss ? entityName + " (boss)" : entityName);
-            SetText(_levelText, "Lv " + _entity.GetLevel());
-            SetText(_hpText, "HP " + _entity.UnitHP);
-            SetText(_armorText, "Armor " + _entity.UnitArmor);
-        }
-
-        private static void SetText(TMP_Text text, string value)
-        {
-            if (text != null)
-            {
-                text.SetText(value);
-            }
+            _nameText.SetText(GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_entity.Name));
+            _levelText.SetText("Lv " + _entity.GetLevel());
+            _hpText.SetText("HP " + _entity.UnitHP);
+            _armorText.SetText("Armor " + _entity.UnitArmor);
         }
     }
 }

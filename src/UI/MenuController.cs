@@ -11,7 +11,7 @@ namespace UI
     {
         private readonly List<Page> _stack = new List<Page>();
 
-        public Page Top => _stack.Count > 0 ? _stack[_stack.Count - 1] : null;
+        private Page Top => _stack.Count > 0 ? _stack[_stack.Count - 1] : null;
 
         /// <summary>Closes every page and shows <paramref name="page"/> alone.</summary>
         public void Show(Page page)
@@ -26,7 +26,7 @@ namespace UI
 
         public void Push(Page page)
         {
-            if (page == null || page == Top)
+            if (page == Top)
             {
                 return;
             }

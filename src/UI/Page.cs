@@ -13,9 +13,6 @@ namespace UI
 
         [SerializeField] private float _transitionSeconds = 0.2f;
 
-        [Tooltip("Faded by the FADE entry mode. Left empty, the CanvasGroup on this object is used.")]
-        [SerializeField] private CanvasGroup _canvasGroup;
-
         private Coroutine _transition;
 
         public void Open()
@@ -24,7 +21,7 @@ namespace UI
             gameObject.SetActive(true);
             transform.SetAsLastSibling();
 
-            CanvasGroup group = Group();
+            CanvasGroup group = GetComponent<CanvasGroup>();
             if (group != null)
             {
                 group.alpha = 1f;
@@ -34,7 +31,7 @@ namespace UI
         /// <summary>Closes the page with its transition.</summary>
         public void Close()
         {
-            CanvasGroup group = Group();
+            CanvasGroup group = GetComponent<CanvasGroup>();
             if (_entryMode != EntryMode.FADE || group == null || !gameObject.activeInHierarchy)
             {
                 CloseInstant();
@@ -73,11 +70,6 @@ namespace UI
                 StopCoroutine(_transition);
                 _transition = null;
             }
-        }
-
-        private CanvasGroup Group()
-        {
-            return _canvasGroup != null ? _canvasGroup : GetComponent<CanvasGroup>();
         }
     }
 }

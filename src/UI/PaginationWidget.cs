@@ -20,48 +20,27 @@ namespace UI
 
         private void Awake()
         {
-            if (Pagination == null || _previousButton == null || _nextButton == null)
-            {
-                Debug.LogError($"PAGINATION : Missing references on {name}", this);
-                return;
-            }
             _previousButton.onClick.AddListener(Pagination.PreviousPage);
             _nextButton.onClick.AddListener(Pagination.NextPage);
         }
 
         private void OnEnable()
         {
-            if (Pagination == null)
-            {
-                return;
-            }
             Pagination.OnPageChanged += Refresh;
             Refresh();
         }
 
         private void OnDisable()
         {
-            if (Pagination != null)
-            {
-                Pagination.OnPageChanged -= Refresh;
-            }
+            Pagination.OnPageChanged -= Refresh;
         }
 
         private void Refresh()
         {
             IPaginationController pagination = Pagination;
-            if (_previousButton != null)
-            {
-                _previousButton.interactable = pagination.CurrentPage > 0;
-            }
-            if (_nextButton != null)
-            {
-                _nextButton.interactable = pagination.CurrentPage < pagination.TotalPages - 1;
-            }
-            if (_pageText != null)
-            {
-                _pageText.text = pagination.TotalPages > 0 ? $"{pagination.CurrentPage + 1}/{pagination.TotalPages}" : string.Empty;
-            }
+            _previousButton.interactable = pagination.CurrentPage > 0;
+            _nextButton.interactable = pagination.CurrentPage < pagination.TotalPages - 1;
+            _pageText.text = pagination.TotalPages > 0 ? $"{pagination.CurrentPage + 1}/{pagination.TotalPages}" : string.Empty;
         }
     }
 }

@@ -35,17 +35,10 @@ namespace UI
         /// <summary>
         /// Fades to black over <paramref name="fadeOutSeconds"/>, runs <paramref name="onBlack"/>, then fades
         /// back in over <paramref name="fadeInSeconds"/> - unless the step returns false, which leaves the
-        /// screen black (the step is leaving the scene). Without a ScreenFade in the scene the step runs at
-        /// once. A request made while a fade runs is ignored.
+        /// screen black (the step is leaving the scene). A request made while a fade runs is ignored.
         /// </summary>
         public static void Play(Func<bool> onBlack, bool unscaledTime, float fadeOutSeconds, float fadeInSeconds)
         {
-            if (_instance == null)
-            {
-                onBlack?.Invoke();
-                return;
-            }
-
             if (_instance._playing)
             {
                 Debug.LogWarning("SCREEN FADE : a fade is already running - this one is ignored.", _instance);
@@ -63,9 +56,7 @@ namespace UI
 
             yield return FadeTo(1f, fadeOutSeconds, unscaledTime);
 
-            bool fadeBackIn = onBlack == null || onBlack();
-
-            if (fadeBackIn)
+            if (onBlack())
             {
                 yield return FadeTo(0f, fadeInSeconds, unscaledTime);
                 _overlay.gameObject.SetActive(false);

@@ -14,8 +14,6 @@ namespace UI
         private InteractionCategoryEnum _category;
         private bool _allowed = true;
 
-        public InteractionCategoryEnum Category => _category;
-
         public void SetCategory(InteractionCategoryEnum category)
         {
             _category = category;

@@ -15,7 +15,6 @@ namespace Visual
 
         public void SetBehaviour(BuffBehaviour buffBehaviour)
         {
-            Unsubscribe();
             _buffBehaviour = buffBehaviour;
             _buffBehaviour.TurnStartEvent += OnBuffTurnStart;
             ShowRemainingTurns(_buffBehaviour.RemainingTurns);
@@ -28,23 +27,15 @@ namespace Visual
 
         private void ShowRemainingTurns(int remainingTurns)
         {
-            if (_durationText != null)
-            {
-                _durationText.SetText(_buffBehaviour.Duration > 0 ? remainingTurns.ToString() : string.Empty);
-            }
+            _durationText.SetText(_buffBehaviour.Duration > 0 ? remainingTurns.ToString() : string.Empty);
         }
 
-        private void Unsubscribe()
+        private void OnDestroy()
         {
             if (_buffBehaviour != null)
             {
                 _buffBehaviour.TurnStartEvent -= OnBuffTurnStart;
             }
-        }
-
-        private void OnDestroy()
-        {
-            Unsubscribe();
         }
     }
 }

@@ -9,7 +9,6 @@ namespace Visual
     public class CardRaiseLine : MonoBehaviour
     {
         [SerializeField] private Vector3 _raisedOffset = new Vector3(0f, 5f, 20f);
-        [SerializeField] private Vector3 _raisedEulerAngles = Vector3.zero;
 
         /// <summary>
         /// The raised pose of a card resting at the given local position. Without a raise line
@@ -25,7 +24,7 @@ namespace Visual
                 return false;
             }
             raisedLocalPosition = restingLocalPosition + raiseLine._raisedOffset;
-            raisedLocalRotation = Quaternion.Euler(raiseLine._raisedEulerAngles);
+            raisedLocalRotation = Quaternion.identity;
             return true;
         }
     }

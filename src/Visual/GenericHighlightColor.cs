@@ -12,12 +12,6 @@ namespace Visual
 
         [SerializeField] private Renderer[] _renderers = new Renderer[0];
         [SerializeField] private Color _activeColor = new Color(0.45f, 0.45f, 0.45f, 1f);
-        [Tooltip("Optional marker shown while active.")]
-        [SerializeField] private GameObject _activeMarker;
-
-        private bool _isActive;
-
-        public bool IsActive => _isActive;
 
         public void Activate()
         {
@@ -31,23 +25,12 @@ namespace Visual
 
         private void SetActive(bool active)
         {
-            _isActive = active;
             MaterialPropertyBlock block = new MaterialPropertyBlock();
             foreach (Renderer targetRenderer in _renderers)
             {
-                if (targetRenderer == null)
-                {
-                    continue;
-                }
-
                 targetRenderer.GetPropertyBlock(block);
                 block.SetColor(ColorProperty, active ? _activeColor : Color.white);
                 targetRenderer.SetPropertyBlock(block);
-            }
-
-            if (_activeMarker != null)
-            {
-                _activeMarker.SetActive(active);
             }
         }
     }

@@ -16,6 +16,12 @@ namespace Start.Data
             return sprite;
         }
 
+        /// <summary>A named texture with no picture.</summary>
+        public static Texture2D Texture(string name)
+        {
+            return new Texture2D(1, 1) { name = name };
+        }
+
         /// <summary>A named, silent clip of the given length.</summary>
         public static AudioClip Clip(string name, float seconds = 0.5f)
         {

@@ -33,14 +33,14 @@ namespace Start.Data
         private static bool _built;
         private static readonly Dictionary<GameEntityId, GameObject> _creatures = new Dictionary<GameEntityId, GameObject>();
         private static GameObject _combatEncounterPrefab;
+        /// <summary>A creature's death.</summary>
+        private static GameObject _deathEvent;
 
         public static DamageNumber Number { get; private set; }
         /// <summary>A short event at the target or the dragged card.</summary>
         public static GameObject HitEvent { get; private set; }
         /// <summary>The healing cards' event: its own number spawner shows the +x.</summary>
         public static GameObject HealEvent { get; private set; }
-        /// <summary>A creature's death.</summary>
-        public static GameObject DeathEvent { get; private set; }
         /// <summary>Queue, raise the passive, raise the paid cards, burn, strike, hand entering cards back.</summary>
         public static GameObject ActivationSequence { get; private set; }
 
@@ -89,7 +89,7 @@ namespace Start.Data
             HealEvent = EventPrefab("Healing", 0.3f);
             GameObject healNumbers = RunCards.Child(HealEvent, "Numbers", typeof(DamageNumberSpawner));
             StandIn.Content.Set(healNumbers.GetComponent<DamageNumberSpawner>(), "_damageNumberPrefab", Number);
-            DeathEvent = BuildDeathEvent();
+            _deathEvent = BuildDeathEvent();
             ActivationSequence = BuildActivationSequence();
 
             GameObject durationEffect = EventPrefab("BuffDuration", 3600f, typeof(BuffVisualDuration));
@@ -167,7 +167,7 @@ namespace Start.Data
             StandIn.Content.Set(creature, "_description", key + "_desc");
             StandIn.Content.Set(creature, "_rendererObject", body);
             StandIn.Content.Set(creature, "_cardIconPrefab", DungeonContent.CardIconPrefab);
-            StandIn.Content.Set(creature, "_cardIconIllustration", new Texture2D(1, 1) { name = "icon_" + key });
+            StandIn.Content.Set(creature, "_cardIconIllustration", Art.Texture("icon_" + key));
             StandIn.Content.Set(creature, "_infiniteTriggers", true);
             StandIn.Content.Set(creature, "_level", level);
             StandIn.Content.Set(creature, "_unitStats", stats);
@@ -176,7 +176,7 @@ namespace Start.Data
             GameEventReference reference = prefab.GetComponent<GameEventReference>();
             StandIn.Content.Set(reference, "_gameEventPrefabOnEnter", HitEvent);
             StandIn.Content.Set(reference, "_gameEventPrefabOnFail", DungeonContent.FailEvent);
-            StandIn.Content.Set(reference, "_gameEventPrefabOnDefeat", DeathEvent);
+            StandIn.Content.Set(reference, "_gameEventPrefabOnDefeat", _deathEvent);
             _creatures[id] = prefab;
             RunContentRegistry.Register(prefab.name, prefab);
         }
@@ -184,12 +184,11 @@ namespace Start.Data
         /// <summary>
         /// A buff's setup values, as a component on the card definition that applies it.
         /// </summary>
-        public static BuffSetupData Setup(GameObject definition, int duration, int amount, string targetUniqueTag = "")
+        public static BuffSetupData Setup(GameObject definition, int duration, int amount)
         {
             BuffSetupData setup = definition.AddComponent<BuffSetupData>();
             StandIn.Content.Set(setup, "_duration", duration);
             StandIn.Content.Set(setup, "_primaryAmount", amount);
-            StandIn.Content.Set(setup, "_targetUniqueTag", targetUniqueTag);
             return setup;
         }
 
@@ -201,17 +200,27 @@ namespace Start.Data
             List<Type> types = new List<Type> { typeof(GameEventController), typeof(LifeTime) };
             types.AddRange(components);
             GameObject root = StandIn.Content.MakePrefab("GameEvent_" + name, types.ToArray());
-            GameEventState state = State<GameEventState>(root, "Play", seconds);
-            StandIn.Content.Set(root.GetComponent<GameEventController>(), "_startingState", state);
+            State<GameEventState>(root, "Play", seconds, null);
             return root;
         }
 
-        private static T State<T>(GameObject root, string name, float seconds) where T : GameEventState
+        /// <summary>
+        /// An inactive state child; the first one starts the event, each later one follows the previous.
+        /// </summary>
+        private static T State<T>(GameObject root, string name, float seconds, GameEventState previous) where T : GameEventState
         {
             GameObject child = RunCards.Child(root, name, typeof(T));
             child.SetActive(false);
             T state = child.GetComponent<T>();
             StandIn.Content.Set(state, "_duration", seconds);
+            if (previous == null)
+            {
+                StandIn.Content.Set(root.GetComponent<GameEventController>(), "_startingState", state);
+            }
+            else
+            {
+                StandIn.Content.Set(previous, "_nextState", state);
+            }
             return state;
         }
 
@@ -219,16 +228,13 @@ namespace Start.Data
         private static GameObject BuildDeathEvent()
         {
             GameObject root = StandIn.Content.MakePrefab("GameEvent_Death", typeof(GameEventController), typeof(LifeTime));
-            GameEventController controller = root.GetComponent<GameEventController>();
-            StandIn.Content.Set(controller, "_inhibitsInteraction", true);
-            GameEventStateWaitForDeaths wait = State<GameEventStateWaitForDeaths>(root, "WaitForDeaths", 0f);
+            StandIn.Content.Set(root.GetComponent<GameEventController>(), "_inhibitsInteraction", true);
+            GameEventStateWaitForDeaths wait = State<GameEventStateWaitForDeaths>(root, "WaitForDeaths", 0f, null);
             StandIn.Content.Set(wait, "_minimumSeconds", 0.3f);
-            GameEventState sink = State<GameEventState>(root, "Sink", 0.3f);
+            GameEventState sink = State<GameEventState>(root, "Sink", 0.3f, wait);
             GameEventActionSink sinkAction = sink.gameObject.AddComponent<GameEventActionSink>();
             StandIn.Content.Set(sinkAction, "_speed", 1f);
             StandIn.Content.Set(sinkAction, "_duration", 0.3f);
-            StandIn.Content.Set(wait, "_nextState", sink);
-            StandIn.Content.Set(controller, "_startingState", wait);
             return root;
         }
 
@@ -237,21 +243,15 @@ namespace Start.Data
             // The controller first: the sequence requires one and would add a second.
             GameObject root = StandIn.Content.MakePrefab("GameEvent_PassiveActivation", typeof(GameEventController), typeof(LifeTime),
                 typeof(PassiveActivationSequence));
-            PassiveActivationStateQueue queue = State<PassiveActivationStateQueue>(root, "Queue", 30f);
-            PassiveActivationStateRaise raisePassive = State<PassiveActivationStateRaise>(root, "RaisePassive", 0.4f);
+            PassiveActivationStateQueue queue = State<PassiveActivationStateQueue>(root, "Queue", 30f, null);
+            PassiveActivationStateRaise raisePassive = State<PassiveActivationStateRaise>(root, "RaisePassive", 0.4f, queue);
             StandIn.Content.Set(raisePassive, "_cards", PassiveActivationTarget.PASSIVE_CARD);
-            PassiveActivationStateRaise raisePaid = State<PassiveActivationStateRaise>(root, "RaisePaid", 0.4f);
+            PassiveActivationStateRaise raisePaid = State<PassiveActivationStateRaise>(root, "RaisePaid", 0.4f, raisePassive);
             StandIn.Content.Set(raisePaid, "_cards", PassiveActivationTarget.PAID_CARDS);
             StandIn.Content.Set(raisePaid, "_arrangeInRow", true);
-            PassiveActivationStateBurn burn = State<PassiveActivationStateBurn>(root, "Burn", 0.6f);
-            PassiveActivationStateStrike strike = State<PassiveActivationStateStrike>(root, "Strike", 0.1f);
-            PassiveActivationStateReturnToHand returnToHand = State<PassiveActivationStateReturnToHand>(root, "ReturnToHand", 0.1f);
-            StandIn.Content.Set(queue, "_nextState", raisePassive);
-            StandIn.Content.Set(raisePassive, "_nextState", raisePaid);
-            StandIn.Content.Set(raisePaid, "_nextState", burn);
-            StandIn.Content.Set(burn, "_nextState", strike);
-            StandIn.Content.Set(strike, "_nextState", returnToHand);
-            StandIn.Content.Set(root.GetComponent<GameEventController>(), "_startingState", queue);
+            PassiveActivationStateBurn burn = State<PassiveActivationStateBurn>(root, "Burn", 0.6f, raisePaid);
+            State<PassiveActivationStateReturnToHand>(root, "ReturnToHand", 0.1f,
+                State<PassiveActivationStateStrike>(root, "Strike", 0.1f, burn));
             return root;
         }
 

@@ -57,7 +57,7 @@ namespace Start.Data
         private static GameObject _pickableController, _trapController, _doorController, _interactController, _sproutController, _exitController;
         private static GameObject _pickupEvent, _chestEvent, _doorEvent, _trapEvent, _failEvent, _fountainEvent, _harvestEvent, _exitEvent, _spellEvent;
 
-        public static DungeonTileset Tileset { get; private set; }
+        private static DungeonTileset _tileset;
         /// <summary>What a spawner without a pack of its own draws from (GameSetupData's default).</summary>
         public static EncounterDefinitionPack DefaultPack { get; private set; }
         /// <summary>The encounter icon drawn on tile cards.</summary>
@@ -85,12 +85,6 @@ namespace Start.Data
             return _sources[gameMode];
         }
 
-        public static GameObject Entity(GameEntityId id)
-        {
-            Build();
-            return _entities[id];
-        }
-
         public static void Build()
         {
             if (_built)
@@ -107,7 +101,7 @@ namespace Start.Data
             BuildControllers();
             BuildEntities();
             BuildDefinitions();
-            Tileset = BuildTileset();
+            _tileset = BuildTileset();
             BuildTilesAndCards();
             BuildSpellCards();
             foreach (GameModeEnum mode in new[] { GameModeEnum.SINGLE, GameModeEnum.FLOORS, GameModeEnum.INFINITE })
@@ -296,7 +290,7 @@ namespace Start.Data
             T entity = prefab.GetComponent<T>();
             string key = "entity_" + id.ToString().ToLowerInvariant();
             SetAll(entity, ("_ID", id), ("_name", key), ("_description", key + "_desc"), ("_cardIconPrefab", _cardIconPrefab),
-                ("_cardIconIllustration", new Texture2D(1, 1) { name = "icon_" + key }), ("_showTooltip", true));
+                ("_cardIconIllustration", Art.Texture("icon_" + key)), ("_showTooltip", true));
             GameEventReference reference = prefab.GetComponent<GameEventReference>();
             StandIn.Content.Set(reference, "_gameEventPrefabOnEnter", enterEvent);
             StandIn.Content.Set(reference, "_gameEventPrefabOnFail", _failEvent);
@@ -661,8 +655,8 @@ namespace Start.Data
             Spell<DungeonTileInteractionWallHammer>(CardId.WALL_HAMMER);
             Spell<DungeonTileInteractionDisarmTrapToTarot>(CardId.TRAP_IN_A_BOTTLE);
 
-            SproutCard<SproutEffectHealPlayer>(CardId.WAYFARERS_BERRY, GameEntityId.SPROUT_WAYFARERS_BERRY, SproutFiringMode.ON_HARVEST, "_healPerStage");
-            SproutCard<SproutEffectDamage>(CardId.TOUCHY_CACTUS, GameEntityId.SPROUT_TOUCHY_CACTUS, SproutFiringMode.EVERY_ROUND, "_damagePerStage");
+            SproutCard<SproutEffectHealPlayer>(CardId.WAYFARERS_BERRY, GameEntityId.SPROUT_WAYFARERS_BERRY, SproutFiringMode.ON_HARVEST);
+            SproutCard<SproutEffectDamage>(CardId.TOUCHY_CACTUS, GameEntityId.SPROUT_TOUCHY_CACTUS, SproutFiringMode.EVERY_ROUND);
         }
 
         /// <summary>
@@ -680,14 +674,14 @@ namespace Start.Data
             return card;
         }
 
-        private static void SproutCard<TEffect>(CardId id, GameEntityId sprout, SproutFiringMode mode, string amountField) where TEffect : SproutEffect
+        private static void SproutCard<TEffect>(CardId id, GameEntityId sprout, SproutFiringMode mode) where TEffect : SproutEffect
         {
             DungeonSpellCardDefinition card = Spell<DungeonTileInteractionPlantSprout>(id, typeof(TEffect));
             DungeonTileInteractionPlantSprout plant = card.GetComponent<DungeonTileInteractionPlantSprout>();
             SetAll(plant, ("_sproutEncounterControllerPrefab", _sproutController), ("_sproutEntityPrefab", _entities[sprout]), ("_maxStage", 3),
                 ("_plantCue", Cue("plant")));
             TEffect effect = card.GetComponent<TEffect>();
-            SetAll(effect, ("_firingMode", mode), ("_triggerCue", Cue("sprout_" + mode.ToString().ToLowerInvariant())), (amountField, 1));
+            SetAll(effect, ("_firingMode", mode), ("_triggerCue", Cue("sprout_" + mode.ToString().ToLowerInvariant())));
         }
 
         // ------------------------------------------------------------------ dungeon sources
@@ -699,15 +693,11 @@ namespace Start.Data
             List<CardDefinition> deck = new List<CardDefinition>(_deck);
             foreach (CardId id in new[] { CardId.LIGHTNING, CardId.HEX, CardId.MEDDLING_TANGLE })
             {
-                CardDefinition card = Resources.Load<CardDefinition>("Cards/" + id);
-                if (card != null)
-                {
-                    deck.Add(card);
-                }
+                deck.Add(Resources.Load<CardDefinition>("Cards/" + id));
             }
             DungeonSource source = ScriptableObject.CreateInstance<DungeonSource>();
             source.name = "Dungeon_" + mode;
-            SetAll(source, ("_gameMode", mode), ("_sizeX", 5), ("_sizeY", 5), ("_tileset", Tileset), ("_startTilePrefab", _startTile),
+            SetAll(source, ("_gameMode", mode), ("_sizeX", 5), ("_sizeY", 5), ("_tileset", _tileset), ("_startTilePrefab", _startTile),
                 ("_startX", 2), ("_startY", 0), ("_exitTilePrefab", mode == GameModeEnum.FLOORS ? _exitStairsTile : _exitDoorTile),
                 ("_exitX", 2), ("_exitY", 4), ("_dungeonDeck", deck));
             return source;

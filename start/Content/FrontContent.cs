@@ -39,8 +39,7 @@ namespace Start.Data
             {
                 if (_campaignConfig == null)
                 {
-                    _campaignConfig = ScriptableObject.CreateInstance<CampaignConfig>();
-                    _campaignConfig.name = "CampaignConfig";
+                    _campaignConfig = Asset<CampaignConfig>("CampaignConfig");
                     StandIn.Content.Set(_campaignConfig, "_actIllustrations", new[] { Art.Sprite("campaign_act_1"), Art.Sprite("campaign_act_2") });
                     StandIn.Content.Set(_campaignConfig, "_enterCampaignCue", new SoundCue { Clip = Art.Clip("enter_campaign", 1f), MixerGroup = Group("Ui") });
                 }
@@ -49,32 +48,15 @@ namespace Start.Data
             }
         }
 
-        public static MainMenuConfig MainMenuConfig
+        public static MainMenuConfig MainMenuConfig => _mainMenuConfig ?? (_mainMenuConfig = Asset<MainMenuConfig>("MainMenuConfig"));
+
+        public static SettingsConfig SettingsConfig => _settingsConfig ?? (_settingsConfig = Asset<SettingsConfig>("SettingsConfig"));
+
+        private static T Asset<T>(string name) where T : ScriptableObject
         {
-            get
-            {
-                if (_mainMenuConfig == null)
-                {
-                    _mainMenuConfig = ScriptableObject.CreateInstance<MainMenuConfig>();
-                    _mainMenuConfig.name = "MainMenuConfig";
-                }
-
-                return _mainMenuConfig;
-            }
-        }
-
-        public static SettingsConfig SettingsConfig
-        {
-            get
-            {
-                if (_settingsConfig == null)
-                {
-                    _settingsConfig = ScriptableObject.CreateInstance<SettingsConfig>();
-                    _settingsConfig.name = "SettingsConfig";
-                }
-
-                return _settingsConfig;
-            }
+            T asset = ScriptableObject.CreateInstance<T>();
+            asset.name = name;
+            return asset;
         }
 
         public static MusicTrack MenuTrack => _menuTrack ?? (_menuTrack = new MusicTrack { Clip = Art.Clip("menu_theme", 120f), MixerGroup = Group("Music") });
@@ -90,12 +72,6 @@ namespace Start.Data
         public static void RegisterStringTables()
         {
             string folder = Path.Combine(AppContext.BaseDirectory, "Resources", LocalizationFolder);
-            if (!Directory.Exists(folder))
-            {
-                Debug.LogError("FRONT CONTENT : no string tables in " + folder);
-                return;
-            }
-
             foreach (string file in Directory.GetFiles(folder, "*.txt"))
             {
                 string name = Path.GetFileNameWithoutExtension(file);

@@ -27,11 +27,7 @@ namespace Start.Data
         /// <summary>Cards each hero starts with (owned from the start, two copies each in the starting deck).</summary>
         private const int StarterCardsPerHero = 3;
 
-        public static ItemDefinition Item(ItemId id)
-        {
-            Register();
-            return _items[id];
-        }
+        private static ItemDefinition Item(ItemId id) => _items[id];
 
         /// <summary>Registers items, heroes and recipes; the shelves come from the card content, so call it after the cards.</summary>
         public static void Register()
@@ -69,7 +65,6 @@ namespace Start.Data
             StandIn.Content.Set(item, "_id", id);
             StandIn.Content.Set(item, "_gameEntityReference", entity);
             StandIn.Content.Set(item, "_quality", Quality(id));
-            StandIn.Content.Set(item, "_tags", id == ItemId.ITEM_LIFESTONE || id == ItemId.ITEM_ACTION_PENDANT ? ItemTagEnum.EQUIPMENT : ItemTagEnum.RESOURCE);
             StandIn.Content.Set(item, "_isSpendableXp", id == ItemId.ITEM_PRESTIGE_XP);
             StandIn.Content.Set(item, "_returnsFromMission", id == ItemId.ITEM_LIFESTONE || id == ItemId.ITEM_ACTION_PENDANT);
             StandIn.Content.RegisterResource("Items/" + id, item);
@@ -120,7 +115,6 @@ namespace Start.Data
             recipe.Id = id;
             recipe.Outcome = Ingredient(outcome, quantity);
             recipe.NameKey = id.ToString().ToLowerInvariant();
-            recipe.DescriptionKey = id.ToString().ToLowerInvariant() + "_desc";
             recipe.Ingredients = new List<RecipeIngredient>(ingredients);
             recipe.AvailableByDefault = true;
             StandIn.Content.RegisterResource("Alchemy/" + id, recipe);

@@ -62,7 +62,7 @@ namespace Start.Data
             StandIn.Content.Set(definition, "_actionPointCost", apCost);
             StandIn.Content.Set(definition, "_title", key);
             StandIn.Content.Set(definition, "_description", key + "_desc");
-            StandIn.Content.Set(definition, "_illustration", Blank(name));
+            StandIn.Content.Set(definition, "_illustration", Art.Texture(name.ToLowerInvariant()));
             StandIn.Content.Set(definition, "_cardPrefab", View(definition));
 
             switch (definition)
@@ -82,11 +82,6 @@ namespace Start.Data
             }
 
             return definition;
-        }
-
-        private static Texture2D Blank(string name)
-        {
-            return new Texture2D(1, 1) { name = name.ToLowerInvariant() };
         }
 
         /// <summary>
@@ -122,13 +117,13 @@ namespace Start.Data
             GameObject type = Child(view, "Type", typeof(TextMeshProUGUI));
             type.SetActive(false);
             GameObject apBubble = Child(view, "APCost", typeof(Image));
-            apBubble.GetComponent<Image>().sprite = Start.Data.Art.Sprite("ap");
+            apBubble.GetComponent<Image>().sprite = Art.Sprite("ap");
             GameObject hpBubble = Child(view, "HPCost", typeof(Image));
-            hpBubble.GetComponent<Image>().sprite = Start.Data.Art.Sprite("hp");
+            hpBubble.GetComponent<Image>().sprite = Art.Sprite("hp");
             GameObject exhaust = Child(view, "Exhaust", typeof(TextMeshProUGUI));
             exhaust.GetComponent<TextMeshProUGUI>().text = "Exhaust";
             GameObject tarot = Child(view, "Tarot", typeof(Image));
-            tarot.GetComponent<Image>().sprite = Start.Data.Art.Sprite("tarot");
+            tarot.GetComponent<Image>().sprite = Art.Sprite("tarot");
 
             StandIn.Content.Set(card, "_actionPickupCard", view.GetComponent<ActionPickupCard>());
             StandIn.Content.Set(card, "_genericHighlight", view.GetComponent<GenericHighlight>());

@@ -27,7 +27,7 @@ namespace Start.Data
 
         public static IReadOnlyList<GameSetupData> Setups => _setups ?? (_setups = new List<GameSetupData>
         {
-            Setup("crypt", CryptSource(), 1, 3, GameEntityId.EXIT_DOOR),
+            Setup("crypt", Source(GameModeEnum.SINGLE, 5, 1, CryptDeck), 1, 3, GameEntityId.EXIT_DOOR),
             Setup("tower", Source(GameModeEnum.FLOORS, 3, 1, "TileCard_Corridor", "TileCard_Shrine", "TileCard_Lair", "TileCard_Halls",
                 "TOUCHY_CACTUS", "TRAP_IN_A_BOTTLE"), 2, 6,
                 GameEntityId.EXIT_STAIRS_UP),
@@ -71,15 +71,6 @@ namespace Start.Data
             StandIn.Content.Set(objective, "_entityId", exit);
             StandIn.Content.Set(setup, "_objectives", new List<GameObjective> { objective });
             return setup;
-        }
-
-        private static DungeonSource CryptSource()
-        {
-            DungeonSource source = Object.Instantiate(DungeonContent.Source(GameModeEnum.SINGLE));
-            source.name = "Dungeon_crypt";
-            List<CardDefinition> deck = CryptDeck.Select(name => source.DungeonDeck.First(card => card.name == name)).ToList();
-            StandIn.Content.Set(source, "_dungeonDeck", deck);
-            return source;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Start.Scenes
             StandIn.Content.Set(globalManager, "_chainDeathSequencer", managers.GetComponent<ChainDeathSequencer>());
             StandIn.Content.Set(globalManager, "_buffGlobalManager", managers.GetComponent<BuffGlobalManager>());
             foreach (DamageNumberSpawnerId id in new[] { DamageNumberSpawnerId.HEALING_3D, DamageNumberSpawnerId.DAMAGE_3D,
-                         DamageNumberSpawnerId.ACTION_POINTS_3D, DamageNumberSpawnerId.CARD_REJECTION_3D, DamageNumberSpawnerId.ENCOUNTER_REFUSAL_3D })
+                         DamageNumberSpawnerId.ACTION_POINTS_3D })
             {
                 GameObject numbers = new GameObject("Numbers_" + id, typeof(DamageNumberSpawner));
                 numbers.transform.SetParent(managers.transform, false);

@@ -199,12 +199,7 @@ namespace Start.Scenes
             ConfirmationDialogController confirmationDialog = confirmation.GetComponent<ConfirmationDialogController>();
             StandIn.Content.Set(confirmationDialog, "_dialogRoot", confirmationRoot);
             StandIn.Content.Set(confirmationDialog, "_questionText", FrontContent.Text(confirmationRoot.transform, "Question", ""));
-            Button confirm = FrontContent.Button(confirmationRoot.transform, "Confirm", "");
-            StandIn.Content.Set(confirmationDialog, "_confirmButton", confirm);
-            StandIn.Content.Set(confirmationDialog, "_confirmLabel", confirm.GetComponent<TMP_Text>());
-            Button cancel = FrontContent.Button(confirmationRoot.transform, "Cancel", "");
-            StandIn.Content.Set(confirmationDialog, "_cancelButton", cancel);
-            StandIn.Content.Set(confirmationDialog, "_cancelLabel", cancel.GetComponent<TMP_Text>());
+            ConfirmAndCancel(confirmationDialog, confirmationRoot.transform);
             StandIn.InputActions.Get("cancel").started += confirmationDialog.OnCancel;
 
             GameObject textInput = FrontContent.Node(dialogs, "TextInputDialog", typeof(TextInputDialogController));
@@ -218,16 +213,22 @@ namespace Start.Scenes
             input.characterLimit = 24;
             StandIn.Content.Set(textInputDialog, "_inputField", input);
             StandIn.Content.Set(textInputDialog, "_placeholderText", FrontContent.Text(panel.transform, "Placeholder", ""));
-            Button inputConfirm = FrontContent.Button(panel.transform, "Confirm", "");
-            StandIn.Content.Set(textInputDialog, "_confirmButton", inputConfirm);
-            StandIn.Content.Set(textInputDialog, "_confirmLabel", inputConfirm.GetComponent<TMP_Text>());
-            Button inputCancel = FrontContent.Button(panel.transform, "Cancel", "");
-            StandIn.Content.Set(textInputDialog, "_cancelButton", inputCancel);
-            StandIn.Content.Set(textInputDialog, "_cancelLabel", inputCancel.GetComponent<TMP_Text>());
+            ConfirmAndCancel(textInputDialog, panel.transform);
             StandIn.InputActions.Get("cancel").started += textInputDialog.OnCancel;
 
             StandIn.Content.Set(GlobalManager, "_confirmationDialogController", confirmationDialog);
             StandIn.Content.Set(GlobalManager, "_textInputDialogController", textInputDialog);
+        }
+
+        /// <summary>A dialog's Confirm and Cancel buttons, whose labels the dialog writes.</summary>
+        private static void ConfirmAndCancel(Component dialog, Transform parent)
+        {
+            Button confirm = FrontContent.Button(parent, "Confirm", "");
+            StandIn.Content.Set(dialog, "_confirmButton", confirm);
+            StandIn.Content.Set(dialog, "_confirmLabel", confirm.GetComponent<TMP_Text>());
+            Button cancel = FrontContent.Button(parent, "Cancel", "");
+            StandIn.Content.Set(dialog, "_cancelButton", cancel);
+            StandIn.Content.Set(dialog, "_cancelLabel", cancel.GetComponent<TMP_Text>());
         }
 
         private static void BuildScreenFade()

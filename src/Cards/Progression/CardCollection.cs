@@ -11,17 +11,16 @@ namespace Cards.Progression
     /// </summary>
     public static class CardCollection
     {
-        private static AccountData Account => GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
+        private static AccountData Account => GlobalManager.GameContext.AccountData;
 
         public static bool IsUnlocked(CardId cardId)
         {
-            AccountData accountData = Account;
-            if (accountData != null && accountData.IsCardUnlocked(cardId))
+            if (Account.IsCardUnlocked(cardId))
             {
                 return true;
             }
 
-            CardDefinition definition = GlobalManager.CardDatabase != null ? GlobalManager.CardDatabase.GetPrefab(cardId) : null;
+            CardDefinition definition = GlobalManager.CardDatabase.GetPrefab(cardId);
             return definition != null && definition.AvailableImmediately && !definition.Tarot;
         }
 
@@ -30,20 +29,18 @@ namespace Cards.Progression
         /// </summary>
         public static int GetLevel(CardId cardId)
         {
-            AccountData accountData = Account;
-            return accountData != null ? accountData.GetCardLevel(cardId) : 0;
+            return Account.GetCardLevel(cardId);
         }
 
         /// <returns>True only when the card was not owned before.</returns>
         public static bool UnlockCard(CardId cardId)
         {
-            AccountData accountData = Account;
-            if (accountData == null || IsUnlocked(cardId))
+            if (IsUnlocked(cardId))
             {
                 return false;
             }
 
-            accountData.UnlockCard(cardId);
+            Account.UnlockCard(cardId);
             return true;
         }
 
@@ -53,8 +50,7 @@ namespace Cards.Progression
         /// </summary>
         public static CardDefinition GetResolved(CardId cardId)
         {
-            CardDefinition definition = GlobalManager.CardDatabase != null ? GlobalManager.CardDatabase.GetPrefab(cardId) : null;
-            return CardUpgradeResolver.Resolve(definition, GetLevel(cardId));
+            return CardUpgradeResolver.Resolve(GlobalManager.CardDatabase.GetPrefab(cardId), GetLevel(cardId));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cards.Shelves.Conditions;
 using Enums;
 using Player;
@@ -27,7 +28,6 @@ namespace Cards.Shelves
 
         public LibraryShelfId Id => _id;
         public string NameKey => _nameKey;
-        public IReadOnlyList<CardId> CardIds => _cardIds;
         public LibraryCost RandomResearchCost => _randomResearchCost;
         public LibraryCost TargetedResearchCost => _targetedResearchCost;
 
@@ -43,16 +43,6 @@ namespace Cards.Shelves
         /// <summary>
         /// Whether every unlock condition holds for the account; a shelf without conditions is open.
         /// </summary>
-        public bool ConditionsMet(AccountData accountData)
-        {
-            foreach (LibraryShelfUnlockCondition condition in _unlockConditions)
-            {
-                if (condition != null && !condition.IsMet(accountData))
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
+        public bool ConditionsMet(AccountData accountData) => _unlockConditions.All(condition => condition.IsMet(accountData));
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Enums;
 using Managers;
 using Player;
@@ -12,24 +13,9 @@ namespace Cards.Shelves
     {
         public static bool IsUnlocked(LibraryShelfId shelfId)
         {
-            AccountData accountData = GlobalManager.GameContext != null ? GlobalManager.GameContext.AccountData : null;
-            if (accountData == null || GlobalManager.CardDatabase == null)
-            {
-                return false;
-            }
-            if (accountData.IsShelfUnlocked(shelfId))
-            {
-                return true;
-            }
-
-            foreach (LibraryShelfDefinition shelf in GlobalManager.CardDatabase.GetShelves())
-            {
-                if (shelf != null && shelf.Id == shelfId)
-                {
-                    return shelf.ConditionsMet(accountData);
-                }
-            }
-            return false;
+            AccountData accountData = GlobalManager.GameContext.AccountData;
+            return accountData.IsShelfUnlocked(shelfId)
+                   || GlobalManager.CardDatabase.GetShelves().Any(shelf => shelf.Id == shelfId && shelf.ConditionsMet(accountData));
         }
 
         /// <summary>
@@ -41,7 +27,7 @@ namespace Cards.Shelves
             int count = 0;
             foreach (LibraryShelfDefinition shelf in GlobalManager.CardDatabase.GetShelves())
             {
-                if (shelf != null && !IsUnlocked(shelf.Id) && accountData.UnlockShelf(shelf.Id))
+                if (!IsUnlocked(shelf.Id) && accountData.UnlockShelf(shelf.Id))
                 {
                     count++;
                 }

@@ -18,8 +18,7 @@ namespace Dungeon.Connectivity
 
         public DungeonTileController GetTileOf(DungeonTileRoom room)
         {
-            DungeonTileController tile = room == null ? null : room.DungeonTileController;
-            return IsPlaced(tile) ? tile : null;
+            return IsPlaced(room.DungeonTileController) ? room.DungeonTileController : null;
         }
 
         public DungeonTileController GetTile(GridPosition cell)
@@ -32,10 +31,6 @@ namespace Dungeon.Connectivity
         /// </summary>
         public TileConnectionsEnum GetOpenConnections(DungeonTileRoom room, DungeonTileController tile)
         {
-            if (room == null || tile == null)
-            {
-                return TileConnectionsEnum.NONE;
-            }
             return ConnectionHelper.FromRelativeToAbsolute(room.SideSlots & tile.OpenConnections, tile.Position.Rotation);
         }
 
@@ -46,7 +41,7 @@ namespace Dungeon.Connectivity
 
         private bool IsPlaced(DungeonTileController tile)
         {
-            return tile != null && _grid.PositionIsValid(tile.Position) && _grid[tile.Position] == tile;
+            return _grid.PositionIsValid(tile.Position) && _grid[tile.Position] == tile;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Game.Experience
         public void AwardDungeonCompletionBonus()
         {
             GameContext context = GlobalManager.GameContext;
-            if (context == null || context.PlayerInstance == null || context.EndOutcome != GameEndOutcome.VICTORY)
+            if (context.EndOutcome != GameEndOutcome.VICTORY)
             {
                 return;
             }

@@ -15,7 +15,7 @@ namespace Game.Experience
 
         public int GetPercent(int levelsAboveTier)
         {
-            if (levelsAboveTier <= 0 || _percentByLevelsAboveTier.Count == 0)
+            if (levelsAboveTier <= 0)
             {
                 return 100;
             }

@@ -13,7 +13,7 @@ namespace Game.Objective
 
         public override bool Matches(GameEntity gameEntity)
         {
-            return gameEntity != null && gameEntity.ID == _entityId;
+            return gameEntity.ID == _entityId;
         }
     }
 }

@@ -1,4 +1,3 @@
-using Encounters;
 using Events;
 using GameEntities;
 using UnityEngine;
@@ -10,7 +9,7 @@ namespace Game.Objective
     /// </summary>
     public abstract class GameObjectiveEncounterBase : GameObjective
     {
-        [SerializeField] protected int _requiredCount = 1;
+        [SerializeField] private int _requiredCount = 1;
 
         public abstract bool Matches(GameEntity gameEntity);
 
@@ -19,26 +18,23 @@ namespace Game.Objective
             return _progress >= _requiredCount;
         }
 
-        protected virtual void OnEnable()
+        private void OnEnable()
         {
             GameEventDispatcher.OnEncounterEnd += OnEncounterEnd;
         }
 
-        protected virtual void OnDisable()
+        private void OnDisable()
         {
             GameEventDispatcher.OnEncounterEnd -= OnEncounterEnd;
         }
 
         private void OnEncounterEnd(EncounterEndEvent eventData)
         {
-            EncounterController encounterController = eventData.EncounterController;
-            if (encounterController == null || !Matches(encounterController.EncounterGameEntity))
+            if (Matches(eventData.EncounterController.EncounterGameEntity))
             {
-                return;
+                _progress++;
+                Debug.Log($"GAME OBJECTIVE : {name} {_progress}/{_requiredCount}");
             }
-
-            _progress++;
-            Debug.Log($"GAME OBJECTIVE : {name} {_progress}/{_requiredCount}");
         }
     }
 }

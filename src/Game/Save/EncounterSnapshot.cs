@@ -17,7 +17,6 @@ namespace Game.Save
         public int Amount;
         public int TriggersUsed;
         public bool Terminated;
-        public bool Explored;
         public int UnitHP;
         public List<BuffSnapshot> Buffs = new List<BuffSnapshot>();
 

@@ -14,26 +14,18 @@ namespace Game.Save
 
         public static void Register(string key, GameObject prefab)
         {
-            if (_prefabsByKey.ContainsKey(key))
-            {
-                Debug.LogWarning($"RUN CONTENT REGISTRY : Key {key} already registered");
-                return;
-            }
-
             _prefabsByKey[key] = prefab;
             _keysByPrefab[prefab] = key;
         }
 
         public bool TryGetKey(GameObject prefab, out string key)
         {
-            key = null;
-            return prefab != null && _keysByPrefab.TryGetValue(prefab, out key);
+            return _keysByPrefab.TryGetValue(prefab, out key);
         }
 
         public bool TryGet(string key, out GameObject prefab)
         {
-            prefab = null;
-            return !string.IsNullOrEmpty(key) && _prefabsByKey.TryGetValue(key, out prefab);
+            return _prefabsByKey.TryGetValue(key, out prefab);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Game.Save
     public static class RunSnapshotStore
     {
         /// <summary>The snapshot's path relative to the save root; null with no campaign open.</summary>
-        public static string RelativePath(string dungeonTag)
+        private static string RelativePath(string dungeonTag)
         {
             string folder = CampaignSession.CurrentFolder;
             return string.IsNullOrEmpty(folder) ? null : folder + "/runSnapshot" + dungeonTag + ".json";
@@ -27,12 +27,6 @@ namespace Game.Save
         public static bool Write(string dungeonTag, RunSnapshot snapshot)
         {
             string path = RelativePath(dungeonTag);
-            if (path == null)
-            {
-                Debug.LogError("RUN SNAPSHOT : No campaign open, the run is not saved");
-                return false;
-            }
-
             bool written = FileManager.WriteToFile(path, JsonUtility.ToJson(snapshot, true));
             Debug.Log(written ? $"RUN SNAPSHOT : Saved {path}" : $"RUN SNAPSHOT : Could not save {path}");
             return written;
@@ -40,30 +34,16 @@ namespace Game.Save
 
         public static bool TryRead(string dungeonTag, out RunSnapshot snapshot)
         {
-            snapshot = null;
-            string path = RelativePath(dungeonTag);
-            if (path == null || !FileManager.LoadFromFile(path, out string content))
-            {
-                return false;
-            }
-
-            try
-            {
-                snapshot = JsonUtility.FromJson<RunSnapshot>(content);
-            }
-            catch (System.Exception exception)
-            {
-                Debug.LogError($"RUN SNAPSHOT : {path} is unreadable ({exception.Message})");
-                return false;
-            }
-            return snapshot != null;
+            bool found = FileManager.LoadFromFile(RelativePath(dungeonTag), out string content);
+            snapshot = found ? JsonUtility.FromJson<RunSnapshot>(content) : null;
+            return found;
         }
 
         /// <summary>Deletes the snapshot and its backup, so the dungeon has no resumable run.</summary>
         public static void Delete(string dungeonTag)
         {
             string path = RelativePath(dungeonTag);
-            if (path == null || !FileManager.Exists(path))
+            if (!FileManager.Exists(path))
             {
                 return;
             }

@@ -19,6 +19,6 @@ namespace Game.Save
         public List<EncounterSnapshot> Doors = new List<EncounterSnapshot>();
         public List<string> BrokenWalls = new List<string>();
         public List<string> AbsentPresences = new List<string>();
-        public int OpenConnections = -1;
+        public int OpenConnections;
     }
 }

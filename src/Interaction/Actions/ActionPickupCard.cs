@@ -17,8 +17,6 @@ namespace Interaction.Actions
         [SerializeField] private GamePhaseEnum _allowedPhases =
             GamePhaseEnum.DUNGEON_CARD_TURN | GamePhaseEnum.COMBAT_TURN | GamePhaseEnum.BLOCKED_EXPLORATION;
 
-        private Card Card => _card != null ? _card : _card = GetComponent<Card>();
-
         public bool IsPlayableLogic(GameContext context, GamePhaseEnum gamePhase)
         {
             return GetRejectionReason(context, gamePhase, DraggingStateEnum.NO | DraggingStateEnum.YES) == CardPlayRejectionReasonEnum.NONE;
@@ -28,36 +26,36 @@ namespace Interaction.Actions
         /// Why the card cannot be played now; NONE when it can. Only a drag state in
         /// <paramref name="acceptedDragStates"/> is accepted.
         /// </summary>
-        public CardPlayRejectionReasonEnum GetRejectionReason(GameContext context, GamePhaseEnum gamePhase, DraggingStateEnum acceptedDragStates)
+        private CardPlayRejectionReasonEnum GetRejectionReason(GameContext context, GamePhaseEnum gamePhase, DraggingStateEnum acceptedDragStates)
         {
             CardPlayRejectionReasonEnum reason = CardPlayRejectionReasonEnum.NONE;
-            if (Card == null || Card.Definition == null)
+            if (_card.Definition == null)
             {
                 return CardPlayRejectionReasonEnum.CARD_COMPONENT_MISSING;
             }
 
-            if (Card is PassiveCard)
+            if (_card is PassiveCard)
             {
                 return CardPlayRejectionReasonEnum.PASSIVE_CARD;
             }
 
-            if (context == null || !context.GameIsInitialized || (gamePhase & _allowedPhases) == 0)
+            if (!context.GameIsInitialized || (gamePhase & _allowedPhases) == 0)
             {
                 reason |= CardPlayRejectionReasonEnum.WRONG_GAME_PHASE;
             }
 
-            DraggingStateEnum dragState = context != null && context.IsDraggingOngoing() ? DraggingStateEnum.YES : DraggingStateEnum.NO;
+            DraggingStateEnum dragState = context.IsDraggingOngoing() ? DraggingStateEnum.YES : DraggingStateEnum.NO;
             if ((dragState & acceptedDragStates) == 0)
             {
                 reason |= CardPlayRejectionReasonEnum.WRONG_DRAGGING_STATE;
             }
 
-            if (reason == CardPlayRejectionReasonEnum.NONE && !Card.CanBePlayed())
+            if (reason == CardPlayRejectionReasonEnum.NONE && !_card.CanBePlayed())
             {
                 reason |= CardPlayRejectionReasonEnum.CUSTOM_LOGIC_DENIED;
             }
 
-            if (context != null && context.PlayerInstance != null && !Card.PlayerHasResourceToCast())
+            if (!_card.PlayerHasResourceToCast())
             {
                 reason |= CardPlayRejectionReasonEnum.INSUFFICIENT_RESOURCE;
             }
@@ -71,7 +69,7 @@ namespace Interaction.Actions
         public bool CanPickup()
         {
             GameContext context = GlobalManager.GameContext;
-            GamePhaseEnum phase = context != null ? context.VisualCompliantGamePhaseEnum : GamePhaseEnum.NONE;
+            GamePhaseEnum phase = context.VisualCompliantGamePhaseEnum;
             CardPlayRejectionReasonEnum reason = GetRejectionReason(context, phase, DraggingStateEnum.NO);
             if (reason != CardPlayRejectionReasonEnum.NONE)
             {

@@ -12,8 +12,6 @@ namespace UI.Dialogs
     /// </summary>
     public class QuantityDialogController : MonoBehaviour
     {
-        private const string DEFAULT_CONFIRM_LABEL = "ui_confirm";
-
         [SerializeField] private GameObject _dialogRoot;
         [SerializeField] private Image _iconImage;
         [SerializeField] private TMP_Text _nameText;
@@ -36,13 +34,6 @@ namespace UI.Dialogs
 
         private void Awake()
         {
-            if (!_dialogRoot || !_nameText || !_quantityField || !_totalText || !_minusButton || !_plusButton
-                || !_maxButton || !_confirmButton || !_confirmLabel || !_cancelButton)
-            {
-                Debug.LogError("QUANTITY DIALOG : Missing references on " + name, this);
-                return;
-            }
-
             _minusButton.onClick.AddListener(() => SetQuantity(_quantity - 1));
             _plusButton.onClick.AddListener(() => SetQuantity(_quantity + 1));
             _maxButton.onClick.AddListener(() => SetQuantity(AffordableMax()));
@@ -57,31 +48,19 @@ namespace UI.Dialogs
         /// </summary>
         public void Open(QuantityDialogRequest request)
         {
-            if (request == null || IsOpen)
+            if (IsOpen)
             {
-                Debug.LogWarning("QUANTITY DIALOG : Refused a request, " + (request == null ? "it is null" : "another one is open"), this);
+                Debug.LogWarning("QUANTITY DIALOG : Refused a request, another one is open", this);
                 return;
             }
 
             _request = request;
-            if (_iconImage != null)
-            {
-                _iconImage.sprite = request.Icon;
-            }
-            if (_currencyImage != null)
-            {
-                _currencyImage.sprite = request.CurrencyIcon;
-            }
+            _iconImage.sprite = request.Icon;
+            _currencyImage.sprite = request.CurrencyIcon;
             _nameText.text = request.ItemName;
-            if (_unitPriceText != null)
-            {
-                _unitPriceText.text = request.UnitPrice.ToString();
-            }
-            if (_budgetText != null)
-            {
-                _budgetText.text = request.Budget.HasValue ? request.Budget.Value.ToString() : string.Empty;
-            }
-            _confirmLabel.text = Localize(request.ConfirmLabelKey ?? DEFAULT_CONFIRM_LABEL);
+            _unitPriceText.text = request.UnitPrice.ToString();
+            _budgetText.text = request.Budget.HasValue ? request.Budget.Value.ToString() : string.Empty;
+            _confirmLabel.text = Localize(request.ConfirmLabelKey);
 
             _dialogRoot.transform.SetAsLastSibling();
             _dialogRoot.SetActive(true);
@@ -93,10 +72,6 @@ namespace UI.Dialogs
         /// </summary>
         private int AffordableMax()
         {
-            if (_request == null)
-            {
-                return 0;
-            }
             if (!_request.Budget.HasValue || _request.UnitPrice <= 0)
             {
                 return _request.Max;
@@ -106,7 +81,7 @@ namespace UI.Dialogs
 
         private void OnQuantityTyped(string text)
         {
-            if (_request != null && int.TryParse(text, out int typed) && typed != _quantity)
+            if (int.TryParse(text, out int typed) && typed != _quantity)
             {
                 SetQuantity(typed);
             }
@@ -114,11 +89,6 @@ namespace UI.Dialogs
 
         private void SetQuantity(int quantity)
         {
-            if (_request == null)
-            {
-                return;
-            }
-
             _quantity = Mathf.Clamp(quantity, 1, Mathf.Max(1, _request.Max));
             int total = _quantity * _request.UnitPrice;
             bool affordable = !_request.Budget.HasValue || total <= _request.Budget.Value;
@@ -140,7 +110,7 @@ namespace UI.Dialogs
             _request = null;
             _dialogRoot.SetActive(false);
 
-            if (confirmed && request != null && request.OnConfirm != null)
+            if (confirmed)
             {
                 request.OnConfirm(quantity);
             }
@@ -148,7 +118,7 @@ namespace UI.Dialogs
 
         private static string Localize(string key)
         {
-            return string.IsNullOrEmpty(key) ? string.Empty : GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(key);
+            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(key);
         }
     }
 }

@@ -17,22 +17,9 @@ namespace UI.Guild
 
         public void Setup(RecipeIngredient ingredient, int held)
         {
-            if (ingredient.Item == null)
-            {
-                return;
-            }
-
             var entity = ingredient.Item.GameEntityReference;
-            if (_iconImage != null)
-            {
-                _iconImage.sprite = entity != null ? entity.InventoryIconIllustration : null;
-            }
-            if (_nameText != null)
-            {
-                _nameText.text = entity != null
-                    ? GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(entity.Name)
-                    : ingredient.Item.name;
-            }
+            _iconImage.sprite = entity.InventoryIconIllustration;
+            _nameText.text = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(entity.Name);
             _amountText.text = $"{held}/{ingredient.Quantity}";
         }
     }

@@ -40,7 +40,7 @@ namespace UI.GuildLibrary
 
         private void OnEnable()
         {
-            HeroId preferred = _heroChosen || GlobalManager.GameContext == null ? _selectedHero : GlobalManager.GameContext.SelectedHeroId;
+            HeroId preferred = _heroChosen ? _selectedHero : GlobalManager.GameContext.SelectedHeroId;
             _selectedHero = _heroSelector.Build(preferred);
             _heroChosen = true;
             NameHeroButtons();
@@ -60,10 +60,6 @@ namespace UI.GuildLibrary
 
         private void NameHeroButtons()
         {
-            if (_heroButtonArea == null)
-            {
-                return;
-            }
             for (int i = 0; i < _heroButtonArea.childCount; i++)
             {
                 if (_heroButtonArea.GetChild(i).TryGetComponent(out LibraryHeroButtonController button))
@@ -93,14 +89,11 @@ namespace UI.GuildLibrary
                 child.transform.SetParent(null, false);
                 Destroy(child);
             }
-            if (_costView != null)
-            {
-                _costView.Clear();
-            }
+            _costView.Clear();
 
             foreach (LibraryShelfDefinition shelf in GlobalManager.CardDatabase.GetShelves())
             {
-                if (shelf != null && LibraryShelves.IsUnlocked(shelf.Id))
+                if (LibraryShelves.IsUnlocked(shelf.Id))
                 {
                     AddShelf(shelf);
                 }
@@ -138,44 +131,20 @@ namespace UI.GuildLibrary
             exhibit.name = $"Exhibit_{card.CardId}";
             exhibit.Show(shown, attachTooltips: true);
 
-            if (exhibit.StateText != null)
-            {
-                exhibit.StateText.text = Localize(!owned ? "ui_library_locked" : atMax ? "ui_library_max_level" : "ui_library_owned");
-            }
-            if (exhibit.ResearchButton != null)
-            {
-                exhibit.ResearchButton.gameObject.SetActive(!owned);
-                SetLabel(exhibit.ResearchButton, "ui_library_research", cost);
-                exhibit.ResearchButton.onClick.AddListener(() => CardLibrary.TryResearchTargeted(card));
-            }
-            if (exhibit.UpgradeButton != null)
-            {
-                exhibit.UpgradeButton.gameObject.SetActive(owned && !atMax);
-                SetLabel(exhibit.UpgradeButton, "ui_library_upgrade", cost);
-                exhibit.UpgradeButton.onClick.AddListener(() => CardLibrary.TryUpgrade(card));
-            }
+            exhibit.StateText.text = Localize(!owned ? "ui_library_locked" : atMax ? "ui_library_max_level" : "ui_library_owned");
+            exhibit.ResearchButton.gameObject.SetActive(!owned);
+            SetLabel(exhibit.ResearchButton, "ui_library_research", cost);
+            exhibit.ResearchButton.onClick.AddListener(() => CardLibrary.TryResearchTargeted(card));
+            exhibit.UpgradeButton.gameObject.SetActive(owned && !atMax);
+            SetLabel(exhibit.UpgradeButton, "ui_library_upgrade", cost);
+            exhibit.UpgradeButton.onClick.AddListener(() => CardLibrary.TryUpgrade(card));
 
-            if (exhibit.CardView != null)
+            exhibit.CardView.HoverEntered += _ =>
             {
-                exhibit.CardView.HoverEntered += _ =>
-                {
-                    if (_zoom != null)
-                    {
-                        _zoom.Show(exhibit, shown, exhibit);
-                    }
-                    if (_costView != null)
-                    {
-                        _costView.Show(cost);
-                    }
-                };
-                exhibit.CardView.HoverExited += _ =>
-                {
-                    if (_zoom != null)
-                    {
-                        _zoom.Hide(exhibit);
-                    }
-                };
-            }
+                _zoom.Show(exhibit, shown, exhibit);
+                _costView.Show(cost);
+            };
+            exhibit.CardView.HoverExited += _ => _zoom.Hide(exhibit);
         }
 
         /// <summary>
@@ -188,13 +157,7 @@ namespace UI.GuildLibrary
             {
                 foreach (RecipeIngredient ingredient in cost.Entries)
                 {
-                    if (ingredient.Item != null && ingredient.Quantity > 0)
-                    {
-                        string itemName = ingredient.Item.GameEntityReference != null
-                            ? Localize(ingredient.Item.GameEntityReference.Name)
-                            : ingredient.Item.name;
-                        parts.Add($"{ingredient.Quantity} {itemName}");
-                    }
+                    parts.Add($"{ingredient.Quantity} {Localize(ingredient.Item.GameEntityReference.Name)}");
                 }
             }
             string label = Localize(key);

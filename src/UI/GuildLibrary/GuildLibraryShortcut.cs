@@ -1,3 +1,4 @@
+using System.Linq;
 using Cards.Shelves;
 using Managers;
 using UnityEngine;
@@ -15,37 +16,14 @@ namespace UI.GuildLibrary
         [SerializeField] private Page _mainPage;
         [SerializeField] private Page _libraryPage;
 
-        public bool IsAvailable
-        {
-            get
-            {
-                if (GlobalManager.CardDatabase == null)
-                {
-                    return false;
-                }
-                foreach (LibraryShelfDefinition shelf in GlobalManager.CardDatabase.GetShelves())
-                {
-                    if (shelf != null && LibraryShelves.IsUnlocked(shelf.Id))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-        }
+        public bool IsAvailable => GlobalManager.CardDatabase.GetShelves().Any(shelf => LibraryShelves.IsUnlocked(shelf.Id));
 
         public void OpenLibrary()
         {
-            if (_menu == null || _mainPage == null || _libraryPage == null)
+            if (IsAvailable)
             {
-                Debug.LogError($"GUILD_LIBRARY_SHORTCUT : Missing references on {name}", this);
-                return;
+                _menu.PopToPageAndPush(_mainPage, _libraryPage, true);
             }
-            if (!IsAvailable)
-            {
-                return;
-            }
-            _menu.PopToPageAndPush(_mainPage, _libraryPage, true);
         }
     }
 }

@@ -39,15 +39,9 @@ namespace UI.GuildLibrary
         /// </summary>
         public void Show(CardDefinition card, bool attachTooltips)
         {
-            if (card == null || _cardPrefab == null)
-            {
-                return;
-            }
-
             if (_cardView == null)
             {
-                Transform parent = _area != null ? _area : transform;
-                _cardView = Instantiate(_cardPrefab, parent);
+                _cardView = Instantiate(_cardPrefab, _area);
                 _cardView.name = "Card";
                 _cardView.transform.localScale = new Vector3(_cardScale, _cardScale, 1f);
                 // An exhibit is no roster card: a click must not build the deck.

@@ -16,18 +16,15 @@ namespace UI.Hero
         public void SetTraits(TraitSet traitSet)
         {
             var builder = new StringBuilder();
-            if (traitSet != null)
+            foreach (TraitSet.Trait trait in traitSet.Traits)
             {
-                foreach (TraitSet.Trait trait in traitSet.Traits)
+                if (builder.Length > 0)
                 {
-                    if (builder.Length > 0)
-                    {
-                        builder.Append('\n');
-                    }
-                    builder.Append(GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(trait.NameKey))
-                        .Append(": ")
-                        .Append(GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(trait.DescriptionKey));
+                    builder.Append('\n');
                 }
+                builder.Append(GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(trait.NameKey))
+                    .Append(": ")
+                    .Append(GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(trait.DescriptionKey));
             }
             _traitsText.text = builder.ToString();
         }

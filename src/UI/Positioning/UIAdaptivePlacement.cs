@@ -15,10 +15,6 @@ namespace UI.Positioning
         [Tooltip("Distance in screen pixels rather than in the source's units.")]
         public bool ScreenSpaceDistance;
 
-        public UIAdaptivePlacement()
-        {
-        }
-
         public UIAdaptivePlacement(UIPositioningSide side, float distance)
         {
             Side = side;

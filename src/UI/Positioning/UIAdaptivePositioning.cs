@@ -14,9 +14,9 @@ namespace UI.Positioning
         private Func<UIAdaptivePlacement> _placementSource;
         private Transform _sourceTransform;
 
-        public UIAdaptivePlacement Placement => _placementSource?.Invoke() ?? _placement;
+        private UIAdaptivePlacement Placement => _placementSource?.Invoke() ?? _placement;
 
-        public Transform SourceTransform => _sourceTransform != null ? _sourceTransform : transform;
+        private Transform SourceTransform => _sourceTransform != null ? _sourceTransform : transform;
 
         public void SetPlacementSource(Func<UIAdaptivePlacement> placementSource)
         {
@@ -34,7 +34,7 @@ namespace UI.Positioning
         public void Place(RectTransform popUp)
         {
             UIAdaptivePlacement placement = Placement;
-            if (popUp == null || !(SourceTransform is RectTransform source))
+            if (!(SourceTransform is RectTransform source))
             {
                 return;
             }

@@ -9,14 +9,10 @@ namespace UI.Positioning
     {
         /// <summary>
         /// Puts the panel the offset to the right of the target. There is no camera to project
-        /// through, so the canvas and bounds are not needed; false when there is no target.
+        /// through, so the canvas and bounds are not needed.
         /// </summary>
         public static bool TryAutoPosition(RectTransform panel, Transform worldTarget, float offset, Canvas canvas, RectTransform bounds = null)
         {
-            if (panel == null || worldTarget == null)
-            {
-                return false;
-            }
             panel.position = worldTarget.position + Vector3.right * offset;
             return true;
         }

@@ -70,7 +70,7 @@ namespace UI.SettingsPage
             _openList = this;
         }
 
-        public void Close()
+        private void Close()
         {
             foreach (Button button in _choiceButtons)
             {
@@ -116,8 +116,7 @@ namespace UI.SettingsPage
                 return choice.PercentLabel ?? choice.Value;
             }
 
-            LocalizationManager localization = GlobalManager.LocalizationManager;
-            return localization != null ? localization.GetLocalizedStringOrDefault(choice.LabelKey) : choice.LabelKey;
+            return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(choice.LabelKey);
         }
     }
 }

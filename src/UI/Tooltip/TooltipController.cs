@@ -15,14 +15,15 @@ namespace UI.Tooltip
         [SerializeField] private RectTransform _panel;
         [SerializeField] private TMP_Text _text;
 
+        private TooltipTrigger _owner;
+
         public event Action<TooltipTrigger> OnOwnerChanged;
 
         public TooltipType Type => _type;
-        public TooltipTrigger Owner { get; private set; }
 
         public void Show(TooltipTrigger owner, string text, UIAdaptivePositioning positioning)
         {
-            if (owner == null || string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(text))
             {
                 return;
             }
@@ -41,7 +42,7 @@ namespace UI.Tooltip
         /// </summary>
         public void Hide(TooltipTrigger owner)
         {
-            if (owner != Owner)
+            if (owner != _owner)
             {
                 return;
             }
@@ -51,11 +52,11 @@ namespace UI.Tooltip
 
         private void SetOwner(TooltipTrigger owner)
         {
-            if (Owner == owner)
+            if (_owner == owner)
             {
                 return;
             }
-            Owner = owner;
+            _owner = owner;
             OnOwnerChanged?.Invoke(owner);
         }
     }

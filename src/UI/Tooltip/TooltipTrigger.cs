@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using Cards;
-using Managers;
 using UI.Hero;
 using UI.Positioning;
 using UnityEngine;
@@ -10,19 +8,13 @@ using UnityEngine.EventSystems;
 namespace UI.Tooltip
 {
     /// <summary>
-    /// Opens the generic tooltip after the hover delay while the pointer rests on this object.
-    /// The text is the content source's, else the localized key's, else - on a card - the
-    /// card's keyword explanations.
+    /// Opens the generic tooltip after the hover delay while the pointer rests on this object:
+    /// on a card, the card's keyword explanations.
     /// </summary>
     public class TooltipTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
-        [SerializeField] private string _textKey;
-        [SerializeField] private UIAdaptivePositioning _positioning;
-
         private Coroutine _pending;
         private TooltipController _shownOn;
-
-        public Func<string> ContentSource { get; set; }
 
         public void OnPointerEnter(PointerEventData eventData)
         {
@@ -48,20 +40,12 @@ namespace UI.Tooltip
             if (controller != null)
             {
                 _shownOn = controller;
-                controller.Show(this, Content(), _positioning != null ? _positioning : GetComponent<UIAdaptivePositioning>());
+                controller.Show(this, Content(), GetComponent<UIAdaptivePositioning>());
             }
         }
 
         private string Content()
         {
-            if (ContentSource != null)
-            {
-                return ContentSource();
-            }
-            if (!string.IsNullOrEmpty(_textKey))
-            {
-                return GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_textKey);
-            }
             if (TryGetComponent(out CardUI card) && card.ExplainsKeywords && card.Definition != null
                 && CardDescriptionComposer.HasKeywords(card.Definition))
             {

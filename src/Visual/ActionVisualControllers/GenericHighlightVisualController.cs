@@ -9,17 +9,9 @@ namespace Visual.ActionVisualControllers
     {
         [SerializeField] private GameObject _highlightObject;
 
-        private bool _suppressed;
-
-        public bool Suppressed => _suppressed;
-
         public void SetSuppressed(bool suppressed)
         {
-            _suppressed = suppressed;
-            if (_highlightObject != null)
-            {
-                _highlightObject.SetActive(!suppressed);
-            }
+            _highlightObject.SetActive(!suppressed);
         }
     }
 }

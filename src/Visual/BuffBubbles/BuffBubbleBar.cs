@@ -64,11 +64,7 @@ namespace Visual.BuffBubbles
                 {
                     continue;
                 }
-                string label = buff.GetComponent<BuffVisualData>().Name;
-                if (GlobalManager.LocalizationManager != null)
-                {
-                    label = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(label);
-                }
+                string label = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(buff.GetComponent<BuffVisualData>().Name);
                 _bubbles[i].SetText(buff.TryGetBubbleValue(out int value) ? label + " " + value : label);
             }
         }

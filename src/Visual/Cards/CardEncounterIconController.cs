@@ -16,12 +16,9 @@ namespace Visual.Cards
         {
             GameEntity entity = encounterController.EncounterGameEntity;
             name = "Icon" + entity.name;
-            if (_valueText != null)
-            {
-                bool shown = entity.TryGetCardIconValue(out int value);
-                _valueText.gameObject.SetActive(shown);
-                _valueText.SetText(value.ToString());
-            }
+            bool shown = entity.TryGetCardIconValue(out int value);
+            _valueText.gameObject.SetActive(shown);
+            _valueText.SetText(value.ToString());
         }
     }
 }

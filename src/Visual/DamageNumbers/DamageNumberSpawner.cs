@@ -16,7 +16,6 @@ namespace Visual.DamageNumbers
 
         [SerializeField] private DamageNumberSpawnerId _id;
         [SerializeField] private DamageNumber _damageNumberPrefab;
-        [SerializeField] private Vector3 _offset = Vector3.up;
 
         /// <summary>The enabled spawner registered with the id, or null.</summary>
         public static DamageNumberSpawner Get(DamageNumberSpawnerId id)
@@ -50,14 +49,7 @@ namespace Visual.DamageNumbers
         /// </summary>
         public DamageNumber SpawnNumber(string text, Transform at, bool follow = true)
         {
-            if (_damageNumberPrefab == null)
-            {
-                return null;
-            }
-            Vector3 position = (at != null ? at.position : transform.position) + _offset;
-            return follow && at != null
-                ? _damageNumberPrefab.Spawn(position, text, at)
-                : _damageNumberPrefab.Spawn(position, text);
+            return _damageNumberPrefab.Spawn(at.position + Vector3.up, text, follow ? at : null);
         }
     }
 }

@@ -18,10 +18,7 @@ namespace Visual.DungeonTileVisual
             int chosen = Random.Range(0, _variants.Length);
             for (int i = 0; i < _variants.Length; i++)
             {
-                if (_variants[i] != null)
-                {
-                    _variants[i].SetActive(i == chosen);
-                }
+                _variants[i].SetActive(i == chosen);
             }
         }
     }

@@ -22,15 +22,7 @@ namespace Visual.DungeonTileVisual
 
         public GameObject GetPrefabByType(TileElementEnum type)
         {
-            foreach (TilesetEntry entry in _entries)
-            {
-                if (entry.Type == type)
-                {
-                    return entry.Prefab;
-                }
-            }
-            Debug.LogError("DUNGEON TILESET : no prefab for " + type + " in " + name);
-            return null;
+            return _entries.Find(entry => entry.Type == type).Prefab;
         }
     }
 }

@@ -12,10 +12,6 @@ namespace Visual.GameEntities
 
         public void Show(int roundsLeft)
         {
-            if (_counterText == null)
-            {
-                return;
-            }
             _counterText.gameObject.SetActive(roundsLeft > 0);
             _counterText.SetText(roundsLeft.ToString());
         }

@@ -12,14 +12,8 @@ namespace Visual.GameEntities
 
         public void SetRecharging(bool recharging)
         {
-            if (_readyObject != null)
-            {
-                _readyObject.SetActive(!recharging);
-            }
-            if (_rechargingObject != null)
-            {
-                _rechargingObject.SetActive(recharging);
-            }
+            _readyObject.SetActive(!recharging);
+            _rechargingObject.SetActive(recharging);
         }
     }
 }

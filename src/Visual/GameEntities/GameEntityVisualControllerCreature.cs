@@ -7,10 +7,8 @@ namespace Visual.GameEntities
     /// </summary>
     public class GameEntityVisualControllerCreature : GameEntityVisualController
     {
-        private string _currentAnimation = "Idle";
-
         /// <summary>The animation played last.</summary>
-        public string CurrentAnimation => _currentAnimation;
+        private string _currentAnimation = "Idle";
 
         public void PlayAnimation(string animationName)
         {

@@ -9,16 +9,9 @@ namespace Visual.ModularEffect
     public class ModularEffectController : MonoBehaviour
     {
         [SerializeField] private float _duration = 0.5f;
-        [Tooltip("Shown while the effect plays.")]
-        [SerializeField] private GameObject _effectObject;
 
         public void ActivateEffect(float speed)
         {
-            if (_effectObject != null)
-            {
-                _effectObject.SetActive(true);
-            }
-
             Destroy(gameObject, _duration / Mathf.Max(0.01f, speed));
         }
     }

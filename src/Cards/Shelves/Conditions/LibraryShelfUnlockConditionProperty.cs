@@ -14,7 +14,7 @@ namespace Cards.Shelves.Conditions
 
         public override bool IsMet(AccountData accountData)
         {
-            return accountData != null && accountData.GetProperty(PropertyKey) >= MinimumValue;
+            return accountData.GetProperty(PropertyKey) >= MinimumValue;
         }
     }
 }

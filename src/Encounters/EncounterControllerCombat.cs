@@ -1,5 +1,4 @@
 using Buffs;
-using Buffs.BuffBehaviours;
 using Combat;
 using Enums;
 using Game.Save;
@@ -66,15 +65,7 @@ namespace Encounters
                 return;
             }
             GameEntityCreature.SetUnitHP(snapshot.UnitHP);
-            BuffManager buffManager = GetComponent<BuffManager>();
-            foreach (BuffSnapshot buff in snapshot.Buffs)
-            {
-                if (GlobalManager.RunContentRegistry.TryGet(buff.BuffPrefabKey, out GameObject prefab)
-                    && prefab.TryGetComponent(out BuffBehaviour buffPrefab))
-                {
-                    buffManager.RestoreBuff(buffPrefab, buff);
-                }
-            }
+            Game.GameManager.RestoreBuffs(GetComponent<BuffManager>(), snapshot.Buffs);
         }
 
         /// <summary>

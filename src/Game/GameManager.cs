@@ -605,7 +605,8 @@ namespace Game
             }
         }
 
-        private static void RestoreBuffs(BuffManager buffManager, List<BuffSnapshot> buffs)
+        /// <summary>Restores saved buffs on a carrier (the player or a creature) from their prefab keys.</summary>
+        public static void RestoreBuffs(BuffManager buffManager, List<BuffSnapshot> buffs)
         {
             foreach (BuffSnapshot buff in buffs)
             {

@@ -1,41 +1,16 @@
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
 /// <summary>Campaigns from the root menu (issue 3, jobs 1-6) and the index, slot and save rules under them.</summary>
 public class CampaignTests
 {
-    internal const string NameGuild = "click NewCampaign\nwait 1\ntype Input {0}\nclick Panel/Confirm\nwait 0.5\n";
-
-    /// <summary>The id of the campaign seeded in a slot: the slot's digit, 32 times.</summary>
-    internal static string Id(int slot) => new string((char)('0' + slot), 32);
-
-    /// <summary>Writes a campaign folder per guild (slot = position + 1, null skips the slot) and an index listing them.</summary>
-    internal static void Seed(string data, params string[] guilds)
-    {
-        var entries = new List<string>();
-        for (int slot = 1; slot <= guilds.Length; slot++)
-        {
-            if (guilds[slot - 1] == null)
-                continue;
-            string dates = $"\"CreatedUtc\":\"2024-01-0{slot}T10:00:00.0000000Z\",\"LastSessionUtc\":\"2024-02-0{slot}T10:00:00.0000000Z\"";
-            Directory.CreateDirectory(Path.Combine(data, "campaigns", Id(slot)));
-            File.WriteAllText(Account(data, Id(slot)),
-                $"{{\"CampaignId\":\"{Id(slot)}\",\"SlotIndex\":{slot},\"GuildName\":\"{guilds[slot - 1]}\",\"VersionMajor\":1,{dates}}}");
-            entries.Add($"{{\"CampaignId\":\"{Id(slot)}\",\"Slot\":{slot},\"GuildName\":\"{guilds[slot - 1]}\",\"Act\":1,{dates}}}");
-        }
-        File.WriteAllText(Index(data), $"{{\"Version\":1,\"LastUsedCampaignId\":\"{Id(1)}\",\"Campaigns\":[{string.Join(",", entries)}]}}");
-    }
-
-    internal static string Index(string data) => Path.Combine(data, "campaigns", "index.json");
-
-    internal static string Account(string data, string id) => Path.Combine(data, "campaigns", id, "accountData.json");
-
     [Fact]
     public void BootShowsFiveEmptySlotsAndWritesTheIndex()
     {
-        string data = GamePlayer.NewDataDir();
-        string output = GamePlayer.Play(data, "show\n");
+        string data = NewDataDir();
+        string output = Play(data, "show\n");
 
         Assert.Contains("[log] MENU : root menu shown (0 campaign(s)).", output);
         Assert.Equal(5, output.Split("Name: Empty slot\n").Length - 1);
@@ -48,11 +23,11 @@ public class CampaignTests
     [Fact]
     public void NewCampaignAsksTheGuildNameThenOpensTheHub()
     {
-        string data = GamePlayer.NewDataDir();
-        string output = GamePlayer.Play(data, "click NewCampaign\nwait 1\nshow\ntype Input \"   \"\nshow\n"
+        string data = NewDataDir();
+        string output = Play(data, "click NewCampaign\nwait 1\nshow\ntype Input \"   \"\nshow\n"
             + "type Input Iron Wolves\nclick Panel/Confirm\nwait 0.5\nshow\n");
 
-        string id = Directory.GetDirectories(Path.Combine(data, "campaigns")).Select(Path.GetFileName).Single();
+        string id = CampaignId(data);
         Assert.Contains($"[log] CAMPAIGN : created {id} in slot 1.", output);
         Assert.Contains($"[log] CAMPAIGN : opened {id} (slot 1, Created).", output);
         Assert.Contains("Panel/Title: Name your guild", output);
@@ -66,13 +41,13 @@ public class CampaignTests
     [Fact]
     public void RestartShowsTheSlotAndContinueThenLoadReloadsForAnotherCampaign()
     {
-        string data = GamePlayer.NewDataDir();
-        GamePlayer.Play(data, string.Format(NameGuild, "Iron Wolves") + "click LeaveCampaign\nwait 1\n" + string.Format(NameGuild, "Second"));
+        string data = NewDataDir();
+        Play(data, NameGuild("Iron Wolves") + "click LeaveCampaign\nwait 1\n" + NameGuild("Second"));
         string[] ids = Directory.GetDirectories(Path.Combine(data, "campaigns")).Select(Path.GetFileName).ToArray();
         string first = ids.Single(id => File.ReadAllText(Account(data, id)).Contains("Iron Wolves"));
         string second = ids.Single(id => id != first);
 
-        string output = GamePlayer.Play(data, "show\nclick Continue\nwait 1\nclick LeaveCampaign\nwait 1\nclick Slot1/Load\nwait 2\nshow\n");
+        string output = Play(data, "show\nclick Continue\nwait 1\nclick LeaveCampaign\nwait 1\nclick Slot1/Load\nwait 2\nshow\n");
 
         Assert.Contains("Name: Iron Wolves\nAct: Act 1\nPlayTime: Played 0:00:0", output);
         Assert.Contains("Slot2/Name: Second", output);
@@ -88,16 +63,16 @@ public class CampaignTests
     [Fact]
     public void DeleteAndReplaceAskFirstThenClearTheSlot()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         Seed(data, "Iron Wolves", "Second");
-        string output = GamePlayer.Play(data, "click Slot2/Delete\nshow\nclick Confirm\nshow\nclick Slot1/Replace\nshow\nclick Confirm\nwait 2\n");
+        string output = Play(data, "click Slot2/Delete\nshow\nclick Confirm\nshow\nclick Slot1/Replace\nshow\nclick Confirm\nwait 2\n");
 
         Assert.Contains("Question: Delete this campaign for good?\nConfirm: Delete [button]", output);
         Assert.Contains($"[log] CAMPAIGN : deleted {Id(2)}.", output);
         Assert.Contains("Slot2/Name: Empty slot\nNew: New [button]", output);
         Assert.Contains("Question: Start a new campaign in this slot? The current one will be lost.\nConfirm: Replace [button]", output);
         Assert.Contains($"[log] CAMPAIGN : deleted {Id(1)}.", output);
-        string created = Directory.GetDirectories(Path.Combine(data, "campaigns")).Select(Path.GetFileName).Single();
+        string created = CampaignId(data);
         Assert.Contains($"[log] CAMPAIGN : created {created} in slot 1.", output);
         Assert.Contains($"[log] CAMPAIGN : opened {created} (slot 1, Created).", output);
         string index = File.ReadAllText(Index(data));
@@ -109,10 +84,10 @@ public class CampaignTests
     [Fact]
     public void LeavingTheCampaignFadesSavesAndShowsTheRootMenu()
     {
-        string data = GamePlayer.NewDataDir();
-        string output = GamePlayer.Play(data, string.Format(NameGuild, "Iron Wolves") + "wait 1\nclick LeaveCampaign\nwait 0.1\nshow\nwait 1\nshow\n");
+        string data = NewDataDir();
+        string output = Play(data, NameGuild("Iron Wolves") + "wait 1\nclick LeaveCampaign\nwait 0.1\nshow\nwait 1\nshow\n");
 
-        string id = Directory.GetDirectories(Path.Combine(data, "campaigns")).Select(Path.GetFileName).Single();
+        string id = CampaignId(data);
         string[] shows = output.Split("[log] CAMPAIGN : root menu shown");
         Assert.Equal(2, shows.Length);
         Assert.Contains("Black: [image black", shows[0].Substring(shows[0].LastIndexOf("Title:")));
@@ -126,14 +101,14 @@ public class CampaignTests
     [Fact]
     public void LegacyAccountBecomesTheCampaignInSlotOne()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         File.WriteAllText(Path.Combine(data, "accountData.json"), "{\"GuildName\":\"Old Guard\",\"VersionMajor\":1,\"Properties\":[{\"Key\":"
             + "\"quest_completed_quest_story_guild_portal\",\"Value\":1}],\"Settings\":[{\"Key\":\"game.animation_speed\",\"Value\":\"very_fast\"}]}");
         File.WriteAllText(Path.Combine(data, "runSnapshotTEST.json"), "{}");
 
-        string output = GamePlayer.Play(data, "show\n");
+        string output = Play(data, "show\n");
 
-        string id = Directory.GetDirectories(Path.Combine(data, "campaigns")).Select(Path.GetFileName).Single();
+        string id = CampaignId(data);
         Assert.Contains($"[log] CAMPAIGN_MIGRATION : the single account is now campaign {id} in slot 1 (1 snapshot file(s) moved).", output);
         Assert.Contains("Name: Old Guard\nAct: Act 2", output);
         Assert.Contains("Continue: Continue [button]", output);
@@ -146,16 +121,16 @@ public class CampaignTests
     [Fact]
     public void BrokenOrStaleIndexIsRebuiltFromTheFolders()
     {
-        string broken = GamePlayer.NewDataDir();
+        string broken = NewDataDir();
         Seed(broken, "Iron Wolves");
         File.WriteAllText(Index(broken), "{ not json");
-        string stale = GamePlayer.NewDataDir();
+        string stale = NewDataDir();
         Seed(stale, null, "Kept");
         Seed(stale, "Gone");
         Directory.Delete(Path.Combine(stale, "campaigns", Id(1)), true);
 
-        string fromBroken = GamePlayer.Play(broken, "show\n");
-        string fromStale = GamePlayer.Play(stale, "show\n");
+        string fromBroken = Play(broken, "show\n");
+        string fromStale = Play(stale, "show\n");
 
         Assert.Contains("[warning] CAMPAIGN_INDEX : index unreadable, rebuilding it from the campaign folders.", fromBroken);
         Assert.Contains($"[warning] CAMPAIGN_INDEX : campaign {Id(1)} was not listed - added back in slot 1.", fromBroken);
@@ -165,19 +140,19 @@ public class CampaignTests
         Assert.Contains("Name: Empty slot", fromStale);
         Assert.Contains("Slot2/Name: Kept", fromStale);
         Assert.Contains($"\"LastUsedCampaignId\": \"{Id(2)}\"", File.ReadAllText(Index(stale)));
-        Assert.DoesNotContain("CAMPAIGN_INDEX", GamePlayer.Play(stale, "show\n"));
+        Assert.DoesNotContain("CAMPAIGN_INDEX", Play(stale, "show\n"));
     }
 
     [Fact]
     public void NewTakesTheLowestFreeSlotAndIsOffWhenAllAreUsed()
     {
-        string gap = GamePlayer.NewDataDir();
+        string gap = NewDataDir();
         Seed(gap, "One", null, "Three");
-        string full = GamePlayer.NewDataDir();
+        string full = NewDataDir();
         Seed(full, "A", "B", "C", "D", "E");
 
-        string fromGap = GamePlayer.Play(gap, "click NewCampaign\nwait 2\n");
-        string fromFull = GamePlayer.Play(full, "show\nclick NewCampaign\nwait 2\n");
+        string fromGap = Play(gap, "click NewCampaign\nwait 2\n");
+        string fromFull = Play(full, "show\nclick NewCampaign\nwait 2\n");
 
         Assert.Matches(@"\[log\] CAMPAIGN : created [0-9a-f]{32} in slot 2\.", fromGap);
         Assert.Contains("NewCampaign: New campaign [button] [off]", fromFull);
@@ -188,12 +163,12 @@ public class CampaignTests
     [Fact]
     public void UnusableSaveIsReplacedByANewCampaignInItsSlot()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         Seed(data, "Old", "Broken");
-        File.WriteAllText(Account(data, Id(1)), File.ReadAllText(Account(data, Id(1))).Replace("\"VersionMajor\":1", "\"VersionMajor\":0"));
+        Edit(Account(data, Id(1)), json => json.Replace("\"VersionMajor\":1", "\"VersionMajor\":0"));
         File.WriteAllText(Account(data, Id(2)), "{ not json");
 
-        string output = GamePlayer.Play(data, "click Slot1/Load\nwait 2\nclick LeaveCampaign\nwait 1\nclick Slot2/Load\nwait 2\n");
+        string output = Play(data, "click Slot1/Load\nwait 2\nclick LeaveCampaign\nwait 1\nclick Slot2/Load\nwait 2\n");
 
         foreach (int slot in new[] { 1, 2 })
         {

@@ -1,5 +1,6 @@
 using Enums;
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
@@ -25,22 +26,16 @@ public class CombatTests
     /// tower and runs the commands.</summary>
     private static string Play(string hero, string deck, string commands, int seed = 1, string levels = "")
     {
-        string data = GamePlayer.NewDataDir();
-        CampaignTests.Seed(data, "Wolves");
-        string account = CampaignTests.Account(data, CampaignTests.Id(1));
         int heroId = (int)Enum.Parse<HeroId>(hero);
         string cards = string.Join(",", deck.Split(' ').Select(card => (int)Enum.Parse<CardId>(card)));
         string owned = string.Join(",", Enum.GetValues<CardId>().Where(card => (int)card >= 1000).Select(card => (int)card));
-        File.WriteAllText(account, File.ReadAllText(account).TrimEnd('}') + $",\"UnlockedCards\":[{owned}],\"SelectedHeroId\":{heroId},"
-            + $"\"HeroDecks\":[{{\"HeroId\":{heroId},\"Cards\":[{cards}]}}],\"CardLevels\":[{levels}]}}");
-        string output = GamePlayer.Play(data, "click Slot1/Load\nwait 2\nclick Dungeons\nwait 1\nclick Dungeon_tower\nwait 1\n" + commands,
-            "--seed", seed.ToString());
+        string output = Saved(NewDataDir(), $"\"UnlockedCards\":[{owned}],\"SelectedHeroId\":{heroId},"
+            + $"\"HeroDecks\":[{{\"HeroId\":{heroId},\"Cards\":[{cards}]}}],\"CardLevels\":[{levels}]",
+            "click Dungeons\nwait 1\nclick Dungeon_tower\nwait 1\n" + commands, "--seed", seed.ToString());
         return string.Join("\n", output.Split('\n').Where(line => !line.StartsWith("[audio]")));
     }
 
-    /// <summary>The lines of the last `show` (a screen ends with the music line).</summary>
-    private static string LastScreen(string output) =>
-        string.Join("\n", output.Split("MusicPlayer:")[^2].Split('\n').Where(line => !line.StartsWith("[")));
+    private static string LastScreen(string output) => string.Join("\n", Screens(output)[^1]);
 
     /// <summary>A line of a hand card on a screen ("Cost", "Description"): its text, whether its path is shortened or not.</summary>
     private static string CardLine(string screen, string card, string field)
@@ -49,8 +44,6 @@ public class CombatTests
         return lines.Skip(Array.IndexOf(lines, card + ": [button]")).First(line => line.StartsWith(field + ": ") || line.Contains("/" + field + ": "))
             .Split(field + ": ", 2)[1];
     }
-
-    private static string After(string output, string from) => output.Substring(output.IndexOf(from));
 
     [Fact]
     public void ACreatureMetWhileExploringBlocksItAndShowsThePanelAndRetreatLeavesItAndEndsTheEngagement()
@@ -71,7 +64,6 @@ public class CombatTests
     }
 
     [Theory]
-    [InlineData("ADVENTURER", "STAFF_SWIPE", "", "COMBAT : Goblin takes 2 PHYSICAL damage from CARDS (HP 6 -> 4)", "Creature/HP: HP 4", "AP: AP 2/3")]
     [InlineData("WITCH", "LIFE_DRAIN", "", "COMBAT : Goblin takes 2 SOUL damage from CARDS (HP 6 -> 4)\n[log] HealingLogic : Healed Player for 0 HP",
         "Creature/HP: HP 4", "AP: AP 2/3")]
     [InlineData("WITCH", "YOUR_LIFE_IS_MINE", "", "CombatSpellSwapHp : player 24 -> 6, Goblin 6 -> 6", "HP: HP 5/24", "AP: AP 0/3")]
@@ -83,8 +75,6 @@ public class CombatTests
     [InlineData("WITCH", "AGONY", "", "BuffGlobalManager : Registering Buff_agony(Clone)", "EncounterGoblin: [button]\nBubble1: Agony 3", "AP: AP 2/3")]
     [InlineData("ADVENTURER", "EARLY_STRIKE", "STAFF_SWIPE", "COMBAT : Goblin takes 1 PHYSICAL damage from CARDS (HP 6 -> 5)\n"
         + "[log] CombatSpellDrawCard : Casting spell to draw card with tag COMBO", "Run/Hand/STAFF_SWIPE: [button]", "AP: AP 3/3")]
-    [InlineData("DRUID", "ENDLESS_WHACKS", "", "COMBAT : Goblin takes 1 PHYSICAL damage from CARDS (HP 6 -> 5)\n"
-        + "[log] COMBAT : COMBO cards cost 1 less this engagement", "Creature/HP: HP 5", "AP: AP 2/3")]
     public void EachKindOfCombatSpellDroppedOnTheCreatureCastsAndPays(string hero, string card, string other, string effect, string shown, string ap)
     {
         string deck = $"{card} {(other == "" ? "BLOOD_PACT" : other)} MINOR_HEALING BAMBOO_SNACK NATURE_SHIELD";
@@ -118,8 +108,10 @@ public class CombatTests
         string output = Play("ADVENTURER", "STAFF_SWIPE STAFF_SWIPE STAFF_SWIPE MINOR_HEALING BAMBOO_SNACK", Lair + "click Engage\n"
             + "drag STAFF_SWIPE EncounterGoblin\nwait 1\nshow\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\nshow\n");
 
+        Assert.Contains("[log] COMBAT : Goblin takes 2 PHYSICAL damage from CARDS (HP 6 -> 4)\n[log] COMBAT : STAFF_SWIPE played for 1", output);
         Assert.Contains("[log] COMBAT : Goblin hits back for 1\n[log] COMBAT LOGIC : player takes 1 PHYSICAL damage from COMBAT (HP 30 -> 29)", output);
-        Assert.Contains("HP: HP 29/30", output);
+        Assert.Contains("HP: HP 29/30\nAP: AP 2/3", output);
+        Assert.Contains("Creature/HP: HP 4", output);
         string death = After(output, "(HP 2 -> 0)");
         Assert.DoesNotContain("hits back", death);
         Assert.Contains("[log] COMBAT : Goblin dies\n[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_Death'\n"
@@ -226,7 +218,11 @@ public class CombatTests
         string before = After(output, "engaging Goblin");
         Assert.Equal("1", CardLine(before, "STAFF_COMBO", "Cost"));
         Assert.Equal(text + "(2).", CardLine(before, "STAFF_COMBO", "Description"));
+        Assert.Contains("[log] COMBAT : Goblin takes 1 PHYSICAL damage from CARDS (HP 6 -> 5)\n[log] COMBAT : COMBO cards cost 1 less this engagement\n"
+            + "[log] COMBAT : ENDLESS_WHACKS played for 1", output);
         string after = After(output, "ENDLESS_WHACKS played for 1");
+        Assert.Contains("Creature/HP: HP 5", after);
+        Assert.Contains("AP: AP 2/3", after);
         Assert.Equal("0", CardLine(after, "STAFF_COMBO", "Cost"));
         Assert.Equal(text + "(4).", CardLine(after, "STAFF_COMBO", "Description"));
         Assert.Contains("[log] COMBAT : Goblin takes 4 PHYSICAL damage from CARDS (HP 5 -> 1)\n[log] COMBAT : STAFF_COMBO played for 0", after);

@@ -1,4 +1,5 @@
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
@@ -10,24 +11,15 @@ namespace Game.Tests;
 /// Berry/Halls/Gate, 273 Halls/Trap in a Bottle/Halls).</summary>
 public class EncounterTests
 {
-    private const string Catacombs = "click Dungeons\nwait 1\nclick Dungeon_catacombs\nwait 1\n";
-
     /// <summary>A new guild's adventurer starts a run in the Catacombs with the seed, then the commands run.</summary>
-    private static string Run(int seed, string commands) =>
-        GamePlayer.Play(GamePlayer.NewDataDir(), string.Format(CampaignTests.NameGuild, "Testers") + Catacombs + commands,
-            "--seed", seed.ToString());
+    private static string Run(int seed, string commands) => NewRun("catacombs", seed, commands);
 
     /// <summary>A test-mode guild's witch (deck: 2 Shadow Bolt, Agony, Soul Tap; her Fears and Life Drains taken out)
     /// starts a run in the Catacombs with seed 43 (Lair, Hex, Spring), then the commands run.</summary>
     private static string Witch(string commands) =>
-        GamePlayer.Play(GamePlayer.NewDataDir(), "click NewCampaign\nwait 1\ntype Input testmode\nclick Panel/Confirm\nwait 1\n"
-            + "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nrclick Slot_FEAR/Hit\nrclick Slot_FEAR/Hit\n"
-            + "rclick Slot_LIFE_DRAIN/Hit\nrclick Slot_LIFE_DRAIN/Hit\nclick Card_AGONY/Hit\nclick Card_SOUL_TAP/Hit\nclick Back\nwait 1\n"
-            + Catacombs + commands, "--seed", "43");
-
-    private static string After(string output, string from) => output.Substring(output.IndexOf(from));
-
-    private static int Count(string output, string text) => output.Split(text).Length - 1;
+        NewGuild(NewDataDir(), "testmode", "wait 0.5\nclick Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nrclick Slot_FEAR/Hit\n"
+            + "rclick Slot_FEAR/Hit\nrclick Slot_LIFE_DRAIN/Hit\nrclick Slot_LIFE_DRAIN/Hit\nclick Card_AGONY/Hit\nclick Card_SOUL_TAP/Hit\nclick Back\nwait 1\n"
+            + "click Dungeons\nwait 1\nclick Dungeon_catacombs\nwait 1\n" + commands, "--seed", "43");
 
     private static string Between(string output, string from, string to)
     {

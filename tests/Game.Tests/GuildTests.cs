@@ -1,42 +1,20 @@
-using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
 /// <summary>The guild on the campaign hub (issue 9, jobs 1-7) and the library, deck, market and alchemy rules.</summary>
 public class GuildTests
 {
-    /// <summary>Names a new guild, then runs the commands on its hub.</summary>
-    private static string New(string data, string guild, string commands) =>
-        GamePlayer.Play(data, string.Format(CampaignTests.NameGuild, guild) + commands);
-
-    /// <summary>Loads the saved guild "Wolves" whose account also holds these JSON fields, then runs the commands.</summary>
-    private static string Saved(string data, string fields, string commands)
-    {
-        CampaignTests.Seed(data, "Wolves");
-        string account = CampaignTests.Account(data, CampaignTests.Id(1));
-        File.WriteAllText(account, File.ReadAllText(account).TrimEnd('}') + "," + fields + "}");
-        return GamePlayer.Play(data, "click Slot1/Load\nwait 2\n" + commands);
-    }
-
     /// <summary>A saved vault: "ITEM_X", quantity, ...</summary>
     private static string Vault(params object[] items) => "\"Vault\":[" + string.Join(",",
         items.Chunk(2).Select(item => $"{{\"Key\":\"{item[0]}\",\"Value\":{item[1]}}}")) + "]";
 
-    /// <summary>The campaign's saved account.</summary>
-    private static JsonElement Account(string data) => JsonDocument.Parse(File.ReadAllText(Directory.GetFiles(
-        Path.Combine(data, "campaigns"), "accountData.json", SearchOption.AllDirectories).Single())).RootElement;
-
-    private static int Entry(string data, string list, string key) =>
-        Account(data).GetProperty(list).EnumerateArray().Single(e => e.GetProperty("Key").GetString() == key).GetProperty("Value").GetInt32();
-
-    private static string Last(string output, string from) => output.Substring(output.LastIndexOf(from));
-
     [Fact]
     public void HeroesPageShowsTheChosenHeroWithItsAvatarBehind()
     {
-        string output = New(GamePlayer.NewDataDir(), "Wolves", "click Heroes\nwait 1\nshow\nclick Hero_WITCH\nwait 1\nshow\n");
+        string output = NewGuild(NewDataDir(), "Wolves", "click Heroes\nwait 1\nshow\nclick Hero_WITCH\nwait 1\nshow\n");
 
         Assert.Contains("Name: Adventurer\nDescription: A steady explorer who trusts a staff and a full bag.\nHPLabel: HP\nHP: 30", output);
         string witch = Last(output, "BackgroundA");
@@ -48,7 +26,7 @@ public class GuildTests
     [Fact]
     public void DeckTabListsOwnedCardsInPagesPreviewsTarotsAndItsSavedDeckIsTheRunsDeck()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, "\"UnlockedCards\":[1023]", "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nshow\n"
             + "rclick Slot_FEAR/Hit\nhover Card_SOUL_BURST/Hit\nwait 1\nshow\nleave Card_SOUL_BURST/Hit\n"
             + "click Back\nwait 1\nclick Dungeons\nwait 1\nclick Dungeon_crypt\nwait 2\n");
@@ -64,9 +42,9 @@ public class GuildTests
         Assert.Contains("Tarot_0/Name: Tormentum", hovered);
         Assert.Contains("Card_SOUL_BURST_Focus/Name: Soul Burst", hovered);
         Assert.Contains("[log] PLAYER : WITCH starts with 24 HP, 3 AP, hand of 5, deck of 5 cards", output);
-        Assert.Equal("[1000,1000,1001,1001,1002]", Account(data).GetProperty("HeroDecks")[0].GetProperty("Cards").ToString().Replace(" ", "").Replace("\n", ""));
+        Assert.Equal("[1000,1000,1001,1001,1002]", SavedAccount(data).GetProperty("HeroDecks")[0].GetProperty("Cards").ToString().Replace(" ", "").Replace("\n", ""));
 
-        string pages = New(GamePlayer.NewDataDir(), "testmode", "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nshow\nclick Next\nshow\n");
+        string pages = NewGuild(NewDataDir(), "testmode", "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nshow\nclick Next\nshow\n");
         Assert.Contains("Previous: Previous [button] [off]\nNext: Next [button]\nPage: 1/", pages);
         Assert.Contains("Previous: Previous [button]\nNext: Next [button", pages);
         Assert.Contains("Page: 2/", pages);
@@ -75,7 +53,7 @@ public class GuildTests
     [Fact]
     public void LibraryResearchesRandomAndTargetedCardsUpgradesAndRefusesWhatTheVaultCannotPay()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, Vault("ITEM_TOME_PAGES", 15), "click Library\nwait 1\nclick Hero_WITCH\nshow\n"
             + "click Research_BASE\nclick Exhibit_FIREBOLT/Research\nclick Exhibit_FIREBOLT/Upgrade\nclick Exhibit_LIGHTNING/Research\n"
             + "hover Exhibit_LIGHTNING/Card/Hit\nwait 1\nshow\nclick GoToDeck\nwait 1\nshow\n");
@@ -89,6 +67,7 @@ public class GuildTests
         Assert.Contains("Shelf_BASE: Base shelf 5/7", library);
         Assert.Contains("Exhibit_FIREBOLT/State: Owned\nExhibit_FIREBOLT/Upgrade: Upgrade (10 Tome pages, 50 Gold coin) [button]", library);
         Assert.Contains("UpgradeMark: II\n", library);
+        Assert.Contains("Exhibit_FIREBOLT/Card/Description: Deal 4 fire damage.", library);
         Assert.Contains("Exhibit_LIGHTNING/State: Locked", library);
         Assert.Contains("Item: Tome pages\nAmount: 2/5", library);
         Assert.Contains("Card_FIREBOLT/Name: Firebolt", Last(output, "Title: Heroes"));
@@ -98,7 +77,7 @@ public class GuildTests
     [Fact]
     public void ResearchCostsTheShelfsRandomOrTargetedPriceAndALockedShelfIsNotShown()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, "\"Properties\":[{\"Key\":\"quest_completed_quest_story_guild_portal\",\"Value\":1}]," + Vault("ITEM_TOME_PAGES", 16),
             "click Library\nwait 1\nclick Hero_WITCH\nshow\nclick Research_SHELF_1\nclick Exhibit_SEALED_PACT/Research\nclick Research_BASE\nclick Research_BASE\n");
 
@@ -115,7 +94,7 @@ public class GuildTests
     [Fact]
     public void UpgradesRaiseTheLevelToItsMaxPayEachLevelsCostAndSpendNothingWhenOneItemIsShort()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, Vault("ITEM_GOLD_COIN", 60, "ITEM_TOME_PAGES", 30), "click Library\nwait 1\nclick Hero_WITCH\n"
             + "click Exhibit_SHADOW_BOLT/Upgrade\nclick Exhibit_SHADOW_BOLT/Upgrade\nclick Exhibit_FEAR/Upgrade\nclick Exhibit_FEAR/Upgrade\nshow\n");
 
@@ -131,14 +110,14 @@ public class GuildTests
         Assert.Equal(10, Entry(data, "Vault", "ITEM_GOLD_COIN"));
         Assert.Equal(2, Entry(data, "CardLevels", "SHADOW_BOLT"));
 
-        string reloaded = GamePlayer.Play(data, "click Continue\nwait 2\nclick Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nshow\n");
+        string reloaded = Play(data, "click Continue\nwait 2\nclick Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\nshow\n");
         Assert.Contains("Card_SHADOW_BOLT/UpgradeMark: III", reloaded);
     }
 
     [Fact]
     public void DeckCopiesGoFromNoneToTheCardsMaximumByLeftClicksOnTheRosterAndRightClicksOnTheDeck()
     {
-        string output = New(GamePlayer.NewDataDir(), "Wolves", "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\n"
+        string output = NewGuild(NewDataDir(), "Wolves", "click Heroes\nwait 1\nclick Hero_WITCH\nclick DeckTab\nwait 1\n"
             + "rclick Slot_FEAR/Hit\nrclick Slot_FEAR/Hit\nrclick Card_FEAR/Hit\nclick Slot_LIFE_DRAIN/Hit\nshow\n"
             + "click Card_FEAR/Hit\nclick Card_FEAR/Hit\nclick Card_FEAR/Hit\nshow\n");
 
@@ -159,7 +138,7 @@ public class GuildTests
     [Fact]
     public void ShortcutsMoveBetweenDeckAndLibraryAndTheDeckOneIsOffForTheGuild()
     {
-        string output = New(GamePlayer.NewDataDir(), "Wolves", "click Heroes\nwait 1\nclick DeckTab\nshow\nclick GoToLibrary\nwait 1\nshow\n"
+        string output = NewGuild(NewDataDir(), "Wolves", "click Heroes\nwait 1\nclick DeckTab\nshow\nclick GoToLibrary\nwait 1\nshow\n"
             + "click Hero_DRUID\nclick GoToDeck\nwait 1\nshow\nclick Back\nclick Library\nwait 1\nclick Hero_COMMON\nshow\n");
 
         string[] screens = output.Split("Title: ").Skip(1).ToArray();
@@ -177,7 +156,7 @@ public class GuildTests
     [Fact]
     public void MarketSellsAQuantityForGoldIntoTheVault()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, Vault("ITEM_GOLD_COIN", 100), "click Market\nwait 1\nclick StockSlots/Slot1\nshow\ntype Quantity 3\nshow\nclick Confirm\nshow\n");
 
         Assert.Contains("Name: <color=#FFFFFF>Tome pages</color>\nUnitPrice: 10", output);
@@ -195,7 +174,7 @@ public class GuildTests
     [Fact]
     public void MarketQuantityBeyondTheBudgetCannotBeConfirmedAndMaxIsWhatTheGoldAndStockAllow()
     {
-        string output = Saved(GamePlayer.NewDataDir(), Vault("ITEM_GOLD_COIN", 100), "click Market\nwait 1\nclick StockSlots/Slot6\n"
+        string output = Saved(NewDataDir(), Vault("ITEM_GOLD_COIN", 100), "click Market\nwait 1\nclick StockSlots/Slot6\n"
             + "click Plus\nclick Plus\nshow\nclick Confirm\nclick Max\nshow\nclick Confirm\nclick StockSlots/Slot1\nclick Max\nshow\n");
 
         string[] dialogs = output.Split("Quantity: [input] ").Skip(1).ToArray();
@@ -214,7 +193,7 @@ public class GuildTests
     [Fact]
     public void AlchemyCraftsFromTheVaultOnceAndSavesTheKnownRecipes()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, "\"UnlockedRecipes\":[4002,1000]," + Vault("ITEM_RED_CRYSTALS", 2),
             "click Alchemy\nwait 1\nshow\nclick Craft_RECIPE_RED_CRYSTAL_DUST\nclick Craft_RECIPE_RED_CRYSTAL_DUST\nshow\n");
 
@@ -223,13 +202,13 @@ public class GuildTests
         Assert.Contains("[log] ALCHEMY : RECIPE_RED_CRYSTAL_DUST cannot be crafted, the vault lacks its ingredients.", output);
         Assert.Contains("VaultLabel: Vault\nSlot1: Red crystal dust x1 [button]\nMusicPlayer", Last(output, "Title: Alchemy"));
         Assert.Equal("[4002,1000,1001,1002,2000,3000,3001,4000,4001]",
-            Account(data).GetProperty("UnlockedRecipes").ToString().Replace(" ", "").Replace("\n", ""));
+            SavedAccount(data).GetProperty("UnlockedRecipes").ToString().Replace(" ", "").Replace("\n", ""));
     }
 
     [Fact]
     public void RecipeNeedsEveryIngredientInFullAndExactlyEnoughWillDo()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, Vault("ITEM_RED_CRYSTALS", 1, "ITEM_RED_CRYSTAL_DUST", 3, "ITEM_AZURE_CRYSTAL_DUST", 2, "ITEM_COLOSSUS_CORE", 1),
             "click Alchemy\nwait 1\nclick Craft_RECIPE_RED_CRYSTAL_DUST\nclick Craft_RECIPE_ACTIONSTONE\nclick Craft_RECIPE_LIFESTONE\nshow\n");
 
@@ -243,10 +222,10 @@ public class GuildTests
     [Fact]
     public void TestModeGuildOwnsEveryShelfAndCardAndGetsTheVaultKit()
     {
-        string data = GamePlayer.NewDataDir();
-        string output = New(data, "testmode", "click Library\nwait 1\nclick Hero_WITCH\nshow\n");
+        string data = NewDataDir();
+        string output = NewGuild(data, "testmode", "click Library\nwait 1\nclick Hero_WITCH\nshow\n");
 
-        string id = Account(data).GetProperty("CampaignId").GetString();
+        string id = SavedAccount(data).GetProperty("CampaignId").GetString();
         Assert.Contains($"[log] CAMPAIGN_TEST_MODE : campaign {id} - quests 1, shelves 1, cards ", output);
         Assert.Contains("tutorial steps 4, vault kit 4000 x ITEM_GOLD_COIN, 100 x ITEM_TOME_PAGES, 1 x ITEM_LIFESTONE, 1 x ITEM_ACTION_PENDANT", output);
         string library = Last(output, "Title: Library");
@@ -254,6 +233,6 @@ public class GuildTests
             Regex.Matches(library, @"Shelf_\w+: (\w+) shelf (\d+)/\2\n").Select(m => m.Groups[1].Value));
         Assert.DoesNotContain("Locked", library);
         Assert.Equal(4000, Entry(data, "Vault", "ITEM_GOLD_COIN"));
-        Assert.True(Account(data).GetProperty("TestMode").GetBoolean());
+        Assert.True(SavedAccount(data).GetProperty("TestMode").GetBoolean());
     }
 }

@@ -16,6 +16,7 @@ public class LoadingScreenTests
         Assert.Equal(shown.OrderBy(p => p), shown);
         Assert.Contains(100, shown);
         Assert.Contains(shown, p => p < 100);
+        Assert.Matches(@"Background: \[image opening_background a=0\.\d\d\]", output);
         Assert.Contains("[scene] DungeonScene", output);
         Assert.DoesNotContain("[error]", output);
     }
@@ -29,7 +30,7 @@ public class LoadingScreenTests
         File.WriteAllText(Path.Combine(updates, "old_installer.exe"), "x");
 
         // A second campaign reloads the game scene: its destroyed objects leave the static events.
-        string output = GamePlayer.Play(data, string.Format(CampaignTests.NameGuild, "A")
+        string output = GamePlayer.Play(data, GamePlayer.NameGuild("A")
             + "click LeaveCampaign\nwait 1\nclick NewCampaign\nwait 2\n");
 
         Assert.Empty(Directory.GetFiles(updates));

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using Xunit;
 
 namespace Game.Tests;
@@ -20,16 +19,9 @@ public class LocalizationTests
         File.WriteAllText(front, File.ReadAllText(front).Replace("ui_campaign_empty_slot = Empty slot\n", "")
             .Replace("ui_campaign_act = Act {act}", "ui_campaign_act = Chapter {act} of {act}") + "ui_campaign_play_time = Time {time}\n");
         string data = GamePlayer.NewDataDir();
-        CampaignTests.Seed(data, "Iron Wolves");
+        GamePlayer.Seed(data, "Iron Wolves");
 
-        var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
-        foreach (string argument in new[] { Path.Combine(app, "Start.dll"), "--data", data })
-            info.ArgumentList.Add(argument);
-        using Process process = Process.Start(info)!;
-        process.StandardInput.Write("wait 3\nshow\n");
-        process.StandardInput.Close();
-        string output = process.StandardOutput.ReadToEnd();
-        process.WaitForExit();
+        string output = GamePlayer.RunStart(Path.Combine(app, "Start.dll"), data, "wait 3\nshow\n");
 
         Assert.Contains("Act: Chapter 1 of 1\nPlayTime: Played 0:00:00", output);
         Assert.Contains("Slot2/Name: ui_campaign_empty_slot", output);

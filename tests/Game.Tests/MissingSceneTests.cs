@@ -12,7 +12,7 @@ public class MissingSceneTests
     {
         StandIn.Player.RegisterScene(0, "OpeningScene", Start.Scenes.OpeningScene.Build);
         var output = new StringWriter();
-        StandIn.Player.Run(new[] { "--data", GamePlayer.NewDataDir() }, new StringReader("wait 2\nshow\n"), output);
+        StandIn.Player.Run(new[] { "--data", GamePlayer.NewDataDir(), "--seed", "1" }, new StringReader("wait 2\nshow\n"), output);
         string text = output.ToString();
 
         Assert.Contains("[error] OpeningSceneLoader : scene 'DungeonScene' is not in the build scene list.", text);

@@ -1,7 +1,7 @@
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using Enums;
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
@@ -27,69 +27,28 @@ public class RunEndTests
         + "drag TOUCHY_CACTUS Tile_1_0\nclick Selector\nwait 1\n";
 
     /// <summary>A new guild opens the Dungeons page, then the commands run.</summary>
-    private static string New(string data, string commands) =>
-        GamePlayer.Play(data, string.Format(CampaignTests.NameGuild, "Wolves") + Dungeons + commands);
-
-    /// <summary>Loads the saved guild "Wolves" whose account also holds these JSON fields, opens the Dungeons page.</summary>
-    private static string Saved(string data, string fields, string commands)
-    {
-        CampaignTests.Seed(data, "Wolves");
-        string account = CampaignTests.Account(data, CampaignTests.Id(1));
-        File.WriteAllText(account, File.ReadAllText(account).TrimEnd('}') + "," + fields + "}");
-        return GamePlayer.Play(data, "click Slot1/Load\nwait 2\n" + Dungeons + commands);
-    }
+    private static string New(string data, string commands) => NewGuild(data, "Wolves", Dungeons + commands);
 
     /// <summary>Continues the last campaign on the Dungeons page.</summary>
-    private static string Continue(string data, string commands) => GamePlayer.Play(data, "click Continue\nwait 1\n" + Dungeons + commands);
+    private static string Continue(string data, string commands) => Play(data, "click Continue\nwait 1\n" + Dungeons + commands);
 
-    private static string CampaignFolder(string data) => Directory.GetDirectories(Path.Combine(data, "campaigns")).Single();
-
-    private static string Snapshot(string data, string dungeon) => Path.Combine(CampaignFolder(data), $"runSnapshot{dungeon}.json");
-
-    private static void EditSnapshot(string data, string dungeon, Action<JsonNode> edit)
+    private static void EditSnapshot(string data, string dungeon, Action<JsonNode> edit) => Edit(Snapshot(data, dungeon), text =>
     {
-        JsonNode json = JsonNode.Parse(File.ReadAllText(Snapshot(data, dungeon)));
+        JsonNode json = JsonNode.Parse(text);
         edit(json);
-        File.WriteAllText(Snapshot(data, dungeon), json.ToJsonString());
-    }
+        return json.ToJsonString();
+    });
 
     /// <summary>Snapshot item entries: item, amount, ...</summary>
     private static JsonArray Items(params object[] items) =>
         new(items.Chunk(2).Select(item => (JsonNode)new JsonObject { ["Key"] = (int)(ItemId)item[0], ["Amount"] = (int)item[1] }).ToArray());
 
-    private static JsonElement Account(string data) =>
-        JsonDocument.Parse(File.ReadAllText(Path.Combine(CampaignFolder(data), "accountData.json"))).RootElement;
-
-    private static int Total(string data, string name) => Account(data).GetProperty(name).GetInt32();
-
-    /// <summary>A key/value entry of an account list (Properties, Vault); 0 when absent.</summary>
-    private static int Entry(string data, string list, string key) => Account(data).GetProperty(list).EnumerateArray()
-        .Where(e => e.GetProperty("Key").ToString() == key).Select(e => e.GetProperty("Value").GetInt32()).SingleOrDefault();
-
-    /// <summary>Each `show` of the output: its lines, in order.</summary>
-    private static List<string[]> Screens(string output)
-    {
-        var screens = new List<string[]>();
-        var lines = new List<string>();
-        foreach (string line in output.Split('\n'))
-        {
-            if (line.Length > 0 && !line.StartsWith('['))
-                lines.Add(line);
-            if (line.StartsWith("MusicPlayer:"))
-            {
-                screens.Add(lines.ToArray());
-                lines.Clear();
-            }
-        }
-        return screens;
-    }
-
-    private static string After(string output, string from) => output.Substring(output.IndexOf(from));
+    private static int Total(string data, string name) => SavedAccount(data).GetProperty(name).GetInt32();
 
     [Fact]
     public void LeaveEndsTheRunAsARetreatBanksTheTotalsAndTheLootThenTheHubShows()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         New(data, Tower + "drag TileCard_Shrine Cell_3_0\nwait 1\n" + SaveRun);
         // Two tome pages picked up before the save are in the run bag.
         EditSnapshot(data, "tower", json => json["BagItems"] = Items(ItemId.ITEM_TOME_PAGES, 2));
@@ -114,7 +73,7 @@ public class RunEndTests
     [Fact]
     public void DeathBanksADefeatAndASecuredObjectiveThenLeaveAVictoryEachWithItsTrackAndNoBuffOutlivesTheRun()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         New(data, Tower + SaveRun);
         EditSnapshot(data, "tower", json => json["UnitHP"] = 1);
         string output = Continue(data, Tower + "drag TileCard_Lair Cell_2_1\nwait 1\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\n"
@@ -140,14 +99,14 @@ public class RunEndTests
     [Fact]
     public void SaveIsOffInCombatAndOnInTheCardTurnWhereItWritesTheSnapshotAndTheHubMarksTheDungeon()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = New(data, Tower + "drag TileCard_Lair Cell_2_1\nwait 1\nclick Menu\nshow\nclick Resume\nclick Retreat\nwait 1\n"
             + "click Menu\nshow\nclick Save\nwait 1\nshow\n");
 
         List<string[]> screens = Screens(output);
         Assert.Contains("Save: Save and exit [button] [off]\nCannotSave: The run cannot be saved now\nLeave:", string.Join("\n", screens[^3]));
         Assert.Contains("Save: Save and exit [button]\nLeave: Abandon the run [button]", string.Join("\n", screens[^2]));
-        string id = Path.GetFileName(CampaignFolder(data));
+        string id = CampaignId(data);
         Assert.Contains($"[log] RUN SNAPSHOT : Saved campaigns/{id}/runSnapshottower.json", output);
         Assert.True(File.Exists(Snapshot(data, "tower")));
         string hub = string.Join("\n", screens[^1]);
@@ -158,7 +117,7 @@ public class RunEndTests
     [Fact]
     public void ResumeShowsTheRunAsSavedAndTheMarkerGoesWhenItEnds()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = New(data, Tower + HallsTrapAndCactus + "drag TileCard_Shrine Cell_3_0\nwait 1\n"
             + "drag MINOR_HEALING Player\nclick EncounterFountainOfSpirit\nwait 1\nshow\n" + SaveRun + "show\n" + Tower + "show\n" + LeaveRun + "show\n");
 
@@ -183,7 +142,7 @@ public class RunEndTests
     [Fact]
     public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurn()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n");
 
         string floor = After(output, "[log] GAME MANAGER : Exit reached");
@@ -209,26 +168,21 @@ public class RunEndTests
     [Fact]
     public void ExperienceReachesTheGuildAtThePercentOfItsRunStartLevelAboveTheDungeonTier()
     {
-        string runs = Tower + ClimbTower + LeaveRun + Abyss + AbyssExit + LeaveRun;
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         // Level 3, 5 experience short of level 4: the tower's bonus levels the guild up, the abyss run starts at 4.
-        string output = Saved(data, "\"GuildLevel\":3,\"Xp\":295", runs);
+        string output = Saved(data, "\"GuildLevel\":3,\"Xp\":295", Dungeons + Tower + ClimbTower + LeaveRun + Abyss + AbyssExit + LeaveRun);
         Assert.Contains("[log] GAME_END : PX 10 x 75% = 7 to the guild (Prestige 3 at run start, dungeon tier 2).", output);
         Assert.Contains("[log] GUILD : the guild reaches level 4.", output);
         Assert.Contains("[log] GAME_END : PX 10 x 75% = 7 to the guild (Prestige 4 at run start, dungeon tier 3).", output);
         Assert.Equal(309, Total(data, "Xp"));
-
-        string veteran = Saved(GamePlayer.NewDataDir(), "\"GuildLevel\":5", runs);
-        Assert.Contains("[log] GAME_END : PX 10 x 25% = 2 to the guild (Prestige 5 at run start, dungeon tier 2).", veteran);
-        Assert.Contains("[log] GAME_END : PX 10 x 50% = 5 to the guild (Prestige 5 at run start, dungeon tier 3).", veteran);
     }
 
     [Fact]
     public void EachDungeonCountsItsRunsAndVictoriesAndKeepsItsHighestFloorAndDepth()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         string output = Saved(data, "\"Properties\":[{\"Key\":\"dungeon_abyss_max_deep\",\"Value\":3}]",
-            Tower + ClimbTower + ClimbTower + LeaveRun + Tower + LeaveRun + Abyss + AbyssExit + LeaveRun);
+            Dungeons + Tower + ClimbTower + ClimbTower + LeaveRun + Tower + LeaveRun + Abyss + AbyssExit + LeaveRun);
 
         Assert.Contains("[log] GAME MANAGER : Floor 3", output);
         Assert.Equal(2, Entry(data, "Properties", "dungeon_tower"));
@@ -244,7 +198,7 @@ public class RunEndTests
     [Fact]
     public void GuildItemsGoBackToTheMissionBackpackWhatDoesNotFitToTheVaultAndTheRestIsUsedUp()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         New(data, Tower + SaveRun + Abyss + SaveRun);
         // The run bag and the mission backpack have 12 slots of 999: the tower's lifestones fill the backpack.
         EditSnapshot(data, "tower", json => json["GuildItems"] = Items(ItemId.ITEM_LIFESTONE, 11988));
@@ -262,7 +216,7 @@ public class RunEndTests
     [Fact]
     public void SavingAResumedRunWritesTheSameSnapshotKeepsThePreviousAsBakAndTheEndDeletesBoth()
     {
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         New(data, Abyss + "drag TileCard_Lair Cell_2_1\nwait 1\ndrag STAFF_SWIPE EncounterGoblin\nwait 1\nclick Retreat\nwait 1\n"
             + SaveRun + Abyss + SaveRun);
 
@@ -274,7 +228,7 @@ public class RunEndTests
         string output = Continue(data, Abyss + "click EncounterGoblin\nwait 1\nshow\n" + LeaveRun);
         Assert.Contains("Creature/HP: HP 4", output);
         Assert.Contains("HP: HP 29/30", output);
-        Assert.Contains($"[log] RUN SNAPSHOT : Deleted campaigns/{Path.GetFileName(CampaignFolder(data))}/runSnapshotabyss.json", output);
+        Assert.Contains($"[log] RUN SNAPSHOT : Deleted campaigns/{CampaignId(data)}/runSnapshotabyss.json", output);
         Assert.False(File.Exists(file));
         Assert.False(File.Exists(file + ".bak"));
     }

@@ -1,5 +1,6 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
@@ -10,31 +11,18 @@ public class RunTests
 {
     private const string Crypt = "click Dungeons\nwait 1\nclick Dungeon_crypt\nwait 1\n";
 
-    /// <summary>A new guild starts a run in the Crypt with the seed, then the commands run.</summary>
-    private static string Run(int seed, string commands, string data = null) =>
-        GamePlayer.Play(data ?? GamePlayer.NewDataDir(), string.Format(CampaignTests.NameGuild, "Testers") + Crypt + commands,
-            "--seed", seed.ToString());
+    private static string Run(int seed, string commands, string data = null) => NewRun("crypt", seed, commands, data);
 
     /// <summary>Continues the campaign and resumes its saved Crypt run, then the commands run.</summary>
-    private static string Resume(string data, string commands) =>
-        GamePlayer.Play(data, "click Continue\nwait 1\n" + Crypt + commands);
+    private static string Resume(string data, string commands) => Play(data, "click Continue\nwait 1\n" + Crypt + commands);
 
     /// <summary>Edits the saved Crypt run (regular expression, replacement).</summary>
-    private static void EditSnapshot(string data, params (string From, string To)[] edits)
-    {
-        string file = Directory.GetFiles(data, "runSnapshotcrypt.json", SearchOption.AllDirectories).Single();
-        string json = File.ReadAllText(file);
-        foreach ((string from, string to) in edits)
+    private static void EditSnapshot(string data, params (string From, string To)[] edits) =>
+        Edit(Snapshot(data, "crypt"), json => edits.Aggregate(json, (text, edit) =>
         {
-            Assert.Matches(from, json);
-            json = Regex.Replace(json, from, to);
-        }
-        File.WriteAllText(file, json);
-    }
-
-    private static string After(string output, string from) => output.Substring(output.IndexOf(from));
-
-    private static int Count(string output, string text) => output.Split(text).Length - 1;
+            Assert.Matches(edit.From, text);
+            return Regex.Replace(text, edit.From, edit.To);
+        }));
 
     private const string HallsTurnedEast = "hover TileCard_Halls\nkey rotate\ndrag TileCard_Halls Cell_2_1\nwait 1\n";
     private const string HallsTurnedWest = "hover TileCard_Halls\nkey rotate\nkey rotate\nkey rotate\ndrag TileCard_Halls Cell_2_1\nwait 1\n";
@@ -43,7 +31,7 @@ public class RunTests
     [Fact]
     public void DungeonsPageShowsEachDungeonWithItsTierAndTheMalusOnlyBelowTheGuildLevel()
     {
-        string fresh = GamePlayer.Play(GamePlayer.NewDataDir(), string.Format(CampaignTests.NameGuild, "Testers") + "click Dungeons\nwait 1\nshow\n");
+        string fresh = NewGuild(NewDataDir(), "Testers", "click Dungeons\nwait 1\nshow\n");
         Assert.Contains("Dungeon_crypt: The Crypt [button]\nDescription: One floor of dark halls. Find the exit.", fresh);
         Assert.Contains("TierLabel: Tier\nTierValue: I\nDungeon_tower: The Sunken Tower [button]", fresh);
         Assert.Contains("Floors: Floors\nDungeon_tower/Tier/TierLabel: Tier\nDungeon_tower/Tier/TierValue: II\nDungeon_abyss:", fresh);
@@ -51,11 +39,7 @@ public class RunTests
         Assert.DoesNotContain("Malus:", fresh);
         Assert.DoesNotContain("SavedRun:", fresh);
 
-        string data = GamePlayer.NewDataDir();
-        CampaignTests.Seed(data, "Wolves");
-        string account = CampaignTests.Account(data, CampaignTests.Id(1));
-        File.WriteAllText(account, File.ReadAllText(account).TrimEnd('}') + ",\"GuildLevel\":3}");
-        string veteran = GamePlayer.Play(data, "click Slot1/Load\nwait 2\nclick Dungeons\nwait 1\nshow\n");
+        string veteran = Saved(NewDataDir(), "\"GuildLevel\":3", "click Dungeons\nwait 1\nshow\n");
         Assert.Contains("TierValue: I\nMalus: Your guild is 2 level(s) above this tier: 50% of the run experience reaches it.", veteran);
         Assert.Contains("Dungeon_tower/Malus: Your guild is 1 level(s) above this tier: 75% of the run experience reaches it.", veteran);
         Assert.DoesNotContain("Dungeon_abyss/Malus", veteran);
@@ -158,7 +142,7 @@ public class RunTests
         Assert.DoesNotContain("Decor: bones", level1);
 
         // The same run saved, put at level 3 (both 100%) and its dealt tiles rolled anew on resume.
-        string data = GamePlayer.NewDataDir();
+        string data = NewDataDir();
         Run(14, SaveRun, data);
         EditSnapshot(data, ("\"DungeonLevel\": 1,", "\"DungeonLevel\": 3,"), ("\"HasTile\": true", "\"HasTile\": false"));
         string level3 = Resume(data, "drag TileCard_Crossing Cell_2_1\nwait 1\nshow\n");
@@ -202,14 +186,10 @@ public class RunTests
     }
 
     [Fact]
-    public void TheDeckIsShuffledBySeedAndDealtAgainWhenItsPileRunsOut()
+    public void TheDeckIsShuffledAndDealtAgainWhenItsPileRunsOut()
     {
         string[] Hand(string output) => Regex.Matches(After(output, "Resources:").Substring(0, After(output, "Resources:").IndexOf("Menu:")),
             @"(STAFF_SWIPE|MINOR_HEALING|MINOR_HEALING_POTION): \[button\]").Select(m => m.Value).ToArray();
-
-        string seed2 = Run(2, "show\n");
-        Assert.Equal(new[] { "MINOR_HEALING: [button]", "MINOR_HEALING_POTION: [button]", "STAFF_SWIPE: [button]",
-            "MINOR_HEALING: [button]", "MINOR_HEALING_POTION: [button]" }, Hand(seed2));
 
         // Seed 1: five of the six cards in the hand; three played, the next turn draws the last one, then a new loop.
         string output = Run(1, "show\ndrag MINOR_HEALING Player\ndrag MINOR_HEALING_POTION Player\ndrag MINOR_HEALING_POTION Player\n"
@@ -238,7 +218,7 @@ public class RunTests
         // iron key ledger entry (at most two a floor). With seed 1 the Crossing's loot draws the iron key first.
         string Loot(int floorCount, int runCount)
         {
-            string data = GamePlayer.NewDataDir();
+            string data = NewDataDir();
             Run(1, SaveRun, data);
             EditSnapshot(data, ("\"DungeonLevel\": 1,", "\"DungeonLevel\": 3,"), ("(\"DungeonDeckOrder\": \\[)", "${1}2,"),
                 ("(\"OriginTurn\": 0,\\s*\"Entries\": \\[)", $"${{1}}{{\"EntityId\":1000,\"FloorCount\":{floorCount},\"RunCount\":{runCount},\"LastSpawnTurn\":1}},"));

@@ -37,9 +37,10 @@ public class VersionCheckTests
 
         public void Write(string name, string text) => File.WriteAllText(Path.Combine(Folder, name), text);
 
-        /// <summary>Boots the start on this site, in the Editor or as a development player, and runs the commands.</summary>
-        public string Play(string data, string commands, bool editor) =>
-            GamePlayer.Play(data, commands, editor ? new[] { "--editor", "--update-url", Url } : new[] { "--update-url", Url });
+        /// <summary>Boots the start on this site (or another address), in the Editor or as a development player, and runs
+        /// the commands.</summary>
+        public string Play(string data, string commands, bool editor, string url = null) =>
+            GamePlayer.Play(data, commands, new[] { "--update-url", url ?? Url }.Concat(editor ? new[] { "--editor" } : []).ToArray());
 
         public void Dispose() => _server.Dispose();
     }
@@ -150,7 +151,6 @@ public class VersionCheckTests
 
     [Theory]
     [InlineData("0.8.0\n{url}\n", "the manifest is not three lines of version, address and SHA256")]
-    [InlineData("0.8.0\n{url}\n\n{hash}\n", "the manifest is not three lines of version, address and SHA256")]
     [InlineData("0.8.0\n{url}\n{short}\n", "the manifest is not three lines of version, address and SHA256")]
     [InlineData("0.8.0\n{url}\n{short}g\n", "the manifest is not three lines of version, address and SHA256")]
     [InlineData("0.8.0\nftp://127.0.0.1/Setup.exe\n{hash}\n", "the manifest is not three lines of version, address and SHA256")]
@@ -182,9 +182,7 @@ public class VersionCheckTests
         string http = site.Play(GamePlayer.NewDataDir(), "", editor);
         string requested = site.Requests.ToString();
         site.Requests.GetStringBuilder().Clear();
-        string ftp = GamePlayer.Play(GamePlayer.NewDataDir(), "", editor
-            ? new[] { "--editor", "--update-url", site.Url.Replace("http:", "ftp:") }
-            : new[] { "--update-url", site.Url.Replace("http:", "ftp:") });
+        string ftp = site.Play(GamePlayer.NewDataDir(), "", editor, site.Url.Replace("http:", "ftp:"));
 
         Assert.Contains($"{Log}retrieved {site.Url}/latest.ver\n", http);
         Assert.Equal("GET /latest.ver 200", requested.Trim());

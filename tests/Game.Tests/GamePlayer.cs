@@ -18,11 +18,19 @@ public static class GamePlayer
 
     public static string Run(string data, string commands, params string[] options) => RunStart(StartDll, data, commands, options);
 
+    /// <summary>Runs the start with the commands typed and its input still open, calls <paramref name="whileRunning"/> with
+    /// its process id, then ends the input.</summary>
+    public static string RunWhile(string data, string commands, Action<int> whileRunning) =>
+        Launch(StartDll, data, commands, new string[0], whileRunning);
+
 
     /// <summary>Starts the start in <paramref name="dll"/> on <paramref name="data"/> (seeded, and with an update address
     /// that turns the version check off so that no run reaches the network, unless the options say otherwise), types the
     /// commands, returns everything it printed.</summary>
-    public static string RunStart(string dll, string data, string commands, params string[] options)
+    public static string RunStart(string dll, string data, string commands, params string[] options) =>
+        Launch(dll, data, commands, options, null);
+
+    private static string Launch(string dll, string data, string commands, string[] options, Action<int> whileRunning)
     {
         var info = new ProcessStartInfo("dotnet")
         {
@@ -44,6 +52,8 @@ public static class GamePlayer
         Task<string> output = process.StandardOutput.ReadToEndAsync();
         Task<string> errors = process.StandardError.ReadToEndAsync();
         process.StandardInput.Write(commands.Replace("\r", ""));
+        process.StandardInput.Flush();
+        whileRunning?.Invoke(process.Id);
         process.StandardInput.Close();
         if (!process.WaitForExit(120_000))
         {

@@ -21,6 +21,21 @@ public class LoadingScreenTests
         Assert.DoesNotContain("[error]", output);
     }
 
+    /// <summary>The running instance holds the named mutex: its process has the mutex's file open.</summary>
+    [Fact]
+    public void TheRunningInstanceMutexIsTakenAtBoot()
+    {
+        bool held = false;
+        GamePlayer.RunWhile(GamePlayer.NewDataDir(), "wait 1\n", pid =>
+        {
+            for (int i = 0; i < 100 && !held; i++, Thread.Sleep(50))
+                held = Directory.GetFiles($"/proc/{pid}/fd").Any(fd =>
+                    new FileInfo(fd).LinkTarget?.EndsWith("/" + VersionCheck.RunningInstanceMarker.MutexName) == true);
+        });
+
+        Assert.True(held);
+    }
+
     [Fact]
     public void UpdateCacheIsEmptiedAtStartAndDeadSubscribersAreSweptAfterAnUnload()
     {

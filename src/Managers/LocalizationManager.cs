@@ -114,10 +114,6 @@ namespace Managers
                     {
                         _strings.Add(key, text);
                     }
-                    else
-                    {
-                        Debug.LogWarning($"LOCALIZATION : key '{key}' is in the table twice ({table.name}) - the first one is kept.");
-                    }
                 }
             }
         }

@@ -15,8 +15,6 @@ namespace UI
         [Tooltip("The full-screen black overlay; shown only while a fade runs.")]
         [SerializeField] private CanvasGroup _overlay;
 
-        private bool _playing;
-
         private void Awake()
         {
             _instance = this;
@@ -35,22 +33,15 @@ namespace UI
         /// <summary>
         /// Fades to black over <paramref name="fadeOutSeconds"/>, runs <paramref name="onBlack"/>, then fades
         /// back in over <paramref name="fadeInSeconds"/> - unless the step returns false, which leaves the
-        /// screen black (the step is leaving the scene). A request made while a fade runs is ignored.
+        /// screen black (the step is leaving the scene).
         /// </summary>
         public static void Play(Func<bool> onBlack, bool unscaledTime, float fadeOutSeconds, float fadeInSeconds)
         {
-            if (_instance._playing)
-            {
-                Debug.LogWarning("SCREEN FADE : a fade is already running - this one is ignored.", _instance);
-                return;
-            }
-
             _instance.StartCoroutine(_instance.Fade(onBlack, unscaledTime, fadeOutSeconds, fadeInSeconds));
         }
 
         private IEnumerator Fade(Func<bool> onBlack, bool unscaledTime, float fadeOutSeconds, float fadeInSeconds)
         {
-            _playing = true;
             _overlay.gameObject.SetActive(true);
             _overlay.transform.SetAsLastSibling();
 
@@ -61,8 +52,6 @@ namespace UI
                 yield return FadeTo(0f, fadeInSeconds, unscaledTime);
                 _overlay.gameObject.SetActive(false);
             }
-
-            _playing = false;
         }
 
         private IEnumerator FadeTo(float target, float seconds, bool unscaledTime)

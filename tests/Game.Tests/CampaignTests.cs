@@ -3,7 +3,7 @@ using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
-/// <summary>Campaigns from the root menu (issue 3, jobs 1-6) and the index, slot and save rules under them.</summary>
+/// <summary>Campaigns from the root menu (create, continue, load, replace, delete, leave, legacy migration) and the index, slot and save rules under them.</summary>
 public class CampaignTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
-/// <summary>Combat (issue 6, jobs 1-7) and its rules: damage pipeline order, overkill, lethal prevention arithmetic, buff
+/// <summary>Combat (engaging, card play, buffs, spells, counterattacks, death) and its rules: damage pipeline order, overkill, lethal prevention arithmetic, buff
 /// displacement by unique tags, discount per tag, counterattack with fear. Each run loads a guild whose chosen hero has a
 /// deck of exactly five cards (the hand size), so the first hand is the deck; refills draw from the deck reshuffled.
 /// The sound lines are left out of the outputs.

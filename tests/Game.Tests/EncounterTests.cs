@@ -3,7 +3,7 @@ using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
-/// <summary>Encounters and dungeon spells on the board (issue 7, jobs 1-4) and their rules: recharge turns, sprout stage
+/// <summary>Encounters and dungeon spells on the board (fountains, sprouts, traps, spells) and their rules: recharge turns, sprout stage
 /// and wither timing, the 3x3 block, trap liveness. The Catacombs deal the whole dungeon deck, three cards at a time; the
 /// seed fixes the deal (first hand per seed: 3 Spring/Summon Door/Shrine, 7 Touchy Cactus/Trap in a Bottle/Halls,
 /// 9 Lightning/Lair/Halls, 15 Corridor/Halls/Gate, 33 Spring/Halls/Corner, 51 Meddling Tangle/Halls/Gate,

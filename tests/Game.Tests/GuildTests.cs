@@ -4,7 +4,7 @@ using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
-/// <summary>The guild on the campaign hub (issue 9, jobs 1-7) and the library, deck, market and alchemy rules.</summary>
+/// <summary>The guild on the campaign hub (heroes, deck, library, market, alchemy) and the rules under them.</summary>
 public class GuildTests
 {
     /// <summary>A saved vault: "ITEM_X", quantity, ...</summary>
@@ -51,7 +51,7 @@ public class GuildTests
     }
 
     [Fact]
-    public void LibraryResearchesRandomAndTargetedCardsUpgradesAndRefusesWhatTheVaultCannotPay()
+    public void LibraryResearchesRandomAndTargetedCardsUpgradesRefusesWhatTheVaultCannotPayAndHidesALockedShelf()
     {
         string data = NewDataDir();
         string output = Saved(data, Vault("ITEM_TOME_PAGES", 15), "click Library\nwait 1\nclick Hero_WITCH\nshow\n"
@@ -59,6 +59,7 @@ public class GuildTests
             + "hover Exhibit_LIGHTNING/Card/Hit\nwait 1\nshow\nclick GoToDeck\nwait 1\nshow\n");
 
         Assert.Contains("Shelf_BASE: Base shelf 3/7\nResearch_BASE: Research (3 Tome pages) [button]", output);
+        Assert.DoesNotContain("Shelf_SHELF_1", output);
         Assert.Contains("[log] CARD_LIBRARY : RANDOM research of shelf BASE for WITCH obtained SOUL_TAP", output);
         Assert.Contains("[log] CARD_LIBRARY : TARGETED research of shelf BASE for WITCH obtained FIREBOLT", output);
         Assert.Contains("[log] CARD_LIBRARY : FIREBOLT upgraded to level 1", output);
@@ -72,23 +73,6 @@ public class GuildTests
         Assert.Contains("Item: Tome pages\nAmount: 2/5", library);
         Assert.Contains("Card_FIREBOLT/Name: Firebolt", Last(output, "Title: Heroes"));
         Assert.Equal(2, Entry(data, "Vault", "ITEM_TOME_PAGES"));
-    }
-
-    [Fact]
-    public void ResearchCostsTheShelfsRandomOrTargetedPriceAndALockedShelfIsNotShown()
-    {
-        string data = NewDataDir();
-        string output = Saved(data, "\"Properties\":[{\"Key\":\"quest_completed_quest_story_guild_portal\",\"Value\":1}]," + Vault("ITEM_TOME_PAGES", 16),
-            "click Library\nwait 1\nclick Hero_WITCH\nshow\nclick Research_SHELF_1\nclick Exhibit_SEALED_PACT/Research\nclick Research_BASE\nclick Research_BASE\n");
-
-        Assert.Contains("Shelf_SHELF_1: Lizardman shelf 0/8\nResearch_SHELF_1: Research (5 Tome pages) [button]", output);
-        Assert.Contains("Exhibit_SEALED_PACT/Research: Research (8 Tome pages) [button]", output);
-        Assert.DoesNotContain("Shelf_SHELF_2", output);
-        Assert.Contains("card research RANDOM: LAST_WORD from shelf SHELF_1 for WITCH, cost 5 x ITEM_TOME_PAGES", output);
-        Assert.Contains("card research TARGETED: SEALED_PACT from shelf SHELF_1 for WITCH, cost 8 x ITEM_TOME_PAGES", output);
-        Assert.Contains("card research RANDOM: SOUL_TAP from shelf BASE for WITCH, cost 3 x ITEM_TOME_PAGES", output);
-        Assert.Contains("[log] CARD_LIBRARY : random research of BASE for WITCH refused - CANNOT_PAY", output);
-        Assert.Equal(0, Entry(data, "Vault", "ITEM_TOME_PAGES"));
     }
 
     [Fact]

@@ -25,6 +25,5 @@ public class LocalizationTests
 
         Assert.Contains("Act: Chapter 1 of 1\nPlayTime: Played 0:00:00", output);
         Assert.Contains("Slot2/Name: ui_campaign_empty_slot", output);
-        Assert.Contains("[warning] LOCALIZATION : key 'ui_campaign_play_time' is in the table twice (Front) - the first one is kept.", output);
     }
 }

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>The root menu's Exit and its sounds (issue 3, jobs 7 and 9).</summary>
+/// <summary>The root menu's Exit and its sounds.</summary>
 public class RootMenuTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using static Game.Tests.GamePlayer;
 
 namespace Game.Tests;
 
-/// <summary>The dungeon run (issue 5, jobs 1-6) and the rules under it: placement, rotation, reachability, decks, hand,
+/// <summary>The dungeon run (start, tile placement, exploration, hand, decks, leaving) and the rules under it: placement, rotation, reachability, decks, hand,
 /// spawn ledger. The Crypt deals one each of Corridor, Spring, Crossing, Corner, Gate, Halls, Summon Door and Trap in a
 /// Bottle; with --seed 1 the first dungeon hand is Halls, Summon Door, Trap in a Bottle.</summary>
 public class RunTests

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>The settings page and the profile that keeps its values (issue 3, job 8 and the legacy merge).</summary>
+/// <summary>The settings page and the profile that keeps its values, with the legacy merge.</summary>
 public class SettingsTests
 {
     private const string Open = "click RootMenu/Settings\nshow\n";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>The version check and the self-update against the update server on loopback (issue 4, jobs 1-3) and the
+/// <summary>The version check and the self-update against the update server on loopback (the check, the alert, the update) and the
 /// version, manifest and address rules under them. The start runs version 0.7.71.</summary>
 public class VersionCheckTests
 {

@@ -110,7 +110,6 @@ namespace UI.GuildLibrary
             Button research = Instantiate(_shelfResearchPrefab, _shelfArea);
             research.name = $"Research_{shelf.Id}";
             SetLabel(research, "ui_library_research_random", shelf.RandomResearchCost);
-            research.interactable = unlocked < total;
             research.onClick.AddListener(() => CardLibrary.TryResearchRandom(shelf, _selectedHero, out _));
 
             foreach (CardDefinition card in CardLibrary.GetCardsOf(shelf, _selectedHero))

@@ -192,18 +192,18 @@ namespace Start.Scenes
 
         private static void BuildDialogs()
         {
-            Transform dialogs = FrontContent.Node(Canvas, "Dialogs").transform;
+            Transform dialogs = Stretch(FrontContent.Node(Canvas, "Dialogs")).transform;
 
-            GameObject confirmation = FrontContent.Node(dialogs, "ConfirmationDialog", typeof(ConfirmationDialogController));
-            GameObject confirmationRoot = FrontContent.Node(confirmation.transform, "DialogRoot", typeof(Image));
+            GameObject confirmation = Stretch(FrontContent.Node(dialogs, "ConfirmationDialog", typeof(ConfirmationDialogController)));
+            GameObject confirmationRoot = Stretch(FrontContent.Node(confirmation.transform, "DialogRoot", typeof(Image)));
             ConfirmationDialogController confirmationDialog = confirmation.GetComponent<ConfirmationDialogController>();
             StandIn.Content.Set(confirmationDialog, "_dialogRoot", confirmationRoot);
             StandIn.Content.Set(confirmationDialog, "_questionText", FrontContent.Text(confirmationRoot.transform, "Question", ""));
             ConfirmAndCancel(confirmationDialog, confirmationRoot.transform);
             StandIn.InputActions.Get("cancel").started += confirmationDialog.OnCancel;
 
-            GameObject textInput = FrontContent.Node(dialogs, "TextInputDialog", typeof(TextInputDialogController));
-            GameObject textInputRoot = FrontContent.Node(textInput.transform, "DialogRoot", typeof(Image));
+            GameObject textInput = Stretch(FrontContent.Node(dialogs, "TextInputDialog", typeof(TextInputDialogController)));
+            GameObject textInputRoot = Stretch(FrontContent.Node(textInput.transform, "DialogRoot", typeof(Image)));
             GameObject panel = FrontContent.Node(textInputRoot.transform, "Panel");
             TextInputDialogController textInputDialog = textInput.GetComponent<TextInputDialogController>();
             StandIn.Content.Set(textInputDialog, "_dialogRoot", textInputRoot);
@@ -218,6 +218,16 @@ namespace Start.Scenes
 
             StandIn.Content.Set(GlobalManager, "_confirmationDialogController", confirmationDialog);
             StandIn.Content.Set(GlobalManager, "_textInputDialogController", textInputDialog);
+        }
+
+        /// <summary>Stretches the UI object over its parent, as a modal dialog's root and raycast blocker are laid out.</summary>
+        public static GameObject Stretch(GameObject node)
+        {
+            RectTransform rect = node.GetComponent<RectTransform>();
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
+            return node;
         }
 
         /// <summary>A dialog's Confirm and Cancel buttons, whose labels the dialog writes.</summary>

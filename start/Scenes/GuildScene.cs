@@ -318,12 +318,13 @@ namespace Start.Scenes
 
         private static QuantityDialogController BuildQuantityDialog(Transform canvas)
         {
-            GameObject dialogObject = FrontContent.Node(canvas, "QuantityDialog");
+            GameObject dialogObject = FrontScene.Stretch(FrontContent.Node(canvas, "QuantityDialog"));
             QuantityDialogController dialog = dialogObject.AddComponent<QuantityDialogController>();
-            Transform root = FrontContent.Node(dialogObject.transform, "Panel").transform;
+            GameObject blocker = FrontScene.Stretch(FrontContent.Node(dialogObject.transform, "DialogRoot", typeof(Image)));
+            Transform root = FrontContent.Node(blocker.transform, "Panel").transform;
             TMP_InputField quantity = FrontContent.Node(root, "Quantity").AddComponent<TMP_InputField>();
 
-            StandIn.Content.Set(dialog, "_dialogRoot", root.gameObject);
+            StandIn.Content.Set(dialog, "_dialogRoot", blocker);
             StandIn.Content.Set(dialog, "_iconImage", FrontContent.Node(root, "Icon").AddComponent<Image>());
             StandIn.Content.Set(dialog, "_nameText", FrontContent.Text(root, "Name", ""));
             StandIn.Content.Set(dialog, "_unitPriceText", FrontContent.Text(root, "UnitPrice", ""));

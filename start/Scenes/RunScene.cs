@@ -111,12 +111,13 @@ namespace Start.Scenes
         }
 
         /// <summary>
-        /// "Menu" opens the pause menu: Save (and exit), Leave (the run ends as a retreat) and Resume.
+        /// "Menu" opens the pause menu, a canvas over the run screen whose image blocks the pointer behind its buttons: Save
+        /// (and exit), Leave (the run ends as a retreat) and Resume.
         /// </summary>
         private static void BuildPauseMenu(Transform parent)
         {
             Button open = FrontContent.Button(parent, "Menu", "Menu");
-            GameObject pauseMenu = FrontContent.Node(parent, "PauseMenu");
+            GameObject pauseMenu = FrontContent.Node(parent, "PauseMenu", typeof(Canvas), typeof(Image));
             pauseMenu.SetActive(false);
             open.onClick.AddPersistentListener(pauseMenu, "SetActive", true);
 

@@ -37,9 +37,9 @@ namespace Start.Scenes
 
         private static UpdateAvailableDialogController BuildDialog(ClientSelfUpdater updater)
         {
-            GameObject dialogObject = FrontContent.Node(FrontScene.Canvas, "UpdateDialog", typeof(UpdateAvailableDialogController));
+            GameObject dialogObject = FrontScene.Stretch(FrontContent.Node(FrontScene.Canvas, "UpdateDialog", typeof(UpdateAvailableDialogController)));
             UpdateAvailableDialogController dialog = dialogObject.GetComponent<UpdateAvailableDialogController>();
-            Transform root = FrontContent.Node(dialogObject.transform, "UpdateDialogRoot", typeof(Image)).transform;
+            Transform root = FrontScene.Stretch(FrontContent.Node(dialogObject.transform, "UpdateDialogRoot", typeof(Image))).transform;
             StandIn.Content.Set(dialog, "_dialogRoot", root.gameObject);
             StandIn.Content.Set(dialog, "_titleText", FrontContent.Text(root, "UpdateTitle", ""));
             StandIn.Content.Set(dialog, "_bodyText", FrontContent.Text(root, "UpdateBody", ""));

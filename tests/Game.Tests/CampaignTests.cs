@@ -168,7 +168,7 @@ public class CampaignTests
         Edit(Account(data, Id(1)), json => json.Replace("\"VersionMajor\":1", "\"VersionMajor\":0"));
         File.WriteAllText(Account(data, Id(2)), "{ not json");
 
-        string output = Play(data, "click Slot1/Load\nwait 2\nclick LeaveCampaign\nwait 1\nclick Slot2/Load\nwait 2\n");
+        string output = Play(data, "click Slot1/Load\nwait 2\nclick Cancel\nclick LeaveCampaign\nwait 1\nclick Slot2/Load\nwait 2\n");
 
         foreach (int slot in new[] { 1, 2 })
         {

@@ -20,6 +20,16 @@ public class RootMenuTests
         Assert.Contains("\"Value\": \"fast\"", File.ReadAllText(Path.Combine(data, "profile.json")));
     }
 
+    /// <summary>An open dialog's full-screen blocker takes a click meant for the menu behind it; its own buttons still work.</summary>
+    [Fact]
+    public void AnOpenDialogTakesTheClicksOnTheMenuBehindIt()
+    {
+        string output = GamePlayer.Play(GamePlayer.NewDataDir(), "click RootMenu/Exit\nclick NewCampaign\nclick Cancel\nclick NewCampaign\nwait 1\n");
+
+        Assert.Contains("[input] NewCampaign is covered by DialogRoot\n", output);
+        Assert.Equal(1, GamePlayer.Count(output, "CAMPAIGN : opened"));
+    }
+
     [Fact]
     public void RootMenuPlaysTheMenuTrackAndButtonsTheirCues()
     {

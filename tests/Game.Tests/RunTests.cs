@@ -189,16 +189,25 @@ public class RunTests
     public void TheDeckIsShuffledAndDealtAgainWhenItsPileRunsOut()
     {
         string[] Hand(string output) => Regex.Matches(After(output, "Resources:").Substring(0, After(output, "Resources:").IndexOf("Menu:")),
-            @"(STAFF_SWIPE|MINOR_HEALING|MINOR_HEALING_POTION): \[button\]").Select(m => m.Value).ToArray();
+            @"(STAFF_SWIPE|MINOR_HEALING|MINOR_HEALING_POTION)(#\d)?: \[button\]").Select(m => m.Groups[1].Value).ToArray();
 
         // Seed 1: five of the six cards in the hand; three played, the next turn draws the last one, then a new loop.
         string output = Run(1, "show\ndrag MINOR_HEALING Player\ndrag MINOR_HEALING_POTION Player\ndrag MINOR_HEALING_POTION Player\n"
             + HallsTurnedEast + "show\n");
-        Assert.Equal(new[] { "STAFF_SWIPE: [button]", "MINOR_HEALING_POTION: [button]", "MINOR_HEALING_POTION: [button]",
-            "STAFF_SWIPE: [button]", "MINOR_HEALING: [button]" }, Hand(output));
+        Assert.Equal(new[] { "STAFF_SWIPE", "MINOR_HEALING_POTION", "MINOR_HEALING_POTION", "STAFF_SWIPE", "MINOR_HEALING" }, Hand(output));
         Assert.Contains("[log] DECK OF CARDS : Pile empty, shuffling the deck again\n[log] PLAYER DECK MANAGER : Hand is full 5/5", output);
-        Assert.Equal(new[] { "STAFF_SWIPE: [button]", "STAFF_SWIPE: [button]", "MINOR_HEALING: [button]", "STAFF_SWIPE: [button]",
-            "MINOR_HEALING: [button]" }, Hand(After(output, "Turn 2 starts")));
+        Assert.Equal(new[] { "STAFF_SWIPE", "STAFF_SWIPE", "MINOR_HEALING", "STAFF_SWIPE", "MINOR_HEALING" }, Hand(After(output, "Turn 2 starts")));
+    }
+
+    /// <summary>A second copy of a card in the hand shows as its own path (#2), which plays it.</summary>
+    [Fact]
+    public void ASecondCopyInTheHandShowsItsOwnPathThatPlaysIt()
+    {
+        string output = Run(1, "show\ndrag MINOR_HEALING_POTION#2 Player\nshow\n");
+
+        Assert.Contains("MINOR_HEALING_POTION#2: [button]", output);
+        Assert.Contains("[log] COMBAT : MINOR_HEALING_POTION played", output);
+        Assert.DoesNotContain("MINOR_HEALING_POTION#2", Last(output, "HP: "));
     }
 
     [Fact]

@@ -30,6 +30,24 @@ public class SettingsTests
         Assert.Contains("\"Key\": \"video.ui_scale\",\n            \"Value\": \"1.25\"", Profile(data));
     }
 
+    /// <summary>Losing focus mutes the listener when Mute in background is on and writes the profile (before quitting);
+    /// regaining it unmutes.</summary>
+    [Fact]
+    public void LosingFocusMutesInBackgroundAndSavesTheProfile()
+    {
+        string data = GamePlayer.NewDataDir();
+        bool saved = false;
+        string output = GamePlayer.RunWhile(data, "wait 3\nclick RootMenu/Settings\nclick MuteUnfocused/Value\nclick true\nfocus off\nwait 1\nfocus on\n", pid =>
+        {
+            for (int i = 0; i < 400 && !saved; i++, Thread.Sleep(50))
+                saved = File.Exists(Path.Combine(data, "profile.json")) && Profile(data).Contains("\"Value\": \"true\"");
+        });
+
+        Assert.True(saved);
+        Assert.Contains("[audio] listener volume 0.00", GamePlayer.After(output, "audio.mute_unfocused = true"));
+        Assert.Contains("[audio] listener volume 1.00", GamePlayer.After(output, "listener volume 0.00"));
+    }
+
     [Fact]
     public void LegacyMigrationMergesIntoTheProfileWhichKeepsItsOwnValues()
     {

@@ -22,6 +22,7 @@ namespace StandIn
         /// <summary>Pointer down, up and click (left or right), each to the first object up from go that handles it.</summary>
         public static void Click(GameObject go, bool right)
         {
+            go = Hit(go);
             if (!CanvasGroup.Allows(go, true)) return;
             var data = Pointer(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
             ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data));
@@ -33,6 +34,7 @@ namespace StandIn
         /// <summary>Pointer enter: exit to the objects of the old hover chain not in the new one, enter to the new ones (as Unity).</summary>
         public static void Enter(GameObject go)
         {
+            go = Hit(go);
             if (!CanvasGroup.Allows(go, true)) return;
             List<GameObject> next = Chain(go);
             List<GameObject> old = s_Hovered != null ? Chain(s_Hovered) : new List<GameObject>();
@@ -53,6 +55,8 @@ namespace StandIn
         /// <summary>Down on go, begin-drag on its drag handler, enter target, up, drop on target, end-drag.</summary>
         public static void Drag(GameObject go, GameObject target)
         {
+            go = Hit(go);
+            target = Hit(target);
             if (!CanvasGroup.Allows(go, true)) return;
             var data = Pointer(go, PointerEventData.InputButton.Left);
             GameObject pressed = ExecuteHierarchy<IPointerDownHandler>(go, h => h.OnPointerDown(data)) ?? go;
@@ -131,6 +135,33 @@ namespace StandIn
                 if (status != null) parts.Add(status);
             }
             return parts.Count > 0 ? string.Join(" ", parts) : null;
+        }
+
+        /// <summary>
+        /// What the pointer hits on go: the topmost active, full-screen raycast target drawn over it (a canvas over what is
+        /// on no canvas, then hierarchy order, so never one of go's parents), with a line naming it; else go.
+        /// </summary>
+        private static GameObject Hit(GameObject go)
+        {
+            List<GameObject> drawn = World.SceneObjects().Where(g => g.activeInHierarchy)
+                .OrderBy(g => g.GetComponentInParent<Canvas>() != null).ToList();
+            GameObject cover = drawn.Skip(drawn.IndexOf(go) + 1).LastOrDefault(Covers);
+            if (cover == null) return go;
+            Player.Output.WriteLine("[input] " + Player.ShortPath(go) + " is covered by " + Player.ShortPath(cover));
+            return cover;
+        }
+
+        /// <summary>An enabled raycast-target graphic on a canvas, stretched over it (anchors 0-1 and no offsets up to the canvas).</summary>
+        private static bool Covers(GameObject go)
+        {
+            Graphic graphic = go.GetComponent<Graphic>();
+            if (graphic == null || !graphic.enabled || !graphic.raycastTarget || !CanvasGroup.Allows(go, true)) return false;
+            for (Transform t = go.transform; t == null || t.GetComponent<Canvas>() == null; t = t.parent)
+            {
+                if (!(t is RectTransform r) || !r.anchorMin.Equals(Vector2.zero) || !r.anchorMax.Equals(Vector2.one)
+                    || !r.offsetMin.Equals(Vector2.zero) || !r.offsetMax.Equals(Vector2.zero)) return false;
+            }
+            return true;
         }
 
         private static PointerEventData Pointer(GameObject go, PointerEventData.InputButton button) =>

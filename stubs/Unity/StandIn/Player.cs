@@ -109,12 +109,18 @@ namespace StandIn
             }
         }
 
-        private static void Quit()
+        // The message to every script of the scene, as the player sends OnApplicationQuit, Focus and Pause.
+        private static void Broadcast(string message, params object[] args)
         {
             foreach (MonoBehaviour b in World.Behaviours.Where(b => b.m_Awoken && !b.m_Destroyed).ToList())
             {
-                World.CallMessage(b, "OnApplicationQuit");
+                World.CallMessage(b, message, args);
             }
+        }
+
+        private static void Quit()
+        {
+            Broadcast("OnApplicationQuit");
             Application.RaiseQuitting();
             // Newest roots first: what a scene made at play time goes before the scene's own managers.
             foreach (Transform root in Enumerable.Reverse(World.Roots.ToList()))
@@ -281,6 +287,11 @@ namespace StandIn
                 case "show":
                     Show();
                     break;
+                case "focus" when path == "on" || path == "off":
+                    // A desktop window losing (or regaining) focus, with Run In Background off.
+                    Broadcast("OnApplicationFocus", path == "on");
+                    Broadcast("OnApplicationPause", path == "off");
+                    break;
                 default:
                     Debug.LogError("unknown command '" + command + "'");
                     break;
@@ -321,11 +332,21 @@ namespace StandIn
             action(go);
         }
 
-        // The first active object, in hierarchy order, whose name (and its parents' names, for a path a/b) match.
+        // The first active object, in hierarchy order, whose name (and its parents' names, for a path a/b) match; path#N: the Nth.
         private static GameObject Resolve(string path)
         {
+            int hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int n))
+            {
+                return MatchesOf(path.Substring(0, hash)).Skip(n - 1).FirstOrDefault();
+            }
+            return MatchesOf(path).FirstOrDefault();
+        }
+
+        private static IEnumerable<GameObject> MatchesOf(string path)
+        {
             string[] parts = path.Split('/');
-            return World.SceneObjects().FirstOrDefault(go => go.activeInHierarchy && Matches(go.transform, parts));
+            return World.SceneObjects().Where(go => go.activeInHierarchy && Matches(go.transform, parts));
         }
 
         private static bool Matches(Transform t, string[] parts)
@@ -352,14 +373,22 @@ namespace StandIn
             }
         }
 
-        private static string ShortPath(GameObject go)
+        // The shortest path whose first match is go; else the path on which go comes earliest, with its #N.
+        internal static string ShortPath(GameObject go)
         {
-            string path = go.m_Name;
-            for (Transform t = go.transform.m_Parent; t != null && Resolve(path) != go; t = t.m_Parent)
+            string path = go.m_Name, best = path;
+            int bestIndex = int.MaxValue;
+            for (Transform t = go.transform; t != null && bestIndex > 1; t = t.m_Parent)
             {
-                path = t.gameObject.m_Name + "/" + path;
+                path = t == go.transform ? path : t.gameObject.m_Name + "/" + path;
+                int index = MatchesOf(path).TakeWhile(g => g != go).Count() + 1;
+                if (index < bestIndex)
+                {
+                    best = path;
+                    bestIndex = index;
+                }
             }
-            return path;
+            return bestIndex == 1 ? best : best + "#" + bestIndex;
         }
     }
 }

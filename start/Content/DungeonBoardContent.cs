@@ -10,7 +10,7 @@ namespace Start.Data
 {
     /// <summary>
     /// The board's scene objects for the run screen: the board (controller, tile builder, movement), the dungeon
-    /// builder, the tile interaction and game event managers, and the debug overlay; they are handed to GlobalManager.
+    /// builder, the tile interaction and game event managers, and the debug overlay.
     /// </summary>
     public static class DungeonBoardContent
     {
@@ -21,7 +21,7 @@ namespace Start.Data
         public static void Build(Transform parent)
         {
             DungeonContent.Build();
-            DungeonBoardMovement movement = parent.gameObject.AddComponent<DungeonBoardMovement>();
+            parent.gameObject.AddComponent<DungeonBoardMovement>();
 
             GameObject board = new GameObject("DungeonBoard");
             board.transform.SetParent(parent, false);
@@ -30,9 +30,9 @@ namespace Start.Data
 
             GameObject managers = new GameObject("DungeonManagers");
             managers.transform.SetParent(parent, false);
-            DungeonBuilder builder = managers.AddComponent<DungeonBuilder>();
-            DungeonTileInteractionManager interactionManager = managers.AddComponent<DungeonTileInteractionManager>();
-            GameEventManager gameEventManager = managers.AddComponent<GameEventManager>();
+            managers.AddComponent<DungeonBuilder>();
+            managers.AddComponent<DungeonTileInteractionManager>();
+            managers.AddComponent<GameEventManager>();
 
             GameObject overlay = new GameObject("DebugOverlay");
             overlay.transform.SetParent(parent, false);
@@ -45,14 +45,6 @@ namespace Start.Data
                 lines[i] = line.AddComponent<TextMeshProUGUI>();
             }
             StandIn.Content.Set(debugOverlay, "_debugTextArray", lines);
-
-            Managers.GlobalManager globalManager = Start.Scenes.FrontScene.GlobalManager;
-            StandIn.Content.Set(globalManager, "_dungeonBoardController", controller);
-            StandIn.Content.Set(globalManager, "_dungeonBoardMovement", movement);
-            StandIn.Content.Set(globalManager, "_dungeonBuilder", builder);
-            StandIn.Content.Set(globalManager, "_dungeonTileInteractionManager", interactionManager);
-            StandIn.Content.Set(globalManager, "_gameEventManager", gameEventManager);
-            StandIn.Content.Set(globalManager, "_debugOverlayController", debugOverlay);
         }
     }
 }

@@ -254,48 +254,21 @@ namespace Start.Scenes
         private static InventoryControllerLogic BuildAlchemyPage(AlchemyCraftingLogic alchemy)
         {
             Transform page = FrontScene.AlchemyPage.transform;
+            AlchemyPageController alchemyPage = page.gameObject.AddComponent<AlchemyPageController>();
             Transform recipes = FrontContent.Node(page, "Recipes").transform;
-            var rows = new List<(RecipeDefinition Recipe, Button Button)>();
+            var rows = new List<AlchemyPageController.RecipeRow>();
             var recipeList = new List<RecipeDefinition>(Resources.LoadAll<RecipeDefinition>("Alchemy"));
             recipeList.Sort((a, b) => a.Id.CompareTo(b.Id));
             foreach (RecipeDefinition recipe in recipeList)
             {
                 Button craft = FrontContent.Button(recipes, "Craft_" + recipe.Id, recipe.Id.ToString());
-                craft.onClick.AddListener(() =>
-                {
-                    if (!alchemy.TryCraft(recipe))
-                    {
-                        Debug.Log($"ALCHEMY : {recipe.Id} cannot be crafted, the vault lacks its ingredients.");
-                    }
-                });
-                rows.Add((recipe, craft));
+                craft.onClick.AddPersistentListener(alchemyPage, nameof(AlchemyPageController.Craft), recipe);
+                rows.Add(new AlchemyPageController.RecipeRow { Recipe = recipe, Button = craft });
             }
-
-            // The rows follow the known recipes, labelled once the string table is loaded.
-            alchemy.OnAvailableRecipesChanged += () =>
-            {
-                foreach ((RecipeDefinition recipe, Button button) in rows)
-                {
-                    button.gameObject.SetActive(alchemy.IsRecipeAvailable(recipe.Id));
-                    button.GetComponentInChildren<TMP_Text>(true).text = RecipeLabel(recipe);
-                }
-            };
+            StandIn.Content.Set(alchemyPage, "_alchemy", alchemy);
+            StandIn.Content.Set(alchemyPage, "_rows", rows);
             return VaultView(page);
         }
-
-        /// <summary>"Red crystal dust: 2 Red crystals -> 1 Red crystal dust".</summary>
-        private static string RecipeLabel(RecipeDefinition recipe)
-        {
-            var parts = new List<string>();
-            foreach (RecipeIngredient ingredient in recipe.Ingredients)
-            {
-                parts.Add(ingredient.Quantity + " " + Localize(ingredient.Item.GameEntityReference.Name));
-            }
-            return Localize(recipe.NameKey) + ": " + string.Join(" + ", parts)
-                   + " -> " + recipe.Outcome.Quantity + " " + Localize(recipe.Outcome.Item.GameEntityReference.Name);
-        }
-
-        private static string Localize(string key) => GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(key);
 
         private static InventoryControllerLogic VaultView(Transform page)
         {

@@ -57,6 +57,12 @@ namespace Start.Scenes
             DungeonBoardContent.Build(board.transform);
             StandIn.Content.Set(boardManager, "_dungeonBoardController", board.GetComponentInChildren<Dungeon.DungeonBoardController>(true));
             StandIn.Content.Set(boardManager, "_dungeonBoardMovement", board.GetComponentInChildren<Dungeon.DungeonBoardMovement>(true));
+            StandIn.Content.Set(globalManager, "_dungeonBoardController", board.GetComponentInChildren<Dungeon.DungeonBoardController>(true));
+            StandIn.Content.Set(globalManager, "_dungeonBoardMovement", board.GetComponentInChildren<Dungeon.DungeonBoardMovement>(true));
+            StandIn.Content.Set(globalManager, "_dungeonBuilder", board.GetComponentInChildren<Dungeon.DungeonBuilder>(true));
+            StandIn.Content.Set(globalManager, "_dungeonTileInteractionManager", board.GetComponentInChildren<DungeonTileInteractions.DungeonTileInteractionManager>(true));
+            StandIn.Content.Set(globalManager, "_gameEventManager", board.GetComponentInChildren<GameEvents.GameEventManager>(true));
+            StandIn.Content.Set(globalManager, "_debugOverlayController", board.GetComponentInChildren<DebugOverlayController>(true));
 
             PlayerInstance player = BuildPlayer(run.transform);
             StandIn.Content.Set(globalManager.GetComponent<GameContext>(), "_playerInstance", player);

@@ -444,7 +444,7 @@ namespace Start.Data
             List<DungeonTileset.TilesetEntry> entries = new List<DungeonTileset.TilesetEntry>();
             foreach (TileElementEnum type in Enum.GetValues(typeof(TileElementEnum)))
             {
-                List<Type> types = new List<Type> { typeof(DungeonTileElementType) };
+                List<Type> types = new List<Type> { typeof(DungeonTileElementType), typeof(DungeonTileElementBuilderController) };
                 if (type == TileElementEnum.OPEN_CONNECTION)
                 {
                     types.Add(typeof(DungeonTileSideConnection));
@@ -455,6 +455,10 @@ namespace Start.Data
                 }
                 GameObject piece = StandIn.Content.MakePrefab("Tileset_" + Pascal(type.ToString()), types.ToArray());
                 StandIn.Content.Set(piece.GetComponent<DungeonTileElementType>(), "_type", type);
+                // Two models of the piece, hidden until the builder shows one.
+                GameObject[] variants = { RunCards.Child(piece, "Model1"), RunCards.Child(piece, "Model2") };
+                Array.ForEach(variants, variant => variant.SetActive(false));
+                StandIn.Content.Set(piece.GetComponent<DungeonTileElementBuilderController>(), "_variants", variants);
                 entries.Add(new DungeonTileset.TilesetEntry { Type = type, Prefab = piece });
             }
             StandIn.Content.Set(tileset, "_entries", entries);

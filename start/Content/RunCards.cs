@@ -14,6 +14,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Visual;
+using Visual.ModularEffect;
 
 namespace Start.Data
 {
@@ -110,7 +111,8 @@ namespace Start.Data
         {
             GameObject view = StandIn.Content.MakePrefab("Card" + cardType.Name, cardType, typeof(CardController),
                 typeof(ActionPickupCard), typeof(InteractionController), typeof(CardReadyPosition),
-                typeof(Game.GameProgressiveId), typeof(GenericHighlight), typeof(GenericHighlightColor), typeof(HighlightEffect));
+                typeof(Game.GameProgressiveId), typeof(GenericHighlight), typeof(GenericHighlightColor), typeof(HighlightEffect),
+                typeof(PositionSmoother), typeof(ModularEffectController));
             Card card = (Card)view.GetComponent(cardType);
             MeshRenderer body = Child(view, "Body", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
             GameObject illustration = Child(view, "Illustration", typeof(MeshRenderer));

@@ -189,6 +189,21 @@ public class CombatTests
         Assert.DoesNotContain(gone, LastScreen(output));
     }
 
+    /// <summary>Tormentum drawn while the goblin is afflicted is staged, out of play, until its hit lands, then handed
+    /// back to the hand.</summary>
+    [Fact]
+    public void ATarotEnteringTheHandStrikesTheAfflictedThenComesBackToTheHand()
+    {
+        string output = Play("WITCH", "SOUL_BURST AGONY SHADOW_BOLT SOUL_TAP LIFE_DRAIN", Lair + "click Engage\n"
+            + "drag AGONY EncounterGoblin\nwait 1\ndrag SOUL_BURST Run\nwait 1\n" + Retreat + "show\nwait 3\nshow\n");
+
+        string staged = string.Join("\n", Screens(output)[^2]);
+        Assert.Contains("TORMENTUM/Name: Tormentum", staged);
+        Assert.DoesNotContain("TORMENTUM: [button]", staged);
+        Assert.Contains("[log] TAROT ENTER HAND DAMAGE AFFLICTED : TORMENTUM: 1 damage to 1 afflicted enemy(ies).", output);
+        Assert.Contains("TORMENTUM: [button]", LastScreen(output));
+    }
+
     [Fact]
     public void APassiveInHandPaysALethalHitWithAfflictionsAndWithoutItTheRunEndsInDefeat()
     {

@@ -113,7 +113,7 @@ public class EncounterTests
     public void DungeonSpellCardsStartTheirInteractionOnATileCompleteOnATargetAndCancelBackToTheHand()
     {
         string hammer = Run(55, HallsWest + "drag WALL_HAMMER Tile_2_1\nkey cancel\nshow\n"
-            + "drag WALL_HAMMER Tile_2_1\nclick Tile_2_1/West/Render/InternalWall\nwait 1\nshow\n");
+            + "drag WALL_HAMMER Tile_2_1\nclick Tile_2_1/West/Render/InternalWall/Model1\nwait 1\nshow\n");
         Assert.Contains("DungeonTileInteractionWallHammer started on Tile_2_1, click a target or cancel", hammer);
         string cancelled = Between(hammer, "DungeonTileInteractionWallHammer cancelled, WALL_HAMMER goes back to the hand", "started");
         Assert.Contains("AP: AP 3/3", cancelled);

@@ -15,7 +15,9 @@ namespace Visual.DungeonTileVisual
             {
                 return;
             }
-            int chosen = Random.Range(0, _variants.Length);
+            // Chosen by where the piece stands, so the run's random draws (deals, spawns) are left as they are.
+            Vector3 position = transform.position;
+            int chosen = Mathf.FloorToInt(Mathf.Abs(position.x * 3f + position.z * 5f)) % _variants.Length;
             for (int i = 0; i < _variants.Length; i++)
             {
                 _variants[i].SetActive(i == chosen);

@@ -205,7 +205,7 @@ public class RunTests
     [Fact]
     public void ASecondCopyInTheHandShowsItsOwnPathThatPlaysIt()
     {
-        string output = Run(1, "show\ndrag MINOR_HEALING_POTION#2 Player\nshow\n");
+        string output = Run(1, "show\ndrag MINOR_HEALING_POTION#2 Player\nwait 1\nshow\n");
 
         Assert.Contains("MINOR_HEALING_POTION#2: [button]", output);
         Assert.Contains("[log] COMBAT : MINOR_HEALING_POTION played", output);

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 namespace Managers
 {
     /// <summary>
-    /// The menus of the scene: the root tree (one row per campaign slot, Continue, New, Settings, Exit) and
+    /// The menus of the scene: the root tree (one row per campaign slot, Continue, New, Settings, the alpha entries, Exit) and
     /// the campaign hub shown once a campaign is open. Every way into a campaign plays the enter cue and
     /// goes through a screen fade.
     /// </summary>
@@ -32,6 +32,10 @@ namespace Managers
 
         [SerializeField] private Button _continueButton;
         [SerializeField] private Button _newButton;
+
+        [Tooltip("The alpha entries, shown when the MainMenuConfig asks for them.")]
+        [SerializeField] private Button _discordButton;
+        [SerializeField] private Button _guildRollButton;
 
         [Tooltip("Shows the open campaign's guild name on the hub.")]
         [SerializeField] private TMP_Text _guildNameText;
@@ -60,6 +64,9 @@ namespace Managers
         {
             _menu.Show(_rootPage);
             RefreshSlots();
+            MainMenuConfig config = CampaignBootstrap.Instance.MainMenuConfig;
+            SetLink(_discordButton, "ui_menu_discord", config.DiscordUrl, config.ShowAlphaEntries);
+            SetLink(_guildRollButton, "ui_menu_guild_roll", config.GuildRollUrl, config.ShowAlphaEntries);
             MusicPlayer.Play(_menuTrack, this);
             Debug.Log($"MENU : root menu shown ({CampaignIndex.Entries.Count} campaign(s)).");
         }
@@ -198,6 +205,16 @@ namespace Managers
             button.onClick.RemoveAllListeners();
             button.onClick.AddListener(onClick);
             return button;
+        }
+
+        /// <summary>An entry opening the address; off when the address is no openable link.</summary>
+        private static void SetLink(Button button, string labelKey, string address, bool shown)
+        {
+            button.gameObject.SetActive(shown);
+            button.GetComponentInChildren<TMP_Text>(true).text = Localize(labelKey);
+            button.interactable = MainMenuConfig.IsOpenableLink(address);
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(() => Application.OpenURL(address.Trim()));
         }
 
         private static T Child<T>(Transform row, string name) where T : Component

@@ -26,7 +26,7 @@ namespace Player
 
         private AccountDataSave _data = new AccountDataSave();
 
-        /// <summary>Realtime of the last load or save, from which play time is counted.</summary>
+        /// <summary>Realtime of the last load or save, from which play time with the campaign open is counted.</summary>
         private float _sessionMark;
 
         public bool IsLoaded { get; private set; }
@@ -114,7 +114,11 @@ namespace Player
             OnBeforeSave?.Invoke();
 
             float now = Time.realtimeSinceStartup;
-            _data.PlayTimeSeconds += Mathf.Max(0f, now - _sessionMark);
+            // Time on the root menu is no play time.
+            if (!CampaignSession.IsOnRootMenu)
+            {
+                _data.PlayTimeSeconds += Mathf.Max(0f, now - _sessionMark);
+            }
             _sessionMark = now;
             _data.LastSessionUtc = CampaignIndex.NowUtc();
 

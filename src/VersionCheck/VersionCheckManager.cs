@@ -42,7 +42,7 @@ namespace VersionCheck
         [SerializeField]
         private UpdateAvailableDialogController _dialog;
 
-        private bool _started;
+        private static bool _started;
 
         /// <summary>
         /// Re-read on every call, so this is decided when the check starts, not at Awake.

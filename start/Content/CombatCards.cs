@@ -41,7 +41,7 @@ namespace Start.Data
             StandIn.Content.Set(fear, "_upgradeLevels", new List<CardUpgradeLevel>
             {
                 CardUpgradeLevel.Create(new[] { new CardParameterModification(fear.GetComponent<BuffSetupData>(), "duration",
-                    CardParameterOperation.ADD, 1) }, null, "ui_card_parameter_duration"),
+                    CardParameterOperation.ADD, 1) }, null, null),
                 CardUpgradeLevel.Create(null, new[] { new CardFeatureActivation(fear.GetComponent<CombatSpellApplyBuff>(),
                     CardFeature.WEAKEN_ATTACK) }, "card_fear_weaken"),
             });

@@ -22,6 +22,7 @@ using Sound;
 using Sprouts;
 using Stats;
 using TMPro;
+using UI.Tooltip;
 using UnityEngine;
 using Utils;
 using Visual;
@@ -214,12 +215,12 @@ namespace Start.Data
         }
 
         /// <summary>
-        /// A controller prefab with its click target (off until the encounter is deployed).
+        /// A controller prefab with its click target (off until the encounter is deployed) and its tooltip.
         /// </summary>
         private static GameObject Controller<T>(string name, bool autoTriggerOnExplore, bool terminateOnTrigger, params Type[] extra)
             where T : EncounterController
         {
-            List<Type> types = new List<Type> { typeof(T), typeof(InteractionController) };
+            List<Type> types = new List<Type> { typeof(T), typeof(InteractionController), typeof(TooltipTrigger) };
             types.AddRange(extra);
             GameObject prefab = StandIn.Content.MakePrefab("Encounter" + name, types.ToArray());
             T controller = prefab.GetComponent<T>();

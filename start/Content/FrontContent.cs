@@ -48,7 +48,20 @@ namespace Start.Data
             }
         }
 
-        public static MainMenuConfig MainMenuConfig => _mainMenuConfig ?? (_mainMenuConfig = Asset<MainMenuConfig>("MainMenuConfig"));
+        public static MainMenuConfig MainMenuConfig
+        {
+            get
+            {
+                if (_mainMenuConfig == null)
+                {
+                    _mainMenuConfig = Asset<MainMenuConfig>("MainMenuConfig");
+                    StandIn.Content.Set(_mainMenuConfig, "_discordUrl", "https://example.org/discord");
+                    StandIn.Content.Set(_mainMenuConfig, "_guildRollUrl", "https://example.org/guild-roll");
+                }
+
+                return _mainMenuConfig;
+            }
+        }
 
         public static SettingsConfig SettingsConfig => _settingsConfig ?? (_settingsConfig = Asset<SettingsConfig>("SettingsConfig"));
 

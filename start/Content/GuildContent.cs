@@ -196,7 +196,7 @@ namespace Start.Data
 
         /// <summary>
         /// A shelf card authored without levels gets two: each adds 1 to the first number its effect declares
-        /// (damage, heal...); the first brings that number's label as the card's line.
+        /// (damage, heal...).
         /// </summary>
         private static void AddUpgradeLevels(CardDefinition card)
         {
@@ -214,7 +214,7 @@ namespace Start.Data
                         levels.Add(CardUpgradeLevel.Create(new[]
                         {
                             new CardParameterModification(parameter.Owner, parameter.Name, CardParameterOperation.ADD, 1),
-                        }, null, level == 1 ? parameter.LabelKey : null));
+                        }, null, null));
                     }
                     StandIn.Content.Set(card, "_upgradeLevels", levels);
                     return;

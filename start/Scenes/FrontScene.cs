@@ -108,6 +108,8 @@ namespace Start.Scenes
             Button newButton = FrontContent.Button(root.transform, "NewCampaign", "New campaign");
             newButton.onClick.AddPersistentListener(menuManager, nameof(MenuManager.NewCampaign));
             FrontContent.Button(root.transform, "Settings", "Settings").onClick.AddPersistentListener(Menu, nameof(MenuController.Push), SettingsPage);
+            StandIn.Content.Set(menuManager, "_discordButton", FrontContent.Button(root.transform, "Discord", ""));
+            StandIn.Content.Set(menuManager, "_guildRollButton", FrontContent.Button(root.transform, "GuildRoll", ""));
             ExitButton(root.transform);
 
             StandIn.Content.Set(menuManager, "_menu", Menu);

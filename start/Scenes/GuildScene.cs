@@ -98,7 +98,7 @@ namespace Start.Scenes
                 if (!hero.Hidden)
                 {
                     HeroId heroId = hero.HeroId;
-                    Button heroButton = FrontContent.Button(heroes, "Hero_" + heroId, heroId.ToString());
+                    Button heroButton = FrontContent.Button(heroes, "Hero_" + heroId, "");
                     heroButton.interactable = !hero.Locked;
                     heroButton.onClick.AddListener(() => controller.SelectHero(heroId));
                 }
@@ -163,6 +163,7 @@ namespace Start.Scenes
             StandIn.Content.Set(controller, "_deckArea", deckArea);
             StandIn.Content.Set(controller, "_deckSlotPrefab", _deckSlotPrefab);
             StandIn.Content.Set(controller, "_deckCountText", deckCount);
+            StandIn.Content.Set(controller, "_heroChoice", heroes);
 
             StandIn.Content.Set(deckShortcut, "_menu", FrontScene.Menu);
             StandIn.Content.Set(deckShortcut, "_mainPage", FrontScene.MainPage);

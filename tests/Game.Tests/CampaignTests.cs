@@ -16,7 +16,8 @@ public class CampaignTests
         Assert.Equal(5, output.Split("Name: Empty slot\n").Length - 1);
         Assert.Contains("Slot5/New: New [button]", output);
         Assert.DoesNotContain("Continue:", output);
-        Assert.Contains("NewCampaign: New campaign [button]\nSettings: Settings [button]\nExit: Exit [button]", output);
+        Assert.Contains("NewCampaign: New campaign [button]\nSettings: Settings [button]\nDiscord: Discord / Feedback [button]\n"
+            + "GuildRoll: Guild Roll [button]\nExit: Exit [button]", output);
         Assert.Contains("\"Campaigns\": []", File.ReadAllText(Index(data)));
     }
 
@@ -82,14 +83,16 @@ public class CampaignTests
     }
 
     [Fact]
-    public void LeavingTheCampaignFadesSavesAndShowsTheRootMenu()
+    public void LeavingTheCampaignFadesSavesAndShowsTheRootMenuWhoseTimeIsNoPlayTime()
     {
         string data = NewDataDir();
-        string output = Play(data, NameGuild("Iron Wolves") + "wait 1\nclick LeaveCampaign\nwait 0.1\nshow\nwait 1\nshow\n");
+        string output = Play(data, NameGuild("Iron Wolves") + "wait 1\nclick LeaveCampaign\nwait 0.1\nshow\nwait 1\nshow\n"
+            + "wait 60\nclick Continue\nwait 1\nclick LeaveCampaign\nwait 1\nshow\n");
 
         string id = CampaignId(data);
         string[] shows = output.Split("[log] CAMPAIGN : root menu shown");
-        Assert.Equal(2, shows.Length);
+        Assert.Equal(3, shows.Length);
+        Assert.Matches("Played 0:00:0[1-9]", shows[2]);
         Assert.Contains("Black: [image black", shows[0].Substring(shows[0].LastIndexOf("Title:")));
         Assert.StartsWith($", {id} loaded behind it.\n[log] MENU : root menu shown (1 campaign(s)).", shows[1]);
         Assert.Contains("Title: Campaigns", shows[1]);

@@ -34,10 +34,11 @@ public class EncounterTests
     private const string Lair = "drag TileCard_Lair Cell_2_1\nwait 1\n";
 
     [Fact]
-    public void FountainHealsWithItsNumberThenShowsItsRechargeAndIgnoresClicksWhileRecharging()
+    public void FountainHealsWithItsNumberThenShowsItsRechargeInItsTooltipAndIgnoresClicksWhileRecharging()
     {
         string output = Run(33, "drag TileCard_Halls Cell_2_1\nwait 1\nhover TileCard_Spring\nkey rotate\ndrag TileCard_Spring Cell_1_1\nwait 1\n"
-            + "click EncounterFountainOfLife\nwait 1\nshow\nclick EncounterFountainOfLife\nwait 1\ndrag TileCard_Corner Cell_1_0\nwait 1\nshow\n");
+            + "click EncounterFountainOfLife\nwait 1\nhover EncounterFountainOfLife\nshow\nwait 1\nshow\nleave EncounterFountainOfLife\n"
+            + "click EncounterFountainOfLife\nwait 1\ndrag TileCard_Corner Cell_1_0\nwait 1\nshow\n");
 
         Assert.Contains("[log] COMBAT LOGIC : player takes 2 PHYSICAL damage from CARDS (HP 30 -> 28)", output);
         Assert.Contains("[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_Fountain'\n"
@@ -45,6 +46,8 @@ public class EncounterTests
         Assert.Equal(1, Count(output, "HealingLogic : Healed"));
         string used = After(output, "HealingLogic");
         Assert.Contains("EncounterFountainOfLife: [button]\nRecharge: 3\n", used);
+        Assert.Contains("TooltipText: Fountain of Life\nHeals. Recharges after use.\nHeals 2 HP.\nRecharging: ready in 3 turns.\n", used);
+        Assert.Equal(1, Count(output, "TooltipText:"));
         Assert.Contains("HP: HP 30/30", used);
         Assert.Contains("EncounterFountainOfLife: [button]\nRecharge: 2\n", After(used, "Turn 4 starts"));
     }

@@ -12,10 +12,13 @@ public class GuildTests
         items.Chunk(2).Select(item => $"{{\"Key\":\"{item[0]}\",\"Value\":{item[1]}}}")) + "]";
 
     [Fact]
-    public void HeroesPageShowsTheChosenHeroWithItsAvatarBehind()
+    public void HeroesPageNamesTheHeroesAndShowsAndSavesTheChosenOneWithItsAvatarBehind()
     {
-        string output = NewGuild(NewDataDir(), "Wolves", "click Heroes\nwait 1\nshow\nclick Hero_WITCH\nwait 1\nshow\n");
+        string data = NewDataDir();
+        string output = NewGuild(data, "Wolves", "click Heroes\nwait 1\nshow\nclick Hero_WITCH\nwait 1\nshow\n");
 
+        Assert.Contains("Hero_ADVENTURER: Adventurer [button]\nHero_WITCH: Witch [button]\nHero_DRUID: Druid [button]", output);
+        Assert.Equal(2, SavedAccount(data).GetProperty("SelectedHeroId").GetInt32());
         Assert.Contains("Name: Adventurer\nDescription: A steady explorer who trusts a staff and a full bag.\nHPLabel: HP\nHP: 30", output);
         string witch = Last(output, "BackgroundA");
         Assert.StartsWith("BackgroundA: [image avatar_witch a=0.30]", witch);
@@ -103,8 +106,8 @@ public class GuildTests
         Assert.Contains("[log] CARD_LIBRARY : FEAR upgraded to level 1", output);
         Assert.Contains("[log] CARD_LIBRARY : upgrade of FEAR refused - CANNOT_PAY", output);
         Assert.Contains("Exhibit_SHADOW_BOLT/State: Max level\nExhibit_SHADOW_BOLT/Card/APCost/Cost: 2", output);
-        Assert.Contains("UpgradeMark: III\n", output);
-        Assert.Contains("Exhibit_FEAR/Card/UpgradeMark: II\n", output);
+        Assert.Contains("Description: Deal 5 magic damage.\nUpgradeMark: III\n", output);
+        Assert.Contains("Description: The creature stops blocking your way for 3 turns.\nExhibit_FEAR/Card/UpgradeMark: II\n", output);
         Assert.Contains("Exhibit_FEAR/Upgrade: Upgrade (10 Tome pages, 50 Gold coin) [button]", output);
         Assert.Equal(10, Entry(data, "Vault", "ITEM_TOME_PAGES"));
         Assert.Equal(10, Entry(data, "Vault", "ITEM_GOLD_COIN"));

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Game.Tests;
 
-/// <summary>The root menu's Exit and its sounds (issue 3, jobs 7 and 9).</summary>
+/// <summary>The root menu's Exit, its sounds and its alpha entries (issue 3, jobs 7 and 9).</summary>
 public class RootMenuTests
 {
     [Fact]
@@ -21,14 +21,17 @@ public class RootMenuTests
     }
 
     [Fact]
-    public void RootMenuPlaysTheMenuTrackAndButtonsTheirCues()
+    public void RootMenuPlaysTheMenuTrackButtonsTheirCuesAndAlphaEntriesTheirLinks()
     {
-        string output = GamePlayer.Play(GamePlayer.NewDataDir(), "show\nclick RootMenu/Settings\nclick Back\nclick NewCampaign\nwait 1\n");
+        string output = GamePlayer.Play(GamePlayer.NewDataDir(), "show\nclick RootMenu/Settings\nclick Back\nclick Discord\nclick GuildRoll\n"
+            + "click NewCampaign\nwait 1\n");
 
         Assert.Contains("[audio] play 'menu_theme' loop vol 0.00 group Music", output);
         Assert.Contains("MusicPlayer: [music 'menu_theme' playing vol 1.00]", output);
         string clicks = output.Substring(output.IndexOf("MusicPlayer:"));
         Assert.StartsWith("[audio] 'ui_click' vol 1.00 pitch 1.00 group Ui", clicks.Substring(clicks.IndexOf('\n') + 1));
         Assert.Contains("[audio] 'enter_campaign' vol 1.00 pitch 1.00 group Ui", clicks);
+        Assert.Contains("[url] https://example.org/discord\n", clicks);
+        Assert.Contains("[url] https://example.org/guild-roll\n", clicks);
     }
 }

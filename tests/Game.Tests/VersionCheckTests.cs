@@ -52,10 +52,11 @@ public class VersionCheckTests
     }
 
     [Fact]
-    public void NewerVersionShowsTheAlertOverTheMenuAndLaterClosesIt()
+    public void NewerVersionShowsTheAlertOverTheMenuOncePerLaunchAndLaterClosesIt()
     {
         using var site = new Site("0.8.0");
-        string output = site.Play(GamePlayer.NewDataDir(), "show\nclick Later\nshow\n", editor: false);
+        string output = site.Play(GamePlayer.NewDataDir(), "show\nclick Later\nshow\n" + GamePlayer.NameGuild("Wolves")
+            + "click LeaveCampaign\nwait 1\n" + GamePlayer.NameGuild("Bears") + "wait 2\n", editor: false);
 
         Assert.Contains($"{Log}retrieved {site.Url}/latest.ver\n{Log}update found (running 0.7.71, published 0.8.0)\n"
             + $"{Log}retrieved {site.Url}/latest.link\n", output);
@@ -68,6 +69,8 @@ public class VersionCheckTests
         Assert.DoesNotContain("Later:", shows[2]);
         Assert.DoesNotContain("[url]", output);
         Assert.DoesNotContain("[error]", output);
+        Assert.Equal(1, GamePlayer.Count(output, "/latest.ver"));
+        Assert.Contains("named 'Bears'", GamePlayer.After(output, "CAMPAIGN : reloading"));
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using Enums;
 using Heroes;
 using Managers;
 using TMPro;
+using UI.GuildLibrary;
 using UnityEngine;
 
 namespace UI.Hero
@@ -22,11 +23,14 @@ namespace UI.Hero
         [SerializeField] private RectTransform _deckArea;
         [SerializeField] private CardSlotUI _deckSlotPrefab;
         [SerializeField] private TMP_Text _deckCountText;
+        [Tooltip("The hero buttons; each is named after its hero id (Hero_<HeroId>).")]
+        [SerializeField] private Transform _heroChoice;
 
         private void OnEnable()
         {
             CardEvents.OnDeckChanged += RebuildDeck;
             _roster.OnPageChanged += NameRosterCards;
+            LabelHeroButtons();
             SelectHero(GlobalManager.GameContext.SelectedHeroId);
         }
 
@@ -49,12 +53,28 @@ namespace UI.Hero
         }
 
         /// <summary>
+        /// Labels each hero button with its hero's localized name.
+        /// </summary>
+        private void LabelHeroButtons()
+        {
+            foreach (HeroDefinition hero in HeroManager.GetHeroDefinitions().Values)
+            {
+                Transform button = _heroChoice.Find("Hero_" + hero.HeroId);
+                if (button != null)
+                {
+                    button.GetComponentInChildren<TMP_Text>(true).text = LibraryTexts.HeroName(hero.HeroId);
+                }
+            }
+        }
+
+        /// <summary>
         /// Shows a hero and makes it the one of the next run.
         /// </summary>
         public void SelectHero(HeroId heroId)
         {
             GlobalManager.GameContext.SelectHeroId(heroId);
             GlobalManager.GameContext.AccountData.SelectedHeroId = heroId;
+            GlobalManager.GameContext.AccountData.Save();
             _heroDetail.SetHeroDetails(HeroManager.GetHeroDefinition(heroId));
             _roster.SetCurrentHero(heroId);
             _roster.SelectHeroRoster();

@@ -1,5 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
 using Cards;
+using Encounters;
+using GameEntities;
+using Managers;
 using UI.Hero;
 using UI.Positioning;
 using UnityEngine;
@@ -9,7 +13,8 @@ namespace UI.Tooltip
 {
     /// <summary>
     /// Opens the generic tooltip after the hover delay while the pointer rests on this object:
-    /// on a card, the card's keyword explanations.
+    /// on a card, the card's keyword explanations; on an encounter of the board, its entity's name,
+    /// description and live lines.
     /// </summary>
     public class TooltipTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
@@ -51,7 +56,24 @@ namespace UI.Tooltip
             {
                 return CardDescriptionComposer.ComposeKeywordExplanations(card.Definition);
             }
+            if (TryGetComponent(out EncounterController encounter) && encounter.EncounterGameEntity.ShowTooltip)
+            {
+                return EntityContent(encounter);
+            }
             return null;
+        }
+
+        private static string EntityContent(EncounterController encounter)
+        {
+            GameEntity entity = encounter.EncounterGameEntity;
+            LocalizationManager localization = GlobalManager.LocalizationManager;
+            var lines = new List<string> { localization.GetLocalizedStringOrDefault(entity.Name) };
+            if (!string.IsNullOrEmpty(entity.Description))
+            {
+                lines.Add(localization.GetLocalizedStringOrDefault(entity.Description));
+            }
+            (encounter as IGameEntityLiveDescription)?.AppendLiveLines(lines);
+            return string.Join("\n", lines);
         }
 
         private void Close()

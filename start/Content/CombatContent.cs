@@ -16,6 +16,7 @@ using GameEvents;
 using GameEvents.EventStates;
 using TMPro;
 using UI.Buffs;
+using UI.Tooltip;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
@@ -131,7 +132,7 @@ namespace Start.Data
             }
             Build();
             _combatEncounterPrefab = StandIn.Content.MakePrefab("EncounterCombat", typeof(EncounterControllerCombat),
-                typeof(InteractionController), typeof(BuffManager), typeof(EncounterCombatBuffTargetAdapter));
+                typeof(InteractionController), typeof(BuffManager), typeof(EncounterCombatBuffTargetAdapter), typeof(TooltipTrigger));
             EncounterControllerCombat controller = _combatEncounterPrefab.GetComponent<EncounterControllerCombat>();
             StandIn.Content.Set(controller, "_terminateOnTrigger", false);
             StandIn.Content.Set(controller, "_blocksExploration", true);

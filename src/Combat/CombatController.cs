@@ -83,16 +83,25 @@ namespace Combat
         }
 
         /// <summary>
-        /// Called once a creature has died: its fight is over and exploration goes on.
+        /// Called once a creature has died, or has gone with its floor (not <paramref name="died"/>): the fight it
+        /// was engaged in is over; its death lets exploration go on, through the rooms it kept closed too, whether
+        /// or not it was engaged.
         /// </summary>
-        public void OnEncounterDefeated(EncounterControllerCombat encounterControllerCombat)
+        public void OnEncounterDefeated(EncounterControllerCombat encounterControllerCombat, bool died = true)
         {
-            if (encounterControllerCombat != _currentEncounter)
+            bool engaged = encounterControllerCombat == _currentEncounter;
+            if (engaged)
             {
-                return;
+                CloseCombat();
             }
-            CloseCombat();
-            ResumeExploration();
+            if (died)
+            {
+                GlobalManager.GameManager.ProcedWithExploration();
+            }
+            else if (engaged)
+            {
+                ResumeExploration();
+            }
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace Encounters
             base.OnDestroy();
             if (GlobalManager.CombatController != null)
             {
-                GlobalManager.CombatController.OnEncounterDefeated(this);
+                GlobalManager.CombatController.OnEncounterDefeated(this, false);
             }
         }
 

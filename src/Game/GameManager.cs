@@ -104,6 +104,7 @@ namespace Game
             GameContext context = Context;
             Debug.Log($"GAME MANAGER : New run in {gameSetupData.DungeonTag}");
             OpenRun(gameSetupData);
+            SetRunOnScreen(true);
             context.PlayerInstance.SetupForRun(context.SelectedHeroId, CardEvents.GetHeroDeck(context.SelectedHeroId));
 
             _dungeonBoardManager.Initialize(gameSetupData.DungeonSource);
@@ -130,6 +131,8 @@ namespace Game
             context.DungeonLevel = snapshot.DungeonLevel;
             context.CompletedFloorCount = snapshot.CompletedFloorCount;
             context.DungeonShiftCount = snapshot.DungeonShiftCount;
+            // On screen once the depth is back, which the depth widget shows as it is enabled.
+            SetRunOnScreen(true);
             RestoreMetrics(snapshot);
 
             PlayerInstance player = context.PlayerInstance;
@@ -165,7 +168,6 @@ namespace Game
             _endPending = false;
             context.ResetRun(gameSetupData.DungeonTag, gameSetupData.DungeonSource.GameMode, context.AccountData.GuildLevel);
             GlobalManager.GameObjectiveSystem.Setup(gameSetupData.Objectives);
-            SetRunOnScreen(true);
         }
 
         private void SetRunOnScreen(bool onScreen)
@@ -304,12 +306,15 @@ namespace Game
         }
 
         /// <summary>
-        /// Deals dungeon cards until the dungeon hand is full, starting a new shuffled loop of the
-        /// deck when it runs out.
+        /// Deals dungeon cards until the dungeon hand is full and holds a tile card (the turn ends by
+        /// placing one; at most the rest of this loop and a whole new one), starting a new shuffled loop
+        /// of the deck when it runs out.
         /// </summary>
         private void DealDungeonCards()
         {
-            while (_dungeonCardLayout.CardCount < _currentGameSetupData.DungeonHandSize)
+            int extraDeals = _dungeonDeckOrder.Count + _currentGameSetupData.DungeonDeck.Count;
+            while (_dungeonCardLayout.CardCount < _currentGameSetupData.DungeonHandSize
+                   || (!_dungeonCardLayout.Cards.Exists(card => card.GetComponent<DungeonTileCard>() != null) && extraDeals-- > 0))
             {
                 if (_dungeonDeckOrder.Count == 0)
                 {

@@ -19,7 +19,7 @@ public class CombatTests
     private const string TrapHalls = "hover TileCard_Halls\nkey rotate\nkey rotate\ndrag TileCard_Halls Cell_3_0\nwait 3\n";
     /// <summary>Turn 1 the witch swaps her 24 HP for the goblin's 6 and takes its hit back (5 HP); turn 2 Soul Tap spends
     /// 4 of them: the goblin drops to 1 HP and its hit back is lethal.</summary>
-    private const string LethalHitBack = Lair + "click Engage\ndrag YOUR_LIFE_IS_MINE EncounterGoblin\nwait 1\n" + Retreat
+    private const string LethalHitBack = SideLair + "click Engage\ndrag YOUR_LIFE_IS_MINE EncounterGoblin\nwait 1\n" + Retreat
         + "click EncounterGoblin\nwait 1\ndrag SOUL_TAP EncounterGoblin\nwait 3\n";
 
     /// <summary>Loads a guild whose hero plays the given deck (card levels as "CARD":level JSON entries), starts the
@@ -61,6 +61,15 @@ public class CombatTests
         string last = LastScreen(output);
         Assert.DoesNotContain("Engage:", last);
         Assert.Contains("EncounterGoblin: [button]", output.Substring(output.LastIndexOf("retreating")));
+    }
+
+    [Fact]
+    public void ACreatureKilledAfterARetreatLetsTheExplorationReachTheRoomsBehindIt()
+    {
+        string output = Play("WITCH", "SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN BLOOD_PACT", Lair + Retreat
+            + "click EncounterGoblin\nwait 1\ndrag SOUL_TAP EncounterGoblin\nwait 2\n");
+
+        Assert.Contains("[log] GAME MANAGER : Exit reached", After(output, "COMBAT : Goblin dies"));
     }
 
     [Theory]

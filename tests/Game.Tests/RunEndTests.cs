@@ -140,10 +140,10 @@ public class RunEndTests
     }
 
     [Fact]
-    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurn()
+    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurnAndIsShownOnResume()
     {
         string data = NewDataDir();
-        string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n");
+        string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n" + SaveRun + Abyss + "show\n");
 
         string floor = After(output, "[log] GAME MANAGER : Exit reached");
         Assert.Contains("[log] GAME MANAGER : Floor 2", floor);
@@ -151,17 +151,18 @@ public class RunEndTests
         Assert.Contains("[log] DUNGEON BUILDER : Built Dungeon_FLOORS (FLOORS, 5x3)", floor);
         Assert.Contains("[log] PLAYER DECK MANAGER : Initializing deck with card set source RunDeck", floor);
         List<string[]> screens = Screens(output);
-        string nextFloor = string.Join("\n", screens[^3]);
+        string nextFloor = string.Join("\n", screens[^4]);
         Assert.DoesNotContain("SAGITTA", nextFloor);
         Assert.DoesNotContain("Tile_1_0", nextFloor);
         Assert.Contains("STAFF_SWIPE: [button]", nextFloor);
         Assert.Contains("TileCard_Corridor: [button]", nextFloor);
 
-        Assert.Contains("DepthValue: 0", string.Join("\n", screens[^2]));
+        Assert.Contains("DepthValue: 0", string.Join("\n", screens[^3]));
         string shift = After(output, "[log] GAME MANAGER : New run in abyss");
         Assert.Contains("[log] GAME MANAGER : The board shifts, depth 1\n[log] DUNGEON BOARD : Tile_ExitDoor placed at (2,3,N)", shift);
         Assert.Contains("[log] DUNGEON BOARD : board shifted by 2 row(s)", shift);
         Assert.Contains("[log] GAME MANAGER : Turn 3 starts", shift);
+        Assert.Contains("DepthValue: 1", string.Join("\n", screens[^2]));
         Assert.Contains("DepthValue: 1", string.Join("\n", screens[^1]));
     }
 

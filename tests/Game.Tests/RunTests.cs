@@ -68,6 +68,15 @@ public class RunTests
     }
 
     [Fact]
+    public void ADungeonHandWithoutATileCardIsDealtOneSoThatTheTurnCanEnd()
+    {
+        // Seed 20: the Catacombs' first three dungeon cards are Summon Door, Lightning and Touchy Cactus.
+        string output = NewRun("catacombs", 20, "drag TileCard_Halls Cell_2_1\nwait 1\n");
+
+        Assert.Contains("[log] GAME MANAGER : Turn 2 starts", output);
+    }
+
+    [Fact]
     public void ATileCardIsDraggedOntoTheBoardTurnedByKeyAndARefusedDropKeepsIt()
     {
         string output = Run(1, "drag TileCard_Halls Cell_1_4\nshow\n" + HallsTurnedEast + "show\n");

@@ -359,7 +359,8 @@ namespace Game
 
         /// <summary>
         /// The exit was reached: a FLOORS dungeon builds the next floor, an INFINITE one shifts its
-        /// board, a single-floor dungeon ends the run.
+        /// board, a single-floor dungeon ends the run. The next turn starts with the next frame, once
+        /// the encounters of the floor or tiles that are gone have left.
         /// </summary>
         private void EndFloor()
         {
@@ -373,7 +374,7 @@ namespace Game
                     context.DungeonShiftCount++;
                     Debug.Log($"GAME MANAGER : The board shifts, depth {context.DungeonShiftCount}");
                     GlobalManager.DungeonBoardController.ShiftBoard();
-                    StartNextTurn();
+                    _nextTurnPending = true;
                     break;
                 default:
                     ResolveEndOutcome(GameEndOutcome.RETREAT);
@@ -401,7 +402,7 @@ namespace Game
             deckManager.Initialize(context.PlayerInstance.CardSet);
             deckManager.PrepareHand();
             ShuffleDungeonDeck();
-            StartNextTurn();
+            _nextTurnPending = true;
         }
 
         // ------------------------------------------------------------ end, save, leave

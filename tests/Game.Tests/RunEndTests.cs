@@ -140,7 +140,7 @@ public class RunEndTests
     }
 
     [Fact]
-    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurnAndIsShownOnResume()
+    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrSproutsOrShiftsTheAbyssWhoseDepthGrowsNextTurnAndIsShownOnResume()
     {
         string data = NewDataDir();
         string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n" + SaveRun + Abyss + "show\n");
@@ -148,6 +148,7 @@ public class RunEndTests
         string floor = After(output, "[log] GAME MANAGER : Exit reached");
         Assert.Contains("[log] GAME MANAGER : Floor 2", floor);
         Assert.Contains("[log] PLAYER DECK MANAGER : floor ended, tarot SAGITTA in hand destroyed.", floor);
+        Assert.DoesNotContain("SPROUT :", floor);
         Assert.Contains("[log] DUNGEON BUILDER : Built Dungeon_FLOORS (FLOORS, 5x3)", floor);
         Assert.Contains("[log] PLAYER DECK MANAGER : Initializing deck with card set source RunDeck", floor);
         List<string[]> screens = Screens(output);

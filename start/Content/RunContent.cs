@@ -12,7 +12,8 @@ namespace Start.Data
     /// <summary>
     /// The dungeons the hub offers: The Crypt (one floor), The Sunken Tower (floors), The Abyss (endless, the board
     /// shifts) and The Catacombs (one floor). Each is won by reaching its exit once. The Crypt deals a short deck of its
-    /// own (one of each card below); the tower's floors are three rows high and deal their six cards at once; the abyss
+    /// own (one of each card below); the tower's floors are three rows high and deal their seven cards at once (the
+    /// Crossing's level-scaled rolls among them, the tower being the dungeon whose level grows); the abyss
     /// is four rows high and deals crossings and lairs; the Catacombs deal the whole dungeon deck. Built once.
     /// </summary>
     public static class RunContent
@@ -29,7 +30,7 @@ namespace Start.Data
         {
             Setup("crypt", Source(GameModeEnum.SINGLE, 5, 1, CryptDeck), 1, 3, GameEntityId.EXIT_DOOR),
             Setup("tower", Source(GameModeEnum.FLOORS, 3, 1, "TileCard_Corridor", "TileCard_Shrine", "TileCard_Lair", "TileCard_Halls",
-                "TOUCHY_CACTUS", "TRAP_IN_A_BOTTLE"), 2, 6,
+                "TileCard_Crossing", "TOUCHY_CACTUS", "TRAP_IN_A_BOTTLE"), 2, 7,
                 GameEntityId.EXIT_STAIRS_UP),
             Setup("abyss", Source(GameModeEnum.INFINITE, 4, 2, "TileCard_Crossing", "TileCard_Lair"), 3, 3, GameEntityId.EXIT_DOOR),
             Setup("catacombs", DungeonContent.Source(GameModeEnum.SINGLE), 1, 3, GameEntityId.EXIT_DOOR),

@@ -24,7 +24,7 @@ public class CombatTests
 
     /// <summary>Loads a guild whose hero plays the given deck (card levels as "CARD":level JSON entries), starts the
     /// tower and runs the commands.</summary>
-    private static string Play(string hero, string deck, string commands, int seed = 1, string levels = "")
+    private static string Play(string hero, string deck, string commands, int seed = 5, string levels = "")
     {
         int heroId = (int)Enum.Parse<HeroId>(hero);
         string cards = string.Join(",", deck.Split(' ').Select(card => (int)Enum.Parse<CardId>(card)));
@@ -273,7 +273,7 @@ public class CombatTests
         // Soul Tap kills the side goblin and leaves 1 HP; turn 2 a 2-damage trap springs.
         const string trapAtOneHp = SideLair + "drag SOUL_TAP EncounterGoblin\nwait 2\n" + TrapHalls + "show\n";
         string paid = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY AGONY MIRROR_AFFLICTION", trapAtOneHp);
-        string shortfall = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN", trapAtOneHp, seed: 3);
+        string shortfall = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN", trapAtOneHp, seed: 1);
 
         Assert.Contains("[log] DEATH CAN WAIT : DEATH_CAN_WAIT prevented 2 of a 2 damage hit at 1 HP, discarding AGONY, AGONY\n"
             + "[log] COMBAT LOGIC : player takes 0 PHYSICAL damage from CARDS (HP 1 -> 1)", paid);

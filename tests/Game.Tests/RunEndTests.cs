@@ -8,7 +8,7 @@ namespace Game.Tests;
 /// <summary>The end of a run, its save and resume, floors and depth (issue 8, jobs 1-5), and the rules under them:
 /// experience transfer, per-dungeon records, guild items returning, snapshot round trip. The Sunken Tower (floors,
 /// tier 2) is three rows high: a Corridor at (2,1) reaches its stairs, and each floor deals Corridor, Shrine, Lair,
-/// Halls, Touchy Cactus and Trap in a Bottle at once. The Abyss (endless, tier 3) deals Crossings and Lairs: Crossings
+/// Halls, Crossing, Touchy Cactus and Trap in a Bottle at once. The Abyss (endless, tier 3) deals Crossings and Lairs: Crossings
 /// at (2,1) and (2,2) reach its exit.</summary>
 public class RunEndTests
 {

@@ -158,6 +158,10 @@ public class RunTests
         Assert.Contains("[log] DUNGEON BOARD : Tile_Crossing placed at (2,1,N)", level3);
         Assert.Contains("[log] PLAYER : Picked", level3);
         Assert.Contains("Decor: bones", level3);
+
+        // The tower deals the Crossing too: on its second floor (level 2) the roll shows in play.
+        string floor2 = NewRun("tower", 1, "drag TileCard_Corridor Cell_2_1\nwait 1\ndrag TileCard_Crossing Cell_1_0\nwait 1\nshow\n");
+        Assert.Contains("Decor: bones", After(floor2, "GAME MANAGER : Floor 2"));
     }
 
     [Fact]

@@ -240,10 +240,10 @@ namespace Start.Data
             Item(GameEntityId.SILVER_KEY, ResourceTypeEnum.SILVER_KEYS, 1);
             Item(GameEntityId.GOLDEN_KEY, ResourceTypeEnum.GOLDEN_KEYS, 1);
             Item(GameEntityId.DUNGEON_KEY, ResourceTypeEnum.DUNGEON_KEYS, 1);
-            Item(GameEntityId.GOLD_COIN, ResourceTypeEnum.GOLD, 2);
+            Item(GameEntityId.GOLD_COIN, ResourceTypeEnum.GOLD, 2, PickableTypeEnum.INVENTORY);
             Item(GameEntityId.UNREGISTERED_COIN, ResourceTypeEnum.UNREGISTERED_COINS, 1);
             Item(GameEntityId.SWORD_RUSTY, ResourceTypeEnum.WEAPONS, 1);
-            // The guild's goods go to the run bag (and the vault at the end); gold and keys are run resources.
+            // The guild's goods (the gold coins above too) go to the run bag (and the vault at the end); keys are run resources.
             Item(GameEntityId.RED_CRYSTALS, ResourceTypeEnum.RED_CRYSTALS, 1, PickableTypeEnum.INVENTORY);
             Item(GameEntityId.RED_CRYSTAL_DUST, ResourceTypeEnum.RED_CRYSTAL_DUST, 1, PickableTypeEnum.INVENTORY);
             Item(GameEntityId.GEMS, ResourceTypeEnum.GEMS, 1, PickableTypeEnum.INVENTORY);

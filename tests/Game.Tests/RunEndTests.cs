@@ -131,12 +131,13 @@ public class RunEndTests
         Assert.Contains("Recharge: 2", screen);
         Assert.Contains("deal 2 ranged damage, 1 per charge.\nCharges: 2/3", screen);
         Assert.Single(screen.Split("BuffWidget_healing_over_time(Clone): ").Skip(1));
-        Assert.Contains("Resources: GOLD 2", screen);
         Assert.Contains("[log] GAME MANAGER : Resuming the run in tower at turn 3", output);
         Assert.Contains("[log] DUNGEON BOARD : Board restored with 4 tile(s)", output);
         Assert.Contains("SavedRun: Saved run", string.Join("\n", screens[^3]));
         Assert.DoesNotContain("SavedRun:", string.Join("\n", screens[^1]));
         Assert.False(File.Exists(Snapshot(data, "tower")));
+        // The gold coins of the Halls' west room, kept in the saved bag, are the guild's once the run ends.
+        Assert.Equal(2, Entry(data, "Vault", "ITEM_GOLD_COIN"));
     }
 
     [Fact]

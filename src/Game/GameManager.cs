@@ -11,6 +11,7 @@ using Game.Save;
 using Managers;
 using Player;
 using Sound;
+using Telemetry;
 using UnityEngine;
 
 namespace Game
@@ -167,6 +168,7 @@ namespace Game
             _floorEndPending = false;
             _endPending = false;
             context.ResetRun(gameSetupData.DungeonTag, gameSetupData.DungeonSource.GameMode, context.AccountData.GuildLevel);
+            RunTelemetryCollector.Current = new RunTelemetryCollector();
             GlobalManager.GameObjectiveSystem.Setup(gameSetupData.Objectives);
         }
 
@@ -489,6 +491,7 @@ namespace Game
             GlobalManager.GameObjectiveSystem.Clear();
             // A saved run's buffs are in its snapshot; the player keeps none in the hub.
             context.PlayerInstance.GetComponent<BuffManager>().ClearAllBuffs();
+            RunTelemetryCollector.Current = null;
 
             SetRunOnScreen(false);
         }

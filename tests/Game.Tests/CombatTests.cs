@@ -204,7 +204,8 @@ public class CombatTests
         string saved = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY YOUR_LIFE_IS_MINE SHADOW_BOLT", LethalHitBack + "show\n");
         string lost = Play("WITCH", "LIFE_DRAIN SOUL_TAP AGONY YOUR_LIFE_IS_MINE SHADOW_BOLT", LethalHitBack + "show\n");
 
-        Assert.Contains("[log] COMBAT : Goblin hits back for 1\n[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_PassiveActivation'\n"
+        Assert.Contains("[log] COMBAT : Goblin hits back for 1\n[log] TELEMETRY : discard AGONY\n"
+            + "[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_PassiveActivation'\n"
             + "[log] DEATH CAN WAIT : DEATH_CAN_WAIT prevented 1 of a 1 damage hit at 1 HP, discarding AGONY\n"
             + "[log] COMBAT LOGIC : player takes 0 PHYSICAL damage from COMBAT (HP 1 -> 1)", saved);
         string last = LastScreen(saved);

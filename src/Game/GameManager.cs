@@ -308,9 +308,9 @@ namespace Game
         }
 
         /// <summary>
-        /// Deals dungeon cards until the dungeon hand is full and holds a tile card (the turn ends by
-        /// placing one; at most the rest of this loop and a whole new one), starting a new shuffled loop
-        /// of the deck when it runs out.
+        /// Deals dungeon cards until the dungeon hand is full, then on until it holds a tile card, whose
+        /// placing ends the turn (for at most the rest of this loop of the deck and one whole loop more);
+        /// a new shuffled loop of the deck starts when it runs out.
         /// </summary>
         private void DealDungeonCards()
         {

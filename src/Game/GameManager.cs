@@ -11,6 +11,7 @@ using Game.Save;
 using Managers;
 using Player;
 using Sound;
+using Telemetry;
 using UnityEngine;
 
 namespace Game
@@ -104,6 +105,7 @@ namespace Game
             GameContext context = Context;
             Debug.Log($"GAME MANAGER : New run in {gameSetupData.DungeonTag}");
             OpenRun(gameSetupData);
+            SetRunOnScreen(true);
             context.PlayerInstance.SetupForRun(context.SelectedHeroId, CardEvents.GetHeroDeck(context.SelectedHeroId));
 
             _dungeonBoardManager.Initialize(gameSetupData.DungeonSource);
@@ -130,6 +132,8 @@ namespace Game
             context.DungeonLevel = snapshot.DungeonLevel;
             context.CompletedFloorCount = snapshot.CompletedFloorCount;
             context.DungeonShiftCount = snapshot.DungeonShiftCount;
+            // On screen once the depth is back, which the depth widget shows as it is enabled.
+            SetRunOnScreen(true);
             RestoreMetrics(snapshot);
 
             PlayerInstance player = context.PlayerInstance;
@@ -164,8 +168,8 @@ namespace Game
             _floorEndPending = false;
             _endPending = false;
             context.ResetRun(gameSetupData.DungeonTag, gameSetupData.DungeonSource.GameMode, context.AccountData.GuildLevel);
+            RunTelemetryCollector.Current = new RunTelemetryCollector();
             GlobalManager.GameObjectiveSystem.Setup(gameSetupData.Objectives);
-            SetRunOnScreen(true);
         }
 
         private void SetRunOnScreen(bool onScreen)
@@ -304,12 +308,15 @@ namespace Game
         }
 
         /// <summary>
-        /// Deals dungeon cards until the dungeon hand is full, starting a new shuffled loop of the
-        /// deck when it runs out.
+        /// Deals dungeon cards until the dungeon hand is full, then on until it holds a tile card, whose
+        /// placing ends the turn (for at most the rest of this loop of the deck and one whole loop more);
+        /// a new shuffled loop of the deck starts when it runs out.
         /// </summary>
         private void DealDungeonCards()
         {
-            while (_dungeonCardLayout.CardCount < _currentGameSetupData.DungeonHandSize)
+            int extraDeals = _dungeonDeckOrder.Count + _currentGameSetupData.DungeonDeck.Count;
+            while (_dungeonCardLayout.CardCount < _currentGameSetupData.DungeonHandSize
+                   || (!_dungeonCardLayout.Cards.Exists(card => card.GetComponent<DungeonTileCard>() != null) && extraDeals-- > 0))
             {
                 if (_dungeonDeckOrder.Count == 0)
                 {
@@ -354,7 +361,8 @@ namespace Game
 
         /// <summary>
         /// The exit was reached: a FLOORS dungeon builds the next floor, an INFINITE one shifts its
-        /// board, a single-floor dungeon ends the run.
+        /// board, a single-floor dungeon ends the run. The next turn starts with the next frame, once
+        /// the encounters of the floor or tiles that are gone have left.
         /// </summary>
         private void EndFloor()
         {
@@ -368,7 +376,7 @@ namespace Game
                     context.DungeonShiftCount++;
                     Debug.Log($"GAME MANAGER : The board shifts, depth {context.DungeonShiftCount}");
                     GlobalManager.DungeonBoardController.ShiftBoard();
-                    StartNextTurn();
+                    _nextTurnPending = true;
                     break;
                 default:
                     ResolveEndOutcome(GameEndOutcome.RETREAT);
@@ -396,7 +404,7 @@ namespace Game
             deckManager.Initialize(context.PlayerInstance.CardSet);
             deckManager.PrepareHand();
             ShuffleDungeonDeck();
-            StartNextTurn();
+            _nextTurnPending = true;
         }
 
         // ------------------------------------------------------------ end, save, leave
@@ -483,6 +491,7 @@ namespace Game
             GlobalManager.GameObjectiveSystem.Clear();
             // A saved run's buffs are in its snapshot; the player keeps none in the hub.
             context.PlayerInstance.GetComponent<BuffManager>().ClearAllBuffs();
+            RunTelemetryCollector.Current = null;
 
             SetRunOnScreen(false);
         }

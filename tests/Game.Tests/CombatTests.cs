@@ -19,12 +19,12 @@ public class CombatTests
     private const string TrapHalls = "hover TileCard_Halls\nkey rotate\nkey rotate\ndrag TileCard_Halls Cell_3_0\nwait 3\n";
     /// <summary>Turn 1 the witch swaps her 24 HP for the goblin's 6 and takes its hit back (5 HP); turn 2 Soul Tap spends
     /// 4 of them: the goblin drops to 1 HP and its hit back is lethal.</summary>
-    private const string LethalHitBack = Lair + "click Engage\ndrag YOUR_LIFE_IS_MINE EncounterGoblin\nwait 1\n" + Retreat
+    private const string LethalHitBack = SideLair + "click Engage\ndrag YOUR_LIFE_IS_MINE EncounterGoblin\nwait 1\n" + Retreat
         + "click EncounterGoblin\nwait 1\ndrag SOUL_TAP EncounterGoblin\nwait 3\n";
 
     /// <summary>Loads a guild whose hero plays the given deck (card levels as "CARD":level JSON entries), starts the
     /// tower and runs the commands.</summary>
-    private static string Play(string hero, string deck, string commands, int seed = 1, string levels = "")
+    private static string Play(string hero, string deck, string commands, int seed = 5, string levels = "")
     {
         int heroId = (int)Enum.Parse<HeroId>(hero);
         string cards = string.Join(",", deck.Split(' ').Select(card => (int)Enum.Parse<CardId>(card)));
@@ -61,6 +61,15 @@ public class CombatTests
         string last = LastScreen(output);
         Assert.DoesNotContain("Engage:", last);
         Assert.Contains("EncounterGoblin: [button]", output.Substring(output.LastIndexOf("retreating")));
+    }
+
+    [Fact]
+    public void ACreatureKilledAfterARetreatLetsTheExplorationReachTheRoomsBehindIt()
+    {
+        string output = Play("WITCH", "SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN BLOOD_PACT", Lair + Retreat
+            + "click EncounterGoblin\nwait 1\ndrag SOUL_TAP EncounterGoblin\nwait 2\n");
+
+        Assert.Contains("[log] GAME MANAGER : Exit reached", After(output, "COMBAT : Goblin dies"));
     }
 
     [Theory]
@@ -210,7 +219,8 @@ public class CombatTests
         string saved = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY YOUR_LIFE_IS_MINE SHADOW_BOLT", LethalHitBack + "show\n");
         string lost = Play("WITCH", "LIFE_DRAIN SOUL_TAP AGONY YOUR_LIFE_IS_MINE SHADOW_BOLT", LethalHitBack + "show\n");
 
-        Assert.Contains("[log] COMBAT : Goblin hits back for 1\n[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_PassiveActivation'\n"
+        Assert.Contains("[log] COMBAT : Goblin hits back for 1\n[log] TELEMETRY : discard AGONY\n"
+            + "[log] GAME EVENT MANAGER : Spawned Game Event 'GameEvent_PassiveActivation'\n"
             + "[log] DEATH CAN WAIT : DEATH_CAN_WAIT prevented 1 of a 1 damage hit at 1 HP, discarding AGONY\n"
             + "[log] COMBAT LOGIC : player takes 0 PHYSICAL damage from COMBAT (HP 1 -> 1)", saved);
         string last = LastScreen(saved);
@@ -279,7 +289,7 @@ public class CombatTests
         // Soul Tap kills the side goblin and leaves 1 HP; turn 2 a 2-damage trap springs.
         const string trapAtOneHp = SideLair + "drag SOUL_TAP EncounterGoblin\nwait 2\n" + TrapHalls + "show\n";
         string paid = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY AGONY MIRROR_AFFLICTION", trapAtOneHp);
-        string shortfall = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN", trapAtOneHp, seed: 3);
+        string shortfall = Play("WITCH", "DEATH_CAN_WAIT SOUL_TAP AGONY SHADOW_BOLT LIFE_DRAIN", trapAtOneHp, seed: 1);
 
         Assert.Contains("[log] DEATH CAN WAIT : DEATH_CAN_WAIT prevented 2 of a 2 damage hit at 1 HP, discarding AGONY, AGONY\n"
             + "[log] COMBAT LOGIC : player takes 0 PHYSICAL damage from CARDS (HP 1 -> 1)", paid);

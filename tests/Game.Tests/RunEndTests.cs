@@ -8,7 +8,7 @@ namespace Game.Tests;
 /// <summary>The end of a run, its save and resume, floors and depth, and the rules under them:
 /// experience transfer, per-dungeon records, guild items returning, snapshot round trip. The Sunken Tower (floors,
 /// tier 2) is three rows high: a Corridor at (2,1) reaches its stairs, and each floor deals Corridor, Shrine, Lair,
-/// Halls, Touchy Cactus and Trap in a Bottle at once. The Abyss (endless, tier 3) deals Crossings and Lairs: Crossings
+/// Halls, Crossing, Touchy Cactus and Trap in a Bottle at once. The Abyss (endless, tier 3) deals Crossings and Lairs: Crossings
 /// at (2,1) and (2,2) reach its exit.</summary>
 public class RunEndTests
 {
@@ -131,37 +131,40 @@ public class RunEndTests
         Assert.Contains("Recharge: 2", screen);
         Assert.Contains("deal 2 ranged damage, 1 per charge.\nCharges: 2/3", screen);
         Assert.Single(screen.Split("BuffWidget_healing_over_time(Clone): ").Skip(1));
-        Assert.Contains("Resources: GOLD 2", screen);
         Assert.Contains("[log] GAME MANAGER : Resuming the run in tower at turn 3", output);
         Assert.Contains("[log] DUNGEON BOARD : Board restored with 4 tile(s)", output);
         Assert.Contains("SavedRun: Saved run", string.Join("\n", screens[^3]));
         Assert.DoesNotContain("SavedRun:", string.Join("\n", screens[^1]));
         Assert.False(File.Exists(Snapshot(data, "tower")));
+        // The gold coins of the Halls' west room, kept in the saved bag, are the guild's once the run ends.
+        Assert.Equal(2, Entry(data, "Vault", "ITEM_GOLD_COIN"));
     }
 
     [Fact]
-    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrShiftsTheAbyssWhoseDepthGrowsNextTurn()
+    public void ExitBuildsTheNextFloorWithoutTheTarotsInHandOrSproutsOrShiftsTheAbyssWhoseDepthGrowsNextTurnAndIsShownOnResume()
     {
         string data = NewDataDir();
-        string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n");
+        string output = New(data, Tower + HallsTrapAndCactus + ClimbTower + "show\n" + LeaveRun + Abyss + "show\n" + AbyssExit + "show\n" + SaveRun + Abyss + "show\n");
 
         string floor = After(output, "[log] GAME MANAGER : Exit reached");
         Assert.Contains("[log] GAME MANAGER : Floor 2", floor);
         Assert.Contains("[log] PLAYER DECK MANAGER : floor ended, tarot SAGITTA in hand destroyed.", floor);
+        Assert.DoesNotContain("SPROUT :", floor);
         Assert.Contains("[log] DUNGEON BUILDER : Built Dungeon_FLOORS (FLOORS, 5x3)", floor);
         Assert.Contains("[log] PLAYER DECK MANAGER : Initializing deck with card set source RunDeck", floor);
         List<string[]> screens = Screens(output);
-        string nextFloor = string.Join("\n", screens[^3]);
+        string nextFloor = string.Join("\n", screens[^4]);
         Assert.DoesNotContain("SAGITTA", nextFloor);
         Assert.DoesNotContain("Tile_1_0", nextFloor);
         Assert.Contains("STAFF_SWIPE: [button]", nextFloor);
         Assert.Contains("TileCard_Corridor: [button]", nextFloor);
 
-        Assert.Contains("DepthValue: 0", string.Join("\n", screens[^2]));
+        Assert.Contains("DepthValue: 0", string.Join("\n", screens[^3]));
         string shift = After(output, "[log] GAME MANAGER : New run in abyss");
         Assert.Contains("[log] GAME MANAGER : The board shifts, depth 1\n[log] DUNGEON BOARD : Tile_ExitDoor placed at (2,3,N)", shift);
         Assert.Contains("[log] DUNGEON BOARD : board shifted by 2 row(s)", shift);
         Assert.Contains("[log] GAME MANAGER : Turn 3 starts", shift);
+        Assert.Contains("DepthValue: 1", string.Join("\n", screens[^2]));
         Assert.Contains("DepthValue: 1", string.Join("\n", screens[^1]));
     }
 

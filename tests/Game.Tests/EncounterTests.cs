@@ -46,7 +46,7 @@ public class EncounterTests
         Assert.Equal(1, Count(output, "HealingLogic : Healed"));
         string used = After(output, "HealingLogic");
         Assert.Contains("EncounterFountainOfLife: [button]\nRecharge: 3\n", used);
-        Assert.Contains("TooltipText: Fountain of Life\nHeals. Recharges after use.\nHeals 2 HP.\nRecharging: ready in 3 turns.\n", used);
+        Assert.Contains("TooltipText: Fountain of Life\nHeals. Recharges after use.\nHeals 3 HP.\nRecharging: ready in 3 turns.\n", used);
         Assert.Equal(1, Count(output, "TooltipText:"));
         Assert.Contains("HP: HP 30/30", used);
         Assert.Contains("EncounterFountainOfLife: [button]\nRecharge: 2\n", After(used, "Turn 4 starts"));

@@ -241,7 +241,7 @@ namespace Start.Data
             Item(GameEntityId.SILVER_KEY, ResourceTypeEnum.SILVER_KEYS, 1);
             Item(GameEntityId.GOLDEN_KEY, ResourceTypeEnum.GOLDEN_KEYS, 1);
             Item(GameEntityId.DUNGEON_KEY, ResourceTypeEnum.DUNGEON_KEYS, 1);
-            Item(GameEntityId.GOLD_COIN, ResourceTypeEnum.GOLD, 2, PickableTypeEnum.INVENTORY);
+            Item(GameEntityId.GOLD_COIN, ResourceTypeEnum.GOLD, 5, PickableTypeEnum.INVENTORY);
             Item(GameEntityId.UNREGISTERED_COIN, ResourceTypeEnum.UNREGISTERED_COINS, 1);
             Item(GameEntityId.SWORD_RUSTY, ResourceTypeEnum.WEAPONS, 1);
             // The guild's goods (the gold coins above too) go to the run bag (and the vault at the end); keys are run resources.

@@ -137,7 +137,7 @@ public class RunEndTests
         Assert.DoesNotContain("SavedRun:", string.Join("\n", screens[^1]));
         Assert.False(File.Exists(Snapshot(data, "tower")));
         // The gold coins of the Halls' west room, kept in the saved bag, are the guild's once the run ends.
-        Assert.Equal(2, Entry(data, "Vault", "ITEM_GOLD_COIN"));
+        Assert.Equal(5, Entry(data, "Vault", "ITEM_GOLD_COIN"));
     }
 
     [Fact]

@@ -100,7 +100,7 @@ public class RunTests
             + "drag TileCard_Spring Cell_2_2\nhover TileCard_Corridor\nkey rotate\ndrag TileCard_Corridor Cell_3_0\nwait 1\nshow\n"
             + "click EncounterDoorOneTile\nwait 2\nshow\ndrag TileCard_Spring Cell_2_2\nwait 1\n");
 
-        Assert.Contains("[log] PLAYER : Picked 2 ITEM_GOLD_COIN\n[log] DUNGEON BOARD : exploration ended, 1 room(s) explored", output);
+        Assert.Contains("[log] PLAYER : Picked 5 ITEM_GOLD_COIN\n[log] DUNGEON BOARD : exploration ended, 1 room(s) explored", output);
         Assert.Contains("[log] GAME MANAGER : Turn 2 starts", output);
         Assert.Contains("[log] DAMAGE NUMBER : You need 1 iron keys to open this door.\n[log] TRIGGER REQUIREMENT : Unable to trigger "
             + "encounter. Missing required resource : IRON_KEYS x1", output);
@@ -181,7 +181,7 @@ public class RunTests
         // Linked to the east half, the corner explores itself (a trap) and through it the west half (gold).
         string placed = After(output, "Tile_Corner placed at (1,1,N)");
         Assert.DoesNotContain("Picked", output.Substring(0, output.IndexOf("Tile_Corner placed")));
-        Assert.Contains("[log] PLAYER : Picked 2 ITEM_GOLD_COIN\n[log] DUNGEON BOARD : exploration ended, 2 room(s) explored", placed);
+        Assert.Contains("[log] PLAYER : Picked 5 ITEM_GOLD_COIN\n[log] DUNGEON BOARD : exploration ended, 2 room(s) explored", placed);
         Assert.Contains("HP: HP 26/30", placed);
     }
 
@@ -250,6 +250,6 @@ public class RunTests
         }
 
         Assert.Equal("PLAYER : Picked 1 IRON_KEYS", Loot(1, 9));
-        Assert.Equal("PLAYER : Picked 2 ITEM_GOLD_COIN", Loot(2, 2));
+        Assert.Equal("PLAYER : Picked 5 ITEM_GOLD_COIN", Loot(2, 2));
     }
 }

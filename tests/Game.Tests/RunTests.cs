@@ -125,12 +125,13 @@ public class RunTests
     [Fact]
     public void TheNextTurnRefillsActionPointsAndTheHandAndATarotShowsItsCharges()
     {
-        string output = Run(1, "drag MINOR_HEALING Player\nshow\nwait 1\nshow\n" + HallsTurnedWest + "show\n"
+        string output = Run(1, "drag MINOR_HEALING Player\ndrag MINOR_HEALING Player\nshow\nwait 1\nshow\n" + HallsTurnedWest + "show\n"
             + "drag MINOR_HEALING Player\ndrag TRAP_IN_A_BOTTLE Tile_2_1\nclick East/Spawner/EncounterTrapSmallSpikes\nwait 1\nshow\n");
 
-        // The played card burns away over a moment.
+        // The played card burns away over a moment; dragged again while it burns, it plays no more.
         Assert.Contains("MINOR_HEALING/Name", output.Split("\nHP: ")[1]);
         string[] shows = output.Split("\nHP: ").Skip(2).ToArray();
+        Assert.Single(Regex.Matches(output.Split("Turn 2 starts")[0], "COMBAT : MINOR_HEALING played"));
         Assert.Contains("AP: AP 2/3", shows[0]);
         Assert.DoesNotContain("MINOR_HEALING/Name", shows[0]);
         Assert.Contains("[log] PLAYER DECK MANAGER : Hand is full 5/5\n[log] GAME MANAGER : Turn 2 starts", output);

@@ -21,6 +21,7 @@ namespace Buffs
 
         private bool _blocksExploration;
         private bool _blocksPassage;
+        private int _blockingBuffs;
 
         public event Action OnDefeated;
 
@@ -62,11 +63,13 @@ namespace Buffs
 
         public void SetBlockExploration(bool blocked)
         {
-            // Stashes the current blocking, then clears both flags. A second call before
-            // ResetBlockExploration would stash the already-cleared values and lose the original
-            // blocking.
-            _blocksExploration = _encounterControllerCombat.BlocksExploration();
-            _blocksPassage = _encounterControllerCombat.BlocksExternalConnections();
+            // The first buff stashes the current blocking, then both flags are cleared. A later
+            // one keeps that stash, so the original blocking comes back when the last one resets.
+            if (_blockingBuffs++ == 0)
+            {
+                _blocksExploration = _encounterControllerCombat.BlocksExploration();
+                _blocksPassage = _encounterControllerCombat.BlocksExternalConnections();
+            }
 
             _encounterControllerCombat.SetBlocksExploration(false);
             _encounterControllerCombat.SetBlocksPassage(false);
@@ -90,6 +93,7 @@ namespace Buffs
 
         public void ResetBlockExploration()
         {
+            if (--_blockingBuffs > 0) return;
             _encounterControllerCombat.SetBlocksExploration(_blocksExploration);
             _encounterControllerCombat.SetBlocksPassage(_blocksPassage);
         }

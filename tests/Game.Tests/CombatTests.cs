@@ -347,4 +347,16 @@ public class CombatTests
         Assert.DoesNotContain("GAME CONTEXT", fear);
         Assert.Contains(hp, LastScreen(output));
     }
+
+    /// <summary>Two Entangles on the goblin let it by together; once both have run out it blocks its passage again, so no
+    /// tile goes behind it.</summary>
+    [Fact]
+    public void ACreatureBlocksItsPassageAgainWhenTheLastOfTwoEntanglesRunsOut()
+    {
+        string output = Play("DRUID", "ENTANGLE ENTANGLE MEDITATION MEDITATION MEDITATION", SideLair + Retreat + "click EncounterGoblin\nwait 1\n"
+            + "drag ENTANGLE EncounterGoblin\nwait 1\ndrag ENTANGLE EncounterGoblin\nwait 1\ndrag MEDITATION Run\nwait 2\ndrag MEDITATION Run\nwait 2\n"
+            + "drag TileCard_Crossing Cell_0_0\nwait 2\n");
+
+        Assert.Contains("[log] GAME MANAGER : Turn 4 starts\n[log] CARD PLAY : TileCard_Crossing cannot be placed at (0,0,N)", output);
+    }
 }

@@ -575,6 +575,17 @@ namespace Cards
                 ConsumeCard();
             }
         }
+
+        /// <summary>
+        /// Consumes the card at the cost its play actually paid, once its interaction has completed.
+        /// </summary>
+        public void ConsumeCardOnInteractionComplete(int castCost)
+        {
+            if (!_consumeOnPlay)
+            {
+                ConsumeCard(castCost);
+            }
+        }
         protected void ConsumeCard()
         {
             ConsumeCard(_pointCost);

@@ -223,7 +223,7 @@ namespace Combat
             {
                 playerSpellCard.Play();
             }
-            card.ConsumeCardOnInteractionComplete();
+            card.ConsumeCardOnInteractionComplete(castCost);
             Debug.Log($"COMBAT : {card.CardId} played for {castCost}");
 
             if (_combatIsOngoing)

@@ -246,19 +246,19 @@ namespace DecksOfCards
                     continue;
                 }
 
-                if (!cardTag.HasValue || topCardDefinition.CardTag.HasFlag(cardTag.Value))
+                if (topCardDefinition != null && (!cardTag.HasValue || topCardDefinition.CardTag.HasFlag(cardTag.Value)))
                 {
                     // A card is accepted only if it also passes the per-hand and exhaust limits.
                     // Otherwise the next attempt draws again.
-                    if (topCardDefinition != null && CardIsAllowed(topCardDefinition))
+                    if (CardIsAllowed(topCardDefinition))
                     {
                         break;
                     }
                 }
+                topCardDefinition = null;
             }
 
-            // Null when the last attempt drew nothing or ended on a tarot that was put back or not
-            // created.
+            // Null when no attempt drew a card that the hand takes.
             if (topCardDefinition == null)
             {
                 Debug.LogWarning("PLAYER DECK MANAGER : No card definition found for the top card after max iterations");

@@ -84,6 +84,8 @@ public class CombatTests
     [InlineData("WITCH", "AGONY", "", "BuffGlobalManager : Registering Buff_agony(Clone)", "EncounterGoblin: [button]\nBubble1: Agony 3", "AP: AP 2/3")]
     [InlineData("ADVENTURER", "EARLY_STRIKE", "STAFF_SWIPE", "COMBAT : Goblin takes 1 PHYSICAL damage from CARDS (HP 6 -> 5)\n"
         + "[log] CombatSpellDrawCard : Casting spell to draw card with tag COMBO", "STAFF_SWIPE#2: [button]", "AP: AP 3/3")]
+    [InlineData("WITCH", "SHADOW_SLASH", "", "PLAYER DECK MANAGER : No card definition found for the top card after max iterations", "Creature/HP: HP 4",
+        "AP: AP 1/3")]
     public void EachKindOfCombatSpellDroppedOnTheCreatureCastsAndPays(string hero, string card, string other, string effect, string shown, string ap)
     {
         string deck = $"{card} {(other == "" ? "BLOOD_PACT" : other)} MINOR_HEALING BAMBOO_SNACK NATURE_SHIELD";

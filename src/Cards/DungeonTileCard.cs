@@ -45,7 +45,10 @@ namespace Cards
             // The tile must be spawned before icons are added, since the icons are read from the
             // spawned tile's encounters and doors.
             InstantiateDungeonTile(dungeonTileCardDefinition);
-            AddEncounterIcons();
+            if (_dungeonTileController != null)
+            {
+                AddEncounterIcons();
+            }
             _dungeonTilePrefab = dungeonTileCardDefinition.DungeonTilePrefab;
         }
 

@@ -29,6 +29,7 @@ namespace DecksOfCards
             if (!cardObject.TryGetComponent(out Cards.CardController cardController))
             {
                 Debug.LogError("CARD_MANAGER : Missing CardController component");
+                _spawnedCards.Remove(cardObject);
                 Destroy(cardObject);
                 return null;
             }

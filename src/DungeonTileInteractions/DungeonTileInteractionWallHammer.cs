@@ -47,7 +47,7 @@ namespace DungeonTileInteractions
 			if (dungeonTileSideConnection.IsSideConnection)
 				return true;
 
-			return true;
+			return false;
 		}
 
 		public override void ActivateAction(GameObject interactableObject)

@@ -29,6 +29,10 @@ namespace DungeonTiles
 
             // Encounters, then rooms, then doors. The restore path keeps the same order.
             var dungeonTileController = InstantiateDungeonTile(dungeonTilePrefab, parentTranform);
+            if (dungeonTileController == null)
+            {
+                return null;
+            }
             dungeonTileController.SpawnEncounters();
             dungeonTileController.InitRooms();
             dungeonTileController.SpawnRandomDoors();

@@ -28,10 +28,10 @@ namespace Encounters
 
         public static EncounterController SpawnEncounter(EncounterDefinition encounterDefinition, Transform transform)
         {
-            // The spawn is parented under the definition's spawner object. First() throws if the
+            // The spawn is parented under the given transform. First() throws if the
             // prefab root has no EncounterController.
             var controller = GameObject.Instantiate(encounterDefinition.EncounterControllerPrefab,
-                encounterDefinition.EncounterSpawnerObject.transform).GetComponents<EncounterController>().First();
+                transform).GetComponents<EncounterController>().First();
             controller.Initialize(encounterDefinition);
             return controller;
         }

@@ -19,7 +19,8 @@ namespace Buffs.BuffBehaviours
 
         private void OnBeforePlayerTakeDamage(BeforePlayerTakeDamageEvent eventData)
         {
-            if (_hasAbsorbedDamage)
+            // A hit of no damage leaves the shield up.
+            if (_hasAbsorbedDamage || eventData.Damage.Amount <= 0)
             {
                 return;
             }

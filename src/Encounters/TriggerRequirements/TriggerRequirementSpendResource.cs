@@ -59,7 +59,8 @@ namespace Encounters.TriggerRequirements
             // resource label.
             GlobalManager.LocalizationManager.SetGlobalVariable("picked_item", _resourceString);
 
-            string _popUpMessage = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey, "missing_amount", resourceReference.Amount, resourceReference.Amount);
+            string _popUpMessage = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey, "missing_amount",
+                resourceReference.Amount - GlobalManager.GameContext.PlayerInstance.GetResource(resourceReference.ResourceType), resourceReference.Amount);
             SpawnFailFeedback(_encounterController, _popUpMessage);
 
             Debug.Log("TRIGGER REQUIREMENT : Unable to trigger encounter. Missing required resource : " + resourceReference.ResourceType + " x" + resourceReference.Amount + " : " + _popUpMessage);

@@ -26,6 +26,14 @@ namespace Sound
             GameEventDispatcher.OnPlayerHandReset += PlayPlayerCardHandResetSound;
         }
 
+        private void OnDestroy()
+        {
+            GameEventDispatcher.OnDungeonTileRotation -= PlayDungeonTileRatationSound;
+            GameEventDispatcher.OnDungeonTileMoved -= PlayDungeonTileMovedSound;
+            GameEventDispatcher.OnDungeonTilePlaced -= PlayDungeonTilePlacedSound;
+            GameEventDispatcher.OnPlayerHandReset -= PlayPlayerCardHandResetSound;
+        }
+
         public void PlayDungeonTileRatationSound(DungeonTileRotationEvent eventData)
         {
             // An unset cue is skipped by SoundPlayer.Play, so an empty field simply stays silent.

@@ -19,6 +19,11 @@ namespace UI
             GameEventDispatcher.OnTurnStart += OnTurnStartEvent;
         }
 
+        private void OnDestroy()
+        {
+            GameEventDispatcher.OnTurnStart -= OnTurnStartEvent;
+        }
+
         private void OnEnable()
         {
             UpdateDungeonDeepText();

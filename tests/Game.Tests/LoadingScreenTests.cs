@@ -44,11 +44,13 @@ public class LoadingScreenTests
         Directory.CreateDirectory(updates);
         File.WriteAllText(Path.Combine(updates, "old_installer.exe"), "x");
 
-        // A second campaign reloads the game scene: its destroyed objects leave the static events.
-        string output = GamePlayer.Play(data, GamePlayer.NameGuild("A")
-            + "click LeaveCampaign\nwait 1\nclick NewCampaign\nwait 2\n");
+        // A second campaign reloads the game scene: its destroyed objects leave the static events. The run's sound board
+        // and depth widget leave them on their own.
+        string output = GamePlayer.Play(data, GamePlayer.NameGuild("A") + "click Dungeons\nwait 1\nclick Dungeon_crypt\nwait 1\n"
+            + "click Menu\nclick Leave\nwait 1\nclick Back\nwait 1\nclick LeaveCampaign\nwait 1\nclick NewCampaign\nwait 2\n");
 
         Assert.Empty(Directory.GetFiles(updates));
         Assert.Matches(@"\[log\] STATIC_EVENT_SWEEPER : \d+ dead subscriber\(s\) removed after unloading DungeonScene: .*GameEventDispatcher\.On", output);
+        Assert.DoesNotMatch(@"STATIC_EVENT_SWEEPER : .*(SoundBoard|DungeonDeepWidget)", output);
     }
 }

@@ -27,7 +27,7 @@ namespace UI
         void Start()
         {
             _current = _imageA;
-            SetAlpha(_current, _defaultFadeTime);
+            SetAlpha(_current, _defaultTransparency);
 
             _next = _imageB;
             SetAlpha(_next, 0f);
@@ -90,6 +90,10 @@ namespace UI
             // we intend to do a fade, or whatever transition
             if (_transitionRoutine != null)
                 StopCoroutine(_transitionRoutine);
+            // The image showing more, as a half-faded incoming one, stays and fades out; the other
+            // takes the new sprite.
+            if (_next.color.a >= _current.color.a)
+                SwapImages();
             // Defaults are resolved here, not earlier, so the already-current check above also
             // treats a negative value as the default transparency.
             if (request.Transparency < 0f)
@@ -112,15 +116,17 @@ namespace UI
             LogDebug("Starting transition routine. Duration : " + fadeTime);
             _next.sprite = sprite;
             SetAlpha(_next, 0f);
+            // _current fades out from the alpha it shows now, not from the target, which is 0 for black.
+            float from = _current.color.a;
 
             float t = 0f;
             while (t < fadeTime)
             {
                 t += Time.deltaTime;
-                // Worked example: target 0.3 with fade 0.1 s. After 0.05 s, normalized is 0.15, so
-                // current and next are both at 0.15.
+                // Worked example: target 0.3 with fade 0.1 s, current from 0.3. After 0.05 s, normalized
+                // is 0.15, so current and next are both at 0.15.
                 float normalized = fadeTime <= 0 ? _targetTransparency : t / fadeTime * _targetTransparency;
-                SetAlpha(_current, _targetTransparency - normalized);
+                SetAlpha(_current, from - t / fadeTime * from);
                 SetAlpha(_next, normalized);
                 yield return null;
             }

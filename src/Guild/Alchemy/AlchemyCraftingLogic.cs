@@ -262,15 +262,15 @@ namespace Guild.Alchemy
             return true;
         }
 
-        // Pays ingredients first, then deposits the outcome. Nothing refunds — keep outcomes terminal.
+        // Pays ingredients first, then deposits the outcome. Only a failed payment puts back what it
+        // spent; a craft never refunds — keep outcomes terminal.
         public bool TryCraft(RecipeDefinition recipe)
         {
-            if (!CanCraft(recipe))
+            if (!CanCraft(recipe) || !ConsumeIngredients(recipe))
             {
                 return false;
             }
 
-            ConsumeIngredients(recipe);
             DepositOutcome(recipe);
             // Logs one craft, the outcome quantity and the XP spent. SpentXp reads recipe data, so
             // running it after consumption does not change the total.
@@ -336,18 +336,33 @@ namespace Guild.Alchemy
         }
 
         /// <summary>
-        /// Only called after CanCraft passed. A failed spend is logged, the loop goes on, and the
-        /// outcome is still deposited.
+        /// Only called after CanCraft passed, which weighs each entry alone, so entries of one item
+        /// can still ask for more than the vault holds. A failed spend puts back what was spent and
+        /// fails the craft.
         /// </summary>
-        private void ConsumeIngredients(RecipeDefinition recipe)
+        private bool ConsumeIngredients(RecipeDefinition recipe)
         {
+            var spent = new List<RecipeIngredient>();
             foreach (RecipeIngredient ingredient in recipe.Ingredients)
             {
+                // An entry with no item passed CanCraft with nothing to pay.
+                if (ingredient.Item == null)
+                {
+                    continue;
+                }
+
                 if (!GlobalManager.GuildLogic.SpendItem(ingredient.Item.Id, ingredient.Quantity))
                 {
                     Debug.LogError($"ALCHEMY : Failed to spend {ingredient.Quantity}x {ingredient.Item.name} while crafting {recipe.name}.", this);
+                    foreach (RecipeIngredient paid in spent)
+                    {
+                        GlobalManager.GuildLogic.RefundItem(paid.Item.Id, paid.Quantity);
+                    }
+                    return false;
                 }
+                spent.Add(ingredient);
             }
+            return true;
         }
 
         private void DepositOutcome(RecipeDefinition recipe)

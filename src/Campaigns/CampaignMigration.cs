@@ -183,8 +183,7 @@ namespace Campaigns
 
         private static void DeleteOriginals()
         {
-            FileManager.Delete(LegacyAccountFileName);
-
+            bool allDeleted = true;
             foreach (string snapshot in LegacySnapshotFiles().ToList())
             {
                 try
@@ -194,8 +193,15 @@ namespace Campaigns
                 }
                 catch (Exception exception)
                 {
+                    allDeleted = false;
                     Debug.LogError($"CAMPAIGN_MIGRATION : failed to delete {snapshot}: {exception}");
                 }
+            }
+
+            // The old account file goes last: while it stays, the next boot finishes the cleanup.
+            if (allDeleted)
+            {
+                FileManager.Delete(LegacyAccountFileName);
             }
         }
 

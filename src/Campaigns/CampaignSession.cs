@@ -183,8 +183,11 @@ namespace Campaigns
         static bool ReplaceDeprecated(string campaignId, int slot)
         {
             Debug.Log($"CAMPAIGN : {campaignId} has an incompatible save and is replaced by a new campaign in slot {slot}.");
-            // The campaign is never current here, so this Delete does not reload the scene.
-            Delete(campaignId);
+            // The campaign is never current here, so this Delete does not reload the scene. A save
+            // that cannot be deleted keeps its slot.
+            if (!Delete(campaignId))
+                return false;
+
             return CreateAndOpen(slot);
         }
 

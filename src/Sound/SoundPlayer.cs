@@ -310,6 +310,8 @@ namespace Sound
 
         private Voice TakeFreeVoice()
         {
+            // A pause lifted this frame, before Update ran, shifts the voices' ends here first.
+            TrackGlobalPause();
             // While the listener is paused the voices' ends have not been shifted yet, so none counts as free.
             if (!AudioListener.pause)
             {

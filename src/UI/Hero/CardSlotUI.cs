@@ -24,6 +24,8 @@ namespace UI.Hero
         protected int _pointCost;
         public int PointCost => _pointCost;
         protected bool _hpAsCost;
+        // The sprite SetIllustrationTexture made last, destroyed when the next one replaces it.
+        private Sprite _illustrationSprite;
 
         /// <summary>
         /// Expects a non-null definition with a non-null illustration.
@@ -63,8 +65,9 @@ namespace UI.Hero
         public void SetIllustrationTexture(Texture2D illustrationTexture)
         {
             // Creates a new sprite over the whole texture on every call, with its pivot at the
-            // centre.
-            _illustrationImage.sprite = Sprite.Create(
+            // centre, and destroys the one it made before.
+            Destroy(_illustrationSprite);
+            _illustrationImage.sprite = _illustrationSprite = Sprite.Create(
                 illustrationTexture,
                 new Rect(0, 0, illustrationTexture.width, illustrationTexture.height),
                 new Vector2(0.5f, 0.5f)

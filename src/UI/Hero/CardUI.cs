@@ -53,6 +53,9 @@ namespace UI.Hero
         /// </summary>
         private Locale _textLocale;
         protected bool _isVisualEnabled = true;
+        // The sprites the two Set...Texture methods made last, destroyed when the next ones replace them.
+        private Sprite _illustrationSprite;
+        private Sprite _bodySprite;
 
         /// <summary>Definition behind the card, exposed so a tarot preview can reuse it.</summary>
         public CardDefinition Definition => _definition;
@@ -276,13 +279,16 @@ namespace UI.Hero
 
         public void SetIllustrationTexture(Texture2D illustrationTexture)
         {
-            // Creates a new sprite over the whole texture on every call. A null texture throws.
-            _illustrationImage.sprite = Sprite.Create(illustrationTexture, new Rect(0, 0, illustrationTexture.width, illustrationTexture.height), new Vector2(0.5f, 0.5f));
+            // Creates a new sprite over the whole texture on every call and destroys the one it made
+            // before. A null texture throws.
+            Destroy(_illustrationSprite);
+            _illustrationImage.sprite = _illustrationSprite = Sprite.Create(illustrationTexture, new Rect(0, 0, illustrationTexture.width, illustrationTexture.height), new Vector2(0.5f, 0.5f));
         }
 
         public void SetBodyIllustrationTexture(Texture2D illustrationTexture)
         {
-            _bodyImage.sprite = Sprite.Create(illustrationTexture, new Rect(0, 0, illustrationTexture.width, illustrationTexture.height), new Vector2(0.5f, 0.5f));
+            Destroy(_bodySprite);
+            _bodyImage.sprite = _bodySprite = Sprite.Create(illustrationTexture, new Rect(0, 0, illustrationTexture.width, illustrationTexture.height), new Vector2(0.5f, 0.5f));
         }
 
         public void SetPointCost(int pointCost)

@@ -569,11 +569,7 @@ namespace Cards
         /// </summary>
         public void ConsumeCardOnInteractionComplete()
         {
-            // The same flag decides both consume paths, so exactly one of them consumes the card.
-            if (!_consumeOnPlay)
-            {
-                ConsumeCard();
-            }
+            ConsumeCardOnInteractionComplete(_pointCost);
         }
 
         /// <summary>
@@ -581,16 +577,12 @@ namespace Cards
         /// </summary>
         public void ConsumeCardOnInteractionComplete(int castCost)
         {
+            // The same flag decides both consume paths, so exactly one of them consumes the card.
             if (!_consumeOnPlay)
             {
                 ConsumeCard(castCost);
             }
         }
-        protected void ConsumeCard()
-        {
-            ConsumeCard(_pointCost);
-        }
-
         protected void ConsumeCard(int castCost)
         {
             // The cost is paid before PlayedCardEvent is raised, so listeners see the resources

@@ -142,7 +142,7 @@ namespace Dungeon
                         Destroy(tile.gameObject);
                         continue;
                     }
-                    _dungeonGrid.ChangePositionPosition(x, y, x, y - shift);
+                    _dungeonGrid.ChangePosition(x, y, x, y - shift);
                     tile.transform.localPosition = CellPosition(new GridPosition(x, y - shift));
                     tile.name = "Tile_" + x + "_" + (y - shift);
                 }

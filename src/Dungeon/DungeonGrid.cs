@@ -49,12 +49,12 @@ namespace Dungeon
         /// <summary>
         /// Moves the tile of a cell to another cell (an infinite dungeon shifting its board); the tile keeps its rotation.
         /// </summary>
-        public void ChangePositionPosition(int previousX, int previousY, int newX, int NewY)
+        public void ChangePosition(int previousX, int previousY, int newX, int newY)
         {
             DungeonTileController tile = _tiles[previousX, previousY];
             _tiles[previousX, previousY] = null;
-            _tiles[newX, NewY] = tile;
-            tile.SetPosition(new TilePosition(newX, NewY, tile.Position.Rotation));
+            _tiles[newX, newY] = tile;
+            tile.SetPosition(new TilePosition(newX, newY, tile.Position.Rotation));
         }
     }
 }

@@ -11,6 +11,6 @@ namespace Dungeon
         /// </summary>
         public T this[int x, int y] { get; set; }
         public GameObject GetGameObject(int x, int y);
-        public void ChangePositionPosition(int previousX, int previousY, int newX, int NewY);
+        public void ChangePosition(int previousX, int previousY, int newX, int newY);
     }
 }

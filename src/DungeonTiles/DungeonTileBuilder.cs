@@ -19,7 +19,7 @@ namespace DungeonTiles
             _dungeonTileset = dungeonTileSet;
         }
 
-        public DungeonTileController BuildDungeonTile(GameObject dungeonTilePrefab, Transform parentTranform)
+        public DungeonTileController BuildDungeonTile(GameObject dungeonTilePrefab, Transform parentTransform)
         {
             if (_dungeonTileset == null)
             {
@@ -28,7 +28,7 @@ namespace DungeonTiles
             }
 
             // Encounters, then rooms, then doors. The restore path keeps the same order.
-            var dungeonTileController = InstantiateDungeonTile(dungeonTilePrefab, parentTranform);
+            var dungeonTileController = InstantiateDungeonTile(dungeonTilePrefab, parentTransform);
             if (dungeonTileController == null)
             {
                 return null;
@@ -83,13 +83,13 @@ namespace DungeonTiles
             var dungeonTileRoomArray = tileController.GetRoomArray();
             foreach(var room in dungeonTileRoomArray)
             {
-                Transform roomGameObject = room.RenderObject.transform;
+                Transform renderTransform = room.RenderObject.transform;
                 // This walks backwards from the starting child count. Replacements are appended to
                 // the same room, so they sit past that range and are never revisited.
-                for(int i=roomGameObject.childCount-1; i>=0; i--)
+                for(int i=renderTransform.childCount-1; i>=0; i--)
                 {
-                    Transform child = roomGameObject.GetChild(i);
-                    var replacement = ReplaceBaseElementWithTileset(child.gameObject, roomGameObject);
+                    Transform child = renderTransform.GetChild(i);
+                    var replacement = ReplaceBaseElementWithTileset(child.gameObject, renderTransform);
                     if (replacement != null)
                     {
                         // The placeholder is hidden at once, since Destroy only removes it one
@@ -98,9 +98,9 @@ namespace DungeonTiles
                         obsolete.Add(child.gameObject);
                     }
                 }
-                foreach(var go in obsolete)
+                foreach(var obsoleteObject in obsolete)
                 {
-                    Object.Destroy(go, 1.0f);
+                    Object.Destroy(obsoleteObject, 1.0f);
                 }
             }
         }
@@ -119,17 +119,17 @@ namespace DungeonTiles
             }
 
             // The static tileset must be set before this is called.
-            var newTile = GameObject.Instantiate(_dungeonTileset.GetPrefabByType(elementType.Type), parentTransform);
-             newTile.transform.position = elementTransform.position;
-            newTile.transform.rotation = elementTransform.rotation;
+            var newElement = GameObject.Instantiate(_dungeonTileset.GetPrefabByType(elementType.Type), parentTransform);
+             newElement.transform.position = elementTransform.position;
+            newElement.transform.rotation = elementTransform.rotation;
             // Copying localScale directly is valid because the replacement shares the
             // placeholder's parent.
-            newTile.transform.localScale = elementTransform.localScale;
-            newTile.name = elementTransform.name;
+            newElement.transform.localScale = elementTransform.localScale;
+            newElement.name = elementTransform.name;
             // A placeholder that was inactive yields an inactive replacement.
-            newTile.SetActive(placeholder.activeSelf);
+            newElement.SetActive(placeholder.activeSelf);
 
-            if (newTile.TryGetComponent(out DungeonTileElementBuilderController elementBuilderController))
+            if (newElement.TryGetComponent(out DungeonTileElementBuilderController elementBuilderController))
             {
                 // Build runs after the pose and active state are copied.
                 elementBuilderController.Build();
@@ -139,12 +139,12 @@ namespace DungeonTiles
             // piece has the component.
             if (elementTransform.TryGetComponent(out DungeonTileInternalConnection connection)
                 && connection.IsInternalConnection
-                && newTile.TryGetComponent(out DungeonTileInternalConnection newConnection))
+                && newElement.TryGetComponent(out DungeonTileInternalConnection newConnection))
             {
                 newConnection.Import(connection);
             }
 
-            return newTile;
+            return newElement;
         }
     }
 }

@@ -85,9 +85,9 @@ namespace DungeonTileInteractions
 			doorController.SetParentDungeonTileRoom(dungeonTileRoom);
 
 			// Only real door controllers are registered with the tile.
-			if (doorController is EncounterControllerDoor doorControllerDoor)
+			if (doorController is EncounterControllerDoor door)
 			{
-				dungeonTileController.RegisterDoor(doorControllerDoor);
+				dungeonTileController.RegisterDoor(door);
 			}
 
 			if (doorController.TryGetComponent(out DungeonTileSideConnection doorSideConnection))

@@ -38,10 +38,10 @@ namespace DungeonTileInteractions
 				return false;
 
 			// A side wired as a definitive wall on its tile can never be opened.
-			DungeonTileController myController = interactableObject.GetComponentInParent<DungeonTileController>();
+			DungeonTileController wallTile = interactableObject.GetComponentInParent<DungeonTileController>();
 			// RelativeDefinitiveWalls is a bitmask; any overlap with this wall's side refuses it.
-			if (myController != null
-				&& ((myController.GetComponent<SideConnectionProcessMask>().RelativeDefinitiveWalls & dungeonTileSideConnection.RelativeConnectionSide) != 0))
+			if (wallTile != null
+				&& ((wallTile.GetComponent<SideConnectionProcessMask>().RelativeDefinitiveWalls & dungeonTileSideConnection.RelativeConnectionSide) != 0))
 				return false; // always-wall side - do NOT treat as doorway
 
 			if (dungeonTileSideConnection.IsSideConnection)

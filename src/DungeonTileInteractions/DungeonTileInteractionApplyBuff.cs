@@ -47,11 +47,9 @@ namespace DungeonTileInteractions
 				return false;
 
 			// One valid combat encounter anywhere in the block is enough to accept the tile.
-			List<DungeonTileController> tiles = DungeonTileHelper.Get3x3TileBlock(dungeonTileController);
-			foreach (DungeonTileController tile in tiles)
+			foreach (DungeonTileController tile in DungeonTileHelper.Get3x3TileBlock(dungeonTileController))
 			{
-				List<EncounterController> encounters = tile.GetEncounterControllers();
-				foreach (EncounterController encounter in encounters)
+				foreach (EncounterController encounter in tile.GetEncounterControllers())
 				{
 					if (encounter is EncounterControllerCombat combat && IsValidTarget(combat))
 						return true;

@@ -37,8 +37,7 @@ namespace DungeonTileInteractions
 
 			// Only the centre tile's own encounters count for acceptance, although
 			// StartInteraction opens the whole 3x3 block to clicks.
-			List<EncounterController> encounters = dungeonTileController.GetEncounterControllers();
-			foreach (EncounterController encounter in encounters)
+			foreach (EncounterController encounter in dungeonTileController.GetEncounterControllers())
 			{
 				if (IsLiveTrap(encounter))
 					return true;

@@ -27,21 +27,21 @@ namespace Encounters.TriggerRequirements
             var encounterGameEntity = encounterController.EncounterGameEntity;
             // A single unachieved objective refuses the trigger. Only the first one found is
             // reported in the popup and the log.
-            foreach (var objectiveItemPair in objectiveSystem.GetObjectiveList())
+            foreach (var objective in objectiveSystem.GetObjectiveList())
             {
                 // Null entries are skipped, not treated as unmet.
-                if ((objectiveItemPair == null))
+                if ((objective == null))
                 {
                     continue;
                 }
                 // Skip the encounter objective that matches this encounter itself.
-                if (objectiveItemPair is Game.Objective.GameObjectiveEncounterBase ownObjective && ownObjective.Matches(encounterGameEntity))
+                if (objective is Game.Objective.GameObjectiveEncounterBase ownObjective && ownObjective.Matches(encounterGameEntity))
                 {
                     continue;
                 }
-                if (!objectiveItemPair.Achived())
+                if (!objective.Achived())
                 {
-                    RefuseTrigger(encounterController, objectiveItemPair); 
+                    RefuseTrigger(encounterController, objective); 
                     return false;
                 }
             }
@@ -54,8 +54,8 @@ namespace Encounters.TriggerRequirements
         {
             // The popup comes from one fixed key, so players see the same text whichever objective
             // is outstanding.
-            string _popUpMessage = Managers.GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey);
-            SpawnFailFeedback(encounterController, _popUpMessage);
+            string popUpMessage = Managers.GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey);
+            SpawnFailFeedback(encounterController, popUpMessage);
 
             Debug.Log("TRIGGER REQUIREMENT : Unable to trigger encounter " + encounterController.name + ". Objective still outstanding : " + outstandingObjective.name);
         }

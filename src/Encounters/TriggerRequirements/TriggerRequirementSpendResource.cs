@@ -54,16 +54,16 @@ namespace Encounters.TriggerRequirements
         #region Private Method        
         private void SpawnMissingRequirementsGameEvent(GameEntities.ResourceReference resourceReference)
         {
-            string _resourceString = Stats.GlobalLabels.GetTranslatedLabel(resourceReference.ResourceType, resourceReference.Amount);
+            string resourceLabel = Stats.GlobalLabels.GetTranslatedLabel(resourceReference.ResourceType, resourceReference.Amount);
             // The global variable is set before the lookup so the localized string can embed the
             // resource label.
-            GlobalManager.LocalizationManager.SetGlobalVariable("picked_item", _resourceString);
+            GlobalManager.LocalizationManager.SetGlobalVariable("picked_item", resourceLabel);
 
-            string _popUpMessage = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey, "missing_amount",
+            string popUpMessage = GlobalManager.LocalizationManager.GetLocalizedStringOrDefault(_popUpMessageKey, "missing_amount",
                 resourceReference.Amount - GlobalManager.GameContext.PlayerInstance.GetResource(resourceReference.ResourceType), resourceReference.Amount);
-            SpawnFailFeedback(_encounterController, _popUpMessage);
+            SpawnFailFeedback(_encounterController, popUpMessage);
 
-            Debug.Log("TRIGGER REQUIREMENT : Unable to trigger encounter. Missing required resource : " + resourceReference.ResourceType + " x" + resourceReference.Amount + " : " + _popUpMessage);
+            Debug.Log("TRIGGER REQUIREMENT : Unable to trigger encounter. Missing required resource : " + resourceReference.ResourceType + " x" + resourceReference.Amount + " : " + popUpMessage);
         }
         #endregion
     }

@@ -10,7 +10,7 @@ namespace Encounters.EncounterInteractions
     public abstract class EncounterInteraction : MonoBehaviour
     {
         /// <summary>
-        /// The shown implementations use the player in Activate without a null check, so gate with
+        /// The heal and action point interactions use the player in Activate without a null check, so gate with
         /// CanActivate first.
         /// </summary>
         public abstract bool CanActivate();

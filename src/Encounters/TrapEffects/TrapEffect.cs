@@ -7,7 +7,7 @@ namespace Encounters.TrapEffects
     public abstract class TrapEffect : MonoBehaviour
     {
         /// <summary>
-        /// The shown effect logs and returns when misconfigured instead of throwing.
+        /// TrapEffectApplyPlayerBuff logs and returns when misconfigured instead of throwing.
         /// </summary>
         public abstract void Apply(EncounterControllerTrap trap);
     }

@@ -58,7 +58,7 @@ namespace GameEntities
             UpdateHealthNumber(newHpValue);
         }
 
-        public void SubtractCombatCost(int damageValue)
+        public void SubtractCombatCost(int costValue)
         {
 
         }

@@ -23,7 +23,7 @@ namespace DungeonTiles
         {
             if (_dungeonTileset == null)
             {
-                Debug.LogError("DUNGEON TILE BUILDER : Tilset not set");
+                Debug.LogError("DUNGEON TILE BUILDER : Tileset not set");
                 return null;
             }
 
@@ -45,7 +45,7 @@ namespace DungeonTiles
         {
             if (_dungeonTileset == null)
             {
-                Debug.LogError("DUNGEON TILE BUILDER : Tilset not set");
+                Debug.LogError("DUNGEON TILE BUILDER : Tileset not set");
                 return null;
             }
 
@@ -67,7 +67,7 @@ namespace DungeonTiles
             var objectBuilt = GameObject.Instantiate(dungeonTilePrefab, parentTransform, true);
             if (!objectBuilt.TryGetComponent(out DungeonTileController dungeonTileController))
             {
-                Debug.LogError("DungeonBoardController : Missing DungeonTileController component : " + objectBuilt.name);
+                Debug.LogError("DUNGEON TILE BUILDER : Missing DungeonTileController component : " + objectBuilt.name);
                 // A prefab without a DungeonTileController is destroyed, and the caller gets null.
                 Object.Destroy(objectBuilt);
                 return null;

@@ -20,7 +20,7 @@ namespace Sound
         {
             // Only board events are subscribed here. The hover sound comes from EventTrigger
             // wiring instead.
-            GameEventDispatcher.OnDungeonTileRotation += PlayDungeonTileRatationSound;
+            GameEventDispatcher.OnDungeonTileRotation += PlayDungeonTileRotationSound;
             GameEventDispatcher.OnDungeonTileMoved += PlayDungeonTileMovedSound;
             GameEventDispatcher.OnDungeonTilePlaced += PlayDungeonTilePlacedSound;
             GameEventDispatcher.OnPlayerHandReset += PlayPlayerCardHandResetSound;
@@ -28,13 +28,13 @@ namespace Sound
 
         private void OnDestroy()
         {
-            GameEventDispatcher.OnDungeonTileRotation -= PlayDungeonTileRatationSound;
+            GameEventDispatcher.OnDungeonTileRotation -= PlayDungeonTileRotationSound;
             GameEventDispatcher.OnDungeonTileMoved -= PlayDungeonTileMovedSound;
             GameEventDispatcher.OnDungeonTilePlaced -= PlayDungeonTilePlacedSound;
             GameEventDispatcher.OnPlayerHandReset -= PlayPlayerCardHandResetSound;
         }
 
-        public void PlayDungeonTileRatationSound(DungeonTileRotationEvent eventData)
+        public void PlayDungeonTileRotationSound(DungeonTileRotationEvent eventData)
         {
             // An unset cue is skipped by SoundPlayer.Play, so an empty field simply stays silent.
             SoundPlayer.Play(_dungeonTileRotationCue, this);

@@ -35,7 +35,7 @@ namespace UI.Buffs
 
             // Only replaced when the buff supplies one; otherwise the spawner keeps what it has.
             if (buffUiData.DamageNumberPrefab != null)
-                _damageNumberSpawner.SetDamageNumberPreafb(buffUiData.DamageNumberPrefab);
+                _damageNumberSpawner.SetDamageNumberPrefab(buffUiData.DamageNumberPrefab);
 
             // Fills the duration bar straight away instead of waiting for the panel's next
             // FixedUpdate.

@@ -46,7 +46,7 @@ namespace UI.Hero
         protected int _maxPerDeck;
         protected bool _explainsKeywords;
         private bool _hovered;
-        protected bool _registerdToEvents;
+        protected bool _registeredToEvents;
         /// <summary>
         /// Locale the texts were last written in. OnEnable compares against it because language
         /// events are missed while disabled.
@@ -127,10 +127,10 @@ namespace UI.Hero
             GameEventDispatcher.OnLanguageChanged -= OnLanguageChanged;
             // The deck counter subscription is restored only by the next SetupByDefinition, not by
             // OnEnable.
-            if (_registerdToEvents)
+            if (_registeredToEvents)
             {
                 CardEvents.OnCardDeckCounterChange -= HandleCardDeckCountChange;
-                _registerdToEvents = false;
+                _registeredToEvents = false;
             }
         }
 
@@ -139,10 +139,10 @@ namespace UI.Hero
             // Repeats the OnDisable cleanup. Removing a delegate that is not subscribed has no
             // effect.
             GameEventDispatcher.OnLanguageChanged -= OnLanguageChanged;
-            if (_registerdToEvents)
+            if (_registeredToEvents)
             {
                 CardEvents.OnCardDeckCounterChange -= HandleCardDeckCountChange;
-                _registerdToEvents = false;
+                _registeredToEvents = false;
             }
         }
 
@@ -194,10 +194,10 @@ namespace UI.Hero
             ApplyDefinition(definition);
             // Deck cards explain their keywords; tarot previews override this to false.
             _explainsKeywords = true;
-            if (!_registerdToEvents)
+            if (!_registeredToEvents)
             {
                 CardEvents.OnCardDeckCounterChange += HandleCardDeckCountChange;
-                _registerdToEvents = true;
+                _registeredToEvents = true;
             }
             if (CardEvents.TryGetCardDeckCount(_cardId, out int cardAmount))
             {
@@ -210,10 +210,10 @@ namespace UI.Hero
         /// <summary>Display-only setup for a card instantiated from another card's definition (a tarot preview).</summary>
         public void SetupForDisplay(CardDefinition definition, bool explainsKeywords = true)
         {
-            if (_registerdToEvents)
+            if (_registeredToEvents)
             {
                 CardEvents.OnCardDeckCounterChange -= HandleCardDeckCountChange;
-                _registerdToEvents = false;
+                _registeredToEvents = false;
             }
             ApplyDefinition(definition);
             _explainsKeywords = explainsKeywords;

@@ -49,8 +49,8 @@ namespace UI.Buffs
                 rect.anchoredPosition = new Vector2(startX + i * (bubbleWidth + _spacing), 0f);
 
                 // Set alpha: passed turns (from the left) are faded
-                bool isPassed = i >= totalTurns - turnsRemaining;
-                SetBubbleAlpha(bubble, isPassed ? 1f : _passedAlpha);
+                bool isRemaining = i >= totalTurns - turnsRemaining;
+                SetBubbleAlpha(bubble, isRemaining ? 1f : _passedAlpha);
 
                 _spawnedBubbles.Add(bubble);
             }
@@ -58,9 +58,9 @@ namespace UI.Buffs
 
         private void SetBubbleAlpha(GameObject bubble, float alpha)
         {
-            CanvasGroup cg = bubble.GetComponent<CanvasGroup>();
-            if (cg == null) cg = bubble.AddComponent<CanvasGroup>();
-            cg.alpha = alpha;
+            CanvasGroup canvasGroup = bubble.GetComponent<CanvasGroup>();
+            if (canvasGroup == null) canvasGroup = bubble.AddComponent<CanvasGroup>();
+            canvasGroup.alpha = alpha;
         }
 
         private void ClearBubbles()

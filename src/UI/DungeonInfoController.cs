@@ -135,9 +135,9 @@ namespace UI
 
         private static string Localize(string key)
         {
-            LocalizationManager L = GlobalManager.LocalizationManager;
+            LocalizationManager localization = GlobalManager.LocalizationManager;
             // Falls back to the raw key when there is no localization manager.
-            return L != null ? L.GetLocalizedStringOrDefault(key) : key;
+            return localization != null ? localization.GetLocalizedStringOrDefault(key) : key;
         }
 
         public void SetupByGameData(GameSetupData gameSetupData)

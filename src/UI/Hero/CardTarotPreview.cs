@@ -365,12 +365,12 @@ namespace UI.Hero
             min = new Vector2(float.MaxValue, float.MaxValue);
             max = new Vector2(float.MinValue, float.MinValue);
             canvasMin = canvasMax = Vector2.zero;
-            Canvas rootCanvas = GetComponentInParent<Canvas>();
-            if (rootCanvas == null || count == 0)
+            Canvas canvas = GetComponentInParent<Canvas>();
+            if (canvas == null || count == 0)
             {
                 return false;
             }
-            ((RectTransform)rootCanvas.rootCanvas.transform).GetWorldCorners(_corners);
+            ((RectTransform)canvas.rootCanvas.transform).GetWorldCorners(_corners);
             canvasMin = _corners[0];
             canvasMax = _corners[2];
             for (int i = 0; i < count; i++)

@@ -22,7 +22,7 @@ namespace UI.Buffs
         [SerializeField] private string _name;
         [SerializeField] private string _description;
 
-        [Tooltip("Show this buff as a bubble above the encounter carrying it (Taiga #465). "
+        [Tooltip("Show this buff as a bubble above the encounter carrying it. "
                  + "Off by default. The player's buffs never show a bubble - they have the HUD "
                  + "buff panel.")]
         [SerializeField] private bool _showBubble;

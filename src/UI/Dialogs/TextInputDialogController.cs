@@ -65,7 +65,7 @@ namespace UI.Dialogs
         private GameContext _heldInteraction;
         private DungeonBoardMovement _heldBoardMovement;
 
-        // An optional acceptance check (Taiga #469): when set, confirm stays off until the
+        // An optional acceptance check: when set, confirm stays off until the
         // value passes it.
         private Func<string, bool> _accepts;
 
@@ -340,7 +340,7 @@ namespace UI.Dialogs
         /// Runs after the dialog is hidden and the game-locks released; may be null.
         /// </summary>
         public Action<string> OnConfirm;
-        /// <summary>Optional acceptance check (Taiga #469): Confirm stays off until the value
+        /// <summary>Optional acceptance check: Confirm stays off until the value
         /// passes it. Checked on every edit while the dialog is open. Null: anything non-empty.</summary>
         public Func<string, bool> Accepts;
         /// <summary>

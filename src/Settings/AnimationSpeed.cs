@@ -47,7 +47,7 @@ namespace Settings
 
             float factor;
             // Unset or unrecognised values fall to the default branch and use NormalSpeedFactor.
-            switch (SettingsService.Get("game.animation_speed"))
+            switch (SettingsService.Get(SettingsService.AnimationSpeedKey))
             {
                 case Fast: factor = config.FastSpeedFactor; break;
                 case VeryFast: factor = config.VeryFastSpeedFactor; break;

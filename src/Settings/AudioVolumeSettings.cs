@@ -95,7 +95,7 @@ namespace Settings
         private static void Refresh()
         {
             // Applied to AudioListener.volume, after the whole mixer. Unmuting always writes 1.
-            AudioListener.volume = !_focused && SettingsService.GetBool("audio.mute_unfocused")
+            AudioListener.volume = !_focused && SettingsService.GetBool(SettingsService.MuteUnfocusedKey)
                 ? 0f
                 : 1f;
         }

@@ -96,7 +96,7 @@ namespace Settings
 
         private static float CurrentScale()
         {
-            return Parse(SettingsService.Get("video.ui_scale"));
+            return Parse(SettingsService.Get(SettingsService.UiScaleKey));
         }
 
         private static float Parse(string value)

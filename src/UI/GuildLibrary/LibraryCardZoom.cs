@@ -33,7 +33,7 @@ namespace UI.GuildLibrary
 
         [Tooltip("While the keyword pop-up or the tarot is open, the screen under the zoom is darkened (UI.CardFocusLayer): only the zoom, its tarot and the pop-up stay above. Read each time the overlay comes up.")]
         [SerializeField] Color _focusOverlayColor = CardFocusLayer.DefaultColor;
-        [SerializeField][Min(0f)] float _focusFadeSeconds = 0.1f;
+        [SerializeField][Min(0f)] float _focusFadeSeconds = CardFocusLayer.DefaultFadeSeconds;
 
         CardTarotPreview _tarotPreviewView;
         CardFocusLayer _focusLayer;

@@ -36,7 +36,7 @@ namespace UI.Hero
         private Color _focusOverlayColor = CardFocusLayer.DefaultColor;
 
         [SerializeField, Min(0.0f)]
-        private float _focusFadeSeconds = 0.10f;
+        private float _focusFadeSeconds = CardFocusLayer.DefaultFadeSeconds;
 
         private CardTarotPreview _tarotPreviewView;
         private TooltipController _keywordPopUpPresenter;

@@ -25,14 +25,14 @@ namespace Renrotia
             SwitchTo(index);
         }
 
-        void SwitchTo(int _index)
+        void SwitchTo(int shownIndex)
         {
             for(int i=0; i<list.Count; ++i)
             {
                 // Exactly the chosen object is active; all others are hidden.
-                list[i].SetActive(i == _index);
+                list[i].SetActive(i == shownIndex);
             }
-            outputName?.Invoke(list[_index].name);
+            outputName?.Invoke(list[shownIndex].name);
         }
 
         public void Awake()

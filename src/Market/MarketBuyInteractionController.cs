@@ -24,14 +24,14 @@ namespace Market
         /// </summary>
         public override bool TryGetUnitPrice(ItemDefinition item, out int unitPrice)
         {
-            MarketManager _market = Market;
-            if (_market == null)
+            MarketManager market = Market;
+            if (market == null)
             {
                 unitPrice = 0;
                 return false;
             }
 
-            return _market.TryGetBuyPrice(item, out unitPrice);
+            return market.TryGetBuyPrice(item, out unitPrice);
         }
 
         /// <summary>

@@ -61,9 +61,9 @@ namespace Market
         /// </summary>
         public void OnSlotClicked(int slotIndex)
         {
-            MarketManager _market = Market;
-            ItemContainer _container = Container;
-            if (_market == null || _container == null)
+            MarketManager market = Market;
+            ItemContainer container = Container;
+            if (market == null || container == null)
             {
                 Debug.LogWarning("MARKET : "
                     + GetType().Name + " has no market or container to act on.", this);
@@ -71,41 +71,41 @@ namespace Market
             }
 
             // Out-of-range indices are ignored without a log.
-            if (slotIndex < 0 || slotIndex >= _container.SlotCount)
+            if (slotIndex < 0 || slotIndex >= container.SlotCount)
             {
                 return;
             }
 
-            ItemSlot _slot = _container.GetSlot(slotIndex);
-            if (_slot.IsEmpty)
+            ItemSlot slot = container.GetSlot(slotIndex);
+            if (slot.IsEmpty)
             {
                 return;
             }
 
-            ItemDefinition _definition = _slot.Stack.definition;
-            int _unitPrice;
+            ItemDefinition definition = slot.Stack.definition;
+            int unitPrice;
             // The subclass picks the price side; false means the item cannot be traded in this
             // direction.
-            if (!TryGetUnitPrice(_definition, out _unitPrice))
+            if (!TryGetUnitPrice(definition, out unitPrice))
             {
-                Debug.Log("MARKET : Cannot " + Verb + " " + _definition.name + ", it has no price.", this);
+                Debug.Log("MARKET : Cannot " + Verb + " " + definition.name + ", it has no price.", this);
                 return;
             }
 
             // Below 1 there is nothing to offer, e.g. an empty stack for a sale.
-            int _maximum = ResolveMaximum(_slot, _unitPrice);
-            if (_maximum < 1)
+            int maximum = ResolveMaximum(slot, unitPrice);
+            if (maximum < 1)
             {
                 Debug.Log(
-                    "MARKET : Cannot " + Verb + " " + _definition.name + ", nothing can be offered (unit price "
-                    + _unitPrice + ").",
+                    "MARKET : Cannot " + Verb + " " + definition.name + ", nothing can be offered (unit price "
+                    + unitPrice + ").",
                     this
                 );
                 return;
             }
 
-            QuantityDialogController _dialog = GlobalManager.QuantityDialogController;
-            if (_dialog == null)
+            QuantityDialogController dialog = GlobalManager.QuantityDialogController;
+            if (dialog == null)
             {
                 Debug.LogWarning("MARKET : No quantity dialog wired on GlobalManager.", this);
                 return;
@@ -113,15 +113,15 @@ namespace Market
 
             // The confirm callback captures the slot index, not the item; Execute gets that index
             // and the chosen quantity.
-            _dialog.Open(new QuantityDialogRequest
+            dialog.Open(new QuantityDialogRequest
             {
-                Icon = IconOf(_definition),
-                ItemName = NameOf(_definition),
-                UnitPrice = _unitPrice,
-                Max = _maximum,
+                Icon = IconOf(definition),
+                ItemName = NameOf(definition),
+                UnitPrice = unitPrice,
+                Max = maximum,
                 ConfirmLabelKey = ConfirmLabelKey,
                 TotalLabelKey = TotalLabelKey,
-                CurrencyIcon = _market.CurrencyIcon,
+                CurrencyIcon = market.CurrencyIcon,
                 Budget = Budget,
                 OnConfirm = quantity => Execute(slotIndex, quantity)
             });

@@ -18,31 +18,31 @@ namespace GameEvents.EventStates
         
         protected override void OnEnterLogic()
         {
-            Sequence _sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence();
             
             // The cover is optional; a chest with no ChestCoverMarker child still pauses and
             // shrinks.
-            var _chestCoverMarker = _parentGameObject.GetComponentInChildren<ChestCoverMarker>();
-            GameObject _chestCover = _chestCoverMarker?.gameObject;
+            var chestCoverMarker = _parentGameObject.GetComponentInChildren<ChestCoverMarker>();
+            GameObject chestCover = chestCoverMarker?.gameObject;
             
-            float _pauseValue = _pauseDuration;
+            float pause = _pauseDuration;
             
             //rotate
-            if (_chestCover != null)
+            if (chestCover != null)
             {
-                _sequence.Append(_chestCover.transform.DOLocalRotate(new Vector3(_rotationAngle, 0, 0), _rotationTime, RotateMode.Fast).SetEase(_rotationEase));
+                sequence.Append(chestCover.transform.DOLocalRotate(new Vector3(_rotationAngle, 0, 0), _rotationTime, RotateMode.Fast).SetEase(_rotationEase));
             }
             else
             {
                 // Without a cover, the rotation time joins the pause, so the shrink starts at the
                 // same moment either way.
-                _pauseValue += _rotationTime;
+                pause += _rotationTime;
             }
 
-            _sequence.AppendInterval(_pauseValue);
+            sequence.AppendInterval(pause);
 
             //fadeOut
-            _sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
+            sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
         }
 
         protected override void OnExitLogic()

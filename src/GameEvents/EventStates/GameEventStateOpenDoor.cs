@@ -18,26 +18,26 @@ namespace GameEvents.EventStates
 
         protected override void OnEnterLogic()
         {
-            GameObject _rightDoor = _parentGameObject.GetComponentInChildren<RightDoorMarker>()?.gameObject;
-            GameObject _leftDoor = _parentGameObject.GetComponentInChildren<LeftDoorMarker>()?.gameObject;
+            GameObject rightDoor = _parentGameObject.GetComponentInChildren<RightDoorMarker>()?.gameObject;
+            GameObject leftDoor = _parentGameObject.GetComponentInChildren<LeftDoorMarker>()?.gameObject;
 
             // With neither marker present, nothing turns or shrinks; the state only logs.
-            if (_rightDoor == null && _leftDoor == null)
+            if (rightDoor == null && leftDoor == null)
             {
                 Debug.LogWarning("Door objects not found for door opening: RightDoorMarker and LeftDoorMarker");
                 return;
             }
 
             //rotate
-            if (_rightDoor != null)
+            if (rightDoor != null)
             {
-                RotateObject(_rightDoor, _rotationAngle);
+                RotateObject(rightDoor, _rotationAngle);
             }
-            if (_leftDoor != null)
+            if (leftDoor != null)
             {
                 // The left leaf turns by the negated angle so the pair swing apart, e.g. 90 on the
                 // right and -90 on the left.
-                RotateObject(_leftDoor, -_rotationAngle);
+                RotateObject(leftDoor, -_rotationAngle);
             }
         }
 
@@ -47,17 +47,17 @@ namespace GameEvents.EventStates
         /// </summary>
         protected void RotateObject(GameObject doorObject, float angle)
         {
-            Sequence _sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence();
 
-            _sequence.Append(doorObject.transform.DOLocalRotate(new Vector3(0, angle, 0), _rotationTime, RotateMode.Fast).SetEase(_rotationEase));
+            sequence.Append(doorObject.transform.DOLocalRotate(new Vector3(0, angle, 0), _rotationTime, RotateMode.Fast).SetEase(_rotationEase));
 
             if (_vanish)
             {
                 //pause
-                _sequence.AppendInterval(_pauseDuration);
+                sequence.AppendInterval(_pauseDuration);
 
                 //fadeOut
-                _sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
+                sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
             }
         }
 

@@ -13,13 +13,13 @@ namespace GameEvents.EventStates
         /// </summary>
         protected override void OnEnterLogic()
         {
-            Sequence _sequence = DOTween.Sequence();
+            Sequence sequence = DOTween.Sequence();
 
             //pause
-            _sequence.AppendInterval(_pauseDuration);
+            sequence.AppendInterval(_pauseDuration);
 
             //fadeOut
-            _sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
+            sequence.Append(_parentGameObject.transform.DOScale(new Vector3(0, 0, 0), _fadeOutDuration));
         }
 
         protected override void OnExitLogic()

@@ -21,11 +21,11 @@ namespace GameEvents.EventStates
 
             // With no GlobalManager, nothing counts as pending, and the state moves on once the
             // hold has passed.
-            ChainDeathSequencer _sequencer = GlobalManager.Instance != null
+            ChainDeathSequencer sequencer = GlobalManager.Instance != null
                 ? GlobalManager.ChainDeathSequencer
                 : null;
 
-            if (_sequencer != null && _sequencer.HasPendingDeaths)
+            if (sequencer != null && sequencer.HasPendingDeaths)
             {
                 return this;
             }

@@ -22,8 +22,7 @@ namespace GameEvents.EventStates
             
             // The cover is optional; a chest with no ChestCoverMarker child still pauses and
             // shrinks.
-            var chestCoverMarker = _parentGameObject.GetComponentInChildren<ChestCoverMarker>();
-            GameObject chestCover = chestCoverMarker?.gameObject;
+            GameObject chestCover = _parentGameObject.GetComponentInChildren<ChestCoverMarker>()?.gameObject;
             
             float pause = _pauseDuration;
             

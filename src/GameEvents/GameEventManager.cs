@@ -14,11 +14,11 @@ namespace GameEvents
         /// Stays correct only if each controller is added and removed once, with the same
         /// InhibitsInteraction value both times.
         /// </summary>
-        private int _interactionHinibitingEventsCount = 0;
+        private int _interactionInhibitingEventsCount = 0;
 
         public bool ThereAreOngoingGameEvents() => _activeGameEventList.Count > 0;
 
-        public bool InteractionIsAllowed() => _interactionHinibitingEventsCount == 0;
+        public bool InteractionIsAllowed() => _interactionInhibitingEventsCount == 0;
 
         /// <summary>
         /// Does not register the event itself. The controller does that from its own Awake or
@@ -45,7 +45,7 @@ namespace GameEvents
 
             if (gameEventController.InhibitsInteraction)
             {
-                _interactionHinibitingEventsCount++;
+                _interactionInhibitingEventsCount++;
             }
 
             UpdateDebugInfo();
@@ -57,7 +57,7 @@ namespace GameEvents
 
             if (gameEventController.InhibitsInteraction)
             {
-                _interactionHinibitingEventsCount--;
+                _interactionInhibitingEventsCount--;
             }
 
             UpdateDebugInfo();

@@ -15,13 +15,13 @@ namespace Utils
         [SerializeField, Range(0, 100)] protected int _minChance;
 
         /// <summary>
-        /// An object without the component returns succesIfNoComponent, which is true by default.
+        /// An object without the component returns successIfNoComponent, which is true by default.
         /// </summary>
-        public static bool Success(Transform transform, bool succesIfNoComponent = true)
+        public static bool Success(Transform transform, bool successIfNoComponent = true)
         {
             if (!transform.TryGetComponent<Chance>(out var chance))
             {
-                return succesIfNoComponent;
+                return successIfNoComponent;
             }
 
             return chance.Succeeds();

@@ -96,7 +96,7 @@ namespace Combat
             }
             if (died)
             {
-                GlobalManager.GameManager.ProcedWithExploration();
+                GlobalManager.GameManager.ProceedWithExploration();
             }
             else if (engaged)
             {
@@ -111,7 +111,7 @@ namespace Combat
         {
             if (GlobalManager.DungeonBoardController.IsExplorationBlocked)
             {
-                GlobalManager.GameManager.ProcedWithExploration();
+                GlobalManager.GameManager.ProceedWithExploration();
             }
         }
 

@@ -470,7 +470,7 @@ namespace Dungeon
         // Exploration
         //=============================================================
         /// <summary>
-        /// Resumes an exploration an encounter stopped (GameManager.ProcedWithExploration).
+        /// Resumes an exploration an encounter stopped (GameManager.ProceedWithExploration).
         /// </summary>
         public void ContinueExploration()
         {

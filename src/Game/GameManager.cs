@@ -227,7 +227,7 @@ namespace Game
         /// <summary>
         /// Resumes the exploration a blocking encounter held.
         /// </summary>
-        public void ProcedWithExploration()
+        public void ProceedWithExploration()
         {
             if (!_runIsOnScreen)
             {

@@ -14,7 +14,7 @@ namespace Buffs.BuffBehaviours
         {
             // The block state is set before exploration proceeds.
             _buffTarget.SetBlockExploration(false);
-            GlobalManager.GameManager.ProcedWithExploration();
+            GlobalManager.GameManager.ProceedWithExploration();
         }
 
         public override void OnDamageTaken(DamageDealtEvent eventData)

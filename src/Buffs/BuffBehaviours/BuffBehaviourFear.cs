@@ -25,7 +25,7 @@ namespace Buffs.BuffBehaviours
         public override void OnApply()
         {
             _buffTarget.SetBlockExploration(false);
-            GlobalManager.GameManager.ProcedWithExploration();
+            GlobalManager.GameManager.ProceedWithExploration();
         }
 
         /// <summary>

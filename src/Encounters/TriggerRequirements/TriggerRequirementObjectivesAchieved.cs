@@ -39,7 +39,7 @@ namespace Encounters.TriggerRequirements
                 {
                     continue;
                 }
-                if (!objective.Achived())
+                if (!objective.Achieved())
                 {
                     RefuseTrigger(encounterController, objective); 
                     return false;

@@ -12,7 +12,7 @@ namespace Game.Objective
 
         public int Progress => _progress;
 
-        public abstract bool Achived();
+        public abstract bool Achieved();
 
         public void SetProgress(int progress)
         {

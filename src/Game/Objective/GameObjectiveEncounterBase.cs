@@ -13,7 +13,7 @@ namespace Game.Objective
 
         public abstract bool Matches(GameEntity gameEntity);
 
-        public override bool Achived()
+        public override bool Achieved()
         {
             return _progress >= _requiredCount;
         }

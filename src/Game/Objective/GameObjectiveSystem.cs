@@ -20,7 +20,7 @@ namespace Game.Objective
         /// </summary>
         public bool SuccessSecured()
         {
-            return _objectives.Count > 0 && _objectives.TrueForAll(objective => objective.Achived());
+            return _objectives.Count > 0 && _objectives.TrueForAll(objective => objective.Achieved());
         }
 
         public void Setup(List<GameObjective> objectivePrefabs)

@@ -1,25 +1,14 @@
-using Cards.Effects;
-using Cards.Modifiers;
-using Creatures;
 using DG.Tweening;
 using GameEvents;
 using Interaction;
-using Interfaces;
-using Passives;
 using UnityEngine;
 using Managers;
-using Audio;
 using Enums;
 using Helpers;
-using Cards.DescriptionVariables;
-using Cards.Passive;
-using Events.CombatEvents;
 using Events;
 using Visual.ActionVisualControllers;
 using Player;
-using Creatures.Player;
 using Visual;
-using Creatures.Player.IglesiaDeLaEspada;
 
 namespace Cards.Passives
 {

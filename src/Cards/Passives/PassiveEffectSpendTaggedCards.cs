@@ -1,9 +1,4 @@
 using System.Collections.Generic;
-using Cards.Effects;
-using Creatures;
-using Creatures.Player;
-using Creatures.Player.IglesiaDeLaEspada;
-using DecalsInWorld;
 using DecksOfCards;
 using Enums;
 using Game;

@@ -3,7 +3,6 @@ using Cards.Tarots;
 using Cards.Upgrades;
 using UnityEngine;
 using Enums;
-using static Combat.ICombatEntity;
 
 namespace PlayerSpells
 {

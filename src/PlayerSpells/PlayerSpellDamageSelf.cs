@@ -2,7 +2,6 @@ using Cards.Upgrades;
 using Combat;
 using Enums;
 using UnityEngine;
-using static Combat.ICombatEntity;
 
 namespace PlayerSpells
 {

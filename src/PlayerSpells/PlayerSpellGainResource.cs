@@ -1,7 +1,6 @@
 using Cards.Upgrades;
 using Enums;
 using UnityEngine;
-using static Combat.ICombatEntity;
 
 namespace PlayerSpells
 {

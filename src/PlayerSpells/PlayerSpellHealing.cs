@@ -5,7 +5,6 @@ using Enums;
 using Helpers;
 using Managers;
 using UnityEngine;
-using static Combat.ICombatEntity;
 
 namespace PlayerSpells
 {

@@ -5,7 +5,6 @@ using Combat;
 using Encounters;
 using Enums;
 using UnityEngine;
-using static Combat.ICombatEntity;
 
 namespace PlayerSpells
 {

@@ -31,7 +31,7 @@ namespace Cards
         public const string ExhaustDescriptionKey = "card_tag_description_exhaust";
 
         // One shared explanation per tag flag, picked by the tag's name, like the
-        // label (BEF-357): card_tag_description_<tag> is <Tag>'s explanation.
+        // label: card_tag_description_<tag> is <Tag>'s explanation.
         public const string TagDescriptionKeyPrefix = "card_tag_description_";
 
         public const string KeywordTooltipTitleKey = "card_tag_tooltip_title";
@@ -82,7 +82,7 @@ namespace Cards
         /// </summary>
         private static string Compose(CardDefinition definition, bool useLiveValue, int? tarotCharges, CopyState.CardCopyCounters copyCounters = null)
         {
-            // A Tarot's charge count is bound before the text is composed (BEF-343).
+            // A Tarot's charge count is bound before the text is composed.
             if (definition.UsesTarotCharges)
             {
                 // With no count given, the card reads as fully charged.
@@ -102,7 +102,7 @@ namespace Cards
 
             // The variable values must be bound before the template's tags are
             // expanded: GetLocalizedString only substitutes at replacer expansion,
-            // so a value written after the compose is never shown (BEF-345).
+            // so a value written after the compose is never shown.
             bool hasDescriptionVariable = definition.TryGetDescriptionVariable(useLiveValue, out CardDescriptionVariable descriptionVariable);
 
             if (hasDescriptionVariable)
@@ -162,7 +162,7 @@ namespace Cards
         }
 
         // Binds every parameter of a card that can be upgraded, for its
-        // description to state the number through it (BEF-340).
+        // description to state the number through it.
         private static void SetParameterVariables(CardDefinition definition)
         {
             // A card with no upgrade levels binds nothing here. Any card_ variable its text reads
@@ -200,7 +200,7 @@ namespace Cards
 
         // Counter components are written last so they overwrite any write a
         // description component made to the same variable -- e.g. a tile that
-        // also holds a conjuration Tarot's description component (BEF-295).
+        // also holds a conjuration Tarot's description component.
         private static bool WriteCopyValues(CardDefinition definition, CopyState.CardCopyCounters copyCounters)
         {
             bool written = false;
@@ -227,7 +227,7 @@ namespace Cards
             }
 
             // No <color> tags: the prefix takes the shared tag color set on the
-            // TMP style itself (BEF-358), so every label and tooltip shows alike.
+            // TMP style itself, so every label and tooltip shows alike.
             return "<b><smallcaps><font=\"CardDescriptionTags\">" + exhaustLabel + ".</font></smallcaps></b> ";
         }
 
@@ -250,7 +250,7 @@ namespace Cards
             return definition.CardType == CardTypeEnum.PASSIVE || definition.Tarot || definition.Exhaust || definition.CardTag != 0;
         }
 
-        // The tooltip's keyword glossary (BEF-330/BEF-357): one explanation each
+        // The tooltip's keyword glossary: one explanation each
         // for Passive, Tarot and Exhaust, then one per tag flag, in flag order.
         public static string ComposeKeywordExplanations(CardDefinition definition)
         {

@@ -9,7 +9,7 @@ namespace Cards
     {
         private List<CombatSpell> _combatSpellList;
 
-        // A spell whose cost is life pays that cost in full (BEF-343).
+        // A spell whose cost is life pays that cost in full.
         public override bool ReceivesEngagementDiscounts => !_hpAsCost;
 
         public override void SetupByDefinition(CardDefinition definition)

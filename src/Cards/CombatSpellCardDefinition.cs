@@ -16,7 +16,7 @@ namespace Cards
         public List<CombatSpell> CombatSpellList => _combatSpellList;
 
         // A spell counts one value in its description -- the first of its spells
-        // that has one stands in (BEF-345).
+        // that has one stands in.
         public override bool TryGetDescriptionVariable(bool useLiveValue, out CardDescriptionVariable descriptionVariable)
         {
             // A null list or null entries are skipped. Only the first spell that has a variable

@@ -19,7 +19,7 @@ namespace Cards
 
             // A tile interaction must outlive the play: cancelling it — or changing
             // its target — restores the card to its hand, and a consumed card would
-            // be lost (BEF-338).
+            // be lost.
             if (_consumeOnPlay && _dungeonSpell is DungeonSpellTileInteraction)
             {
                 // This only warns. The consume flag stays as authored.

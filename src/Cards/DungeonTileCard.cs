@@ -54,7 +54,7 @@ namespace Cards
 
         // Loading replaces the card's authored encounters with the saved ones: the
         // spawned encounters are discarded, their snapshots are restored into
-        // freshly spawned ones, and the card icons are rebuilded once (BEF-292).
+        // freshly spawned ones, and the card icons are rebuilt once.
         public void RestoreEncountersFromSnapshot(TileSnapshot snapshot)
         {
             // With no spawned tile or no snapshot, the card keeps its current encounters and

@@ -16,15 +16,14 @@ namespace Cards
             _passiveEffect = (definition as PassiveCardDefinition)?.PassiveEffect;
         }
 
-        // Its effect is already active -- playing the card would only waste it
-        // (BEF-343).
+        // Its effect is already active -- playing the card would only waste it.
         public override bool CanBePlayed()
         {
             return false;
         }
 
         // A passive card is never played, but it still looks playable and is not
-        // dimmed (BEF-333).
+        // dimmed.
         protected override bool LooksPlayable()
         {
             return true;

@@ -13,7 +13,7 @@ namespace Cards
         public override CardTypeEnum CardType => CardTypeEnum.PASSIVE;
         public PassiveEffect PassiveEffect => _passiveEffect;
 
-        // A passive's description variable is its effect's (BEF-349).
+        // A passive's description variable is its effect's.
         public override bool TryGetDescriptionVariable(bool useLiveValue, out CardDescriptionVariable descriptionVariable)
         {
             // Without an effect there is no description variable.

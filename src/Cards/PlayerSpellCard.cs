@@ -19,7 +19,7 @@ namespace Cards
             _playerSpell = playerSpellCardDefinition.PlayerSpell;
         }
 
-        // Playable only while its spell can be cast (BEF-357).
+        // Playable only while its spell can be cast.
         public override bool CanBePlayed()
         {
             if (_playerSpell == null)

@@ -14,7 +14,7 @@ namespace Cards
 
         public PlayerSpell PlayerSpell => _playerSpell;
 
-        // Its counted value is its spell's (BEF-345).
+        // Its counted value is its spell's.
         public override bool TryGetDescriptionVariable(bool useLiveValue, out CardDescriptionVariable descriptionVariable)
         {
             // Without a spell there is no description variable.

@@ -5,7 +5,7 @@ namespace Cards.Upgrades
 {
     // One change a card upgrade level makes to a number its components declared
     // with CardParameterAttribute -- a damage, a shot count, a stun's length, a
-    // tile's draw count (BEF-340).
+    // tile's draw count.
     //
     // Target is the component that declared the number (it may be the card
     // definition itself) and Parameter is the handle its attribute gave it.

@@ -11,8 +11,8 @@ namespace Cards.Upgrades
     ///
     /// Name is the handle a card's upgrades name the number by;
     /// <see cref="CardParameters.VariableName"/> turns it into the localization
-    /// variable a description states it by (BEF-340).  LabelKey is the
-    /// localization key of its short line on a card that upgrades it (BEF-356).
+    /// variable a description states it by.  LabelKey is the
+    /// localization key of its short line on a card that upgrades it.
     /// Minimum is the lowest value the number may be set to.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field)]
@@ -36,7 +36,7 @@ namespace Cards.Upgrades
 
     /// <summary>
     /// Discovers the parameters a card's components declared with
-    /// <see cref="CardParameterAttribute"/> (BEF-340).
+    /// <see cref="CardParameterAttribute"/>.
     ///
     /// There is no common base for these components, so a card's parameters are
     /// found on its GameObject by reflection over the fields, once per component
@@ -70,7 +70,7 @@ namespace Cards.Upgrades
         }
 
         // Fields declared by a type and its base classes up to MonoBehaviour, the
-        // base classes' fields first (BEF-290).
+        // base classes' fields first.
         private static readonly Dictionary<Type, List<(FieldInfo field, CardParameterAttribute attribute)>> Declarations = new();
 
         public static IReadOnlyList<(FieldInfo field, CardParameterAttribute attribute)> DeclaredBy(Type type)
@@ -147,7 +147,7 @@ namespace Cards.Upgrades
         }
 
         // The playing card frame's parameters: its definition's, then any component
-        // on the playing card itself (BEF-322).
+        // on the playing card itself.
         public static List<Parameter> OfCard(CardDefinition definition)
         {
             List<Parameter> parameters = new();
@@ -192,7 +192,7 @@ namespace Cards.Upgrades
         }
 
         // The localization variable name a parameter's value is read under:
-        // "card_" followed by the parameter's name (BEF-340).
+        // "card_" followed by the parameter's name.
         public static string VariableName(string parameterName)
         {
             // A parameter named damage is read as card_damage.

@@ -9,10 +9,9 @@ namespace Cards.Upgrades
 {
     /// <summary>
     /// What one upgrade level of a card does: a change to a number a component on
-    /// the card declared with CardParameterAttribute (BEF-340), and -- for a card
+    /// the card declared with CardParameterAttribute, and -- for a card
     /// that stops being behaviorally identical between a base card and one of its
-    /// upgrades -- a switch on a feature one of those components implements
-    /// (BEF-289).
+    /// upgrades -- a switch on a feature one of those components implements.
     /// </summary>
     [Serializable]
     public class CardUpgradeLevel

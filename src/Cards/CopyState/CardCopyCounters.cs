@@ -103,14 +103,14 @@ namespace Cards.CopyState
         /// </summary>
         public List<CardCounterEntry> ToEntryList()
         {
-            List<CardCounterEntry> list = new List<CardCounterEntry>(_entries.Count);
+            List<CardCounterEntry> copies = new List<CardCounterEntry>(_entries.Count);
 
             foreach (CardCounterEntry entry in _entries)
             {
-                list.Add(new CardCounterEntry { Key = entry.Key, Value = entry.Value });
+                copies.Add(new CardCounterEntry { Key = entry.Key, Value = entry.Value });
             }
 
-            return list;
+            return copies;
         }
 
         private CardCounterEntry Find(string key)

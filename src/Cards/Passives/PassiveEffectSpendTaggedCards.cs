@@ -31,9 +31,9 @@ namespace Cards.Passives
             // Try to pay; a shortfall prevents nothing.
             //
             var deckManager = GlobalManager.PlayerDeckManager;
-            var results = CollectPayment(deckManager, hpNeeded);
+            var paidCards = CollectPayment(deckManager, hpNeeded);
             // A shortfall returns before anything is discarded, so the hand is left untouched.
-            if (results.Count < hpNeeded)
+            if (paidCards.Count < hpNeeded)
                 return 0;
 
             //
@@ -42,13 +42,13 @@ namespace Cards.Passives
             //
             bool playActivationSequence = PassiveActivationSequence.CanPlay(_activationSequence);
 
-            var spenders = new List<Enums.CardId>(results.Count);
-            foreach (var result in results)
+            var spentCardIds = new List<Enums.CardId>(paidCards.Count);
+            foreach (var paidCard in paidCards)
             {
-                spenders.Add(result.CardId);
+                spentCardIds.Add(paidCard.CardId);
 
                 // The second argument is false when an activation sequence will stage the cards.
-                deckManager.DiscardCard(result.gameObject, !playActivationSequence);
+                deckManager.DiscardCard(paidCard.gameObject, !playActivationSequence);
             }
             deckManager.ExhaustFromHand(card, !playActivationSequence);
 
@@ -56,13 +56,13 @@ namespace Cards.Passives
             {
                 // The same cards just discarded are handed to the sequence, with this passive
                 // card.
-                PassiveActivationSequence.Play(_activationSequence, deckManager.transform, card, results);
+                PassiveActivationSequence.Play(_activationSequence, deckManager.transform, card, paidCards);
             }
 
-            Debug.Log($"DEATH CAN WAIT : {card.CardId} prevented {hpNeeded} of a {hpDamage} damage hit at {currentHp} HP, discarding {string.Join(", ", spenders)}");
+            Debug.Log($"DEATH CAN WAIT : {card.CardId} prevented {hpNeeded} of a {hpDamage} damage hit at {currentHp} HP, discarding {string.Join(", ", spentCardIds)}");
 
             Events.GameEventDispatcher.InvokeOnLethalDamagePrevented(
-                new Events.LethalDamagePreventedEvent(card.CardId, currentHp, hpDamage, hpNeeded, spenders));
+                new Events.LethalDamagePreventedEvent(card.CardId, currentHp, hpDamage, hpNeeded, spentCardIds));
 
             return hpNeeded;
         }
@@ -96,10 +96,10 @@ namespace Cards.Passives
         //
         private List<Card> CollectPayment(PlayerDeckManager deckManager, int needed, bool excludeCardBeingPlayed = true)
         {
-            var results = new List<Card>();
+            var payment = new List<Card>();
             if (deckManager == null)
             {
-                return results;
+                return payment;
             }
 
             //
@@ -108,27 +108,27 @@ namespace Cards.Passives
             // Null when not dragging, or when exclusion is off.
             var beingPlayed = excludeCardBeingPlayed && context != null && context.IsDraggingOngoing() ? context.DraggingEntityObject : null;
 
-            foreach (var singleCardResult in deckManager.GetHandCardList())
+            foreach (var handCard in deckManager.GetHandCardList())
             {
                 // Payment stops at the needed count, so the hand's order decides which cards are
                 // spent.
-                if (results.Count >= needed) break;
+                if (payment.Count >= needed) break;
 
                 // Empty slots and passive cards do not pay.
-                if (singleCardResult == null || singleCardResult is PassiveCard) continue;
+                if (handCard == null || handCard is PassiveCard) continue;
 
                 // The card being dragged is left out.
-                if (beingPlayed != null && singleCardResult.gameObject == beingPlayed) continue;
+                if (beingPlayed != null && handCard.gameObject == beingPlayed) continue;
 
                 // HasFlag needs every bit of _costTag on the card's tag.
-                if (singleCardResult.CardTag.HasFlag(_costTag))
+                if (handCard.CardTag.HasFlag(_costTag))
                 {
-                    results.Add(singleCardResult);
+                    payment.Add(handCard);
                     continue;
                 }
             }
 
-            return results;
+            return payment;
         }
 
         [SerializeField]

@@ -28,7 +28,7 @@ namespace Cards
         /// </summary>
         private DungeonTileController _dungeonTileController;
 
-        public GameObject DungeonTilerPrefab => _dungeonTilePrefab;
+        public GameObject DungeonTilePrefab => _dungeonTilePrefab;
         public DungeonTileController DungeonTileController => _dungeonTileController;
 
         public override bool CanBePlayed()

@@ -203,9 +203,9 @@ namespace Buffs.BuffBehaviours
             _features = setupData.Features;
         }
 
-        public virtual void SetBuffManager(BuffManager buffManater)
+        public virtual void SetBuffManager(BuffManager buffManager)
         {
-            _buffManager = buffManater;
+            _buffManager = buffManager;
         }
 
         /// <summary>

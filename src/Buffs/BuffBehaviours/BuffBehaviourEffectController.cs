@@ -90,9 +90,9 @@ namespace Buffs.BuffBehaviours
             }
         }
 
-        public override void SetBuffManager(BuffManager buffManater)
+        public override void SetBuffManager(BuffManager buffManager)
         {
-            base.SetBuffManager(buffManater);
+            base.SetBuffManager(buffManager);
             EnsureEffectsRegistered();
 
             for (int i = 0; i < _effects.Count; i++)

@@ -347,9 +347,9 @@ namespace Buffs
 
         private bool ShutDownBuff(BuffBehaviour buffBehaviour)
         {
-            if (_buffGameEventMapping.TryGetValue(buffBehaviour, out GameEventController value))
+            if (_buffGameEventMapping.TryGetValue(buffBehaviour, out GameEventController effectController))
             {
-                value.RequestShutdown();
+                effectController.RequestShutdown();
                 _buffGameEventMapping.Remove(buffBehaviour);
             }
 

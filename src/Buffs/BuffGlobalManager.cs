@@ -45,17 +45,17 @@ namespace Buffs
         /// <summary>Every live buff that was created from the given prefab.</summary>
         public List<BuffBehaviour> GetLiveBuffsFrom(BuffBehaviour buffBehaviourPrefab)
         {
-            List<BuffBehaviour> result = new List<BuffBehaviour>();
+            List<BuffBehaviour> liveBuffs = new List<BuffBehaviour>();
             // Always returns a list, which is empty for a null prefab.
             if (buffBehaviourPrefab == null)
-                return result;
+                return liveBuffs;
 
             foreach (var buff in _buffBehaviourList)
             {
                 if (buff != null && buff.SourcePrefab == buffBehaviourPrefab && !buff.HasExpired())
-                    result.Add(buff);
+                    liveBuffs.Add(buff);
             }
-            return result;
+            return liveBuffs;
         }
 
         public void RegisterBuffBehaviour(BuffBehaviour buffBehaviour)

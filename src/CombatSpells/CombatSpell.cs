@@ -47,14 +47,14 @@ namespace CombatSpells
             CastLogic(cardController, combatController);
         }
 
-        protected void SpawnEventPrefab(EncounterController encountercontroller)
+        protected void SpawnEventPrefab(EncounterController encounterController)
         {
             if (_gameEventPrefab != null)
             {
-                var go = Instantiate(_gameEventPrefab, encountercontroller.ParentDungeonTileRoom.transform);
+                var spawnedEvent = Instantiate(_gameEventPrefab, encounterController.ParentDungeonTileRoom.transform);
                 // Set in world space after parenting to the room, 0.1 units above the encounter
                 // entity.
-                go.transform.position = encountercontroller.EncounterGameEntity.transform.position + Vector3.up * 0.1f;
+                spawnedEvent.transform.position = encounterController.EncounterGameEntity.transform.position + Vector3.up * 0.1f;
             }
         }
     }

@@ -56,7 +56,7 @@ namespace CombatSpells
             // Uses this object's own definition tags, since no played card is known here.
             CardDefinition ownDefinition = GetComponent<CardDefinition>();
             descriptionVariable = new CardDescriptionVariable("spell_damage",
-                GetDamageAmount((CardTagEnum)(ownDefinition != null ? (int)ownDefinition.CardTag : 0)));
+                GetDamageAmount(ownDefinition != null ? ownDefinition.CardTag : 0));
             return true;
         }
 

@@ -29,7 +29,7 @@ namespace CombatSpells
         public override void CastLogic(Cards.Card cardController, EncounterControllerCombat combatController)
         {
             SpawnEventPrefab(combatController);
-            Debug.Log($"DungeonSpellDamage.Cast: Inflicting {_damage} {_damageType} damage to {combatController.EncounterGameEntity}");
+            Debug.Log($"CombatSpellLifeDrain : Inflicting {_damage} {_damageType} damage to {combatController.EncounterGameEntity}");
 
             // The damage is dealt before the player is healed.
             GlobalManager.CombatController.InflictDamage(combatController, new Damage(_damageType, _damage, DamageEventSourceEnum.CARDS));

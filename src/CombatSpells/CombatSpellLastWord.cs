@@ -19,8 +19,7 @@ namespace CombatSpells
         public override bool CanBeCasted(EncounterControllerCombat combatController)
         {
             // Needs this card plus at least one other card in hand.
-            int handCardCount = GlobalManager.PlayerDeckManager.GetHandCardCount();
-            return handCardCount >= 2;
+            return GlobalManager.PlayerDeckManager.GetHandCardCount() >= 2;
         }
         
         public override void CastLogic(Cards.Card cardController, EncounterControllerCombat combatController)

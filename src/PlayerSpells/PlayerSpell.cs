@@ -63,12 +63,12 @@ namespace PlayerSpells
         /// Parents the target event to the encounter's room, just above the encounter entity.
         /// Nothing spawns when no target prefab is set.
         /// </summary>
-        protected void SpawnEventPrefab(EncounterController encountercontroller)
+        protected void SpawnEventPrefab(EncounterController encounterController)
         {
             if (_targetGameEventPrefab != null)
             {
-                GameObject targetGameObject = Instantiate(_targetGameEventPrefab, encountercontroller.ParentDungeonTileRoom.transform);
-                targetGameObject.transform.position = encountercontroller.EncounterGameEntity.transform.position+Vector3.up*0.1f;
+                GameObject targetGameObject = Instantiate(_targetGameEventPrefab, encounterController.ParentDungeonTileRoom.transform);
+                targetGameObject.transform.position = encounterController.EncounterGameEntity.transform.position+Vector3.up*0.1f;
             }
         }
     }

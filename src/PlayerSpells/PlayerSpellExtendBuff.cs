@@ -35,15 +35,15 @@ namespace PlayerSpells
             }
             // Every live buff made from this prefab is extended, not just one.
             List<BuffBehaviour> liveBuffs = GlobalManager.BuffGlobalManager.GetLiveBuffsFrom(_buffPrefab);
-            foreach (BuffBehaviour buffbehaviour in liveBuffs)
+            foreach (BuffBehaviour buffBehaviour in liveBuffs)
             {
                 // The spell's event appears only on an enemy whose buff was extended
-                if (buffbehaviour.ExtendDuration(_extraTurns)
-                    && _targetGameEventPrefab != null && buffbehaviour.BuffManager != null)
+                if (buffBehaviour.ExtendDuration(_extraTurns)
+                    && _targetGameEventPrefab != null && buffBehaviour.BuffManager != null)
                 {
                     // The enemy is found through the buff manager's parents. Buffs hosted
                     // elsewhere are extended without an event.
-                    EncounterController enemy = buffbehaviour.BuffManager.GetComponentInParent<EncounterController>();
+                    EncounterController enemy = buffBehaviour.BuffManager.GetComponentInParent<EncounterController>();
                     if (enemy != null)
                     {
                         SpawnEventPrefab(enemy);

@@ -25,9 +25,9 @@ namespace DungeonSpells
 		{
 			if (_gameEventPrefab != null)
 			{
-				GameObject gameObject = Instantiate(_gameEventPrefab);
+				GameObject spawnedEvent = Instantiate(_gameEventPrefab);
 				// Placed 0.1 above the tile; with no prefab set nothing spawns.
-				gameObject.transform.position = dungeonTileController.transform.position + Vector3.up * 0.1f;
+				spawnedEvent.transform.position = dungeonTileController.transform.position + Vector3.up * 0.1f;
 			}
 		}
 	}

@@ -96,9 +96,9 @@ namespace DecksOfCards
         public void DestroyAllCards()
         {
             Debug.Log($"CardManager : Destroying {_spawnedCards.Count.ToString()} cards");
-            foreach (GameObject go in _spawnedCards)
+            foreach (GameObject cardObject in _spawnedCards)
             {
-                Destroy(go);
+                Destroy(cardObject);
             }
             
             // Unity's Destroy takes effect later in the frame. The list is emptied at once so no

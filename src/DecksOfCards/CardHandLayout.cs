@@ -73,7 +73,7 @@ namespace DecksOfCards
         /// <summary>
         /// How many copies of this card the layout holds, compared by card id.
         /// </summary>
-        public int ContainsCard(CardDefinition cardDefinition)
+        public int CountCopies(CardDefinition cardDefinition)
         {
             int count = 0;
             foreach (GameObject cardObject in _cards)

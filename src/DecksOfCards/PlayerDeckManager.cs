@@ -274,7 +274,7 @@ namespace DecksOfCards
             // A MaxPerHand of 0 or less means no limit. With MaxPerHand 2 and two copies already
             // in hand, the count is 2 >= 2 and the card is refused.
             if (cardDefinition.MaxPerHand > 0
-                && _cardHandLayout.ContainsCard(cardDefinition) >= cardDefinition.MaxPerHand)
+                && _cardHandLayout.CountCopies(cardDefinition) >= cardDefinition.MaxPerHand)
             {
                 Debug.Log($"PLAYER DECK MANAGER : Card {cardDefinition.Title} is not allowed in hand because it has already reached its max per hand limit ({cardDefinition.MaxPerHand})");
                 return false;
